@@ -1,0 +1,7 @@
+namespace MelroLia
+{
+    public class OptionsNotifications : SendSettings
+    {
+
+    }
+}

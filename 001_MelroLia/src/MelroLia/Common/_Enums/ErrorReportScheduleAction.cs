@@ -1,0 +1,9 @@
+namespace MelroLia
+{
+    public enum ErrorReportScheduleAction
+    {
+        NotDue,
+        SkipNoNewEntries,
+        Send,
+    }
+}

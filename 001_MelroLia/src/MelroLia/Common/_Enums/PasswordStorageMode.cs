@@ -1,0 +1,8 @@
+namespace MelroLia
+{
+    public enum PasswordStorageMode
+    {
+        EncryptedInConfig,          // default
+        WindowsCredentialManager,
+    }
+}

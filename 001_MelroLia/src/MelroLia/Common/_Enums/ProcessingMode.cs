@@ -1,0 +1,9 @@
+namespace MelroLia
+{
+    public enum ProcessingMode
+    {
+        Xml,
+        Pdf,
+        PdfExtractedXml,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelroLia
+{
+    public enum ProcessorServiceStartMode
+    {
+        Automatic,
+        Manual,
+        Disabled,
+        Unknown,
+    }
+}

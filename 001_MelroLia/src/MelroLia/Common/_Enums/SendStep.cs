@@ -1,0 +1,4 @@
+namespace MelroLia
+{
+    public enum SendStep { CheckingSignIn, Connecting, Authenticating, Sending }
+}

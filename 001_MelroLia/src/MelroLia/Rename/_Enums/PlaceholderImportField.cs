@@ -1,0 +1,4 @@
+namespace MelroLia
+{
+    public enum PlaceholderImportField { Folder, FileName}
+}

@@ -1,0 +1,8 @@
+namespace MelroLia
+{
+    public enum InvoiceFileExtensions
+    {
+        pdf,
+        xml
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelroLia
+{
+    public enum KositDocumentKind
+    {
+        Unknown,
+        UblInvoice,
+        UblCreditNote,
+        Cii
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelroLia
+{
+    public enum KositScenarioVariant
+    {
+        Generic,
+        Standard,
+        Extension,
+        Cvd
+    }
+}

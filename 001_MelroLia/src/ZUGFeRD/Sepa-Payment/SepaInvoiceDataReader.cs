@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using s2industries.ZUGFeRD;
+
+namespace MelroLia;
+
+public static class SepaInvoiceDataReader
+{
+    public static SepaInvoiceData FromReader(InvoicePropertyReader reader)
+    {
+        InvoiceDescriptor? descriptor = reader?.GetInvoiceDescriptor();
+        if (descriptor == null)
+        {
+            return null;
+        }
+        BankAccount? bankAccount = descriptor.CreditorBankAccounts?.FirstOrDefault(account => !string.IsNullOrWhiteSpace(account?.IBAN)) ?? descriptor.CreditorBankAccounts?.FirstOrDefault();
+        Party? seller = descriptor.Seller;
+        SepaInvoiceData sepaInvoiceData = new SepaInvoiceData
+        {
+            InvoiceId = descriptor.InvoiceNo ?? string.Empty,
+            InvoiceDate = descriptor.InvoiceDate,
+            TypeCode = InvoicePropertyReader.GetInvoiceTypeUNTDIDCode(descriptor.Type)
+        };
+        CurrencyCodes currency = descriptor.Currency;
+        sepaInvoiceData.Currency = currency.ToString();
+        sepaInvoiceData.DuePayableAmount = descriptor.DuePayableAmount;
+        sepaInvoiceData.GrandTotalAmount = descriptor.GrandTotalAmount;
+        sepaInvoiceData.DueDate = reader.GetDueDate();
+        SepaInvoiceData sepaInvoiceData2 = sepaInvoiceData;
+        int? paymentMeansCode;
+        if (descriptor.PaymentMeans?.TypeCode is PaymentMeansTypeCodes valueOrDefault)
+        {
+            int num = (int)valueOrDefault;
+            paymentMeansCode = num;
+        }
+        else
+        {
+            paymentMeansCode = null;
+        }
+        sepaInvoiceData2.PaymentMeansCode = paymentMeansCode;
+        sepaInvoiceData.PaymentMeansDescription = reader.GetPropertyValue(InvoiceProperties.PaymentType) ?? string.Empty;
+        sepaInvoiceData.PayeeIban = bankAccount?.IBAN ?? string.Empty;
+        sepaInvoiceData.PayeeBic = bankAccount?.BIC ?? string.Empty;
+        sepaInvoiceData.PayeeAccountName = bankAccount?.Name ?? string.Empty;
+        sepaInvoiceData.PayeeName = descriptor.Payee?.Name ?? string.Empty;
+        sepaInvoiceData.SellerName = seller?.Name ?? string.Empty;
+        sepaInvoiceData.SellerStreet = seller?.Street ?? string.Empty;
+        sepaInvoiceData.SellerPostCode = seller?.Postcode ?? string.Empty;
+        sepaInvoiceData.SellerTown = seller?.City ?? string.Empty;
+        SepaInvoiceData sepaInvoiceData3 = sepaInvoiceData;
+        string? sellerCountry;
+        if (seller == null)
+        {
+            sellerCountry = null;
+        }
+        else
+        {
+            CountryCodes? country = seller.Country;
+            sellerCountry = country.HasValue ? new CountryCodes?(country.GetValueOrDefault()).ToString() : null;
+        }
+        if (sellerCountry == null)
+        {
+            sellerCountry = string.Empty;
+        }
+        sepaInvoiceData3.SellerCountry = sellerCountry;
+        sepaInvoiceData.PaymentReference = descriptor.PaymentReference ?? string.Empty;
+        SepaInvoiceData sepaInvoiceData4 = sepaInvoiceData;
+        var enumerable = reader.GetCustomInvoiceDescriptor()?.DiscountProvider?.GetAll();
+        if (enumerable != null)
+        {
+            foreach (Discount item in enumerable)
+            {
+                if (item != null && item.PeriodInDays > 0 && item.Percent.HasValue)
+                {
+                    decimal valueOrDefault2 = item.Percent.GetValueOrDefault();
+                    sepaInvoiceData4.CashDiscounts.Add(new SepaCashDiscount
+                    {
+                        Days = item.PeriodInDays,
+                        Percent = valueOrDefault2,
+                        BasisAmount = item.BasisAmount
+                    });
+                }
+            }
+        }
+        return sepaInvoiceData4;
+    }
+}

@@ -1,0 +1,7 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace AutomaticZugferdGenerator.ViewModels;
+
+public class ViewModelBase : ObservableObject
+{
+}

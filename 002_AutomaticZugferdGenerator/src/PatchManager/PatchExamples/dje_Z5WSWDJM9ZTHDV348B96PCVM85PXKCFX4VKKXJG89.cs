@@ -1,0 +1,4 @@
+internal interface IItemEnumerable<T> : IItemEnumerable
+{
+    IItemEnumerator<T> GetEnumerator();
+}

@@ -1,0 +1,8 @@
+internal interface IItemEnumerator
+{
+    bool MoveNext();
+
+    object GetCurrent();
+
+    void Reset();
+}

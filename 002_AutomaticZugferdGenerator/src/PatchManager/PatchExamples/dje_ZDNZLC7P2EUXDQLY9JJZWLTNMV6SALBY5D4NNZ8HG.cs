@@ -1,0 +1,5 @@
+internal interface IItemEnumerator<T> : IItemEnumerator, IItemDisposable
+{
+    [System.Runtime.CompilerServices.SpecialName]
+    T GetCurrent();
+}

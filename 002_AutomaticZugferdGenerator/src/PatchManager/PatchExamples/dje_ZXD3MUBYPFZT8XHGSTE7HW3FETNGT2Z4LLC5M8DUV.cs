@@ -1,0 +1,4 @@
+internal interface IItemDisposable
+{
+    void Dispose();
+}

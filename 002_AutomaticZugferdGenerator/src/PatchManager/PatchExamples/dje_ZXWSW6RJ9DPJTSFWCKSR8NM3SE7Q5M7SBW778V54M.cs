@@ -1,0 +1,4 @@
+internal interface IItemEnumerable
+{
+    IItemEnumerator GetEnumerator();
+}

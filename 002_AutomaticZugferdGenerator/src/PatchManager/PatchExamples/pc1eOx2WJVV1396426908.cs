@@ -1,0 +1,4 @@
+internal static class PlaceholderHelper
+{
+    private static void DoNothing() { }
+}

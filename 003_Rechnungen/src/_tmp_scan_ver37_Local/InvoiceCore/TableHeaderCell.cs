@@ -1,0 +1,3 @@
+namespace InvoiceCore;
+
+public sealed record TableHeaderCell(string Text, string Role, string AutoRole, bool Manual);

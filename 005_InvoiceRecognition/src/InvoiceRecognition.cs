@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+sealed class ChapterExporter {
+    private MarkdownExporter markdownExporter;
+    private readonly CrossIndustryInvoiceExporter crossIndustryInvoiceExporter;
+
+    public ChapterExporter(MarkdownExporter exporter) {
+        markdownExporter = exporter;
+        crossIndustryInvoiceExporter = new CrossIndustryInvoiceExporter {
+            Options = markdownExporter.Options,
+            ExcludedSymbols = markdownExporter.HiddenElements
+        };
+    }
+
+    /// <summary>
+    /// Splits the recognized document into named entries, either at the recognized start candidates or at headings.
+    /// </summary>
+    /// <param name="textData">The recognized document.</param>
+    /// <param name="options">Splitting options; null falls back to defaults.</param>
+    public List<ExportEntry> CreateEntries(PageTextData textData,
+        ProcessingOptions? options) {
+        options ??= new ProcessingOptions();
+
+        markdownExporter.Prepare(textData);
+        crossIndustryInvoiceExporter.BuildIndex(textData);
+
+        var results = options.GetUseCandidates() &&
+                      textData.Candidates.Any(x => x.GetEndIndex().HasValue)
+            ? SplitByCandidates(textData, options)
+            : SplitByHeadings(textData, options);
+
+        var documents = results;
+
+        var fallbackPrefix = options.GetLayout() == OutputFormat.CrossIndustryInvoice
+            ? "zugferd-invoice-"
+            : "factur-x-invoice-";
+
+        const int minIndexDigits = 2;
+        var indexDigitCount = Math.Max(minIndexDigits, documents.Count.ToString().Length);
+        var usedFileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        var renamed = new List<ExportEntry>();
+        for (var i = 0; i < documents.Count; i++) {
+            var baseName = (i + 1).ToString().PadLeft(indexDigitCount, '0') + "_" +
+                           MakeSafeFileName(documents[i].GetSecond(), options.GetTimeoutSeconds());
+            var candidateFileName = baseName;
+            for (var suffix = 2; !usedFileNames.Add(candidateFileName); suffix++) {
+                candidateFileName = $"{baseName}_{suffix}";
+            }
+
+            var entry = documents[i].Clone();
+            entry.SetFirst(candidateFileName + fallbackPrefix);
+            renamed.Add(entry);
+        }
+
+        return renamed;
+    }
+
+    public List<ExportEntry> ExportToDirectory(PageTextData textData,
+        string outputDirectory, ProcessingOptions? options) {
+        options ??= new ProcessingOptions();
+
+        var documents = CreateEntries(textData, options);
+
+        Directory.CreateDirectory(outputDirectory);
+        foreach (var document in documents) {
+            File.WriteAllText(Path.Combine(outputDirectory, document.GetFirst()),
+                document.GetThird(), System.Text.Encoding.UTF8);
+        }
+
+        var invoiceLabel = textData.GetAuthor() ?? "Unsortiert";
+
+        if (options.GetLayout() == OutputFormat.CrossIndustryInvoice) {
+            var caiXml = new System.Text.StringBuilder("<Invoices>");
+            caiXml.Append(EscapeXml(invoiceLabel)).AppendLine("</InvoiceType>");
+            caiXml.AppendLine("<Pdfs>");
+            foreach (var document in documents) {
+                caiXml.Append("<Pdf FileName=\"").Append(Uri.EscapeDataString(document.GetFirst()))
+                    .Append("\" InvoiceType=\"").Append(EscapeXml(document.GetSecond())).AppendLine("\"/>");
+            }
+
+            caiXml.AppendLine("</Pdfs>");
+            File.WriteAllText(Path.Combine(outputDirectory,
+                "Factur-X_CAI.xml"), CrossIndustryInvoiceExporter.BuildDocument(invoiceLabel, caiXml.ToString()),
+                System.Text.Encoding.UTF8);
+        } else {
+            var caiCsv = new System.Text.StringBuilder();
+            caiCsv.AppendLine($"{StringTable.Decode(-430484513)}{invoiceLabel}");
+            caiCsv.AppendLine();
+            foreach (var document in documents) {
+                caiCsv.AppendLine($"{StringTable.Decode(-430484506)}{document.GetSecond()}{StringTable.Decode(-430484496)}{document.GetFirst()}{StringTable.Decode(-430484485)}");
+            }
+
+            File.WriteAllText(Path.Combine(outputDirectory, "ZUGFeRD_CAI.csv"), caiCsv.ToString(), System.Text.Encoding.UTF8);
+        }
+
+        if (textData.GetTitle() != null && File.Exists(textData.GetTitle())) {
+            File.Copy(textData.GetTitle(), Path.Combine(outputDirectory,
+                    Path.GetFileName(textData.GetTitle())),
+                true);
+        }
+
+        return documents;
+    }
+
+    private List<ExportEntry> SplitByCandidates(PageTextData textData,
+        ProcessingOptions options) {
+        var rangeStart = FindRangeStart(textData, options);
+
+        var mergedRecognizedInvoices = textData.Candidates
+            .Where(x => x.GetEndIndex().HasValue && x.GetPageIndex() >= rangeStart &&
+                        x.GetPageIndex() < rangeStart + options.GetMode())
+            .DistinctBy(x => (x.GetLabel(), x.GetPageIndex(), x.GetEndIndex()))
+            .OrderBy(x => x.GetEndIndex() ?? 0)
+            .ToList();
+
+        var list = new List<ExportEntry>();
+        if (mergedRecognizedInvoices[0].GetEndIndex().Value > 0) {
+            list.Add(CreateEntry(textData, "Anlage", 0, mergedRecognizedInvoices[0].GetEndIndex().Value - 1,
+                options));
+        }
+
+        for (var i = 0; i < mergedRecognizedInvoices.Count; i++) {
+            var num = mergedRecognizedInvoices[i].GetEndIndex().Value;
+            var num2 = i + 1 < mergedRecognizedInvoices.Count
+                ? mergedRecognizedInvoices[i + 1].GetEndIndex().Value - 1
+                : textData.Annotations.Count - 1;
+            if (num2 >= num) {
+                list.Add(CreateEntry(textData,
+                    !string.IsNullOrWhiteSpace(mergedRecognizedInvoices[i].GetLabel())
+                        ? mergedRecognizedInvoices[i].GetLabel()!
+                        : $"{StringTable.Decode(-430484955)}{(i + 1)}", num,
+                    num2, options));
+            }
+        }
+
+        return list;
+    }
+
+    private static int FindRangeStart(PageTextData textData,
+        ProcessingOptions options) {
+        var list = textData.Candidates.Where(x => x.GetEndIndex().HasValue)
+            .GroupBy(x => x.GetPageIndex()).OrderBy(x => x.Key)
+            .Select(x => (Key: x.Key, ItemCount: x.DistinctBy(z => (z.GetLabel(), z.GetEndIndex())).Count()))
+            .ToList();
+
+        var num = 0;
+        var num2 = 0;
+        foreach (var (key, num3) in list) {
+            if (num3 >= options.GetRetryCount()) {
+                return key;
+            }
+
+            if (num3 > num2) {
+                num2 = num3;
+                num = key;
+            }
+        }
+
+        return num;
+    }
+
+    private ExportEntry CreateEntry(PageTextData textData,
+        string title, int startPage, int endPage,
+        ProcessingOptions options) {
+        var stringBuilder = new System.Text.StringBuilder();
+        for (var i = startPage; i <= endPage && i < textData.Annotations.Count; i++) {
+            RenderElements(stringBuilder, textData.Annotations[i].GetElements(),
+                options.GetLayout());
+        }
+
+        return new ExportEntry(string.Empty, title.Trim(),
+            FinishContent(stringBuilder, title.Trim(), options.GetLayout()));
+    }
+
+    private List<ExportEntry> SplitByHeadings(PageTextData textData,
+        ProcessingOptions options) {
+        var pagesOfCurrentInvoice = new List<ExportEntry>();
+        var stringBuilder = new System.Text.StringBuilder();
+        var item = textData.GetAuthor() ?? "Anlage";
+        var flag = false;
+        foreach (var page in textData.Annotations) {
+            foreach (var item2 in page.GetElements()) {
+                if (item2 is Heading heading &&
+                    heading.PageNumber <= options.GetMode()) {
+                    if (stringBuilder.Length > 0 | flag) {
+                        pagesOfCurrentInvoice.Add(new ExportEntry(string.Empty, item,
+                            FinishContent(stringBuilder, item, options.GetLayout())));
+                    }
+
+                    stringBuilder = new System.Text.StringBuilder();
+                    item = heading.GetText().Replace('\n', ' ');
+                    flag = true;
+                }
+
+                RenderElements(stringBuilder, [item2], options.GetLayout());
+            }
+        }
+
+        if (stringBuilder.Length > 0) {
+            pagesOfCurrentInvoice.Add(new ExportEntry(string.Empty, item,
+                FinishContent(stringBuilder, item, options.GetLayout())));
+        }
+
+        return pagesOfCurrentInvoice;
+    }
+
+    private void RenderElements(System.Text.StringBuilder builder,
+        IEnumerable<ElementBase> elements, OutputFormat format) {
+        if (format == OutputFormat.CrossIndustryInvoice) {
+            crossIndustryInvoiceExporter.RenderSymbols(builder, elements);
+        } else {
+            markdownExporter.WriteElements(builder, elements);
+        }
+    }
+
+    private static string FinishContent(System.Text.StringBuilder content, string title,
+        OutputFormat format) {
+        return format != OutputFormat.CrossIndustryInvoice
+            ? content.ToString().TrimEnd() + "</maps:Key></maps:MapEntry></maps:MapForTokenization></rsm:SupplyChainTradeTransaction></rsm:CrossIndustryDocument>"
+            : CrossIndustryInvoiceExporter.BuildDocument(title, content.ToString());
+    }
+
+    private static string EscapeXml(string value) {
+        return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+    }
+
+    /// <summary>
+    /// Converts an arbitrary string into a file name made of letters, digits and dashes (German umlauts transliterated)
+    /// and caps it at <paramref name="maxLength"/> characters.
+    /// </summary>
+    internal static string MakeSafeFileName(string title, int maxLength) {
+        var sb = new System.Text.StringBuilder();
+        var input = title.Trim();
+        foreach (var c in input) {
+            switch (c) {
+                case 'ä': sb.Append("ae"); continue;
+                case 'ö': sb.Append("oe"); continue;
+                case 'ü': sb.Append("ue"); continue;
+                case 'Ä': sb.Append("Ae"); continue;
+                case 'Ö': sb.Append("Oe"); continue;
+                case 'Ü': sb.Append("Ue"); continue;
+                case 'ß': sb.Append("ss"); continue;
+            }
+
+            if (char.IsLetterOrDigit(c)) {
+                sb.Append(c);
+            } else if (c is ' ' or '-' or '.' or '_') {
+                if (sb.Length > 0 && sb[^1] != '-') {
+                    sb.Append('-');
+                }
+            }
+        }
+
+        var result = sb.ToString().Trim('-', '.');
+        if (result.Length > maxLength) {
+            result = result[..maxLength].Trim('-', '.');
+        }
+
+        return result.Length > 0 ? result : "invoice";
+    }
+}

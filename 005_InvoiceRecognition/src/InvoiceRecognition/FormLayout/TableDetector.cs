@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PdfParserLibrary.DocumentModel;
+
+internal sealed partial class TableDetector
+{
+    private sealed class DetectionContext
+    {
+        public List<Baseline> Boxes;
+        public double Tolerance;
+        public List<Column> Points;
+        public List<double> XPositions;
+        public List<double> YPositions;
+        public HashSet<TextLine> VisitedLines;
+        public Rect Bounds;
+        public int PageNumber;
+        public List<PageContent> Characters;
+        public double Scale;
+        public TableDetector Owner;
+        public List<double> Breaks;
+        public int ColumnCount;
+        public Func<TextBlock, bool> HiddenFilter;
+
+        internal bool HasBoxAndSegmentAt(double centerX, double centerY)
+        {
+            var context = new RegionMatchContext();
+            context.Parent = this;
+            context.CenterX = centerX;
+            context.CenterY = centerY;
+            return Boxes.Any(context.ContainsPoint) && Points.Any(context.ContainsSegment);
+        }
+
+        internal bool HasSparseColumn(double centerX)
+        {
+            var tester = new ValueTester();
+            tester.options = this;
+            tester.CenterX = centerX;
+            return XPositions.Count(tester.Matches) < 2;
+        }
+
+        internal bool HasSparseRow(double centerY)
+        {
+            var checker = new LimitChecker();
+            checker.Limits = this;
+            checker.Threshold = centerY;
+            return YPositions.Count(checker.WithinLimits) < 2;
+        }
+
+        internal bool CanVisitCell(TextLine line)
+        {
+            if (!VisitedLines.Contains(line))
+            {
+                return IsInside(Bounds, line.Bounds.X + line.Bounds.Width / 2d, line.Bounds.Y + line.Bounds.Height / 2d);
+            }
+            return false;
+        }
+
+        internal bool HasNearbyPoint(double center, double lower, double upper)
+        {
+            var filter = new LineBandFilter();
+            filter.Parent = this;
+            filter.center = center;
+            filter.upper = upper;
+            filter.lower = lower;
+            return Points.Any(filter.IsInBand);
+        }
+
+        internal bool HasNearbyBox(double anchor, double lowerBound, double upperBound)
+        {
+            var matcher = new BandMatcher();
+            matcher.Options = this;
+            matcher.Anchor = anchor;
+            matcher.UpperBound = upperBound;
+            matcher.LowerBound = lowerBound;
+            return Boxes.Any(matcher.MatchesBand);
+        }
+
+        internal bool HasMatchingCharacter(PageContent content)
+        {
+            return content.Items.Any(HiddenFilter ?? (HiddenFilter = IsCellInRow));
+        }
+
+        internal bool IsCellInRow(TextBlock cell)
+        {
+            return !cell.GetIsHeader() && cell.GetRowSpan() == PageNumber;
+        }
+
+        internal List<ValuePair> BuildTableRegions(int skip)
+        {
+            var result = new List<ValuePair>();
+            var state = new LoopState();
+            state.Index = 0;
+            while (state.Index < ColumnCount)
+            {
+                List<TextBlock> cells = Characters
+                    .Skip(skip)
+                    .Select(state.GetItem)
+                    .Where(DelegateCache.PageIsScanned ?? (DelegateCache.PageIsScanned = DelegateCache.Instance.IsNotFlaggedCell))
+                    .ToList();
+                result.Add(new ValuePair(
+                    TableDetector2.ClassifyAlignment(cells, Scale * Owner.itemSource.GetUnitScale(), Breaks[state.Index], Breaks[state.Index + 1]),
+                    TableDetector2.InferColumnType(cells)));
+                state.Index++;
+            }
+            return result;
+        }
+    }
+
+    private sealed record Column(double X, double Y, double Z);
+
+    private sealed class CellSelector
+    {
+        public double Tolerance;
+        public List<Baseline> Boxes;
+        public int[] Indices;
+        public List<Column> Points;
+
+        internal bool IsPointInsideBox(Baseline lineData, Column frame)
+        {
+            return frame.X >= lineData.Y - Tolerance
+                && frame.X <= lineData.Z + Tolerance
+                && lineData.X >= frame.Y - Tolerance
+                && lineData.X <= frame.Z + Tolerance;
+        }
+
+        internal (List<Baseline>, List<Column>) SelectGroup(int value)
+        {
+            var predicates = new IndexMatchPredicates();
+            predicates.Parent = this;
+            predicates.ExpectedValue = value;
+            return (Boxes.Where(predicates.MatchesAt).ToList(), Points.Where(predicates.MatchesAtOffset).ToList());
+        }
+    }
+
+    private sealed partial class LoopState
+    {
+        public int Index;
+    }
+}

@@ -1,0 +1,14 @@
+namespace InvoiceRecognition
+{
+	public enum RuleSourceKind
+	{
+		Rectangle,
+		Label,
+		Buyer,
+		Table,
+		Totals,
+		PreviousPayments,
+		Type,
+		Auto,
+	}
+}

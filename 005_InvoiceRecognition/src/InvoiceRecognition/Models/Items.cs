@@ -1,0 +1,8 @@
+internal enum FieldValueKind
+{
+	Text,
+	Number,
+	Date,
+	Mixed,
+	Empty
+}

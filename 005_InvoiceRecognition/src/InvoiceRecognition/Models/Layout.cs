@@ -1,0 +1,8 @@
+internal enum BlockKind
+{
+	Text,
+	Table,
+	Image,
+	FormField,
+	List
+}

@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using InvoiceCore;
+
+namespace InvoiceRecognition;
+
+public sealed partial class PdfInvoiceReader
+{
+    private void ExtractAmounts()
+    {
+        VisualRow? totalsRow = FindTotalsRow();
+        if (totalsRow != null)
+        {
+            ReadPaymentsAndDue(totalsRow.Index, totalsRow.Index);
+
+            return;
+        }
+
+        int searchStart = 0;
+
+        LabelMatch? net = FindTotal(StringTable.Decode(-430505205), dje_z3AJMAK3J_ejd.Totals.Net, StartPage, true,
+            int.MaxValue, null);
+
+        if (net != null)
+        {
+            invoice.DisplayedNet = GetAmountOrRightmostAfter(net);
+            searchStart = net.GetRow().Index;
+        }
+
+        if (dje_z3AJMAK3J_ejd.Totals.LineSum.Count > 0 || dje_z3AJMAK3J_ejd.Regions.ContainsKey("table"))
+        {
+            LabelMatch? lineSum = FindTotal("table", dje_z3AJMAK3J_ejd.Totals.LineSum, StartPage, true,
+                (net?.GetRow().Index ?? int.MaxValue) - 1, null);
+
+            if (lineSum != null && net != null &&
+                lineSum.GetRow().Index == net.GetRow().Index)
+            {
+                invoice.Sources.Remove("table");
+                lineSum = null;
+            }
+
+            if (lineSum != null)
+            {
+                invoice.DisplayedLineSum = GetAmountOrRightmostAfter(lineSum);
+
+                int lineSumIndex = lineSum.GetRow().Index;
+                int lineSumSearchBound = net?.GetRow().Index ?? int.MaxValue;
+
+                // Allowances/charges between the line sum and the net total.
+                foreach (VisualRow row in dje_zHT9FPESQ_ejd.Rows.Where(candidate =>
+                             candidate.Index > lineSumIndex && candidate.Index < lineSumSearchBound))
+                {
+                    if (dje_z3AJMAK3J_ejd.Totals.Vat.Any(label => row.Text.Contains(label)) ||
+                        CashDiscountTerms.Mentions(row.Text)) continue;
+
+                    bool isAllowance = dje_z3AJMAK3J_ejd.Totals.Allowance.Any(label => row.Text.Contains(label));
+
+                    bool isCharge = !isAllowance &&
+                                    dje_z3AJMAK3J_ejd.Totals.Charge.Any(label => row.Text.Contains(label));
+
+                    if (!isAllowance && !isCharge)
+                        continue;
+
+                    decimal? amount = PageText.RightmostAmount(row, 0);
+
+                    if (amount == null)
+                        continue;
+
+                    bool signed = Regex.IsMatch(
+                        row.Words.Last(word => word.Text.Any(char.IsDigit)).Text,
+                        "^(PLN|EUR|USD)");
+
+                    DocumentAllowanceCharge allowanceCharge = new()
+                    {
+                        IsCharge = isCharge || (isAllowance & signed),
+                        Amount = Math.Abs(InvoiceModel.Round2(amount.Value)),
+                        Reason = string.Join(
+                                "; ",
+                                row.Words.Select(word => word.Text)
+                                    .Where(word => !Regex.IsMatch(word, @"^\d+:\d\d$"))).
+                            Trim(),
+                        Percent = PageText.ParsePercent(row.Text),
+                        Origin = $"line p{row.Page}y{row.Index}"
+                    };
+
+                    invoice.AllowanceCharges.Add(allowanceCharge);
+
+                    AddValueSource(
+                        (allowanceCharge.IsCharge ? "charge " : "allowance ") +
+                        invoice.AllowanceCharges.Count, row, null);
+                }
+            }
+        }
+
+        LabelMatch? gross = FindTotal(StringTable.Decode(-430505171), dje_z3AJMAK3J_ejd.Totals.Gross, searchStart,
+            true, int.MaxValue, IsGrossCandidate);
+
+        int grossIndex = gross?.GetRow().Index ?? int.MaxValue;
+
+        invoice.TotalsPage = gross?.GetRow().Page ?? net?.GetRow().Page ?? 0;
+
+        List<VisualRow> vatRows = dje_z3AJMAK3J_ejd.Regions.ContainsKey("header")
+            ? new List<VisualRow>()
+            : dje_zHT9FPESQ_ejd.Rows
+                .Where(row => row.Index > searchStart && row.Index < grossIndex && ParseVatRate(row).HasValue)
+                .Where(row => PageText.RightmostAmount(row, 0).HasValue)
+                .ToList();
+
+        if (dje_z3AJMAK3J_ejd.Regions.ContainsKey("header"))
+        {
+            LabelMatch? vat = FindTotal("header", dje_z3AJMAK3J_ejd.Totals.Vat, searchStart, true, int.MaxValue, null);
+
+            if (vat != null)
+            {
+                invoice.DisplayedVat = GetAmountOrRightmost(vat);
+                decimal? rate = ParseVatRate(vat.GetRow());
+
+                invoice.TaxRate = rate ?? dje_z3AJMAK3J_ejd.DefaultTaxRate;
+
+                if (!rate.HasValue)
+                {
+                    invoice.Infos.Add(
+                        $"Tax rate printed as '{Shorten(vat.GetRow().Text)}' could not be read, assuming {dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+                }
+
+                searchStart = Math.Max(searchStart, vat.GetRow().Index);
+            }
+            else
+            {
+                invoice.TaxRate = dje_z3AJMAK3J_ejd.DefaultTaxRate;
+
+                invoice.Infos.Add(
+                    $"DefaultTaxRate is {dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+            }
+        }
+        else if (vatRows.Count > 0)
+        {
+            foreach (VisualRow row in vatRows)
+            {
+                decimal rate = ParseVatRate(row)!.Value;
+                decimal amount = PageText.RightmostAmount(row, 0)!.Value;
+
+                invoice.DisplayedVatRows.Add((rate, amount));
+
+                AddValueSource(
+                    vatRows.Count == 1
+                        ? "header"
+                        : StringTable.Decode(-430498613) +
+                          rate.ToString(StringTable.Decode(-430503857), CultureInfo.InvariantCulture),
+                    row, null);
+
+                searchStart = Math.Max(searchStart, row.Index);
+            }
+
+            invoice.DisplayedVat = invoice.DisplayedVatRows.Sum(entry => entry.Item2);
+
+            invoice.TaxRate = invoice.DisplayedVatRows.Count == 1
+                ? invoice.DisplayedVatRows[0].Item1
+                : dje_z3AJMAK3J_ejd.DefaultTaxRate;
+
+            VisualRow? vatTotal = dje_zHT9FPESQ_ejd.Rows.FirstOrDefault(row =>
+                row.Index > searchStart && row.Index < grossIndex &&
+                dje_z3AJMAK3J_ejd.Totals.Vat.Any(label => row.Text.Contains(label)) &&
+                PageText.RightmostAmount(row, 0).HasValue);
+
+            if (vatTotal != null)
+            {
+                invoice.DisplayedVat = PageText.RightmostAmount(vatTotal, 0);
+                searchStart = Math.Max(searchStart, vatTotal.Index);
+                AddValueSource("header", vatTotal, null);
+            }
+        }
+        else
+        {
+            (VisualRow, int, int)? hit = dje_zHT9FPESQ_ejd.FindLabel(dje_z3AJMAK3J_ejd.Totals.Vat, 0, searchStart,
+                true, int.MaxValue, (row, _, _) => row.Words.Any());
+
+            if (hit.HasValue && hit.Value.Item1.Index < grossIndex)
+            {
+                VisualRow vatRow = hit.Value.Item1;
+
+                invoice.DisplayedVat = PageText.RightmostAmount(vatRow, 0);
+                AddValueSource("header", vatRow, null);
+
+                decimal? rate = PageText.ParsePercent(vatRow.Text);
+
+                if (rate.HasValue)
+                {
+                    invoice.TaxRate = rate.Value;
+                }
+                else
+                {
+                    invoice.TaxRate = dje_z3AJMAK3J_ejd.DefaultTaxRate;
+
+                    invoice.Infos.Add(
+                        $"{StringTable.Decode(-430498595)}{Shorten(vatRow.Text)}' could not be read, assuming {dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+                }
+
+                searchStart = Math.Max(searchStart, vatRow.Index);
+            }
+            else
+            {
+                invoice.TaxRate = dje_z3AJMAK3J_ejd.DefaultTaxRate;
+
+                invoice.Infos.Add(
+                    $"{StringTable.Decode(-430498566)}{dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+            }
+        }
+
+        if (gross != null)
+        {
+            invoice.DisplayedGross = GetAmountOrRightmostAfter(gross);
+            searchStart = Math.Max(searchStart, gross.GetRow().Index);
+        }
+
+        ReadPaymentsAndDue(searchStart, gross?.GetRow().Index);
+    }
+}

@@ -1,0 +1,4 @@
+internal interface IDocumentSource
+{
+	DocumentReader OpenReader();
+}

@@ -1,0 +1,1 @@
+internal sealed record Candidate(string Label, int PageIndex, int? EndIndex);

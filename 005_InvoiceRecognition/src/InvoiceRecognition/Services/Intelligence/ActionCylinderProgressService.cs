@@ -1,0 +1,5 @@
+namespace InvoiceRecognition.Services.Intelligence;
+
+internal sealed class EmptyNode : Paragraph
+{
+}

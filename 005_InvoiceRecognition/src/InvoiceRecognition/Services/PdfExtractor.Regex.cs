@@ -1,0 +1,7 @@
+using System.Text.RegularExpressions;
+
+public partial class PdfExtractor
+{
+    [GeneratedRegex("^[a-z]")]
+    private static partial Regex NumericPrefixRegex();
+}

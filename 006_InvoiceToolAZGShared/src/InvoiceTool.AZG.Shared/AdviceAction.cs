@@ -1,0 +1,10 @@
+namespace PrisaRel;
+
+public enum AdviceAction
+{
+    RulesEditor,
+    ProfilePage,
+    Reprocess,
+    Report,
+    Help
+}

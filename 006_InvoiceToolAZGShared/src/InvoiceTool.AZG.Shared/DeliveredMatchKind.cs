@@ -1,0 +1,8 @@
+namespace PrisaRel;
+
+public enum DeliveredMatchKind
+{
+    SameFile,
+    SameInvoice,
+    SameNumber
+}

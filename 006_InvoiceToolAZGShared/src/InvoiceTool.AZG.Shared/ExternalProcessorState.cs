@@ -1,0 +1,12 @@
+namespace PrisaRel;
+
+public enum ExternalProcessorState
+{
+    None,
+    Service,
+    OtherProcess,
+    Orphan,
+    OtherInstance,
+    Unknown,
+    Restarting
+}

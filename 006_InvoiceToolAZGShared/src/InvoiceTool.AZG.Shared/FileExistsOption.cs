@@ -1,0 +1,10 @@
+namespace PrisaRel;
+
+public enum FileExistsOption
+{
+    AddNumbering,
+    Overwrite,
+    Cancel,
+    AddDateProcessed,
+    AddTimeProcessed
+}

@@ -1,0 +1,12 @@
+namespace PrisaRel;
+
+public enum FileOutcome
+{
+    Delivered,
+    Review,
+    Rejected,
+    Filtered,
+    Error,
+    Skipped,
+    Sent
+}

@@ -1,0 +1,8 @@
+namespace PrisaRel;
+
+public enum ImportConflictMode
+{
+    Overwrite,
+    AddAsCopy,
+    Skip
+}

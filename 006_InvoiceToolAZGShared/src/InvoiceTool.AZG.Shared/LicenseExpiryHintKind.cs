@@ -1,0 +1,8 @@
+namespace PrisaRel;
+
+public enum LicenseExpiryHintKind
+{
+    None,
+    Upcoming,
+    GracePeriod
+}

@@ -1,0 +1,7 @@
+namespace PrisaRel;
+
+public enum MailAccountType
+{
+    Smtp,
+    ExchangeOnline
+}

@@ -1,0 +1,10 @@
+namespace PrisaRel;
+
+public enum MailEncryption
+{
+    None,
+    Auto,
+    SslOnConnect,
+    StartTls,
+    StartTlsWhenAvailable
+}

@@ -1,0 +1,11 @@
+namespace PrisaRel;
+
+public enum NotificationKind
+{
+    Rejected,
+    Review,
+    TaskFailed,
+    NoMatch,
+    Error,
+    Inactive
+}

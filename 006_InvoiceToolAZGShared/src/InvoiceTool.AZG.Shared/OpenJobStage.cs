@@ -1,0 +1,8 @@
+namespace PrisaRel;
+
+public enum OpenJobStage
+{
+    OutputFiled,
+
+    OriginalFiled
+}

@@ -1,0 +1,12 @@
+namespace PrisaRel;
+
+public enum Outcome
+{
+    GueltigRichtig,
+    GueltigFalsch,
+    Abgelehnt,
+    OhneSoll,
+    SollUngueltig,
+    SollWiderspricht,
+    Fehler
+}

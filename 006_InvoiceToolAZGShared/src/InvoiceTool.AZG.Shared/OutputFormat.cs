@@ -1,0 +1,7 @@
+namespace PrisaRel;
+
+public enum OutputFormat
+{
+    ZugferdEn16931,
+    XRechnung
+}

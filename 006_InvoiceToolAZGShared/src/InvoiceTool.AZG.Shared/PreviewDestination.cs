@@ -1,0 +1,11 @@
+namespace PrisaRel;
+
+public enum PreviewDestination
+{
+    Locked,
+    FilterMismatch,
+    Rejected,
+    Duplicate,
+    Review,
+    Output
+}

@@ -1,0 +1,10 @@
+namespace PrisaRel;
+
+public enum RecipientOrigin
+{
+    Fixed,
+    Csv,
+    Invoice,
+    Fallback,
+    None
+}

@@ -1,0 +1,13 @@
+namespace PrisaRel;
+
+public enum ServiceOverallState
+{
+    OptionOff,
+    NoServiceNoProcessing,
+    ExternalWithoutService,
+    Misconfigured,
+    Stopped,
+    RunningNoHeartbeat,
+    RunningOptionOff,
+    Healthy
+}

@@ -1,0 +1,11 @@
+namespace PrisaRel;
+
+public enum ServiceSetupOutcome
+{
+    Success,
+    Cancelled,
+    Failed,
+    FailedLogon,
+    FailedStartTimeout,
+    FailedMarkedForDelete
+}

@@ -1,0 +1,9 @@
+namespace PrisaRel;
+
+public enum ServiceStartMode
+{
+    Automatic,
+    Manual,
+    Disabled,
+    Unknown
+}

@@ -1,0 +1,8 @@
+namespace PrisaRel;
+
+public enum SupportConcern
+{
+    Problem,
+    Setup,
+    Other
+}

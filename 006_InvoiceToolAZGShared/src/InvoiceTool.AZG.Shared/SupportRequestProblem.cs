@@ -1,0 +1,10 @@
+namespace PrisaRel;
+
+public enum SupportRequestProblem
+{
+    DescriptionMissing,
+    InvoicesMissing,
+    AgreementMissing,
+    CorpusUseMissing,
+    InvalidEmail
+}

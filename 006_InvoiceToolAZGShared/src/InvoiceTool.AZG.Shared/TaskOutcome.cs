@@ -1,0 +1,10 @@
+namespace PrisaRel;
+
+public enum TaskOutcome
+{
+    Success,
+    Draft,
+    Error,
+    Skipped,
+    NotOverwritten
+}

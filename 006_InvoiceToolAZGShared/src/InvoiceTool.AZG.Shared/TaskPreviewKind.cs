@@ -1,0 +1,12 @@
+namespace PrisaRel;
+
+public enum TaskPreviewKind
+{
+    Target,
+    Unchanged,
+    Email,
+    Draft,
+    DraftNotConfigured,
+    Error,
+    Skipped
+}

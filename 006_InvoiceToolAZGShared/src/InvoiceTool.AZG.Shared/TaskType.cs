@@ -1,0 +1,9 @@
+namespace PrisaRel;
+
+public enum TaskType
+{
+    Rename,
+    Move,
+    Copy,
+    SendEmail
+}

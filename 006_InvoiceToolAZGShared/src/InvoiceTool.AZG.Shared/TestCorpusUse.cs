@@ -1,0 +1,8 @@
+namespace PrisaRel;
+
+public enum TestCorpusUse
+{
+    None,
+    Limited,
+    Unlimited
+}

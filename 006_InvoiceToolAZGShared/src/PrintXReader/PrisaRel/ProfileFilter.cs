@@ -1,0 +1,110 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using MelroLia;
+using InvoiceCore;
+
+namespace PrisaRel;
+
+public static class ProfileFilter
+{
+    public static FilterEvaluationReport Explain(ProcessingProfile p, string pdfPath, InvoiceModel model, string pageOneText)
+    {
+        return new ProfileFilterEvaluator().Explain(p.Filter, FilterValues.From(pdfPath, model, pageOneText));
+    }
+
+    public static string Reason(FilterSet set, FilterEvaluationReport report)
+    {
+        return FilterReasonBuilder.Build(set, report, Describe, new FilterReasonTexts
+        {
+            Matched = "matched",
+            MatchedGroup = "matched group",
+            RowNotMet = "row not met",
+            MoreRows = "{0} more",
+            Group = "group",
+        });
+    }
+
+    public static string Describe(FilterCriteria c)
+    {
+        string val = ValueText(c);
+        bool valueIsText = val.Length > 0 && val == (c.TextValue ?? string.Empty);
+        if (val.Length > 30) val = val.Substring(0, 29) + "…";   // truncate long values
+        string desc = PropertyName(c.Property) + " " + OperatorName(c.Operator);
+        return val.Length > 0 ? desc + " " + (valueIsText ? "\"" + val + "\"" : val) : desc;
+    }
+
+    public static string PropertyName(FilterProperty p) => p switch
+    {
+        FilterProperty.FilePath => "path",
+        FilterProperty.FileName => "filename",
+        FilterProperty.FileSize => "file size",
+        FilterProperty.DateCreated => "date created",
+        FilterProperty.DateModified => "date modified",
+        FilterProperty.BuyerId => "buyer id",
+        FilterProperty.BuyerName => "buyer name",
+        FilterProperty.BuyerCountry => "buyer country",
+        FilterProperty.BuyerReference => "buyer reference",
+        FilterProperty.OrderNo => "order no",
+        FilterProperty.InvoiceDate => "invoice date",
+        FilterProperty.Amount => "amount",
+        FilterProperty.InvoiceType => "invoice type",
+        FilterProperty.ContractNo => "contract no",
+        FilterProperty.ProjectNo => "project no",
+        FilterProperty.DocumentText => "text",
+        _ => p.ToString(),
+    };
+
+    public static string OperatorName(FilterOperator op) => op switch
+    {
+        FilterOperator.Contains => "contains",
+        FilterOperator.StartsWith => "starts with",
+        FilterOperator.EndsWith => "ends with",
+        FilterOperator.EqualTo => "is",
+        FilterOperator.NotEqualTo => "is not",
+        FilterOperator.NotContains => "does not contain",
+        FilterOperator.InList => "is in list",
+        FilterOperator.NotInList => "is not in list",
+        FilterOperator.LowerThen => "is smaller than",
+        FilterOperator.GreaterThen => "is larger than",
+        FilterOperator.Equals => "=",
+        FilterOperator.NotEquals => "≠",
+        FilterOperator.InRange => "is in range",
+        FilterOperator.NotInRange => "is not in range",
+        FilterOperator.InDays => "in the past",
+        FilterOperator.InDateRange => "is in range",
+        FilterOperator.NotInDays => "not in the past",
+        FilterOperator.NotInDateRange => "is not between",
+        _ => op.ToString(),
+    };
+
+    public static string ValueText(FilterCriteria c)
+    {
+        if (c.Property == FilterProperty.InvoiceType)
+            return c.InvoiceTypeValue != -1 ? c.InvoiceTypeValue.ToString() : string.Empty;
+        if (c.DateSettings != null)
+            return c.Operator == FilterOperator.InDateRange
+                ? c.DateSettings.DateFrom.ToString("d") + " … " + c.DateSettings.DateTo.ToString("d")
+                : c.DateSettings.Value + " " + c.DateSettings.Period;
+        if (c.SizeSettings != null)
+        {
+            string s1 = c.SizeSettings.Value1.Value + " " + c.SizeSettings.Value1.Unit;
+            return c.Operator == FilterOperator.InRange
+                ? s1 + " … " + c.SizeSettings.Value2.Value + " " + c.SizeSettings.Value2.Unit
+                : s1;
+        }
+        if (c.NumberSettings != null)
+            return c.Operator == FilterOperator.InRange
+                ? c.NumberSettings.Value1.ToString("0.00") + " … " + c.NumberSettings.Value2.ToString("0.00")
+                : c.NumberSettings.Value1.ToString("0.00");
+        return c.TextValue ?? string.Empty;
+    }
+
+    // Deep copy via JSON.
+    private static readonly JsonSerializerOptions _json = new() { Converters = { new JsonStringEnumConverter() } };
+
+    public static FilterSet Clone(FilterSet set)
+    {
+        if (set == null) return new FilterSet();
+        return JsonSerializer.Deserialize<FilterSet>(JsonSerializer.Serialize(set, _json), _json) ?? new FilterSet();
+    }
+}
