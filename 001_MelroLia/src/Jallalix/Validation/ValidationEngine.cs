@@ -9,8 +9,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using Saxon.Api;
-using ELRENEXDataAccess.Database;
-using ELRENEXDataAccess.Logging;
 
 namespace MelroLia
 {
@@ -28,12 +26,23 @@ namespace MelroLia
         public const int DefaultTimeoutSeconds = 60;
         public const int DefaultMaxFindings = 300;
 
+        // Profilschlüssel (wie GetZugferdProfile sie liefert) und AFRelationship-Werte der eingebetteten Rechnung
+        public const string ProfileMinimum = "minimum";
+        public const string ProfileBasicWl = "basicwl";
+        public const string ProfileBasic = "basic";
+        public const string ProfileEn16931 = "en16931";
+        public const string ProfileExtended = "extended";
+        public const string ProfileXRechnung = "xrechnung";
+        public const string FxRelationshipData = "Data";
+        public const string FxRelationshipSource = "Source";
+        public const string FxRelationshipAlternative = "Alternative";
+
         private readonly string directory;
         private readonly Lazy<ValidationCatalog> catalog;
         private int timeoutSeconds = DefaultTimeoutSeconds;
         private int maxFindings = DefaultMaxFindings;
 
-        private readonly Processor processor = new Processor();
+        private readonly Saxon.Api.Processor processor = new Saxon.Api.Processor();
         private readonly System.Collections.Concurrent.ConcurrentDictionary<string, Lazy<XsltExecutable>> xsltCache =
             new System.Collections.Concurrent.ConcurrentDictionary<string, Lazy<XsltExecutable>>(StringComparer.OrdinalIgnoreCase);
         private readonly System.Collections.Concurrent.ConcurrentDictionary<string, Lazy<XmlSchemaSet>> schemaCache =
@@ -85,7 +94,7 @@ namespace MelroLia
         {
             get
             {
-                var assembly = typeof(Processor).Assembly.GetName().Version;
+                var assembly = typeof(Saxon.Api.Processor).Assembly.GetName().Version;
                 return "Saxon-HE " + (assembly == null ? string.Empty : assembly.ToString(3));
             }
         }
@@ -356,7 +365,7 @@ namespace MelroLia
                 Severity = severity,
                 Source = @"Schematron",
                 Location = @"/",
-                Text = text + " (" + scenario
+                Text = text + " (" + scenario + ")"
             };
         }
 
@@ -410,11 +419,11 @@ namespace MelroLia
             string commonDirectory = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(schemaPath) ?? string.Empty, "..", "common"));
             if (Directory.Exists(commonDirectory))
             {
-                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.dje_1").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.xsd").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                 {
                     if (ShouldLoadCommonSchema(file)) AddSchema(set, file);
                 }
-                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.dje_0").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.xsd").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                     AddSchema(set, file);
             }
             AddSchema(set, schemaPath);
@@ -447,7 +456,7 @@ namespace MelroLia
                 {
                     byte[] buffer = new byte[4096];
                     int count = stream.Read(buffer, 0, buffer.Length);
-                    return Encoding.UTF8.GetString(buffer, 0, count).Contains("ram:dje_zZJCFXJ3XZZ_vzdlnngHTPw==", StringComparison.OrdinalIgnoreCase);
+                    return Encoding.UTF8.GetString(buffer, 0, count).Contains("ram:", StringComparison.OrdinalIgnoreCase);
                 }
             }
             catch
@@ -485,19 +494,19 @@ namespace MelroLia
             if (string.IsNullOrWhiteSpace(svrl)) return findings;
             string rule, ruleId;
             ValidationSeverity severity;
-            foreach (var element in XDocument.Parse(svrl).Descendants().Where(e => e.Name == ValidationEngine.SvrlNamespace + "dje_xaXDMbtC1L2uqq1jGNvSlw==" || e.Name == ValidationEngine.SvrlNamespace + "dje_G9cSnxRvGU29HC_vY3Mfeg=="))
+            foreach (var element in XDocument.Parse(svrl).Descendants().Where(e => e.Name == ValidationEngine.SvrlNamespace + "failed-assert" || e.Name == ValidationEngine.SvrlNamespace + "successful-report"))
             {
                 ruleId = element.Attribute("ID")?.Value?.Trim() ?? string.Empty;
-                string flag = element.Attribute("dje_3PWSVpdyR0m/CRikWh7uW2Pg==")?.Value?.Trim().ToLowerInvariant() ?? string.Empty;
+                string flag = element.Attribute("flag")?.Value?.Trim().ToLowerInvariant() ?? string.Empty;
                 string location = element.Attribute("location")?.Value ?? string.Empty;
                 var text = NormalizeWhitespace(string.Join(" ",
-                    element.Elements(ValidationEngine.SvrlNamespace + "dje_w4nfqLaYL0uNPPdfbTGsHA==").Select(t => t.Value)));
-                bool isError = flag == "dje_gpRx3NyVKCvou4iCk+I0qg==" || flag == "dje_PBLzAUiSmkCFL9VsfqBytA==";
+                    element.Elements(ValidationEngine.SvrlNamespace + "text").Select(t => t.Value)));
+                bool isError = flag == "fatal" || flag == "error";
                 rule = ExtractRule(text) ?? ruleId;
                 if (ruleId.Length == 0) ruleId = rule ?? string.Empty;
                 severity = isError ? ValidationSeverity.Error
-                                     : (flag == "dje_zUGGlvhhrk2m7CWFBYxw9Q==" || flag == "dje_abNLXvTE+0WacnrN0VTS9w==") ? ValidationSeverity.Warning
-                                     : (flag == "dje_0Bkn1NIH+0OZwNAC1ZdCvA==" || flag == "dje_rbFIjXnbOU2NRmocPmRtNA==") ? ValidationSeverity.Information
+                                     : (flag == "warning" || flag == "warn") ? ValidationSeverity.Warning
+                                     : (flag == "information" || flag == "info") ? ValidationSeverity.Information
                                      : ValidationSeverity.Error;
                 findings.Add(new ValidationFinding
                 {
@@ -526,7 +535,7 @@ namespace MelroLia
         private XdmNode BuildDocument(byte[] xml, string displayName)
         {
             DocumentBuilder builder = processor.NewDocumentBuilder();
-            builder.BaseUri = new Uri("dje_SPUSwTKFnkuIR2KEMucaQg==" + Uri.EscapeDataString(Path.GetFileName(string.IsNullOrWhiteSpace(displayName) ? "dje_QZRfhPC32USu5TFbDIPIUg==" : displayName)));
+            builder.BaseUri = new Uri("file:///" + Uri.EscapeDataString(Path.GetFileName(string.IsNullOrWhiteSpace(displayName) ? "invoice.xml" : displayName)));
             var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
             using (var stream = new MemoryStream(xml, writable: false))
             using (var reader = XmlReader.Create(stream, settings))
@@ -537,7 +546,7 @@ namespace MelroLia
 
         private XPathSelector CreateSelector(XdmNode context, string expression, IReadOnlyDictionary<string, string> namespaces)
         {
-            string key = expression + "dje_Nm7EnBsuFUK3WAKN3JU8WQ==" + (namespaces == null ? string.Empty
+            string key = expression + "\n" + (namespaces == null ? string.Empty
                 : string.Join(",", namespaces.OrderBy(pair => pair.Key).Select(pair => pair.Key + "=" + pair.Value)));
             Lazy<XPathExecutable> executable = xpathCache.GetOrAdd(key, _ => new Lazy<XPathExecutable>(() =>
             {
