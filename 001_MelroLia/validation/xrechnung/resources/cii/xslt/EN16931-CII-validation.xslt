@@ -32,43 +32,43 @@
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-01'"/>
       <xsl:with-param name="ok" select="normalize-space(rsm:ExchangedDocumentContext/ram:GuidelineSpecifiedDocumentContextParameter/ram:ID) != ''"/>
-      <xsl:with-param name="test" select="'rsm:ExchangedDocumentContext/ram:GuidelineSpecifiedDocumentContextParameter/ram:ID != '''''"/>
+      <xsl:with-param name="test" select="'rsm:ExchangedDocumentContext/ram:GuidelineSpecifiedDocumentContextParameter/ram:ID != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-01]-An Invoice shall have a Specification identifier (BT-24).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-02'"/>
       <xsl:with-param name="ok" select="normalize-space(rsm:ExchangedDocument/ram:ID) != ''"/>
-      <xsl:with-param name="test" select="'rsm:ExchangedDocument/ram:ID != '''''"/>
+      <xsl:with-param name="test" select="'rsm:ExchangedDocument/ram:ID != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-02]-An Invoice shall have an Invoice number (BT-1).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-03'"/>
       <xsl:with-param name="ok" select="normalize-space(rsm:ExchangedDocument/ram:IssueDateTime/udt:DateTimeString[@format = '102']) != ''"/>
-      <xsl:with-param name="test" select="'rsm:ExchangedDocument/ram:IssueDateTime/udt:DateTimeString[@format = ''102''] != '''''"/>
+      <xsl:with-param name="test" select="'rsm:ExchangedDocument/ram:IssueDateTime/udt:DateTimeString[@format = &quot;102&quot;] != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-03]-An Invoice shall have an Invoice issue date (BT-2).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-04'"/>
       <xsl:with-param name="ok" select="normalize-space(rsm:ExchangedDocument/ram:TypeCode) != ''"/>
-      <xsl:with-param name="test" select="'rsm:ExchangedDocument/ram:TypeCode != '''''"/>
+      <xsl:with-param name="test" select="'rsm:ExchangedDocument/ram:TypeCode != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-04]-An Invoice shall have an Invoice type code (BT-3).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-05'"/>
       <xsl:with-param name="ok" select="normalize-space($settlement/ram:InvoiceCurrencyCode) != ''"/>
-      <xsl:with-param name="test" select="'ram:ApplicableHeaderTradeSettlement/ram:InvoiceCurrencyCode != '''''"/>
+      <xsl:with-param name="test" select="'ram:ApplicableHeaderTradeSettlement/ram:InvoiceCurrencyCode != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-05]-An Invoice shall have an Invoice currency code (BT-5).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-06'"/>
       <xsl:with-param name="ok" select="normalize-space($agreement/ram:SellerTradeParty/ram:Name) != ''"/>
-      <xsl:with-param name="test" select="'ram:SellerTradeParty/ram:Name != '''''"/>
+      <xsl:with-param name="test" select="'ram:SellerTradeParty/ram:Name != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-06]-An Invoice shall contain the Seller name (BT-27).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-07'"/>
       <xsl:with-param name="ok" select="normalize-space($agreement/ram:BuyerTradeParty/ram:Name) != ''"/>
-      <xsl:with-param name="test" select="'ram:BuyerTradeParty/ram:Name != '''''"/>
+      <xsl:with-param name="test" select="'ram:BuyerTradeParty/ram:Name != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-07]-An Invoice shall contain the Buyer name (BT-44).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
@@ -97,7 +97,7 @@
       <xsl:call-template name="assert">
         <xsl:with-param name="id" select="'BR-09'"/>
         <xsl:with-param name="ok" select="normalize-space(ram:PostalTradeAddress/ram:CountryID) != ''"/>
-        <xsl:with-param name="test" select="'ram:PostalTradeAddress/ram:CountryID != '''''"/>
+        <xsl:with-param name="test" select="'ram:PostalTradeAddress/ram:CountryID != &quot;&quot;'"/>
         <xsl:with-param name="text" select="'[BR-09]-The Seller postal address (BG-5) shall contain a Seller country code (BT-40).'"/>
       </xsl:call-template>
     </xsl:if>
@@ -109,7 +109,7 @@
       <xsl:call-template name="assert">
         <xsl:with-param name="id" select="'BR-11'"/>
         <xsl:with-param name="ok" select="normalize-space(ram:PostalTradeAddress/ram:CountryID) != ''"/>
-        <xsl:with-param name="test" select="'ram:PostalTradeAddress/ram:CountryID != '''''"/>
+        <xsl:with-param name="test" select="'ram:PostalTradeAddress/ram:CountryID != &quot;&quot;'"/>
         <xsl:with-param name="text" select="'[BR-11]-The Buyer postal address shall contain a Buyer country code (BT-55).'"/>
       </xsl:call-template>
     </xsl:if>

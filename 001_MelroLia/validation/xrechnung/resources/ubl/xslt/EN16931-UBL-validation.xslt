@@ -31,43 +31,43 @@
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-01'"/>
       <xsl:with-param name="ok" select="normalize-space(cbc:CustomizationID) != ''"/>
-      <xsl:with-param name="test" select="'cbc:CustomizationID != '''''"/>
+      <xsl:with-param name="test" select="'cbc:CustomizationID != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-01]-An Invoice shall have a Specification identifier (BT-24).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-02'"/>
       <xsl:with-param name="ok" select="normalize-space(cbc:ID) != ''"/>
-      <xsl:with-param name="test" select="'cbc:ID != '''''"/>
+      <xsl:with-param name="test" select="'cbc:ID != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-02]-An Invoice shall have an Invoice number (BT-1).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-03'"/>
       <xsl:with-param name="ok" select="normalize-space(cbc:IssueDate) != ''"/>
-      <xsl:with-param name="test" select="'cbc:IssueDate != '''''"/>
+      <xsl:with-param name="test" select="'cbc:IssueDate != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-03]-An Invoice shall have an Invoice issue date (BT-2).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-04'"/>
       <xsl:with-param name="ok" select="normalize-space(cbc:InvoiceTypeCode | cbc:CreditNoteTypeCode) != ''"/>
-      <xsl:with-param name="test" select="'(cbc:InvoiceTypeCode | cbc:CreditNoteTypeCode) != '''''"/>
+      <xsl:with-param name="test" select="'(cbc:InvoiceTypeCode | cbc:CreditNoteTypeCode) != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-04]-An Invoice shall have an Invoice type code (BT-3).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-05'"/>
       <xsl:with-param name="ok" select="normalize-space(cbc:DocumentCurrencyCode) != ''"/>
-      <xsl:with-param name="test" select="'cbc:DocumentCurrencyCode != '''''"/>
+      <xsl:with-param name="test" select="'cbc:DocumentCurrencyCode != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-05]-An Invoice shall have an Invoice currency code (BT-5).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-06'"/>
       <xsl:with-param name="ok" select="normalize-space(cac:AccountingSupplierParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName) != ''"/>
-      <xsl:with-param name="test" select="'cac:AccountingSupplierParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName != '''''"/>
+      <xsl:with-param name="test" select="'cac:AccountingSupplierParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-06]-An Invoice shall contain the Seller name (BT-27).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-07'"/>
       <xsl:with-param name="ok" select="normalize-space(cac:AccountingCustomerParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName) != ''"/>
-      <xsl:with-param name="test" select="'cac:AccountingCustomerParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName != '''''"/>
+      <xsl:with-param name="test" select="'cac:AccountingCustomerParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-07]-An Invoice shall contain the Buyer name (BT-44).'"/>
     </xsl:call-template>
     <xsl:call-template name="assert">
@@ -95,7 +95,7 @@
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-09'"/>
       <xsl:with-param name="ok" select="normalize-space(cac:Country/cbc:IdentificationCode) != ''"/>
-      <xsl:with-param name="test" select="'cac:Country/cbc:IdentificationCode != '''''"/>
+      <xsl:with-param name="test" select="'cac:Country/cbc:IdentificationCode != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-09]-The Seller postal address (BG-5) shall contain a Seller country code (BT-40).'"/>
     </xsl:call-template>
   </xsl:template>
@@ -105,7 +105,7 @@
     <xsl:call-template name="assert">
       <xsl:with-param name="id" select="'BR-11'"/>
       <xsl:with-param name="ok" select="normalize-space(cac:Country/cbc:IdentificationCode) != ''"/>
-      <xsl:with-param name="test" select="'cac:Country/cbc:IdentificationCode != '''''"/>
+      <xsl:with-param name="test" select="'cac:Country/cbc:IdentificationCode != &quot;&quot;'"/>
       <xsl:with-param name="text" select="'[BR-11]-The Buyer postal address shall contain a Buyer country code (BT-55).'"/>
     </xsl:call-template>
   </xsl:template>
