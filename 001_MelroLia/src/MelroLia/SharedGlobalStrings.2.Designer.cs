@@ -54,13 +54,6 @@ namespace MelroLia {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die Customer ähnelt.
-        /// </summary>
-        internal static string Customer() {
-            return GetResourceManager().GetString(ELRENEXGlobalization.GetKey(1760326699), dje_zVXSZNXNT7YBFN3A_ejd);
-        }
-        
-        /// <summary>
         ///   Sucht eine lokalisierte Zeichenfolge, die Kunde ähnelt.
         /// </summary>
         internal static string Kunde() {

@@ -12,6 +12,18 @@ namespace MelroLia
         {
             // shared
             [1760336735] = " ",
+            [1760345804] = "\r\n",
+            [1760345813] = "dd.MM.yyyy",
+            [1760345821] = " % ",
+            [1760345835] = "N2",
+            [1760345840] = " (",
+            [1760345849] = ")",
+
+            // resource keys of SharedGlobalStrings pieces whose members are called
+            [1760402623] = "Phone",
+            [1760395444] = "ProfilTeilExtrahierteXML",
+            [1760395479] = "ProfilTeilPDFDatei",
+            [1760395500] = "ProfilTeilXMLDatei",
 
             // KositScenarioCatalog: KoSIT validator scenarios.xml
             [1760361470] = "http://www.xoev.de/de/validator/framework/1/scenarios",

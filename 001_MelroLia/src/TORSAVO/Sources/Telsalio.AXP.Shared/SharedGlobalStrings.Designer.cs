@@ -65,13 +65,6 @@ namespace MelroLia {
         }
         
         /// <summary>
-        ///   Sucht eine lokalisierte Zeichenfolge, die Error ähnelt.
-        /// </summary>
-        internal static string Error() {
-            return ResourceManager.GetString("Error", dje_zVXSZNXNT7YBFN3A_ejd);
-        }
-        
-        /// <summary>
         ///   Sucht eine lokalisierte Zeichenfolge, die Error in the document including file ähnelt.
         /// </summary>
         internal static string ErrorInTheDocumentIncludingFile() {
