@@ -14,11 +14,4 @@ namespace MelroLia
     {
         public static string NameSeparator() => SharedGlobalStrings.ResourceManager.GetString("DmsResources_NameSeparator", SharedGlobalStrings.Culture);
     }
-
-    /// <summary>Texts looked up by section and key (ReportSender).</summary>
-    public static class List
-    {
-        public static string Translate(string section, string key) =>
-            SharedGlobalStrings.ResourceManager.GetString(section + "_" + key, SharedGlobalStrings.Culture) ?? key;
-    }
 }
