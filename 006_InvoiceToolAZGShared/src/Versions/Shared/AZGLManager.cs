@@ -21,7 +21,8 @@ namespace PrisaRel
 
         static AZGLManager()
         {
-            VirtualizationRuntime.CreateMachine().Execute(VirtualizationRuntime.GetBytecode(), ">J%DU^;%=^", null);
+            AZGLManager.syncRoot = new object();
+            LManager4.OnServerCallFailed = (exception, message) => ErrorLog.Write("AZGLManager.OnServerCallFailed: " + message, exception);
         }
 
         public AZGLManager()
@@ -84,7 +85,7 @@ namespace PrisaRel
                             }
                             catch (Exception e)
                             {
-                                ErrorLog.Write(StringDecryptor.Decrypt(523412375), e);
+                                ErrorLog.Write("AZGLManager.Instance", e);
                             }
                             AZGLManager.instance = azglmanager;
                         }
@@ -96,38 +97,39 @@ namespace PrisaRel
 
         public void ReadLicenseFilesAndNotify(string folderPath, bool forceServerRefresh = false)
         {
-            object[] array = new object[3];
-            array[0] = this;
-            array[1] = folderPath;
-            array[2] = forceServerRefresh;
-            VirtualizationRuntime.CreateMachine().Execute(VirtualizationRuntime.GetBytecode(), "b.G0o^;%=W", array);
+            this.ReadLicenseFiles(folderPath, forceServerRefresh);
+            this.licenseChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsValidOrInDemoPeriod(DateTime alternativeDate, string? registryKeyOverride = null)
         {
-            object[] array = new object[3];
-            array[0] = this;
-            array[1] = alternativeDate;
-            array[2] = registryKeyOverride;
-            return (bool)VirtualizationRuntime.CreateMachine().Evaluate(VirtualizationRuntime.GetBytecode(), "$G3gY^;%=a", array);
+            if (this.Valid)
+            {
+                return true;
+            }
+            try
+            {
+                return this.DaysUsed(alternativeDate, registryKeyOverride) < AZGLManager.DemoDays;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         public int DaysUsed(DateTime alternativeDate, string? registryKeyOverride = null)
         {
-            object[] array = new object[3];
-            array[0] = this;
-            array[1] = alternativeDate;
-            array[2] = registryKeyOverride;
-            return (int)VirtualizationRuntime.CreateMachine().Evaluate(VirtualizationRuntime.GetBytecode(), "27pB/^;%=`", array);
+            // the demo days are counted per application name; the override names another counter
+            return this.GetDaysUsed(registryKeyOverride ?? AppInfo.LicenseAppName, alternativeDate);
         }
 
         public int DemoDaysRemaining(DateTime alternativeDate, string? registryKeyOverride = null)
         {
-            object[] array = new object[3];
-            array[0] = this;
-            array[1] = alternativeDate;
-            array[2] = registryKeyOverride;
-            return (int)VirtualizationRuntime.CreateMachine().Evaluate(VirtualizationRuntime.GetBytecode(), "DS*Eh^;%=Z", array);
+            if (this.Valid && this.FullLInfo?.LType == PIDType.TEMPORARY)
+            {
+                return Math.Max(1, AZGLManager.DemoDays - (DateTime.Today - this.FullLInfo.PurchaseDate.Date).Days);
+            }
+            return AZGLManager.DemoDays - this.DaysUsed(alternativeDate, registryKeyOverride);
         }
 
         public bool IsPurchased
@@ -143,48 +145,42 @@ namespace PrisaRel
             get
             {
                 PLInfo fullLInfo = this.FullLInfo;
-                return fullLInfo != null && fullLInfo.LType.ToString().Contains(StringDecryptor.Decrypt(523412565), StringComparison.Ordinal);
+                return fullLInfo != null && fullLInfo.LType.ToString().Contains("Lifetime", StringComparison.Ordinal);
             }
         }
 
         protected override string? GetClientUsageIdentifier()
         {
-            object[] args = new object[]
-            {
-                this
-            };
-            return (string)VirtualizationRuntime.CreateMachine().Evaluate(VirtualizationRuntime.GetBytecode(), "ot.`E^;%=k", args);
+            return AppInfo.AppNamePlusVersion;
         }
 
         public static int VirtualizationSelfCheck()
         {
-            return (int)VirtualizationRuntime.CreateMachine().Evaluate(VirtualizationRuntime.GetBytecode(), "#.qCU^;%=j", null);
+            // the probe loop the virtualised build ran: 0 + 1 + ... + 999
+            int sum = 0;
+            for (int i = 0; i < 1000; i++)
+            {
+                sum += i;
+            }
+            return sum;
         }
 
         private void HandleMessage(string message)
         {
-            object[] array = new object[2];
-            array[0] = this;
-            array[1] = message;
-            VirtualizationRuntime.CreateMachine().Execute(VirtualizationRuntime.GetBytecode(), "f=SQ'^;%=c", array);
+            ErrorLog.Write("AZGLManager: " + message, null);
         }
 
         private void OnStringEvent(object sender, StringEventArgs args)
         {
-            object[] array = new object[3];
-            array[0] = this;
-            array[1] = sender;
-            array[2] = args;
-            VirtualizationRuntime.CreateMachine().Execute(VirtualizationRuntime.GetBytecode(), "K=eY(^;%=e", array);
+            if (this.LastRejectReason != LicenseRejectReason.None)
+            {
+                this.HandleMessage(LicenseDisplay.GetRejectLogText(this.LastRejectReason, this.LastRejectDate, this.LastServerStatusCode));
+            }
         }
 
         private void InitializeInstance()
         {
-            object[] args = new object[]
-            {
-                this
-            };
-            VirtualizationRuntime.CreateMachine().Execute(VirtualizationRuntime.GetBytecode(), "-+g[t^;%=R", args);
+            this.OnFileRead = this.OnStringEvent;
         }
     }
 }
