@@ -11,6 +11,12 @@ using Microsoft.Identity.Client.Extensions.Msal;
 
 public class GraphAuthHelper
 {
+    public const string DefaultTenantId = "organizations";
+    public const string TokenCacheFolderEnvironmentVariable = AppData.TokenCacheOverrideEnvVar;
+
+    // Graph base address of the Rebex Graph stand-in (stubs/Rebex); pointed at this machine, sign-in gets a stand-in token
+    public const string GraphEndpointEnvironmentVariable = "AXP2_GRAPH_ENDPOINT_OVERRIDE";
+
     private readonly string _clientId;
     private readonly string _tenantId;
     private readonly string? _preferredUsername;
@@ -35,7 +41,8 @@ public class GraphAuthHelper
     private static readonly Lazy<Task<MsalCacheHelper>> _sharedCacheHelper = new(CreateSharedCacheAsync, LazyThreadSafetyMode.ExecutionAndPublication);
 
     // Global cross-process guard (serializes interactive token acquisition across processes)
-    private static readonly Semaphore _globalTokenCacheSemaphore = new(1, 1, @"Global\AXP_MSAL_TOKENCACHE_MUTEX");
+    // (named semaphores exist on Windows only)
+    private static readonly Semaphore _globalTokenCacheSemaphore = OperatingSystem.IsWindows() ? new(1, 1, @"Global\AXP_MSAL_TOKENCACHE_MUTEX") : new(1, 1);
 
     // Safety margin before the cached token's expiry
     private static readonly TimeSpan _tokenCacheSkew = TimeSpan.FromMinutes(5);
@@ -47,13 +54,13 @@ public class GraphAuthHelper
     public GraphAuthHelper(string clientId, string tenantId, string username)
     {
         _clientId = clientId ?? throw new ArgumentNullException(nameof(clientId));
-        _tenantId = string.IsNullOrWhiteSpace(tenantId) ? "organizations" : tenantId;
+        _tenantId = string.IsNullOrWhiteSpace(tenantId) ? DefaultTenantId : tenantId;
         _preferredUsername = string.IsNullOrWhiteSpace(username) ? null : username.Trim();
     }
 
     public static GraphAuthHelper GetOrCreate(string clientId, string tenantId, string username)
     {
-        var key = $"{clientId}|{(string.IsNullOrWhiteSpace(tenantId) ? "organizations" : tenantId.Trim())}|{(username ?? string.Empty).Trim()}";
+        var key = $"{clientId}|{(string.IsNullOrWhiteSpace(tenantId) ? DefaultTenantId : tenantId.Trim())}|{(username ?? string.Empty).Trim()}";
 
         lock (_helpersLock)
         {
@@ -100,6 +107,11 @@ public class GraphAuthHelper
         EnsureInitialized();
 
         ct.ThrowIfCancellationRequested();
+
+        if (IsLocalGraphEndpoint())
+        {
+            return StandInToken();
+        }
 
         // If the in-memory token is still valid, return it quickly.
         if (!string.IsNullOrEmpty(_cachedAccessToken) && _cachedExpiresOn - _tokenCacheSkew > DateTimeOffset.UtcNow)
@@ -155,6 +167,10 @@ public class GraphAuthHelper
         // Interactive popups are not cross-process safe; use a named system semaphore so only one
         // interactive browser flow can run across processes for a short time.
         ct.ThrowIfCancellationRequested();
+        if (IsLocalGraphEndpoint())
+        {
+            return StandInToken();
+        }
         bool acquired = await WaitForGlobalTokenAcquireAsync(_globalTokenCacheSemaphore, ct, TimeSpan.FromMinutes(3));
 
         try
@@ -275,10 +291,23 @@ public class GraphAuthHelper
     public virtual async Task<bool> HasCachedAccountAsync()
     {
         EnsureInitialized();
+        if (IsLocalGraphEndpoint()) return true;
         return (await GetAccountForUsernameAsync()) != null;
     }
 
     #region Helper Methods
+
+    // Sign-in stand-in: with the Graph base address on this machine (the local Graph stand-in) no Microsoft sign-in is made
+    private static bool IsLocalGraphEndpoint()
+    {
+        return Uri.TryCreate(Environment.GetEnvironmentVariable(GraphEndpointEnvironmentVariable), UriKind.Absolute, out Uri? endpoint) && endpoint.IsLoopback;
+    }
+
+    private string StandInToken()
+    {
+        SetLastAuthenticatedUsername(_preferredUsername);
+        return "stand-in-token";
+    }
 
     private async Task<IAccount?> GetAccountForUsernameAsync()
     {

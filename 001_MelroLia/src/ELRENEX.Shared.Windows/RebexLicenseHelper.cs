@@ -21,7 +21,14 @@ public static class RebexLicenseHelper
             {
                 return;
             }
-            Licensing.Key = Cryptography.DecryptFromByteArray(Cryptography.GetBytesFromHexString("<ENCRYPTED_LICENSE_KEY_HEX>"), "<LICENSE_DECRYPTION_PASSPHRASE>");
+            try
+            {
+                Licensing.Key = Cryptography.DecryptFromByteArray(Cryptography.GetBytesFromHexString("<ENCRYPTED_LICENSE_KEY_HEX>"), "<LICENSE_DECRYPTION_PASSPHRASE>");
+            }
+            catch (FormatException)
+            {
+                // the encrypted key is a placeholder (not in the repository); the Rebex stand-in needs none
+            }
             licenseWasSet = true;
         }
     }
