@@ -329,7 +329,11 @@ public class GraphAuthHelper
         var cacheDir = AppData.GetTokenCacheDirectory();
         Directory.CreateDirectory(cacheDir);
 
-        var props = new StorageCreationPropertiesBuilder("axp_shared_msal_cache.dat", cacheDir).Build();
+        var builder = new StorageCreationPropertiesBuilder("axp_shared_msal_cache.dat", cacheDir);
+        // Linux: a file readable by the user only (the keyring needs a desktop session)
+        if (OperatingSystem.IsLinux())
+            builder = builder.WithLinuxUnprotectedFile();
+        var props = builder.Build();
         return await MsalCacheHelper.CreateAsync(props);
     }
 
