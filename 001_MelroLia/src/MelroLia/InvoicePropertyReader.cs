@@ -391,7 +391,7 @@ namespace MelroLia
           Name = lineItem.Name,
           Description = lineItem.Description,
           BilledQuantity = lineItem.BilledQuantity,
-          UnitCode = lineItem.UnitCode.GetUnitCodeAsString(),
+          UnitCode = UnitCodeHelper.GetUnitCodeAsString(lineItem.UnitCode),
           TaxPercent = lineItem.TaxPercent,
           // Explizite Tax-Rate vorhanden = Kategorie gesetzt
           TaxRateIsExplicit = lineItem.TaxCategoryCode.HasValue,
@@ -411,7 +411,7 @@ namespace MelroLia
         if (additionalDocs != null)
           printableLineItem.AdditionalReferencedDocuments = additionalDocs.Select(doc => new PrintableReferencedDocument
           {
-            ReferenceTypeCode = doc.ReferenceTypeCode.GetReferenceTypeCodeAsString(),
+            ReferenceTypeCode = ReferenceTypeCodeHelper.GetReferenceTypeCodeAsString(doc.ReferenceTypeCode),
             ID = doc.ID
           }).ToList();
 
@@ -1147,7 +1147,7 @@ namespace MelroLia
         case InvoiceProperties.Quantity:
           return lineItem.BilledQuantity.ToString();
         case InvoiceProperties.ItemUnit:
-          return lineItem.UnitCode.GetUnitCodeAsString();
+          return UnitCodeHelper.GetUnitCodeAsString(lineItem.UnitCode);
         case InvoiceProperties.NetPrice:
           return CurrencyString(GetNettoPreis(lineItem));
         case InvoiceProperties.GrossPrice:
