@@ -426,8 +426,9 @@ internal sealed class CiiWriter
     {
         Start("SpecifiedTradeAllowanceCharge");
         Indicator(ac.ChargeIndicator);
-        if (ac.ChargePercentage.HasValue) Amount("CalculationPercent", ac.ChargePercentage, 2, currency: false);
-        if (ac.BasisAmount.HasValue) Amount("BasisAmount", ac.BasisAmount);
+        // Percentage and base of line allowances/charges (BT-137/138 ff.) start with EN 16931.
+        if (header || Comfort) Amount("CalculationPercent", ac.ChargePercentage, 2, currency: false);
+        if (header || Comfort) Amount("BasisAmount", ac.BasisAmount);
         Amount("ActualAmount", ac.ActualAmount);
         string? code = ac switch
         {

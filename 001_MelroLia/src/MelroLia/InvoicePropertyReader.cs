@@ -89,7 +89,9 @@ namespace MelroLia
         xDoc.XmlResolver = null;
         using (var ms = new System.IO.MemoryStream(xmlFileContent))
           xDoc.Load(ms);
-        XmlNode guidelineIDNode = xDoc.SelectSingleNode("//ram:GuidelineSpecifiedDocumentContextParameter/ram:ID")
+        XmlNamespaceManager namespaces = new XmlNamespaceManager(xDoc.NameTable);
+        namespaces.AddNamespace("ram", xDoc.DocumentElement?.GetNamespaceOfPrefix("ram") ?? string.Empty);
+        XmlNode guidelineIDNode = xDoc.SelectSingleNode("//ram:GuidelineSpecifiedDocumentContextParameter/ram:ID", namespaces)
                                   ?? xDoc.SelectSingleNode("//GuidelineSpecifiedDocumentContextParameter/ID");
         return guidelineIDNode?.InnerText?.Trim() ?? string.Empty;
       }
