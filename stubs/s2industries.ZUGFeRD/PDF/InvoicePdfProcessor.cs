@@ -91,8 +91,32 @@ public static class InvoicePdfProcessor
         document.Internals.AddObject(metadata);
         catalog.Elements.SetReference("/Metadata", metadata);
 
+        AddOutputIntent(document, catalog);
         if (document.Version < 17) document.Version = 17;
         document.Save(targetPath);
+    }
+
+    /// <summary>sRGB output intent (PDF/A), with the ICC profile PDFsharp carries; kept when one exists.</summary>
+    private static void AddOutputIntent(PdfDocument document, PdfDictionary catalog)
+    {
+        if (catalog.Elements.GetArray("/OutputIntents") is { Elements.Count: > 0 }) return;
+        using var icc = typeof(PdfDocument).Assembly.GetManifestResourceStream("PdfSharp.Resources.sRGB2014.icc");
+        if (icc == null) return;
+        using var buffer = new MemoryStream();
+        icc.CopyTo(buffer);
+        var profile = new PdfDictionary(document);
+        profile.Elements.SetInteger("/N", 3);
+        profile.CreateStream(buffer.ToArray());
+        document.Internals.AddObject(profile);
+        var intent = new PdfDictionary(document);
+        intent.Elements.SetName("/Type", "/OutputIntent");
+        intent.Elements.SetName("/S", "/GTS_PDFA1");
+        intent.Elements.SetString("/OutputConditionIdentifier", "sRGB IEC61966-2.1");
+        intent.Elements.SetString("/Info", "sRGB IEC61966-2.1");
+        intent.Elements.SetReference("/DestOutputProfile", profile);
+        var intents = new PdfArray(document);
+        intents.Elements.Add(intent);
+        catalog.Elements["/OutputIntents"] = intents;
     }
 
     /// <summary>XMP packet: PDF/A-3B identification, document info and the Factur-X extension schema.</summary>
