@@ -175,7 +175,7 @@ internal sealed class CiiWriter
         Start("ApplicableTradeTax");
         Text("TypeCode", (item.TaxType ?? TaxTypes.VAT).ToString());
         if (item.TaxCategoryCode.HasValue) Text("CategoryCode", item.TaxCategoryCode.ToString());
-        Amount("RateApplicablePercent", item.TaxPercent, 2, currency: false);
+        Amount(v1 ? "ApplicablePercent" : "RateApplicablePercent", item.TaxPercent, 2, currency: false);
         End();
         Period(item.BillingPeriodStart, item.BillingPeriodEnd);
         foreach (var ac in item.SpecifiedTradeAllowanceCharges) AllowanceCharge(ac, false);
@@ -380,7 +380,7 @@ internal sealed class CiiWriter
                 if (Ext && tax.AllowanceChargeBasisAmount.HasValue) Amount("AllowanceChargeBasisAmount", tax.AllowanceChargeBasisAmount);
                 if (tax.CategoryCode.HasValue) Text("CategoryCode", tax.CategoryCode.ToString());
                 if (tax.ExemptionReasonCode.HasValue) Text("ExemptionReasonCode", Codes.Code(tax.ExemptionReasonCode.Value));
-                Amount("RateApplicablePercent", tax.Percent, 2, currency: false);
+                Amount(v1 ? "ApplicablePercent" : "RateApplicablePercent", tax.Percent, 2, currency: false);
                 End();
             }
         if (Level >= 1) Period(d.BillingPeriodStart, d.BillingPeriodEnd);
@@ -443,7 +443,7 @@ internal sealed class CiiWriter
             Start("CategoryTradeTax");
             Text("TypeCode", (ac.Tax.TypeCode ?? TaxTypes.VAT).ToString());
             if (ac.Tax.CategoryCode.HasValue) Text("CategoryCode", ac.Tax.CategoryCode.ToString());
-            Amount("RateApplicablePercent", ac.Tax.Percent, 2, currency: false);
+            Amount(v1 ? "ApplicablePercent" : "RateApplicablePercent", ac.Tax.Percent, 2, currency: false);
             End();
         }
         End();
