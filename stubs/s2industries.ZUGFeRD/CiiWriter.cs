@@ -125,8 +125,7 @@ internal sealed class CiiWriter
         if (Ext) Text("ParentLineID", item.AssociatedDocument?.ParentLineID);
         if (Ext && item.AssociatedDocument?.LineStatusReasonCode is { } status && status != LineStatusReasonCodes.Unknown)
             Text("LineStatusReasonCode", status.ToString());
-        if (Comfort)
-            foreach (var note in item.AssociatedDocument?.Notes ?? new List<Note>())
+        foreach (var note in item.AssociatedDocument?.Notes ?? new List<Note>())
             {
                 Start("IncludedNote"); Text("Content", note.Content); End();
             }
@@ -390,7 +389,7 @@ internal sealed class CiiWriter
             foreach (var term in d.PaymentTermsList)
             {
                 Start("SpecifiedTradePaymentTerms");
-                if (Comfort || v1) Text("Description", term.Description);
+                Text("Description", term.Description);
                 if (term.DueDate.HasValue) Date("DueDateDateTime", term.DueDate);
                 Text("DirectDebitMandateID", term.DirectDebitMandateID ?? d.PaymentMeans?.SEPAMandateReference);
                 End();
