@@ -126,9 +126,9 @@ internal sealed class CiiWriter
         if (Ext && item.AssociatedDocument?.LineStatusReasonCode is { } status && status != LineStatusReasonCodes.Unknown)
             Text("LineStatusReasonCode", status.ToString());
         foreach (var note in item.AssociatedDocument?.Notes ?? new List<Note>())
-            {
-                Start("IncludedNote"); Text("Content", note.Content); End();
-            }
+        {
+            Start("IncludedNote"); Text("Content", note.Content); End();
+        }
         End();
 
         if (!v1) WriteProduct(item);
