@@ -11,7 +11,7 @@ namespace MelroLia
       errorMsg = string.Empty;
       if (!System.IO.File.Exists(pdfPath))
       {
-        errorMsg = SharedGlobalStrings.FileDoesNotExist;
+        errorMsg = SharedGlobalStrings.FileDoesNotExist();
         return false;
       }
       PrinterSettings printerSettings = new PrinterSettings()
@@ -20,14 +20,15 @@ namespace MelroLia
         Copies = ps.Copies > 0 ? ps.Copies : (short)1,
         Collate = ps.Collate
       };
-      if (!printerSettings.IsValid)
+      // The printer settings of System.Drawing reach the Windows print spooler; elsewhere the printer host stand-in takes the job.
+      if (OperatingSystem.IsWindows() && !printerSettings.IsValid)
       {
         errorMsg = string.Format(SharedGlobalStrings.PrinterNotFoundX, printerName);
         return false;
       }
       if (ps.Duplex != Duplex.Default)
         printerSettings.Duplex = ps.Duplex;
-      if (!ps.UsePrintersDefaultPrintSettings)
+      if (!ps.UsePrintersDefaultPrintSettings && OperatingSystem.IsWindows())
       {
         printerSettings.DefaultPageSettings.Color = ps.Color;
         printerSettings.DefaultPageSettings.Landscape = ps.Landscape;

@@ -64,7 +64,7 @@ namespace DevExpress.Pdf
             var pages = settings.PageNumbers is { Length: > 0 } numbers ? numbers : Enumerable.Range(1, doc.PageCount).ToArray();
             foreach (var number in pages)
             {
-                var pageSettings = new PdfPageSettings(settings.Settings.DefaultPageSettings.Landscape);
+                var pageSettings = new PdfPageSettings(OperatingSystem.IsWindows() && settings.Settings.DefaultPageSettings.Landscape);
                 QueryPageSettings?.Invoke(this, new PdfQueryPageSettingsEventArgs(number, pageSettings));
                 PrintPage?.Invoke(this, new PdfPrintPageEventArgs(number, pageSettings));
             }

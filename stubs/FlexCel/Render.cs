@@ -171,7 +171,10 @@ namespace FlexCel.Render
             var right = layout.PaperWidth - m.Right * 72;
             foreach (var (section, text) in sections)
             {
-                var lines = text.ToString().Replace("\r\n", "\n").Split('\n');
+                // Markup in the text (<c>, <span size="11">) is not drawn; entities are decoded.
+                var plain = WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(text.ToString(), "<[^>]+>", string.Empty));
+                var lines = plain.Replace("\r\n", "\n").Split('\n');
+                if (lines.All(l => l.Trim().Length == 0) && !images.Contains(section)) continue;
                 var y = header ? m.Header * 72 : layout.PaperHeight - m.Footer * 72 - lines.Length * lineHeight;
                 var x = left;
                 var pos = (header, section) switch

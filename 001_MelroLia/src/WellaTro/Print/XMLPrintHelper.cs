@@ -6,8 +6,6 @@ using FlexCel.Core;
 using FlexCel.Render;
 using FlexCel.XlsAdapter;
 using Newtonsoft.Json;
-using Task;
-using Task.Task;
 
 namespace MelroLia
 {
