@@ -385,11 +385,14 @@ namespace DevExpress.Pdf
                     (false, true) => family == "Serif" ? "-Italic" : "-Oblique",
                     _ => "",
                 };
-                var candidates = new List<(string Path, string Name)>
-                {
-                    ($"/usr/share/fonts/truetype/dejavu/DejaVu{family}{style}.ttf", $"DejaVu{family}{style}"),
-                    ($"/usr/share/fonts/truetype/dejavu/DejaVu{family}.ttf", $"DejaVu{family}"),
-                };
+                // Liberation fonts first: their widths are those of Helvetica, Times and Courier.
+                var liberation = (bold, italic) switch { (true, true) => "-BoldItalic", (true, false) => "-Bold", (false, true) => "-Italic", _ => "" };
+                var candidates = new List<(string Path, string Name)>();
+                foreach (var folder in new[] { "liberation2", "liberation" })
+                    candidates.Add(($"/usr/share/fonts/truetype/{folder}/Liberation{family}{(liberation.Length == 0 ? "-Regular" : liberation)}.ttf",
+                        $"Liberation{family}{liberation}"));
+                candidates.Add(($"/usr/share/fonts/truetype/dejavu/DejaVu{family}{style}.ttf", $"DejaVu{family}{style}"));
+                candidates.Add(($"/usr/share/fonts/truetype/dejavu/DejaVu{family}.ttf", $"DejaVu{family}"));
                 var windows = Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
                 if (windows.Length > 0)
                 {

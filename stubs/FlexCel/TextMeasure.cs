@@ -1,5 +1,5 @@
 // Stand-in for TMS FlexCel: text measuring and fonts for autofit and the PDF export, on PDFsharp.
-// Every font name is drawn with the machine's DejaVu Sans (Linux) or Arial (Windows).
+// Every font name is drawn with the machine's Liberation Sans or DejaVu Sans (Linux) or Arial (Windows).
 using FlexCel.Core;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
@@ -78,10 +78,10 @@ namespace FlexCel.XlsAdapter
         public const string Family = "FlexCel Sans";
         private static readonly string[][] Files =
         {
-            new[] { "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", @"C:\Windows\Fonts\arial.ttf" },
-            new[] { "/usr/share/fonts/truetype/dejavu/DejaVuSans-Bold.ttf", @"C:\Windows\Fonts\arialbd.ttf" },
-            new[] { "/usr/share/fonts/truetype/dejavu/DejaVuSans-Oblique.ttf", @"C:\Windows\Fonts\ariali.ttf" },
-            new[] { "/usr/share/fonts/truetype/dejavu/DejaVuSans-BoldOblique.ttf", @"C:\Windows\Fonts\arialbi.ttf" },
+            new[] { "/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf", "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", @"C:\Windows\Fonts\arial.ttf" },
+            new[] { "/usr/share/fonts/truetype/liberation/LiberationSans-Bold.ttf", "/usr/share/fonts/truetype/dejavu/DejaVuSans-Bold.ttf", @"C:\Windows\Fonts\arialbd.ttf" },
+            new[] { "/usr/share/fonts/truetype/liberation/LiberationSans-Italic.ttf", "/usr/share/fonts/truetype/dejavu/DejaVuSans-Oblique.ttf", @"C:\Windows\Fonts\ariali.ttf" },
+            new[] { "/usr/share/fonts/truetype/liberation/LiberationSans-BoldItalic.ttf", "/usr/share/fonts/truetype/dejavu/DejaVuSans-BoldOblique.ttf", @"C:\Windows\Fonts\arialbi.ttf" },
         };
 
         private static readonly object Gate = new();
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
             if (!faceName.StartsWith("FlexCel#")) return previous?.GetFont(faceName);
             var index = faceName[^1] - '0';
             var path = Files[index].Concat(Files[0]).FirstOrDefault(File.Exists)
-                       ?? throw new FileNotFoundException("No TrueType font found for the sheet text (DejaVu Sans or Arial).");
+                       ?? throw new FileNotFoundException("No TrueType font found for the sheet text (Liberation Sans, DejaVu Sans or Arial).");
             return File.ReadAllBytes(path);
         }
     }

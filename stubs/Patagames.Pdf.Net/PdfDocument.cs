@@ -98,7 +98,13 @@ namespace Patagames.Pdf.Net
         {
             if (version > 0) Native.SetRequiredVersion(version);
             Native.Save(stream, false);
+            // PDFsharp saves a document once; a PDFium document stays editable and can be saved again.
+            var state = typeof(PdfSharp.Pdf.PdfDocument).GetField("_state", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (state != null)
+                state.SetValue(Native, Enum.ToObject(state.FieldType, Convert.ToInt32(state.GetValue(Native)) & ~SavedState(state.FieldType)));
         }
+
+        private static int SavedState(Type type) => Enum.TryParse(type, "Saved", out var saved) ? Convert.ToInt32(saved) : 0;
 
         /// <summary>PDFium handle of the unchanged document bytes, opened on first use.</summary>
         internal IntPtr PdfiumHandle
