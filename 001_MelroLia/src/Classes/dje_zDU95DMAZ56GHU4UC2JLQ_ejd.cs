@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using MelroLia.Classes;
 using System.Text.RegularExpressions;
 
 using System.Data.Common;
-using MelroLia.Model;
-using MelroLia.UserData.SQLite;
 
 namespace MelroLia
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MelroLia.Class_Events;
-using MelroLia.Classes;
 
 namespace MelroLia;
 
@@ -92,7 +90,7 @@ public static class FirstStepsDemo
 		int copied = 0;
 		foreach (var file in Directory.EnumerateFiles(source))
 		{
-			FileHelper.CopyViaTemp(file, Path.Combine(inboxPath, Path.GetFileName(file)), overWrite: true);
+			FileHelper.CopyViaTemp(file, Path.Combine(inboxPath, Path.GetFileName(file)), overwrite: true);
 			copied++;
 		}
 		return copied;

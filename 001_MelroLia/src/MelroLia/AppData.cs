@@ -13,11 +13,14 @@ public static class AppData
     public const string cAppName = "Automatic X-Invoice Processor";
     public const int cVersion = 2;
     private static readonly string appNamePlusVersion = $"{cAppName}{cVersion}";
-    public static readonly Guid ApplicationGuid = new Guid("{1760336720}");
+    public static readonly Guid ApplicationGuid = new Guid("{4C6E2B1A-7D35-4E8F-A1C9-2B7D5E3F8A60}");
     public static string AppNamePlusVersion => appNamePlusVersion;
     public static readonly string RegistryKeyName = ComputeRegistryKeyName();
     public static readonly string SystemRegistryKeyName = GetSystemRegistryKeyName();
-    public const string AppDataOverrideEnvVar    = "AXP2_APPDATA_OVERRIDE";
+    public const string AppDataOverrideEnvVar    = "MELROLIA_APPDATA_DIR";
+    public const string cAppDataDirOverrideEnvVar = AppDataOverrideEnvVar;
+    public const string StandardFileFormatDate = "yyyy-MM-dd HH:mm";
+    public static readonly string cPath_Profiles = "Profiles" + Path.DirectorySeparatorChar;
     public const string TokenCacheOverrideEnvVar = "AXP2_TOKENCACHE_OVERRIDE";
 
     private static string GetSystemRegistryKeyName()

@@ -262,8 +262,8 @@ namespace MelroLia
                 Directory.CreateDirectory(dir);
                 string baseName = Guid.NewGuid().ToString();
                 string json = JsonConvert.SerializeObject(n, Formatting.Indented);
-                FileHelper.WriteAllTextViaTemp(Path.Combine(dir, baseName + ".new"), json);
-                FileHelper.WriteAllTextViaTemp(Path.Combine(dir, baseName + ".new2"), json);
+                FileHelper.WriteAllTextViaTemp(Path.Combine(dir, baseName + ".new." + ZIPFile.JsonFileExtension), json);
+                FileHelper.WriteAllTextViaTemp(Path.Combine(dir, baseName + ".new2." + ZIPFile.JsonFileExtension), json);
             }
             catch (Exception ex)
             {

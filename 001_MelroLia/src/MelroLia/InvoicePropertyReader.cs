@@ -17,7 +17,7 @@ namespace MelroLia
   /// <summary>
   /// Stellt die Properties, welche angezeigt bzw. in einer Liste verfügbar sein sollen bequem in einer Klasse zur Verfügung.
   /// </summary>
-  public class InvoicePropertyReader
+  public partial class InvoicePropertyReader
   {
     private CustomInvoiceDescriptor customInvoiceDescriptor;
     private InvoiceDescriptor invoiceDescriptor;

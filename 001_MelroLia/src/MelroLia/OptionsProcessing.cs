@@ -1,4 +1,3 @@
-using AXPDataZUGFeRD;
 
 namespace MelroLia
 {

@@ -51,7 +51,7 @@ namespace MelroLia
                 : null;
             connStrBuilder.DataSource = (databaseConnection?.ServerInfo ?? new SQLServerInfo()).GetFullName();
             connStrBuilder.TrustServerCertificate = true;
-            if (databaseConnection == null || databaseConnection.Authentication == SQLServerSettings.Authentifications.WindowsAuthentication)
+            if (databaseConnection == null || databaseConnection.Authentication == SQLServerSettings.Authentifications.Windows)
             {
                 connStrBuilder.IntegratedSecurity = true;
             }
@@ -115,7 +115,7 @@ namespace MelroLia
             }
         }
 
-        public static bool TryReadAvailableIdentifiersAndColumnNames(SQLServerSettings sqlServerSettings, out List<(string, string)> availableIdentifiers, out string errorMessage)
+        public static bool TryReadAvailableIdentifiersAndColumnNames(SQLServerSettings sqlServerSettings, out List<(string identifier, string name)> availableIdentifiers, out string errorMessage)
         {
             errorMessage = string.Empty;
             availableIdentifiers = [];
@@ -323,7 +323,7 @@ namespace MelroLia
                     DataSource = serverInfo.GetFullName(),
                     TrustServerCertificate = true
                 };
-                if (authentication == SQLServerSettings.Authentifications.WindowsAuthentication)
+                if (authentication == SQLServerSettings.Authentifications.Windows)
                 {
                     connStrBuilder.IntegratedSecurity = true;
                 }

@@ -438,7 +438,7 @@ namespace MelroLia
                 return;
             }
 
-            if (ds.DeleteType == DeleteSettings.DeleteTypes.RecycleBin)
+            if (ds.DeleteType == DeleteSettings.DeleteTypes.SendToRecycleBin)
             {
                 if (!FileHelper.SendToRecycleBin(path, out int win32ErrorCode))
                 {
@@ -844,7 +844,7 @@ namespace MelroLia
             // Obtain recipient(s) - either fixed or a placeholder interpreted as email address
             string recipient;
             string sourceSuffix = string.Empty;
-            if (task.RecipientType == TaskSettingsSendEmail.RecipientTypes.FixedRecipient)
+            if (task.RecipientType == TaskSettingsSendEmail.RecipientTypes.Fixed)
             {
                 recipient = Replace(task.RecipientFixedEmailAddress, info, config.ProcessedDate, out List<InvoiceProperties> invalidPlaceholdersRecipient);
                 if (invalidPlaceholdersRecipient.Count > 0)
@@ -1392,7 +1392,7 @@ namespace MelroLia
             }
 
             SepaPlan plan = SepaPaymentPlanner.Plan(SepaInvoiceDataReader.FromReader(InvoicePropertyReader.Instance) ?? throw new InvalidOperationException(SharedGlobalStrings.dje_INVOICEDATAISNOTREADABLE_), settings, config.ProcessedDate);
-            if (plan.Outcome != SepaPlan.Outcomes.Ready)
+            if (plan.Outcome != SepaPlan.Outcomes.Pay)
             {
                 item.Status = plan.Outcome == SepaPlan.Outcomes.Skip ? ProcessedItem.ResultStatus.Skipped : ProcessedItem.ResultStatus.Error;
                 item.ErrorMessage = plan.Message;
@@ -1533,7 +1533,7 @@ namespace MelroLia
 
             if (entryExists)
             {
-                if (task.EntryExistsOption != TaskSettingsSaveToDatabase.EntryExistsOptions.OverwriteEntry)
+                if (task.EntryExistsOption != TaskSettingsSaveToDatabase.EntryExistsOptions.Overwrite)
                 {
                     item.Status = ProcessedItem.ResultStatus.NotOverwritten;
                     item.ErrorMessage = SharedGlobalStrings.dje_ANENTRYFORTHISINVOIC;

@@ -2,6 +2,35 @@ namespace MelroLia;
 
 public static class SQLServerSchemaSync
 {
+    // Column identifiers of the invoice table (DBColumn.Identifier, see InvoiceDataTable)
+    public const string ColumnFolderPath = "_DataReader_InvoiceDataTable_FolderPath";
+    public const string ColumnFileName = "_DataReader_InvoiceDataTable_FileName";
+    public const string ColumnFilePath = "_DataReader_InvoiceDataTable_FilePath";
+    public const string ColumnDateProcessed = "_DataReader_InvoiceDataTable_ProcessedDate";
+    public const string ColumnFileHash = "_DataReader_InvoiceDataTable_FileHash";
+    public const string ColumnFilePDF = "_DataReader_InvoiceDataTable_PdfFile";
+    public const string ColumnFileXML = "_DataReader_InvoiceDataTable_XmlFile";
+    public const string ColumnID = "BT-1";
+    public const string ColumnDateInvoice = "BT-2";
+    public const string ColumnTypeOfDocument = "BT-3";
+    public const string ColumnCurrency = "BT-5";
+    public const string ColumnDatePayment = "BT-9";
+    public const string ColumnBuyerReference = "BT-10";
+    public const string ColumnBusinessPartner = "BT-27";
+    public const string ColumnVATIdentificationOfSupplier = "BT-29";
+    public const string ColumnDebtor = "BT-44";
+    public const string ColumnVATIdentificationOfCustomer = "BT-46";
+    public const string ColumnProjectIdentificationNumber = "Invoice_ProjectReference";
+    public const string ColumnAmount = "Invoice_LineExtensionAmount";
+    public const string ColumnTotalNetAmount = "BT-106";
+    public const string ColumnTotalDiscountAmount = "BT-107";
+    public const string ColumnTotalFees = "BT-108";
+    public const string ColumnTotalTaxableAmount = "BT-109";
+    public const string ColumnTotalTax = "BT-110";
+    public const string ColumnTotalPrepaidAmount = "BT-113";
+    public const string ColumnTotalRounding = "BT-114";
+    public const string ColumnTotalRemainingAmountDue = "BT-115";
+
     private static readonly object _syncLock = new object();
     private static readonly Dictionary<string, (DateTime LastCheckUtc, bool Success, string ErrorMessage)> _statusCache = new();
     private static readonly TimeSpan _cacheValidity = TimeSpan.FromMinutes(5);

@@ -1,4 +1,3 @@
-using AXPDomain;
 using System;
 
 namespace MelroLia

@@ -39,6 +39,8 @@ public class V1MigrationResult
 public static class V1AppDataMigrator
 #endregion V1AppDataMigrator
 {
+    private const string ProcessorExpirationRegistryValueName = "ProcessorExpiration";
+    private const string ProcessorExpirationDateFormat = "yyyy-MM-dd HH:mm:ss";
     /// <summary>V1-AppData-Unterordner.</summary>
     public const string V1AppDataSubFolder = "Automatic X-Invoice Processor 1";
 
@@ -160,7 +162,7 @@ public static class V1AppDataMigrator
             {
                 if (RegistryCopier.TryGetDestinationExists(v2Key, out var v2Exists, out _) && !v2Exists)
                 {
-                    RegistryCopier.CopyKeyByPath(v1Key, v2Key, overwrite: false);
+                    RegistryCopier.CopyKeyByPath(v1Key, v2Key, sourceMustExist: false);
                     result.RegistryMigrated = true;
                 }
             }

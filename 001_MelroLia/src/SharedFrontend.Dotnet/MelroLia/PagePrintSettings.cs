@@ -10,14 +10,20 @@ namespace MelroLia
 		{
 			DoAutoRotate,
 			DoNotAutoRotate,
-			UseDefault
+			UseDefault,
+			Off,
+			OnMatchingOrientation,
+			OnPage
 		}
 
 		public enum AutoCenterOptions
 		{
 			DoAutoCenter,
 			DoNotAutoCenter,
-			UseDefault
+			UseDefault,
+			Off,
+			OnMatchingOrientation,
+			OnPage
 		}
 
 		public enum PrintSizeModeOptions

@@ -16,6 +16,7 @@ public enum ProcessingLockHolder
 public sealed class ProcessingSingleInstanceLock : IDisposable
 {
     public const string DataFolderMutexNamePrefix = @"Global\AutomaticXInvoiceProcessor2_ProcessingLoop_";
+    private const string cMutexName = @"Global\AutomaticXInvoiceProcessor2_Service";
     private readonly string lockName;
     private Mutex mutex;
     private bool owned;

@@ -5,6 +5,7 @@ namespace MelroLia;
 
 public static class PrinterHelper
 {
+    private const string cPDFPrinteName = "PDF";
     /// <summary>
     /// Effective printer for a print job: the configured/explicit name when set, otherwise the Windows default.
     /// </summary>

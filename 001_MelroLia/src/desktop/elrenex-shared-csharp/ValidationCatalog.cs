@@ -92,13 +92,13 @@ namespace MelroLia
 
         public static bool UseEnglish => (SharedGlobalStrings.CurrentCulture() ?? CultureInfo.CurrentUICulture)?.TwoLetterISOLanguageName?.Equals("en", StringComparison.OrdinalIgnoreCase) == true;
 
-        internal static string GetLocalized(string germanText, string englishText)
+        internal static string LocalizedValue(string germanText, string englishText)
         {
             if (UseEnglish && !string.IsNullOrWhiteSpace(englishText)) return englishText;
             return germanText ?? string.Empty;
         }
 
-        internal static List<string> GetLocalized(List<string> germanTexts, List<string> englishTexts)
+        internal static List<string> LocalizedValue(List<string> germanTexts, List<string> englishTexts)
         {
             return UseEnglish && englishTexts != null && englishTexts.Count > 0 ? englishTexts : (germanTexts ?? new List<string>());
         }

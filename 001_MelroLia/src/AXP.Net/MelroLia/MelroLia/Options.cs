@@ -8,6 +8,7 @@ namespace MelroLia;
 public class Options
 {
     private const string cFileName = "Options.json";
+    public const string Separator = "; ";
     private volatile OptionsParts _parts = new();
 
     public Options()

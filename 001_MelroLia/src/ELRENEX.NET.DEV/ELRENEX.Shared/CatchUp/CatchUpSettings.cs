@@ -1,4 +1,3 @@
-using ELRENEXBase;
 using System;
 using System.Collections.Generic;
 

@@ -120,11 +120,11 @@ public static class ResultPreviewBuilder
 						preview.TargetPath = ResolveAttachmentDirectory(t.StorageManager, config, file);
 						break;
 					case TaskSettingsDelete t:
-						preview.Kind = t.DeleteSettings.DeleteType == DeleteType.RecycleBin ? PreviewKind.Recycle : PreviewKind.DeletePermanent;
+						preview.Kind = t.DeleteSettings.DeleteType == DeleteSettings.DeleteTypes.SendToRecycleBin ? PreviewKind.Recycle : PreviewKind.DeletePermanent;
 						break;
 					case TaskSettingsSendEmail t:
 						preview.Kind = PreviewKind.Email;
-						if (t.RecipientType == RecipientType.FixedEmailAddress)
+						if (t.RecipientType == TaskSettingsSendEmail.RecipientTypes.Fixed)
 						{
 							preview.Detail = ResolveMappings(t.RecipientFixedEmailAddress, info, config.ProcessedDate);
 						}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ADP;
 
 namespace MelroLia
 {
@@ -28,7 +27,7 @@ namespace MelroLia
 
             return field switch
             {
-                PlaceholderImportField.Path => storage.FixedPath,
+                PlaceholderImportField.Folder => storage.FixedPath,
                 _ => storage.Filename
             };
         }

@@ -10,6 +10,7 @@ namespace MelroLia
     /// </summary>
     public class FilterTextMatcher
     {
+        public static readonly string[] FilterTextDelimiters = { TaskItem.sqlOR };
         private IFilterListProvider _filterListProvider;
         [ThreadStatic]
         private static Func<string, string> _listEntryNormalizer;

@@ -5,6 +5,8 @@ namespace MelroLia
         Generic,
         Standard,
         Extension,
-        Cvd
+        Cvd,
+        ReverseCharge,
+        SmallSeller
     }
 }

@@ -1,6 +1,4 @@
 using System.IO;
-using AXPDomain.Auxiliaries;
-using AXPHelpers;
 
 namespace MelroLia
 {

@@ -68,7 +68,7 @@ namespace MelroLia
                 Id = id;
 
                 var fi = new FileInfo(fullPath);
-                OriginalFileType = fullPath.ToLower().EndsWith(".xml") ? InvoiceFileExtensions.XML : InvoiceFileExtensions.PDF;
+                OriginalFileType = fullPath.ToLower().EndsWith(".xml") ? InvoiceFileExtensions.xml : InvoiceFileExtensions.pdf;
 
                 OriginalPath[OriginalFileType] = new PathParts
                 {
@@ -82,7 +82,7 @@ namespace MelroLia
                     FileName = fi.Name
                 };
 
-                var theOtherFileType = (OriginalFileType == InvoiceFileExtensions.PDF) ? InvoiceFileExtensions.XML : InvoiceFileExtensions.PDF;
+                var theOtherFileType = (OriginalFileType == InvoiceFileExtensions.pdf) ? InvoiceFileExtensions.xml : InvoiceFileExtensions.pdf;
 
                 OriginalPath[theOtherFileType] = new PathParts();
                 CurrentPath[theOtherFileType] = new PathParts();
@@ -111,7 +111,7 @@ namespace MelroLia
                         return;
                     }
 
-                    if (OriginalFileType == InvoiceFileExtensions.PDF)
+                    if (OriginalFileType == InvoiceFileExtensions.pdf)
                     {
                         PDFAttachmentNames.Add(fileData.XMLFileName);
                     }
@@ -473,7 +473,7 @@ namespace MelroLia
 
             var result = new InvoiceFileInfo
             {
-                OriginalFileType = fullPath.ToLower().EndsWith(".xml") ? InvoiceFileExtensions.XML : InvoiceFileExtensions.PDF,
+                OriginalFileType = fullPath.ToLower().EndsWith(".xml") ? InvoiceFileExtensions.xml : InvoiceFileExtensions.pdf,
                 DateCreated = fi.CreationTime,
                 DateModified = fi.LastWriteTime,
                 DateModifiedUTC = fi.LastWriteTimeUtc,
@@ -496,7 +496,7 @@ namespace MelroLia
                 FileName = pathParts.FileName
             };
 
-            var theOtherFileType = (result.OriginalFileType == InvoiceFileExtensions.PDF) ? InvoiceFileExtensions.XML : InvoiceFileExtensions.PDF;
+            var theOtherFileType = (result.OriginalFileType == InvoiceFileExtensions.pdf) ? InvoiceFileExtensions.xml : InvoiceFileExtensions.pdf;
 
             result.OriginalPath[theOtherFileType] = new PathParts();
             result.CurrentPath[theOtherFileType] = new PathParts();

@@ -7,6 +7,8 @@ namespace MelroLia
 {
     public class Watcher
     {
+        /// <summary>Search prefix of the draft-sent notification files (name: id.suffix.json).</summary>
+        public const string cTriggerFilePrefixDraftSentNotification = "*.";
         public Watcher()
         {
         }

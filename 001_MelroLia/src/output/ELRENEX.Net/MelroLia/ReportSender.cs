@@ -39,7 +39,7 @@ public class ReportSender
       var from = ClampToLogRetention(report.GetStartDate(now), now);
       var to = now;
       var reportName =
-        $"{List.Translate("scheduler", "hdrReport")} {from:d} - {to:d}" +
+        $"{ReportTexts.Translate("scheduler", "hdrReport")} {from:d} - {to:d}" +
         $"{StorageExtensions.cReportExtension}";
       reportName = string.Join("_", reportName.Split(Path.GetInvalidFileNameChars()));
 
@@ -69,7 +69,7 @@ public class ReportSender
         if (to2.Count > 0)
         {
           var ss = Options.Instance.Transmissions;
-          var subject = $"{List.Translate("scheduler", "hdrReport").ToLower()} " +
+          var subject = $"{ReportTexts.Translate("scheduler", "hdrReport").ToLower()} " +
                         $"{SharedGlobalStrings.GetApplicationName()} {from:d} - {to:d}";
 
           string overviewHtml;
@@ -83,7 +83,7 @@ public class ReportSender
           {
             ErrorLog.Instance.Add(new ErrorLogItem(ex));
             overviewHtml =
-              $"{List.Translate("scheduler", "hdrReport")} {from:d} - {to:d} ({result.InvoiceCount})";
+              $"{ReportTexts.Translate("scheduler", "hdrReport")} {from:d} - {to:d} ({result.InvoiceCount})";
             overviewSucceeded = false;
           }
 

@@ -95,7 +95,7 @@ namespace MelroLia
 		// Ergebnisstatus aus Schemafehler und Fehler-/Warnungsanzahl ableiten
 		public void Finalize (bool schemaFailed)
 			{
-			Status = schemaFailed ? ValidationStatus.SchemaError : ErrorCount > 0 ? ValidationStatus.Invalid : WarningCount > 0 ? ValidationStatus.Valid : ValidationStatus.Compliant;
+			Status = schemaFailed ? ValidationStatus.SchemaError : ErrorCount > 0 ? ValidationStatus.Invalid : WarningCount > 0 ? ValidationStatus.ValidWithWarnings : ValidationStatus.Valid;
 			NotCheckedReason = ValidationNotCheckedReason.None;
 			}
 

@@ -1,4 +1,3 @@
-using AXPExternalProcessor;
 
 using Newtonsoft.Json;
 

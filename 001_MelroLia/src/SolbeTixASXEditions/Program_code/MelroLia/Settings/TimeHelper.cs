@@ -9,7 +9,7 @@ public static class TimeHelper
 	/// <summary>
 	/// Wandelt eine Zeit (ggf. UTC) für den Benutzer in die lokale Zeit um.
 	/// </summary>
-	public static DateTime ToLocal(DateTime value)
+	public static DateTime ToLocal(this DateTime value)
 	{
 		if (value.Kind != DateTimeKind.Utc)
 		{
@@ -22,7 +22,7 @@ public static class TimeHelper
 	/// <summary>
 	/// Wandelt eine Zeit (ggf. Local) aus Eingaben oder Vergleichen in UTC um.
 	/// </summary>
-	public static DateTime ToUtc(DateTime value)
+	public static DateTime ToUtc(this DateTime value)
 	{
 		if (value.Kind != DateTimeKind.Utc)
 		{

@@ -184,9 +184,9 @@ namespace MelroLia
             // 1) The current paths: original file type first, then the other one.
             addVerifiedCandidate(currentPathOf(info.OriginalFileType));
 
-            InvoiceFileExtensions otherFileType = info.OriginalFileType != InvoiceFileExtensions.Xml
-                ? InvoiceFileExtensions.Xml
-                : InvoiceFileExtensions.Pdf;
+            InvoiceFileExtensions otherFileType = info.OriginalFileType != InvoiceFileExtensions.xml
+                ? InvoiceFileExtensions.xml
+                : InvoiceFileExtensions.pdf;
 
             addVerifiedCandidate(currentPathOf(otherFileType));
 

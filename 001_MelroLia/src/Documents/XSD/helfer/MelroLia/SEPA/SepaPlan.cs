@@ -45,7 +45,7 @@ namespace MelroLia
             return new SepaPlan { Outcome = Outcomes.Skip, Message = message };
         }
 
-        internal static SepaPlan Error(string message)
+        internal static SepaPlan PostponePay(string message)
         {
             return new SepaPlan { Outcome = Outcomes.Error, Message = message };
         }

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
-using ELRENEXDataLib.Tools;
 using Microsoft.Win32;
 using System.Collections.Concurrent;
 
@@ -12,6 +11,7 @@ namespace MelroLia
 {
     public static class FileHelper
     {
+        public const string TempFileSuffix = ".tmp";
         /// <summary>
         /// Based on flags from https://docs.microsoft.com/en-us/windows/win32/api/shellapi/ns-shellapi-shfileopstructa
         /// Flags that indicate options selected when performing an SHFile

@@ -15,6 +15,9 @@ namespace MelroLia
     /// </summary>
     public static partial class ServiceDriveLetters
    {
+        private const string LocalDrive = @"^([A-Za-z]:)(?:[\\/]|$)";
+        private const string LocalDiskExpl = @"\";
+        private const string Backslash = @"\";
         private static readonly Regex DriveLetterRegex = new Regex(LocalDrive, RegexOptions.CultureInvariant);
 
         /// <summary>Einzelner Treffer für die Anzeige.</summary>
@@ -260,7 +263,7 @@ namespace MelroLia
             string user = Environment.UserName;
             if (string.IsNullOrEmpty(domain) || string.Equals(domain, Environment.MachineName, StringComparison.OrdinalIgnoreCase))
             {
-                return "MACHINE" + LocalDiskExpl + user;
+                return "." + LocalDiskExpl + user;
             }
             return domain + Backslash + user; // Domänenkonto: DOMAIN\user.
         }
@@ -283,7 +286,7 @@ namespace MelroLia
         {
             // lokales Präfix → MachineName\user
              string trimmed = account.Trim();
-            return trimmed.StartsWith("MACHINE" + LocalDiskExpl, StringComparison.Ordinal)
+            return trimmed.StartsWith("." + LocalDiskExpl, StringComparison.Ordinal)
                 ? (machineName ?? "MACHINE") + trimmed[1..]
                 : trimmed;
         }
