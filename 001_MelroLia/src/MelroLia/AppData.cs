@@ -335,3 +335,9 @@ public static class AppData
     }
     #endregion
 }
+
+/// <summary>Name of the application as shown to users (error reports).</summary>
+public static class Application
+{
+    public const string ApplicationName = AppData.cAppName;
+}

@@ -100,11 +100,6 @@ namespace MelroLia
         }
     }
 
-    public static class Application
-    {
-        public const string ApplicationName = AppData.cAppName;
-    }
-
     /// <summary>Kinds of printable line items (the line status reason code, BT-X-7): only detail lines count for the totals.</summary>
     public static class LineKinds
     {

@@ -17,9 +17,7 @@ namespace MelroLia
                 AutomaticDecompression = DecompressionMethods.All,
                 AllowAutoRedirect = false
             };
-            var client = new HttpClient(handler);
-            client.DefaultRequestHeaders.UserAgent.ParseAdd(AppData.AppNamePlusVersion.Replace(" ", string.Empty));
-            return client;
+            return new HttpClient(handler);
         }
     }
 }
