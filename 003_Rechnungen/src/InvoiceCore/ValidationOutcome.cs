@@ -13,7 +13,7 @@ public sealed record ValidationOutcome(
     string? ReadError,
     bool Passed)
 {
-    public bool IsInvalid => Status is ValidationStatus.Invalid or ValidationStatus.Error;
+    public bool IsInvalid => Status is ValidationStatus.Invalid or ValidationStatus.SchemaError;
 
     public string Envelope { get; init; } = string.Empty;
 }

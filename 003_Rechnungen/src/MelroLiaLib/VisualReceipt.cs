@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using MelroLia;
-using MelroLia.TaskSettingsPrint;
+using static MelroLia.TaskSettingsPrint;
 
 namespace InvoiceCore;
 
@@ -38,7 +38,7 @@ public static class VisualReceipt
         };
 
         string? tempPath = null;
-        if (!new XMLPrintHelper().TryCreatePrintableXMLFile(settings, ref tempPath, ref error))
+        if (!new XMLPrintHelper().TryCreatePrintableXMLFile(settings, out tempPath, out error))
             return false;
 
         File.Copy(tempPath, targetPath, overwrite: true);

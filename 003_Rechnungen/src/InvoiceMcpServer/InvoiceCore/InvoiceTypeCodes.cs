@@ -10,5 +10,5 @@ public static class InvoiceTypeCodes {
     InvoiceType.Invoice => "380",
     _ => t.ToString()
   };
-  public static string Describe(InvoiceType t) => $"{Code(t)} ({t}";
+  public static string Describe(InvoiceType t) => $"{Code(t)} ({t})";
 }

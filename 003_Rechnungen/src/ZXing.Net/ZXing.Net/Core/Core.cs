@@ -26,7 +26,7 @@ public static class MelroLiaGate
         catch
         {
         }
-        Environment.SetEnvironmentVariable("MELROLIA_APPDATA_DIR", folder);
+        Environment.SetEnvironmentVariable(MelroLia.AppData.AppDataOverrideEnvVar, folder);
     }
 }
 
