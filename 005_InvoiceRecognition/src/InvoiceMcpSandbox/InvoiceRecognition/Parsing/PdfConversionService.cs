@@ -15,6 +15,10 @@ internal interface IReadOnlyConvertible<TSelf> : DocumentReader, IReadOnlyConver
     new TSelf AsReadOnly();
 }
 
+internal interface IEnumerableConvertible
+{
+}
+
 internal interface IEnumerableConvertible<TItem> : IEnumerableConvertible
 {
     IReadOnlyConvertible<TItem> GetEnumerator();

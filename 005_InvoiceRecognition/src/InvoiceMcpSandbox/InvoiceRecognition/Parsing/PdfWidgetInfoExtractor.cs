@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using InvoiceRecognition.Services.Intelligence;
 
 internal enum FieldKind
 {

@@ -6,4 +6,20 @@ internal readonly record struct Quad(double X, double Y, double Width, double He
     public double Right => X + Width;
 
     public double Bottom => Y + Height;
+
+    public double GetX() => X;
+
+    public double GetY() => Y;
+
+    public double GetWidth() => Width;
+
+    public double GetHeight() => Height;
+
+    public double GetRight() => Right;
+
+    public double GetBottom() => Bottom;
+
+    public double GetMaxX() => Right;
+
+    public double GetMaxY() => Bottom;
 }
