@@ -1,3 +1,4 @@
+using InvoiceRecognition.Services.Intelligence;
 #pragma warning disable
 internal sealed partial class ColumnAssigner {
     private sealed class LineIterator : System.Collections.Generic.IEnumerable<TextLine>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<TextLine>, System.Collections.IEnumerator, System.IDisposable {

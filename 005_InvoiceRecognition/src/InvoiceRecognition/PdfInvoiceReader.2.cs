@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using InvoiceCore;
-using PdfParserLibrary.Content;
 using PdfParserLibrary.DocumentModel;
 
 namespace InvoiceRecognition;

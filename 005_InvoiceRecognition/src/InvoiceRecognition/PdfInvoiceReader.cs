@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using InvoiceCore;
-using Patagames.Pdf.Enums;
-using Patagames.Pdf.Net;
 using s2industries.ZUGFeRD;
 
 namespace InvoiceRecognition;

@@ -1,7 +1,4 @@
 using InvoiceCore;
-using Patagames.Pdf;
-using Patagames.Pdf.Enums;
-using Patagames.Pdf.Net;
 
 namespace InvoiceRecognition;
 

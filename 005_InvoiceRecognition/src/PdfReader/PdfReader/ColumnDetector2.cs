@@ -1,3 +1,4 @@
+using InvoiceRecognition.Services.Intelligence;
 using PdfParserLibrary.DocumentModel;
 
 internal sealed partial class ColumnDetector2

@@ -1,5 +1,4 @@
 using InvoiceCore;
-using InvoiceCore.Normalize;
 
 namespace InvoiceRecognition;
 

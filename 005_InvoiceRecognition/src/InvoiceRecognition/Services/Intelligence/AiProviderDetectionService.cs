@@ -1,4 +1,3 @@
-using InvoiceCore.Models;
 namespace InvoiceRecognition.Services.Intelligence;
 
 internal sealed class TextBlock2 : ElementBase

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using InvoiceCore;
-using InvoiceInput;
 using PdfParserLibrary.DocumentModel;
 
 internal sealed partial class TableDetector2

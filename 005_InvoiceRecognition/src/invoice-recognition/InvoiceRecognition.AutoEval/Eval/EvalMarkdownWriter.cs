@@ -1,3 +1,4 @@
+using InvoiceRecognition.Services.Intelligence;
 using System;
 using System.Collections.Generic;
 using System.Linq;
