@@ -17,7 +17,7 @@ internal sealed partial class ColumnDetector2 {
         fontByColumn = new Dictionary<int, CaesarDecoder.FontShift>();
     }
 
-    public LayoutResult BuildLayout(IInvoicePage page,
+    public PageLayout BuildLayout(IInvoicePage page,
         IReadOnlyList<TextRun> textRuns,
         IReadOnlyList<Annotation> annotations,
         bool forceRotation, int rotation)
@@ -62,7 +62,7 @@ internal sealed partial class ColumnDetector2 {
             images = page.GetImages().Where(mapper.IsAboveThreshold).Select(mapper.MoveToCell).ToList();
         else
             images = Array.Empty<Placement>();
-        return new LayoutResult(layout, lines, clusters, paths, images);
+        return new PageLayout(layout, lines, clusters, paths, images);
     }
 
     private int DetectRotation(IReadOnlyList<TextRun> textRuns)

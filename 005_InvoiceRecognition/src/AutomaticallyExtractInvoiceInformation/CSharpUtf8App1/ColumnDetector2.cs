@@ -201,7 +201,7 @@ internal sealed partial class ColumnDetector2
 			var holder = new RequiredFlagHolder
 			{
 				IsRequired = this.Preserve,
-				Bounds = paragraph.Bounds,
+				Bounds2 = paragraph.Bounds2,
 				Members = paragraph.Members,
 				RowIndex = paragraph.RowIndex,
 				RowBaseline = paragraph.RowBaseline

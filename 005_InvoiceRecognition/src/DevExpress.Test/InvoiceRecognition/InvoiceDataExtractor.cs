@@ -66,7 +66,7 @@ internal sealed partial class ColumnDetector2 {
                 .Key;
 
             var band = new ElementGroup() {
-                Bounds = UnionAll(line.Select(x => x.Bounds)),
+                Bounds2 = UnionAll(line.Select(x => x.Bounds)),
                 Members = line,
                 RowIndex = rowIndex,
                 RowBaseline = rowBaseline
@@ -136,7 +136,7 @@ internal sealed partial class ColumnDetector2 {
                 };
 
                 var mergedRow = new ElementGroup {
-                    Bounds = Rect.Union(sourceRow.Bounds, amountWord.Area),
+                    Bounds2 = Rect.Union(sourceRow.Bounds, amountWord.Area),
                     Members = sourceRow.Members,
                     RowIndex = sourceRow.RowIndex,
                     RowBaseline = sourceRow.RowBaseline

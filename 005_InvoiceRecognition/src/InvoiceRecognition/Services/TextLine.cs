@@ -16,6 +16,6 @@ internal sealed class TextLine
     /// </summary>
     public string JoinedText()
     {
-        return string.Join("\\s*", Items.Select(q => q.Label));
+        return string.Join(" ", Items.Select(q => q.Label));
     }
 }

@@ -41,7 +41,7 @@ internal sealed partial class ColumnAssigner
 			}
 			if (num != 0 && num2 * 2 >= num)
 			{
-				element.SetStyle(PdfSpanType.Footer);
+				element.SetStyle(ElementStyle.Footer);
 				element.SetOpacity(Math.Min(element.GetOpacity(), num3 / num2));
 			}
 		}
@@ -82,7 +82,7 @@ internal sealed partial class ColumnAssigner
 		return total * 0.5;
 	}
 
-	internal static RecognizedImageBitmap RotateBitmap(RecognizedImageBitmap bitmap, int quarterTurns)
+	internal static PageBitmap RotateBitmap(PageBitmap bitmap, int quarterTurns)
 	{
 		int i;
 		int j;
@@ -115,7 +115,7 @@ internal sealed partial class ColumnAssigner
 				Array.Copy(bitmap.GetData(), num2 + l * 4, pixels, item2 * num + item * 4, 4);
 			}
 		}
-		return new RecognizedImageBitmap(i, j, num, pixels);
+		return new PageBitmap(i, j, num, pixels);
 	}
 
 	private void RepairSplitWords(PageTextData document, IInvoiceDocument pdf, HashSet<int> skippedPages, Dictionary<string, CaesarDecoder.Replacement> replacements)
@@ -155,13 +155,13 @@ internal sealed partial class ColumnAssigner
 			}
 			using IInvoicePage pageContext = pdf.GetPage(i);
 			double dpiX = options.GetRatio29();
-			RecognizedImageBitmap pageBitmap = pageContext.RenderBitmap(dpiX);
+			PageBitmap pageBitmap = pageContext.RenderBitmap(dpiX);
 			foreach (var item3 in list)
 			{
 				TextLine item = item3.Item1;
 				int item2 = item3.Item2;
 				SearchHit searchHit = item.Items[item2];
-				RecognizedImageBitmap crop = CropRegion(pageBitmap, searchHit.Area, dpiX);
+				PageBitmap crop = CropRegion(pageBitmap, searchHit.Area, dpiX);
 				if (crop == null)
 				{
 					continue;
@@ -203,7 +203,7 @@ internal sealed partial class ColumnAssigner
 		return false;
 	}
 
-	internal static RecognizedImageBitmap CropRegion(RecognizedImageBitmap bitmap, Rect area, double scale)
+	internal static PageBitmap CropRegion(PageBitmap bitmap, Rect area, double scale)
 	{
 		int num = Math.Max(0, (int)((area.X - 2.0) * scale));
 		int num2 = Math.Max(0, (int)((area.Y - 2.0) * scale));
@@ -221,6 +221,6 @@ internal sealed partial class ColumnAssigner
 		{
 			Array.Copy(bitmap.GetData(), (num2 + i) * bitmap.GetOffset() + num * 4, array, i * num5, num5);
 		}
-		return new RecognizedImageBitmap(num3, num4, num5, array);
+		return new PageBitmap(num3, num4, num5, array);
 	}
 }

@@ -59,7 +59,7 @@ internal sealed partial class ColumnAssigner {
                 }
                 List<ElementBase> children = node.GetChildren();
                 int position = i;
-                FormattedBlock replacement = new FormattedBlock { Bounds = block.Bounds };
+                FormattedBlock replacement = new FormattedBlock { Bounds2 = block.Bounds2 };
                 replacement.SetOpacity(block.GetOpacity());
                 replacement.SetStyle(block.GetStyle());
                 replacement.SetLayer(block.GetLayer());

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Linq;
+using PdfParserLibrary.DocumentModel;
+
+// Elements the layout reconstruction puts on a page (LayoutNode) besides tables, fields and captures.
+
+/// <summary>How an element stands on the page apart from the body text.</summary>
+internal enum ElementStyle
+{
+    Header,
+    Footer
+}
+
+/// <summary>
+/// A block of text lines. Members, Lines and Runs are the lines under the names its readers use;
+/// Bounds is the element's box (Bounds2).
+/// </summary>
+internal class Paragraph : ElementBase
+{
+    private double _confidence = 1d;
+
+    public List<TextLine> Members { get; set; } = new();
+
+    public List<TextLine> Lines { get => Members; set => Members = value; }
+
+    public List<TextLine> Runs { get => Members; set => Members = value; }
+
+    public Rect Bounds => Bounds2;
+
+    public double Width => Bounds2.Width;
+
+    /// <summary>Index of the text row the block starts in.</summary>
+    public int RowIndex { get; init; }
+
+    /// <summary>Baseline (bottom) of that row.</summary>
+    public double RowBaseline { get; init; }
+
+    /// <summary>Column most of its text stands in.</summary>
+    public int DominantColumn { get; set; }
+
+    /// <summary>Size most of its text has.</summary>
+    public double DominantSize { get; set; }
+
+    public double FontSize { get; set; }
+
+    public double GetConfidence() => _confidence;
+
+    public void SetConfidence(double value) => _confidence = value;
+
+    public string JoinedText() => string.Join("\n", Members.Select(line => line.JoinedText()));
+
+    public string JoinText() => JoinedText();
+
+    public string GetText() => JoinedText();
+}
+
+/// <summary>The lines of one row band of the page.</summary>
+internal sealed class ElementGroup : Paragraph
+{
+}
+
+/// <summary>A paragraph set apart by its type: level (PageNumber), emphasis (visible flag) and font.</summary>
+internal class VisualElement : Paragraph
+{
+    private bool _visible;
+
+    /// <summary>Heading level, 1 the highest.</summary>
+    public int PageNumber { get; set; }
+
+    public List<SearchHit> Spans { get; set; } = new();
+
+    public string Text { get; set; } = string.Empty;
+
+    public string FontName { get; set; } = string.Empty;
+
+    public double FontHeight { get; set; }
+
+    public bool GetVisible() => _visible;
+
+    public void SetVisible(bool value) => _visible = value;
+}
+
+internal sealed class Heading : VisualElement
+{
+}
+
+internal sealed class FormattedBlock : VisualElement
+{
+}
+
+internal sealed class LayoutElement : VisualElement
+{
+}
+
+/// <summary>One entry of a list: its marker and lines.</summary>
+internal sealed class Fragment
+{
+    public string Marker { get; init; } = string.Empty;
+
+    public List<TextLine> Members { get; init; } = new();
+
+    public List<TextLine> Runs => Members;
+
+    public string Key => Marker;
+
+    public string Render() => string.Join(" ", Members.Select(line => line.JoinedText()));
+}
+
+/// <summary>A list of labelled entries under a caption.</summary>
+internal class LabeledList : ElementBase
+{
+    public string? Label { get; init; }
+
+    public List<TaggedEntry> Items { get; init; } = new();
+}
+
+/// <summary>Signatory and signature lines.</summary>
+internal sealed class SignatureBlock : LabeledList
+{
+}
+
+/// <summary>A page area taken over as it stands (image or drawing).</summary>
+internal sealed class ExtractedPageComponent : ElementBase
+{
+}
