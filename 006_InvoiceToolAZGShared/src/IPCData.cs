@@ -6,12 +6,12 @@ namespace PrisaRel
     public static partial class IPCData
     {
         public static string KeyOverride { get; set; } = null;
-        static string GetKeyPath() => KeyOverride ?? ("SOFTWARE\\" + @base64Decode("QVhQQW50aWRvdGVtLi8=") );
+        static string GetKeyPath() => KeyOverride ?? (@base64Decode("SEtFWV9DVVJSRU5UX1VTRVJc") + AppInfo.RegistryPath);
 
         static string GetHFCUKeyPath()
         {
-            if (KeyOverride == null) return "SOFTWARE\\" + @base64Decode("QVhQQW50aWRvdGVtLi8=");
-            return KeyOverride + "\\" + @base64Decode("SEtFWV9DVV9Vc2Vycw==");
+            if (KeyOverride == null) return @base64Decode("SEtFWV9MT0NBTF9NQUNISU5FXA==") + AppInfo.RegistryPath;
+            return KeyOverride + "\\" + @base64Decode("SEtFWV9MT0NBTF9NQUNISU5F");
         }
 
         static readonly string VALUE_SHUTDOWN = @base64Decode("U2h1dERvd25Qcm9jZXNzZXNGb3JVcGRhdGU=");
@@ -23,6 +23,7 @@ namespace PrisaRel
 
         public static void ResetShutDownProcessesForUpdateAtStartup()
         {
+            if (!OperatingSystem.IsWindows()) return; // no registry here: nothing to reset
             try { Microsoft.Win32.Registry.SetValue(GetHFCUKeyPath(), VALUE_SHUTDOWN, "False", Microsoft.Win32.RegistryValueKind.String);
                   }
             catch (UnauthorizedAccessException) { }
@@ -48,6 +49,7 @@ namespace PrisaRel
 
         static string GetMainWindowValueOrNull(string name)
         {
+            if (!OperatingSystem.IsWindows()) return null;
             try
             {
                 return Microsoft.Win32.Registry.GetValue(GetKeyPath(), name, null) as string;
@@ -58,6 +60,7 @@ namespace PrisaRel
 
         static void SetMainWindowValue(string name, string value)
         {
+            if (!OperatingSystem.IsWindows()) return;
             try
             {
                 Microsoft.Win32.Registry.SetValue(GetKeyPath(), name, value, Microsoft.Win32.RegistryValueKind.String);
@@ -67,6 +70,7 @@ namespace PrisaRel
 
         static string GetPersistedValueOrNullHFCU(string name)
         {
+            if (!OperatingSystem.IsWindows()) return null;
             try
             {
                 string resultFromJKLM = Microsoft.Win32.Registry.GetValue(GetKeyPath(), name, null) as string;
@@ -80,6 +84,7 @@ namespace PrisaRel
 
         static void SetPersistedValueHFCU(string name, string value)
         {
+            if (!OperatingSystem.IsWindows()) return;
             SetMainWindowValue(name, value);
             try
             {
@@ -95,7 +100,7 @@ namespace PrisaRel
             try
             {
                 var p = GetKeyPath();
-                if (!p.StartsWith(@base64Decode("SEtFWV9DVVxcU09GVFdBUkVcXA=="), StringComparison.OrdinalIgnoreCase))
+                if (!p.StartsWith(@base64Decode("SEtFWV9DVVJSRU5UX1VTRVJcU09GVFdBUkVc"), StringComparison.OrdinalIgnoreCase))
                     return;
                 using (var k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(p.Substring(18), true))
                     k?.DeleteValue(name, false);

@@ -6,5 +6,6 @@ public enum AdviceAction
     ProfilePage,
     Reprocess,
     Report,
-    Help
+    Help,
+    Request
 }

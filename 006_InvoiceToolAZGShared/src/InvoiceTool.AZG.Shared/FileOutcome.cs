@@ -8,5 +8,7 @@ public enum FileOutcome
     Filtered,
     Error,
     Skipped,
-    Sent
+    Sent,
+    Failed,
+    Exported
 }

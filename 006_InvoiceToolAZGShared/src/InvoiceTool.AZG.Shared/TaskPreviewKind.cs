@@ -8,5 +8,6 @@ public enum TaskPreviewKind
     Draft,
     DraftNotConfigured,
     Error,
-    Skipped
+    Skipped,
+    Letter
 }

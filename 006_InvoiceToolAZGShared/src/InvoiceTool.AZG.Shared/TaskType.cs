@@ -5,5 +5,6 @@ public enum TaskType
     Rename,
     Move,
     Copy,
-    SendEmail
+    SendEmail,
+    NetDirectory
 }

@@ -91,7 +91,7 @@ public static class SupportDiagnostics
         Section(report, "Windows-Dienste", report =>
         {
             string processorExe = processorExePath
-                                  ?? Path.Combine(AppContext.BaseDirectory, ProcessorService.ProcessorExeName);
+                                  ?? Path.Combine(AppContext.BaseDirectory, AppInfo.ProcessorExeName);
             var services = ServiceLocator.FindAllForInstallation(processorExe);
             if (services.Count == 0)
             {

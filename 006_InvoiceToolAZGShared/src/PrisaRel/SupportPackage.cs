@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using MimeKit;
 namespace PrisaRel
 {
@@ -146,7 +147,7 @@ namespace PrisaRel
             Uniquify(request.Invoices);
 
             // Grundlage ist die Sicherung samt Protokollen; die Anfrage kommt hinzu.
-            BackupArchiver.Create(root, new ProfileStore(root).Load(), zipPath, includeLogs: true, progress: null,
+            BackupArchiver.Create(root, new ProfileStore(root).Load(), zipPath, support: true,
                 diagnostics: diagnostics);
 
             try
@@ -277,13 +278,8 @@ namespace PrisaRel
             var sender = (settings.SenderEmailAddress?.Trim() ?? string.Empty);
             var orgSend = MailSender.IsValidAddress(sender) ? sender : null;
 
-            MimeMessage message = MailSender.Build(
-                settings: settings,
-                recipients: [RecipientEmail],
-                orgSendAddress: null, billerEmail: orgSend,
-                subject: Subject(request),
-                body: MailText(request),
-                files: [zipPath]);
+            MimeMessage message = MailSender.Build(settings, [RecipientEmail], string.Empty, string.Empty,
+                Subject(request), MailText(request), [zipPath]);
 
             var c = request.Email.Trim();
             if (c.Length > 0 && MailSender.IsValidAddress(c) &&

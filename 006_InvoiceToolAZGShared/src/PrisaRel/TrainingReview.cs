@@ -111,9 +111,9 @@ public static class TrainingReview
             if (p.OutputFormat == OutputFormat.XRechnung && raw.Length > 0)
             {
                 var invoice = PlaceholderContext.LoadInvoice(raw);
-                if (invoice is not null && InvoiceCore.ZugferdMapper.UsesCustomerNoAsBuyerReference(invoice))
+                if (invoice is not null && InvoiceCore.ZugferdMapper.UsesCustomerNoAsBuyerReference(invoice, true))
                 {
-                    notes.Add(XRechnungService.CustomerNoAsBuyerReferenceNote);
+                    notes.Add(InvoiceCore.ZugferdMapper.CustomerNoAsBuyerReferenceNote);
                 }
             }
         }

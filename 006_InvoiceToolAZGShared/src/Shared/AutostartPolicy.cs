@@ -4,8 +4,11 @@ namespace PrisaRel;
 /// not in screenshot mode and not with a root override.</summary>
 public static class AutostartPolicy
 {
-    private const string RemoteSessionPrefix1 = "REMOTE_SESSION_PREFIX_1";
-    private const string RemoteSessionPrefix2 = "REMOTE_SESSION_PREFIX_2";
+    private const string RemoteSessionPrefix1 = "RDP-";
+    private const string RemoteSessionPrefix2 = "ICA-";
+
+    /// <summary>Environment variable holding the Windows session name.</summary>
+    public const string TestModeEnvVar = "SESSIONNAME";
 
     public static bool ShouldSyncRegistry(bool screenshotMode, string? rootOverride)
         => !screenshotMode && string.IsNullOrEmpty(rootOverride);

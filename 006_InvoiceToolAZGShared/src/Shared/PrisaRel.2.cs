@@ -142,7 +142,7 @@ namespace PrisaRel
             for (var index = entries.Count - 1; index >= 0; index--)
             {
                 var entry = entries[index];
-                if (entry.Outcome == ExportOutcome.Exported && entry.Profile == profile && NormalizeInvoiceNo(entry.InvoiceNo) == wanted)
+                if (entry.Outcome == FileOutcome.Delivered && entry.Profile == profile && NormalizeInvoiceNo(entry.InvoiceNo) == wanted)
                     return entry;
             }
             return null;

@@ -12,7 +12,7 @@ public sealed class DeliveredInvoice
     public string InvoiceNo { get; set; } = string.Empty;
     public DateTime? InvoiceDate { get; set; }
     public decimal? Gross { get; set; }
-    public DateTime Time { get; set; }
+    public DateTime Time { get; set; } = DateTime.Now;
     public string File { get; set; } = string.Empty;
     public string OutputPath { get; set; } = string.Empty;
     public string FileHash { get; set; } = string.Empty;
@@ -96,7 +96,7 @@ public sealed partial class DeliveredRegistry
             Directory.CreateDirectory(Path.GetDirectoryName(path)!);
             var sb = new StringBuilder();
             foreach (var e in log.Read(int.MaxValue).Where(e =>
-                         e.Outcome == ProcessingOutcome.Success && e.Profile == profileName &&
+                         e.Outcome == FileOutcome.Delivered && e.Profile == profileName &&
                          NormInvoiceNo(e.InvoiceNo).Length > 0))
             {
                 var d = new DeliveredInvoice

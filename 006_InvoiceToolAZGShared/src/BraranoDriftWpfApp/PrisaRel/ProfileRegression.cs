@@ -70,7 +70,7 @@ public static class ProfileRegression
                     continue;
                 }
                 withExpected++;
-                if (check.Outcome != RegressionCheck.Outcome.Match)
+                if (check.Outcome != Outcome.GueltigRichtig)
                 {
                     deviations.Add($"{name}: {RegressionCheck.OutcomeText(check.Outcome).Replace(" (nicht verarbeitet)", string.Empty)}: {string.Join("; ", result.RejectionReasons.Concat(check.Fields.Where(f => !f.Ok).Select(f => $"{f.Field}: Referenz {f.Expected}, Lauf {f.Actual}")).Take(5))}");
                 }

@@ -160,7 +160,7 @@ namespace PrisaRel
 				File.Delete(tempPath);
 
 			var manifest = new BackupManifest {
-				Product = "Rechnungsscanner",
+				Product = ProfileIO.AppName,
 				Version = AppInfo.Version,
 				CreatedAt = DateTime.Now,
 				Root = Path.GetFullPath(root),
@@ -176,7 +176,7 @@ namespace PrisaRel
 					if (support)
 					{
 						WriteTextEntry(zip, SupportInfoName, CreateSupportDiagnosticsText(manifest));
-						WriteTextEntry(zip, SupportDiagnostics.EntryName, diagnostics ?? SupportDiagnostics.Describe(root, null, null));
+						WriteTextEntry(zip, SupportDiagnostics.FileName, diagnostics ?? SupportDiagnostics.Describe(root, null, null));
 					}
 
 					foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories))

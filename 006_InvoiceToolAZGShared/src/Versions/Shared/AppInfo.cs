@@ -33,6 +33,12 @@ public static class AppInfo
 
     public const string ProcessorExeName = "AZGProcessor.exe";
 
+    /// <summary>Program name in the published version list.</summary>
+    public const string ProgramName = "AutomaticZugferdGenerator";
+
+    /// <summary>Subfolder of the data root for logs and diagnostics.</summary>
+    public const string OutFolderName = "Logs";
+
     /// <summary>UI / ingestion feeder executable.</summary>
     public const string UiExeName = "AutomaticZugferdGenerator.exe";
 

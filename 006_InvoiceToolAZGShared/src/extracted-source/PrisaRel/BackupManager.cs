@@ -42,7 +42,7 @@ public static class BackupManager
             var folder = ResolveFolder(root, o);
             var zipPath = Path.Combine(folder, FileNameFor(DateTime.Now));
             var skipped = new List<string>();
-            BackupArchiver.Create(root, new ProfileStore(root).Load(), zipPath, skippedOut: skipped);
+            BackupArchiver.Create(root, new ProfileStore(root).Load(), zipPath, support: false, skipped: skipped);
             if (skipped.Count > 0)
             {
                 // A set that is missing a core file cannot be restored. Fail
@@ -124,7 +124,7 @@ public static class BackupManager
             try
             {
                 var skipped = new List<string>();
-                safety = BackupArchiver.Create(root, new ProfileStore(root).Load(), safetyZip, skippedOut: skipped);
+                safety = BackupArchiver.Create(root, new ProfileStore(root).Load(), safetyZip, support: false, skipped: skipped);
                 // A safety copy missing a core file cannot replace the current
                 // data — abort instead of going on with a safety copy that
                 // would be useless for going back.

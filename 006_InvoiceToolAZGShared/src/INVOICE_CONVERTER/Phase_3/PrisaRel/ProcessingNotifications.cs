@@ -1,16 +1,4 @@
-using InvoiceCore.Model;
-
 namespace PrisaRel;
-
-/// <summary>
-/// One entry of the e-mail notification system (step 7): the kind of event, the profile
-/// it belongs to and where it ended up. Derived from the processing result.
-/// </summary>
-public sealed record NotificationItem(NotificationKind Kind, string Profile, string File,
-    string Detail, string Location, string InvoiceNo, decimal? Gross);
-
-/// <summary>Rendered e-mail: recipients and content.</summary>
-public sealed record NotificationMail(IReadOnlyList<string> Recipients, string Subject, string Body);
 
 /// <summary>
 /// Pure logic of the notification system: which event belongs to which recipient list,
