@@ -265,4 +265,8 @@ public sealed partial class DeliveredRegistry
 
         return detail;
     }
+
+    /// <summary>Hinweis am Ende jeder Dubletten-Begründung: wie die Rechnung trotzdem ausgegeben wird.</summary>
+    private static string DuplicateNote() =>
+        " Soll sie dennoch erneut ausgegeben werden, im Protokoll „Erneut verarbeiten“ wählen.";
 }

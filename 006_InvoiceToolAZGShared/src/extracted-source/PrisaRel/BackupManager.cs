@@ -21,7 +21,7 @@ public static class BackupManager
     /// <summary>Wildcard for the backup ZIPs in the configured folder.</summary>
     public static string FilePattern => "Backup *.azgbackup";
 
-    public static string DefaultFolder(string root) => root.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + @"\Backups";
+    public static string DefaultFolder(string root) => Path.Combine(root, "Backups");
 
     /// <summary>Configured folder, falling back to the default one.</summary>
     public static string ResolveFolder(string root, BackupOptions o) =>

@@ -9,7 +9,7 @@ namespace PrisaRel;
 
 // Which .azgbackup files are kept in the backup folder: the number comes from
 // BackupOptions.MaxCount, the timestamp (DateFormat) is read back from the
-// file name, between the parentheses.
+// file name, where BackupManager.FileNameFor puts it (at the end of the name).
 
 public static class BackupRetention
 {
@@ -17,12 +17,10 @@ public static class BackupRetention
 
     public static DateTime? ParseTimestamp(string path)
     {
-        var name = Path.GetFileName(path);
-        int open = name.LastIndexOf('(');
-        int close = open < 0 ? -1 : name.IndexOf(')', open + 1);
-        if (open < 0 || close < 0)
+        var name = Path.GetFileNameWithoutExtension(path);
+        if (name.Length < DateFormat.Length)
             return null;
-        return DateTime.TryParseExact(name.Substring(open + 1, close - open - 1), DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var stamp) ? stamp : null;
+        return DateTime.TryParseExact(name[^DateFormat.Length..], DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var stamp) ? stamp : null;
     }
 
     /// <summary>Pure: which files to delete when only the newest maxCount stay.</summary>
