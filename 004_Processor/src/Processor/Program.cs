@@ -82,7 +82,7 @@ public static class StartupRunner
 
             // Dienst-Diagnose + Prozess-/Rechteinfo (Datei <profil>\service.log + Diagnostics.log)
             bool isService = asService || Microsoft.Extensions.Hosting.WindowsServices.WindowsServiceHelpers.IsWindowsService();
-            string serviceLog = isService ? System.IO.Path.Combine(store.Root, ".axp-state", "Logs", "service.log") : null;
+            string serviceLog = isService ? serviceLogPath ?? System.IO.Path.Combine(store.Root, ".axp-state", "Logs", "service.log") : null;
             Action<string> diag = line =>
             {
                 Console.WriteLine(line);
@@ -108,7 +108,7 @@ public static class StartupRunner
             if (interval <= 0) interval = Math.Max(1, PrisaRel.AppOptions.Load(store.Root).CheckIntervalSeconds);
 
             var runLog = new ProcessingLog(store.Root);
-            var service = new ProcessorService(store, runLog, serviceLogPath ?? System.IO.Path.Combine(store.Root, ".axp-state", "Logs", "run.log")) { IsService = isService, ParentProcessId = parent };
+            var service = new ProcessorService(store, runLog, System.IO.Path.Combine(store.Root, ".axp-state", "Work")) { IsService = isService, ParentProcessId = parent };
             service.Message += line =>
             {
                 diag(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " " + line);
@@ -123,6 +123,12 @@ public static class StartupRunner
 
             if (once)
             {
+                // Ein Einzellauf unterliegt derselben Lizenzprüfung wie die Laufschleife.
+                if (!service.LicenseCheck())
+                {
+                    diag("Keine gültige Lizenz - es wird nichts verarbeitet.");
+                    return 2;
+                }
                 int n = service.RunOnce();
                 Console.WriteLine(n + " Datei(en) bearbeitet.");
                 return 0;

@@ -7,5 +7,9 @@ public enum ServiceSetupOutcome
     Failed,
     FailedLogon,
     FailedStartTimeout,
-    FailedMarkedForDelete
+    FailedMarkedForDelete,
+    InvalidCredentials,
+    CredentialsRejected,
+    SystemUnsupported,
+    NotRegistered
 }

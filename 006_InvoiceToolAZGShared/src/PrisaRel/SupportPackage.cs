@@ -19,6 +19,14 @@ namespace PrisaRel
 
         private const string RecipientEmail = "support@helpdesk.example";
 
+        /// <summary>Who receives the package (named in the help window).</summary>
+        public const string Target = RecipientEmail;
+        /// <summary>File name of a package: BaseName + case id + Extension.</summary>
+        public const string BaseName = "Supportpaket ";
+        public const string Extension = ".zip";
+        /// <summary>Version of the agreement the requester confirms.</summary>
+        public const string AgreementVersion = AppInfo.AgreementVersion;
+
         private static readonly System.Text.Json.JsonSerializerOptions
             Json = new()
             {

@@ -218,6 +218,10 @@ namespace PrisaRel
                 Message?.Invoke($"{p.Name}: Regression: {d}");
         }
 
+        /// <summary>Folder (below the data root) and name of the processor's diagnostics file.</summary>
+        public const string DiagnoseDirName = AppInfo.OutFolderName;
+        public const string DiagnoseFileName = DiagnosticsLog.FileName;
+
         public static string TriggerFile(string root) => Path.Combine(root, "service", "trigger");
         public static string StopFile(string root) => Path.Combine(root, "service", "stop");
         public static string HeartbeatFile(string root) => Path.Combine(root, "service", "heartbeat");
