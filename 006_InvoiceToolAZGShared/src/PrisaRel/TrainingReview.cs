@@ -38,7 +38,7 @@ public static class TrainingReview
             items.Add(new ReviewItem(folder, stem, output, received,
                 Xml: xml,
                 Report: Directory.GetFiles(folder, "*" + ReportWriter.ReportSuffix).FirstOrDefault(),
-                Fields: Directory.GetFiles(folder, "*.fields.json").FirstOrDefault()));
+                Fields: Directory.GetFiles(folder, "*.Werte.txt").FirstOrDefault()));
         }
         return items;
     }
@@ -157,7 +157,7 @@ public static class TrainingReview
 
         if (item.Fields is not null)
         {
-            File.Copy(item.Fields, Path.Combine(p.EffectiveErrorFolder, targetStem + ".fields.json"), overwrite: true);
+            File.Copy(item.Fields, Path.Combine(p.EffectiveErrorFolder, targetStem + ".Werte.txt"), overwrite: true);
         }
 
         var log = Path.Combine(p.EffectiveErrorFolder, targetStem + ".error.log");
