@@ -37,9 +37,9 @@ namespace PrisaRel
             try { using var identity = WindowsIdentity.GetCurrent(); return identity.IsSystem; } catch { return false; }
         }
         /// Liveness of exactly this UI partner instance.
-        public static bool IsUiProcessAlive(int pid) => IsAlive(pid, "AnywhereZLocalGenAI", false);
+        public static bool IsUiProcessAlive(int pid) => IsAlive(pid, "AutomaticZugferdGenerator", false);
         /// Liveness of the Processor behind exactly this instance.
-        public static bool IsProcessorAlive(int pid) => IsAlive(pid, "AnywhereZLocalGenAILocal", true) || IsAlive(pid, "AnywhereZLocalGenAI", false);
+        public static bool IsProcessorAlive(int pid) => IsAlive(pid, "AZGProcessor", true) || IsAlive(pid, "AutomaticZugferdGenerator", false);
         private static bool IsAlive(int pid, string namePrefix, bool assumeAliveWhenUnreadable)
         {
             if (pid <= 0) return false;
@@ -57,7 +57,7 @@ namespace PrisaRel
         public static List<string> DescribeProgramProcesses()
         {
             var lines = new List<string>();
-            foreach (var name in new[] { "AnywhereZLocalGenAI", "AnywhereZLocalGenAILocal" })
+            foreach (var name in new[] { "AutomaticZugferdGenerator", "AZGProcessor" })
             {
                 Process[] processes;
                 try { processes = Process.GetProcessesByName(name); } catch { continue; }
