@@ -18,6 +18,9 @@ public sealed class ProfileStore
     public string Root { get; }
     public string ProfilesFolder => Path.Combine(Root, "profiles");
 
+    /// <summary>Unterordner des Beispielordners mit den bestätigten Ergebnissen (siehe <see cref="RegressionCheck.ConfirmedPathFor"/>).</summary>
+    public const string SampleResultFolderName = "Confirmed";
+
     public static string DefaultRoot =>
         Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PrisaRel");
 
