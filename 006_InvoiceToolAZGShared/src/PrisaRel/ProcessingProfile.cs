@@ -180,7 +180,7 @@ namespace PrisaRel
 
             Filter.Criteria.Add(new FilterCriteria
             {
-                Property  = FilterProperty.Text,
+                Property  = FilterProperty.DocumentText,
                 Operator  = FilterOperator.Contains,
                 TextValue = PageOneContains.Trim(),
             });

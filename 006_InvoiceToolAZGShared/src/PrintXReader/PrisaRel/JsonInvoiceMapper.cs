@@ -50,19 +50,19 @@ namespace PrisaRel
             {
                 case FilterProperty.FilePath:      return T(c, v.FilePath);
                 case FilterProperty.FileName:      return T(c, v.FileName);
-                case FilterProperty.BuyerId:       return T(c, v.BuyerId);
-                case FilterProperty.BuyerName:     return T(c, v.BuyerName);
-                case FilterProperty.BuyerCountry:  return T(c, v.BuyerCountry);
-                case FilterProperty.BuyerReference:return T(c, v.BuyerReference);
-                case FilterProperty.OrderNo:       return T(c, v.OrderNo);
-                case FilterProperty.ContractNo:    return T(c, v.ContractNo);
-                case FilterProperty.ProjectNo:     return T(c, v.ProjectNo);
+                case FilterProperty.InvoiceBuyerId:       return T(c, v.BuyerId);
+                case FilterProperty.InvoiceBuyerName:     return T(c, v.BuyerName);
+                case FilterProperty.InvoiceBuyerCountry:  return T(c, v.BuyerCountry);
+                case FilterProperty.InvoiceBuyerReference:return T(c, v.BuyerReference);
+                case FilterProperty.InvoiceBuyerOrderReferenceId:       return T(c, v.OrderNo);
+                case FilterProperty.InvoiceContractReferenceId:    return T(c, v.ContractNo);
+                case FilterProperty.InvoiceSpecifiedProcuringProjectId:     return T(c, v.ProjectNo);
                 case FilterProperty.DocumentText:  return T(c, v.DocumentText);
-                case FilterProperty.DateCreated:   return c.DateSettings == null || c.DateSettings.GetIsValidDate(v.DateCreated);
-                case FilterProperty.DateModified:  return c.DateSettings == null || c.DateSettings.GetIsValidDate(v.DateModified);
+                case FilterProperty.FileDateCreated:   return c.DateSettings == null || c.DateSettings.GetIsValidDate(v.DateCreated);
+                case FilterProperty.FileDateModified:  return c.DateSettings == null || c.DateSettings.GetIsValidDate(v.DateModified);
                 case FilterProperty.InvoiceDate:   return c.DateSettings == null || c.DateSettings.GetIsValidDate(v.InvoiceDate);
                 case FilterProperty.FileSize:      return Size(c, v.FileSize);
-                case FilterProperty.Amount:        return Num(c, v.Amount);
+                case FilterProperty.InvoiceAmount:        return Num(c, v.Amount);
                 case FilterProperty.InvoiceType:   return c.InvoiceTypeValue == -1 || v.InvoiceType == c.InvoiceTypeValue;
                 default:                           return true;
             }
@@ -78,9 +78,9 @@ namespace PrisaRel
             long hi = c.SizeSettings.Value2.GetFileSizeInBytes();
             return c.Operator switch
             {
-                FilterOperator.LowerThen => v < lo,
-                FilterOperator.GreaterThen => v > lo,
-                FilterOperator.InRange => v > lo && v < hi,
+                FilterOperator.LessThan => v < lo,
+                FilterOperator.GreaterThan => v > lo,
+                FilterOperator.Between => v > lo && v < hi,
                 _ => true,
             };
         }
@@ -92,11 +92,11 @@ namespace PrisaRel
             decimal min = Math.Min(a, b), max = Math.Max(a, b);
             return c.Operator switch
             {
-                FilterOperator.LowerThen => v < a,
-                FilterOperator.GreaterThen => v > a,
+                FilterOperator.LessThan => v < a,
+                FilterOperator.GreaterThan => v > a,
                 FilterOperator.Equals => v == a,
                 FilterOperator.NotEquals => v != a,
-                FilterOperator.InRange => v >= min && v <= max,
+                FilterOperator.Between => v >= min && v <= max,
                 _ => true,
             };
         }

@@ -38,18 +38,18 @@ public static class ProfileFilter
         FilterProperty.FilePath => "path",
         FilterProperty.FileName => "filename",
         FilterProperty.FileSize => "file size",
-        FilterProperty.DateCreated => "date created",
-        FilterProperty.DateModified => "date modified",
-        FilterProperty.BuyerId => "buyer id",
-        FilterProperty.BuyerName => "buyer name",
-        FilterProperty.BuyerCountry => "buyer country",
-        FilterProperty.BuyerReference => "buyer reference",
-        FilterProperty.OrderNo => "order no",
+        FilterProperty.FileDateCreated => "date created",
+        FilterProperty.FileDateModified => "date modified",
+        FilterProperty.InvoiceBuyerId => "buyer id",
+        FilterProperty.InvoiceBuyerName => "buyer name",
+        FilterProperty.InvoiceBuyerCountry => "buyer country",
+        FilterProperty.InvoiceBuyerReference => "buyer reference",
+        FilterProperty.InvoiceBuyerOrderReferenceId => "order no",
         FilterProperty.InvoiceDate => "invoice date",
-        FilterProperty.Amount => "amount",
+        FilterProperty.InvoiceAmount => "amount",
         FilterProperty.InvoiceType => "invoice type",
-        FilterProperty.ContractNo => "contract no",
-        FilterProperty.ProjectNo => "project no",
+        FilterProperty.InvoiceContractReferenceId => "contract no",
+        FilterProperty.InvoiceSpecifiedProcuringProjectId => "project no",
         FilterProperty.DocumentText => "text",
         _ => p.ToString(),
     };
@@ -59,20 +59,20 @@ public static class ProfileFilter
         FilterOperator.Contains => "contains",
         FilterOperator.StartsWith => "starts with",
         FilterOperator.EndsWith => "ends with",
-        FilterOperator.EqualTo => "is",
-        FilterOperator.NotEqualTo => "is not",
-        FilterOperator.NotContains => "does not contain",
+        FilterOperator.IsEqualTo => "is",
+        FilterOperator.DoesNotEqual => "is not",
+        FilterOperator.DoesNotContain => "does not contain",
         FilterOperator.InList => "is in list",
         FilterOperator.NotInList => "is not in list",
-        FilterOperator.LowerThen => "is smaller than",
-        FilterOperator.GreaterThen => "is larger than",
+        FilterOperator.LessThan => "is smaller than",
+        FilterOperator.GreaterThan => "is larger than",
         FilterOperator.Equals => "=",
         FilterOperator.NotEquals => "≠",
-        FilterOperator.InRange => "is in range",
+        FilterOperator.Between => "is in range",
         FilterOperator.NotInRange => "is not in range",
-        FilterOperator.InDays => "in the past",
-        FilterOperator.InDateRange => "is in range",
-        FilterOperator.NotInDays => "not in the past",
+        FilterOperator.NewerThan => "in the past",
+        FilterOperator.DateBetween => "is in range",
+        FilterOperator.OlderThan => "not in the past",
         FilterOperator.NotInDateRange => "is not between",
         _ => op.ToString(),
     };
@@ -82,18 +82,18 @@ public static class ProfileFilter
         if (c.Property == FilterProperty.InvoiceType)
             return c.InvoiceTypeValue != -1 ? c.InvoiceTypeValue.ToString() : string.Empty;
         if (c.DateSettings != null)
-            return c.Operator == FilterOperator.InDateRange
+            return c.Operator == FilterOperator.DateBetween
                 ? c.DateSettings.DateFrom.ToString("d") + " … " + c.DateSettings.DateTo.ToString("d")
                 : c.DateSettings.Value + " " + c.DateSettings.Period;
         if (c.SizeSettings != null)
         {
             string s1 = c.SizeSettings.Value1.Value + " " + c.SizeSettings.Value1.Unit;
-            return c.Operator == FilterOperator.InRange
+            return c.Operator == FilterOperator.Between
                 ? s1 + " … " + c.SizeSettings.Value2.Value + " " + c.SizeSettings.Value2.Unit
                 : s1;
         }
         if (c.NumberSettings != null)
-            return c.Operator == FilterOperator.InRange
+            return c.Operator == FilterOperator.Between
                 ? c.NumberSettings.Value1.ToString("0.00") + " … " + c.NumberSettings.Value2.ToString("0.00")
                 : c.NumberSettings.Value1.ToString("0.00");
         return c.TextValue ?? string.Empty;
