@@ -108,7 +108,7 @@ public static class StartupRunner
             if (interval <= 0) interval = Math.Max(1, PrisaRel.AppOptions.Load(store.Root).CheckIntervalSeconds);
 
             var runLog = new ProcessingLog(store.Root);
-            var service = new ProcessorService(store, runLog, System.IO.Path.Combine(store.Root, ".axp-state", "Work")) { IsService = isService, ParentProcessId = parent };
+            var service = new ProcessorService(store, runLog, System.IO.Path.Combine(store.Root, "Work")) { IsService = isService, ParentProcessId = parent };
             service.Message += line =>
             {
                 diag(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " " + line);

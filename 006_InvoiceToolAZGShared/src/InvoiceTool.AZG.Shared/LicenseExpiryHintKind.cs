@@ -4,5 +4,6 @@ public enum LicenseExpiryHintKind
 {
     None,
     Upcoming,
-    GracePeriod
+    GracePeriod,
+    Expired
 }

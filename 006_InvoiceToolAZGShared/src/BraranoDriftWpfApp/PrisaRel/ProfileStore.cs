@@ -22,7 +22,7 @@ public sealed class ProfileStore
     public const string SampleResultFolderName = "Confirmed";
 
     public static string DefaultRoot =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PrisaRel");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppInfo.DataFolderName);
 
     public string PathOf(ProcessingProfile p) => Path.Combine(ProfilesFolder, p.Id + ".json");
 
