@@ -22,6 +22,7 @@ public static class AppData
 
     public static string Version => PrisaRel.AppInfo.Version;
     public static string AppNamePlusVersion => PrisaRel.AppInfo.AppNamePlusVersion;
+    public static string ProductName => "Automatic ZUGFeRD Generator";
 
     public static bool IsGerman =>
         (string.IsNullOrEmpty(Options.Language) ? AppOptions.GetSystemLanguage() : Options.Language) == "de";
@@ -87,6 +88,23 @@ public static class AppData
     }
 
     public static void SaveOptions() => Options.Save(Root);
+
+    /// <summary>Starts this program again (restart after a language change) and does not wait for it.</summary>
+    public static void ExecutableStartAndForget(bool ignoreParentProcesses)
+    {
+        var exe = Environment.ProcessPath;
+        if (exe == null) return;
+        var psi = new ProcessStartInfo(exe) { UseShellExecute = false };
+        // started by "dotnet app.dll": hand on the assembly
+        if (Path.GetFileNameWithoutExtension(exe) == "dotnet" && typeof(AppData).Assembly.Location is { Length: > 0 } dll)
+            psi.ArgumentList.Add(dll);
+        if (Program.RootOverride != null)
+        {
+            psi.ArgumentList.Add("--root");
+            psi.ArgumentList.Add(Program.RootOverride);
+        }
+        try { Process.Start(psi); } catch (Exception ex) { ErrorLog.Write("Restart", ex); }
+    }
 
     public static void OpenUrl(string url)
     {

@@ -3,7 +3,7 @@ namespace AutomaticZugferdGenerator.Localization
     /// <summary>Keys of the Windows service page (Options).</summary>
     public static class LocKey
     {
-        public const string OpGuideSetupService = "OpGuideSetupService";
+        public const string OpGuideSetupService = "setup-windows-service"; // English slug of the guide
         public const string ServiceAskInternal = "ServiceAskInternal";
         public const string ServiceBroken = "ServiceBroken";
         public const string ServiceBtnInternal = "ServiceBtnInternal";

@@ -10,16 +10,7 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Platform.Storage;
 using AutomaticZugferdGenerator.ViewModels;
-using AutomaticZugferdGenerator.Exporter;
-using AutomaticZugferdGenerator.Logging;
-using AutomaticZugferdGenerator.PDF;
 using InvoiceCore;
-using InvoiceCore.Common;
-using InvoiceCore.Enum;
-using InvoiceCore.LLM;
-using AutomaticZugferdGenerator.Utils;
-using MelroLia.AppSettings;
-using AutomaticZugferdGenerator.Messaging;
 using Avalonia.Controls.Shapes;
 
 namespace AutomaticZugferdGenerator.Views;
@@ -59,16 +50,6 @@ public partial class MainWindow : Window
     {
         var textBlock = CreateDimText(textPath);
         textBlock.Margin = new Thickness(6, 2, 2, 2);
-        return textBlock;
-    }
-
-    private static TextBlock CreateTrimmedTextCell(string textPath)
-    {
-        var textBlock = new TextBlock();
-        textBlock.Bind(TextBlock.TextProperty, new Binding(textPath));
-        textBlock.Bind(ToolTip.TipProperty, new Binding(textPath));
-        textBlock.Margin = new Thickness(2, 2, 4, 2);
-        textBlock.TextTrimming = TextTrimming.CharacterEllipsis;
         return textBlock;
     }
 

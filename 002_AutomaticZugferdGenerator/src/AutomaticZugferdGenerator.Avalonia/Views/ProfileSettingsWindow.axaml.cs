@@ -59,6 +59,11 @@ public partial class ProfileSettingsWindow : Window
 
     public bool Saved { get; private set; }
 
+    /// <summary>Result for the caller: whether the (new) profile was saved.</summary>
+    public sealed record Result(bool Create);
+
+    public Result GetResult() => new(Saved);
+
     private void OnAddTaskFlyoutOpening(object? sender, EventArgs e)
     {
         if (sender is not MenuFlyout flyout || Vm == null)

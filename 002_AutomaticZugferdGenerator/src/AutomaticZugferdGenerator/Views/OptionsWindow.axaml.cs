@@ -16,6 +16,12 @@ public partial class OptionsWindow : Avalonia.Controls.Window
 {
     private readonly OptionsViewModel _vm = new();
     private readonly Dictionary<int, Avalonia.Controls.UserControl> _pages = new();
+    private bool _applied;
+
+    /// <summary>Result for the caller: a changed language needs a restart.</summary>
+    public sealed record Result(bool RestartNow);
+
+    public Result GetResult() => new(_applied && _vm.Options.Language != _vm.OriginalLanguage);
 
     public OptionsWindow()
     {
@@ -77,6 +83,7 @@ public partial class OptionsWindow : Avalonia.Controls.Window
         if (!await ConfirmExchangeSignInAsync()) return false;
         var languageChanged = _vm.Options.Language != _vm.OriginalLanguage;
         _vm.Apply();
+        _applied = true;
         if (languageChanged)
             await MessageDialog.ShowInfoAsync(this, UIStrings.Get("options.langHint"), UIStrings.Get("options.title"));
         return true;

@@ -76,6 +76,23 @@ public class App : Application
             return;
         }
 
+        // ── Screenshots of the other screens ──────────────────────────────
+        if (ScreenshotScreen() is { } shot)
+        {
+            desktop.MainWindow = shot.Window;
+            shot.Window.Opened += async (_, _) =>
+            {
+                shot.Prepare?.Invoke();
+                if (Program.ScreenshotScrollTo is { } name)
+                    await ScrollToAsync(shot.Window, name);
+                await SaveScreenshotAsync(shot.Window, shot.Path);
+                desktop.Shutdown();
+            };
+
+            base.OnFrameworkInitializationCompleted();
+            return;
+        }
+
         // ── MainWindow ────────────────────────────────────────────────────
         var vm         = new MainWindowViewModel();
         var mainWindow = new MainWindow { DataContext = vm };
@@ -87,14 +104,14 @@ public class App : Application
             if (Program.IsScreenshotMode)
             {
                 await ScrollToAsync(mainWindow, "DefaultProjectDash");
-                await SaveScreenshotAsync(mainWindow, Program.ScreenShotPath!);
+                await SaveScreenshotAsync(mainWindow, Program.ScreenshotPath!);
                 desktop.Shutdown();
                 return;
             }
 
             if (vm.Profiles.Count == 0)
             {
-                var v = new ProfileSettingsWindow { DataContext = new ProfileSettingsViewModel() };
+                var v = new ProfileSettingsWindow(new ProfileSettingsViewModel(), AppData.Store.Save);
                 await v.ShowDialog(mainWindow);
                 if (v.GetResult()?.Create != true) Environment.Exit(0); //exits without shutdown
 
@@ -152,6 +169,50 @@ public class App : Application
             });
 
         base.OnFrameworkInitializationCompleted();
+    }
+
+    /// <summary>The screen a screenshot flag names, with what selects its page; null for the main window.</summary>
+    private static (Window Window, string Path, Action? Prepare)? ScreenshotScreen()
+    {
+        var profile = AppData.Store.Load().FirstOrDefault();
+        if (Program.SettingsScreenshotPath is { } settings)
+        {
+            var w = new ProfileSettingsWindow(new ProfileSettingsViewModel(profile ?? new ProcessingProfile(), profile == null), _ => { });
+            return (w, settings, () => w.SelectCategory(Program.SettingsScreenshotPage));
+        }
+        if (Program.OptionsScreenshotPath is { } options)
+        {
+            var w = new OptionsWindow();
+            return (w, options, () => w.SelectCategory(Program.OptionsScreenshotPage));
+        }
+        if (Program.DraftsScreenshotPath is { } drafts) return (new DraftsWindow(), drafts, null);
+        if (Program.SendScreenshotPath is { } send) return (new DraftSendWindow(), send, null);
+        if (Program.AboutScreenshotPath is { } about) return (new AboutWindow(), about, null);
+        if (Program.VersionsScreenshotPath is { } versions) return (new VersionHistoryWindow(), versions, null);
+        if (Program.ReviewScreenshotPath is { } review) return (new ReviewWindow(), review, null);
+        if (Program.RegistrationScreenshotPath is { } registration)
+            return (new RegistrationWindow { DataContext = new RegistrationViewModel() }, registration, null);
+        if (Program.SupportScreenshotPath is { } support)
+        {
+            var w = new SupportRequestWindow();
+            return (w, support, w.FillForScreenshot);
+        }
+        if (Program.RejectionHelpScreenshotPath is { } help)
+        {
+            // the latest record that offers help, else a record of an unrecognised invoice
+            var entry = AppData.Log.Read(500).Select(e => new LogEntryViewModel(e, null!)).LastOrDefault(e => e.CanShowHelp)
+                ?? new LogEntryViewModel(new LogEntry { Profile = profile?.Name ?? string.Empty, File = "Rechnung.pdf", Outcome = FileOutcome.Unrecognized }, null!);
+            var owner = AppData.Store.Load().FirstOrDefault(p => p.Name == entry.ProfileName);
+            return (new RejectionHelpWindow(entry, owner, null, recheck: false), help, null);
+        }
+        if (Program.ProfilePackageScreenshotPath is { } package)
+        {
+            var p = profile ?? new ProcessingProfile { Name = UIStrings.Get("Main.NewProfileName") };
+            var w = new ProfilePackageImportWindow(new ProfilePackageManifest { ProfileName = p.Name, SampleCount = 3, ConfirmedCount = 3 }, p);
+            var docs = Path.Combine(AppData.DisplayRoot, "Rechnungen");
+            return (w, package, () => w.FillForScreenshot(Path.Combine(docs, "Eingang"), Path.Combine(docs, "Ausgabe"), Path.Combine(docs, "Beispiele")));
+        }
+        return null;
     }
 
     private static async Task ScrollToAsync(Avalonia.Controls.Window window, string name)

@@ -109,7 +109,7 @@ public partial class MainWindow : Window
             },
             PrepareSupport = owner => ShowSupportRequestAsync(SupportConcern.Rejected, entry, owner)
         };
-        var win = new RejectionHelpWindow(entry, profile, helpHost, manageAllowed: true);
+        var win = new RejectionHelpWindow(entry, profile, helpHost, recheck: true);
         await win.ShowDialog(this);
     }
 
@@ -178,8 +178,8 @@ public partial class MainWindow : Window
             FileTypeChoices = new[]
             {
                 csv
-                    ? new FilePickerFileType("wiz.export.type.csv") { Patterns = new[] { "*.csv" } }
-                    : new FilePickerFileType("wiz.export.type.xlsx") { Patterns = new[] { "*.xlsx" } }
+                    ? new FilePickerFileType(UIStrings.Get("wiz.export.type.csv")) { Patterns = new[] { "*.csv" } }
+                    : new FilePickerFileType(UIStrings.Get("wiz.export.type.xlsx")) { Patterns = new[] { "*.xlsx" } }
             }
         });
         var file = files?.TryGetLocalPath();
@@ -235,7 +235,7 @@ public partial class MainWindow : Window
                     Drafts = UIStrings.Get("wiz.log.drafts"),
                     TasksNotExecuted = UIStrings.Get("wiz.log.tasksNotExecuted"),
                     OutcomeText = o => new LogEntryViewModel(
-                        new LogEntry { Outcome = o }, caption: null).OutcomeText
+                        new LogEntry { Outcome = o }, profileColor: null).OutcomeText
                 }, null);
             }
             AppData.OpenPath(file);

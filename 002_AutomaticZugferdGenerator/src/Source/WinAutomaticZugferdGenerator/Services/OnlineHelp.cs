@@ -16,6 +16,9 @@ namespace AutomaticZugferdGenerator.Services
     /// </summary>
     public static class OnlineHelp
     {
+        /// <summary>German slug of the guide to setting up the Windows service.</summary>
+        public const string SetupServiceFile = "windows-dienst-einrichten";
+
         /// <summary>Per-language URL parameters.</summary>
         private sealed class LangConfig
         {

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using PrisaRel;
+
+namespace AutomaticZugferdGenerator;
+
+/// <summary>Where and under which name a profile package is installed (ProfilePackageImportWindow).</summary>
+public sealed class ProfilePackageInstall
+{
+    public string Name { get; set; } = string.Empty;
+    public string InputFolder { get; set; } = string.Empty;
+    public string OutputFolder { get; set; } = string.Empty;
+    public string SampleFolder { get; set; } = string.Empty;
+    public int TrainingInvoices { get; set; } = 3;
+}
+
+/// <summary>
+/// A profile package: one ZIP with manifest.json, profile.json and the files of the
+/// profile's sample folder under samples/ (sample PDFs, confirmations, extraction rules).
+/// </summary>
+public sealed class ProfilePackage
+{
+    private const string ManifestEntry = "manifest.json";
+    private const string ProfileEntry = "profile.json";
+    private const string SamplesPrefix = "samples/";
+
+    private readonly string _zipPath;
+
+    private ProfilePackage(string zipPath, ProfilePackageManifest manifest, ProcessingProfile profile)
+    {
+        _zipPath = zipPath;
+        Manifest = manifest;
+        Profile = profile;
+    }
+
+    public ProfilePackageManifest Manifest { get; }
+    public ProcessingProfile Profile { get; }
+
+    /// <summary>What keeps the install options from being used; each code has a text "ProfilePackageImport" + code.</summary>
+    public static List<string> Problems(ProfilePackageInstall o)
+    {
+        var list = new List<string>();
+        if (string.IsNullOrWhiteSpace(o.Name)) list.Add("NameMissing");
+        else if (AppData.Store.Load().Any(p => string.Equals(p.Name, o.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
+            list.Add("NameExists");
+        if (string.IsNullOrWhiteSpace(o.InputFolder)) list.Add("InputMissing");
+        if (string.IsNullOrWhiteSpace(o.OutputFolder)) list.Add("OutputMissing");
+        if (string.IsNullOrWhiteSpace(o.SampleFolder)) list.Add("SamplesMissing");
+        if (!string.IsNullOrWhiteSpace(o.InputFolder) && SamePath(o.InputFolder, o.OutputFolder)) list.Add("SameFolders");
+        return list;
+    }
+
+    private static bool SamePath(string a, string b)
+        => string.Equals(Path.GetFullPath(a).TrimEnd(Path.DirectorySeparatorChar),
+                         Path.GetFullPath(b.Length == 0 ? "." : b).TrimEnd(Path.DirectorySeparatorChar),
+                         OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+
+    /// <summary>Writes the profile and its sample folder to a package.</summary>
+    public static void Write(ProcessingProfile profile, string zipPath)
+    {
+        var profileJson = profile.ToJson();
+        var manifest = new ProfilePackageManifest
+        {
+            ProfileName = profile.Name,
+            ProfileHash = Hash(Encoding.UTF8.GetBytes(profileJson)),
+            ConfirmedCount = profile.ConfirmedSampleCount(),
+        };
+        var samples = !string.IsNullOrWhiteSpace(profile.SampleFolder) && Directory.Exists(profile.SampleFolder)
+            ? Directory.GetFiles(profile.SampleFolder, "*", SearchOption.AllDirectories)
+            : Array.Empty<string>();
+        if (File.Exists(zipPath)) File.Delete(zipPath);
+        using var zip = ZipFile.Open(zipPath, ZipArchiveMode.Create);
+        foreach (var file in samples)
+        {
+            var name = Path.GetRelativePath(profile.SampleFolder, file).Replace('\\', '/');
+            manifest.SampleHashes[name] = Hash(File.ReadAllBytes(file));
+            if (name.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase) && !name.Contains('/')) manifest.SampleCount++;
+            zip.CreateEntryFromFile(file, SamplesPrefix + name);
+        }
+        WriteText(zip, ProfileEntry, profileJson);
+        WriteText(zip, ManifestEntry, JsonSerializer.Serialize(manifest, new JsonSerializerOptions { WriteIndented = true }));
+    }
+
+    /// <summary>Reads a package and checks the hashes of its parts.</summary>
+    public static ProfilePackage Read(string zipPath)
+    {
+        using var zip = ZipFile.OpenRead(zipPath);
+        var manifest = JsonSerializer.Deserialize<ProfilePackageManifest>(ReadText(zip, ManifestEntry))
+                       ?? throw new InvalidDataException(ManifestEntry);
+        var profileJson = ReadText(zip, ProfileEntry);
+        if (manifest.ProfileHash.Length > 0 && Hash(Encoding.UTF8.GetBytes(profileJson)) != manifest.ProfileHash)
+            throw new InvalidDataException(ProfileEntry + ": hash mismatch");
+        foreach (var (name, hash) in manifest.SampleHashes)
+        {
+            var entry = zip.GetEntry(SamplesPrefix + name) ?? throw new InvalidDataException(name + ": missing");
+            using var s = entry.Open();
+            if (Convert.ToHexString(SHA256.HashData(s)) != hash) throw new InvalidDataException(name + ": hash mismatch");
+        }
+        return new ProfilePackage(zipPath, manifest, ProcessingProfile.FromJson(profileJson));
+    }
+
+    /// <summary>Unpacks the samples into the chosen folder and returns the profile set up with the install options.</summary>
+    public ProcessingProfile Install(ProfilePackageInstall o)
+    {
+        Directory.CreateDirectory(o.SampleFolder);
+        using (var zip = ZipFile.OpenRead(_zipPath))
+        {
+            var root = Path.GetFullPath(o.SampleFolder);
+            foreach (var entry in zip.Entries.Where(e => e.FullName.StartsWith(SamplesPrefix) && e.Name.Length > 0))
+            {
+                var target = Path.GetFullPath(Path.Combine(root, entry.FullName[SamplesPrefix.Length..]));
+                if (!target.StartsWith(root, StringComparison.Ordinal)) continue;
+                Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+                entry.ExtractToFile(target, overwrite: true);
+            }
+        }
+        var profile = Profile.Clone();
+        profile.Id = Guid.NewGuid().ToString();
+        profile.Name = o.Name.Trim();
+        profile.InputFolder = o.InputFolder.Trim();
+        profile.OutputFolder = o.OutputFolder.Trim();
+        profile.ErrorFolder = profile.ReviewFolder = profile.ProcessedFolder = string.Empty;
+        profile.SampleFolder = o.SampleFolder.Trim();
+        profile.TrainingCount = o.TrainingInvoices;
+        profile.CreationTime = DateTime.Now;
+        profile.Locked = false;
+        profile.LockReason = string.Empty;
+        return profile;
+    }
+
+    private static string Hash(byte[] data) => Convert.ToHexString(SHA256.HashData(data));
+
+    private static void WriteText(ZipArchive zip, string name, string text)
+    {
+        using var w = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false));
+        w.Write(text);
+    }
+
+    private static string ReadText(ZipArchive zip, string name)
+    {
+        var entry = zip.GetEntry(name) ?? throw new InvalidDataException(name + ": missing");
+        using var r = new StreamReader(entry.Open(), Encoding.UTF8);
+        return r.ReadToEnd();
+    }
+}
