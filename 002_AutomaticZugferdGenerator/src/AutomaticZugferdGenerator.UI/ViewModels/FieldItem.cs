@@ -47,5 +47,5 @@ public sealed class FieldItem
     public IBrush Brush => new SolidColorBrush(FieldCatalog.ColorOf(IsGroup ? "_groups" : Key));
 
     /// <summary>Only the invoice line table sets out its columns.</summary>
-    public bool ShowColumns => Key == "InvoiceLines";
+    public bool ShowColumns => Key == "LineNameHeader";
 }

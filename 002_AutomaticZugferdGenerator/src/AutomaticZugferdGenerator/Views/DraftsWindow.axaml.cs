@@ -310,7 +310,7 @@ public partial class DraftsWindow : Window
         string left = _current.ProfileName;
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         string error = string.Empty;
-        if (await Task.Run(() => VisualReceipt.TryCreate(xml, path, left, ref error)))
+        if (await Task.Run(() => VisualReceipt.TryCreate(xml, path, left, out error)))
             AppData.OpenPath(path);
         else
             await MessageDialog.ShowInfoAsync(this, UIStrings.Get("DraftsWindowTitle"), error);

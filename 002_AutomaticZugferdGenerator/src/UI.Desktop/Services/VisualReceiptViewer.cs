@@ -57,7 +57,7 @@ public static class VisualReceiptViewer
             var temp = Path.Combine(TempFolder, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(temp);
             path = Path.Combine(temp, baseName + ".pdf");
-            ok = await Task.Run(() => InvoiceCore.VisualReceipt.TryCreate(xml, path, leftText, ref error));
+            ok = await Task.Run(() => InvoiceCore.VisualReceipt.TryCreate(xml, path, leftText, out error));
         }
         catch (Exception exception)
         {

@@ -276,7 +276,7 @@ public partial class PS_DatenextrahierungPage : UserControl
     /// <summary>Ablehnungsgründe, je einer pro Zeile.</summary>
     private static string Rejected(System.Collections.Generic.IEnumerable<string> reasons)
         => UIStrings.Format("ExtractionPage.Rejected",
-            Environment.NewLine + string.Join(Environment.NewLine, reasons.Select(r => "‚ÄĘ " + r)));
+            Environment.NewLine + string.Join(Environment.NewLine, reasons.Select(r => "• " + r)));
 
     private void ShowRows((System.Collections.Generic.List<Row> found,
         System.Collections.Generic.List<Row> missing) rows)
@@ -341,11 +341,11 @@ public partial class PS_DatenextrahierungPage : UserControl
 
         var probe = key switch
         {
-            FieldKeys.DueDate => "F√§lligkeitsdatum",
+            FieldKeys.DueDate => "Fälligkeitsdatum",
             FieldKeys.InvoiceDate => "Rechnungsdatum",
-            FieldKeys.RecipientVatId => "USt-IdNr. Empf√§nger",
-            FieldKeys.RecipientName => "Empf√§nger",
-            FieldKeys.RecipientCountry => "L√§ndercode",
+            FieldKeys.RecipientVatId => "USt-IdNr. Empfänger",
+            FieldKeys.RecipientName => "Empfänger",
+            FieldKeys.RecipientCountry => "Ländercode",
             _ => null,
         };
         if (probe is null)
@@ -357,7 +357,7 @@ public partial class PS_DatenextrahierungPage : UserControl
     }
 
     /// <summary>Kurze Form eines Soll-Werts fuer die Tabelle.</summary>
-    private static string Shorten(string s) => s.Length <= 40 ? s : s[..37] + "‚Ä¶";
+    private static string Shorten(string s) => s.Length <= 40 ? s : s[..37] + "…";
 
     /// <summary>
     /// Soll-Zeilen, die zu diesem Regel-Schluessel gehoeren; manche Schluessel
@@ -400,7 +400,7 @@ public partial class PS_DatenextrahierungPage : UserControl
     public static string DescribeSource(RuleSource s, string? matchedLabel = null)
     {
         var anchor = matchedLabel ?? string.Join(", ", s.Labels.Take(3))
-            + (s.Labels.Count > 3 ? " ‚Ä¶" : string.Empty);
+            + (s.Labels.Count > 3 ? " …" : string.Empty);
 
         return s.Kind switch
         {

@@ -19,6 +19,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using InvoiceCore;
 using InvoiceRecognition;
+using PelmeLor_;
 
 namespace AutomaticZugferdGenerator.ViewModels;
 

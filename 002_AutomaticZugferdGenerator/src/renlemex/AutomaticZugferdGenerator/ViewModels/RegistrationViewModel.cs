@@ -1,6 +1,5 @@
 using AutomaticZugferdGenerator.Services;
 using PelmeLor_;
-using AZG_;
 using PrisaRel;
 using Decryption;
 using Decryption.Version4;
@@ -94,7 +93,7 @@ public partial class RegistrationViewModel : ViewModelBase
 
         //lizenzen neu laden
         var lm = AZGLManager.Instance;
-        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, strict: true);
+        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, forceServerRefresh: true);
         if (lm.Valid)
         {
             ShowSuccess();
@@ -116,7 +115,7 @@ public partial class RegistrationViewModel : ViewModelBase
     private void ProcessLicenseFilePage()
     {
         var lm = AZGLManager.Instance;
-        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, strict: true);
+        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, forceServerRefresh: true);
         if (lm.Valid)
         {
             ShowSuccess();
