@@ -22,7 +22,7 @@ public static class AppData
 
     public static string Version => PrisaRel.AppInfo.Version;
     public static string AppNamePlusVersion => PrisaRel.AppInfo.AppNamePlusVersion;
-    public static string ProductName => "Automatic ZUGFeRD Generator";
+    public static string ProductName => AppName;
 
     public static bool IsGerman =>
         (string.IsNullOrEmpty(Options.Language) ? AppOptions.GetSystemLanguage() : Options.Language) == "de";

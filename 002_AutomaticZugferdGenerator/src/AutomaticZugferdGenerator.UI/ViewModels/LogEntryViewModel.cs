@@ -30,20 +30,23 @@ public sealed class LogEntryViewModel
     /// <summary>0 main, 1 failed, 2 not recognized, 3 rest.</summary>
     public int TabIndex => Entry.Outcome switch
     {
-        FileOutcome.Converted or FileOutcome.SkippedExists => 0,
-        FileOutcome.Failed => 1,
-        FileOutcome.Unrecognized => 2,
+        FileOutcome.Delivered or FileOutcome.Sent or FileOutcome.Exported or FileOutcome.Skipped => 0,
+        FileOutcome.Review => 1,
+        FileOutcome.Rejected => 2,
         _ => 3
     };
 
     public string OutcomeText => Entry.Outcome switch
     {
-        FileOutcome.Converted => UIStrings.Get("OutcomeConverted"),
-        FileOutcome.SkippedExists => UIStrings.Get("OutcomeSkippedExists"),
+        FileOutcome.Delivered => UIStrings.Get("OutcomeConverted"),
+        FileOutcome.Skipped => UIStrings.Get("OutcomeSkippedExists"),
         FileOutcome.Failed => UIStrings.Get("OutcomeFailed"),
-        FileOutcome.Unrecognized => UIStrings.Get("OutcomeUnrecognized"),
-        FileOutcome.Disabled => UIStrings.Get("OutcomeDisabled"),
-        FileOutcome.DryRun => UIStrings.Get("OutcomeDryRun"),
+        FileOutcome.Rejected => UIStrings.Get("OutcomeUnrecognized"),
+        FileOutcome.Filtered => UIStrings.Get("LogFilterFiltered"),
+        FileOutcome.Error => UIStrings.Get("LogFilterError"),
+        FileOutcome.Review => UIStrings.Get("LogFilterNeedsReview"),
+        FileOutcome.Sent => UIStrings.Get("wiz.log.sent"),
+        FileOutcome.Exported => UIStrings.Get("OutcomeExported"),
         _ => UIStrings.Get("OutcomeWaitingForFile")
     };
 
@@ -56,7 +59,7 @@ public sealed class LogEntryViewModel
 
     /// <summary>The outcome reasons leading the status cell; without reasons the plain outcome text, none for a skipped file with tasks.</summary>
     private IEnumerable<string> StatusHead => Entry.Reasons.Count > 0 ? Entry.Reasons
-        : Entry.Outcome == FileOutcome.SkippedExists && Entry.Tasks.Count > 0 ? []
+        : Entry.Outcome == FileOutcome.Skipped && Entry.Tasks.Count > 0 ? []
         : [OutcomeText];
 
     /// <summary>The status cell: the leading texts, then all the tasks.</summary>
@@ -93,7 +96,7 @@ public sealed class LogEntryViewModel
     public bool HasProfile => Entry.Profile.Length > 0;
     public bool CanReprocess => HasProfile && LogEntryActions.CanReprocess(Entry);
     public bool CanAddToSamples => HasProfile && LogEntryActions.CanAddToSamples(Entry);
-    public bool CanShowHelp => Entry.Outcome is FileOutcome.Unrecognized or FileOutcome.Disabled or FileOutcome.DryRun;
+    public bool CanShowHelp => Entry.Outcome is FileOutcome.Rejected or FileOutcome.Filtered or FileOutcome.Error;
     public bool CanSendToSupport => (Entry.MovedTo is not null && File.Exists(Entry.MovedTo)) || (Entry.OutputPath is not null && File.Exists(Entry.OutputPath));
 
     /// <summary>The report next to the moved file, else the first report in the folder above it.</summary>
@@ -117,7 +120,7 @@ public sealed class LogEntryViewModel
     }
 
     public bool HasValidation => ReportPath is not null;
-    public bool HasVisualization => Entry.OutputPath is not null && Entry.Outcome is FileOutcome.Converted or FileOutcome.SkippedExists or FileOutcome.Failed;
+    public bool HasVisualization => Entry.OutputPath is not null && Entry.Outcome is FileOutcome.Delivered or FileOutcome.Skipped or FileOutcome.Failed;
 
     /// <summary>Text the search box matches against: the log columns, reasons and tasks.</summary>
     public string SearchText => string.Join('\n', [Entry.Profile, Entry.File, Entry.InvoiceNo, OutcomeText, Entry.OutputPath ?? string.Empty, Entry.MovedTo ?? string.Empty, string.Join('\n', Entry.Reasons), string.Join('\n', Entry.Tasks)]);

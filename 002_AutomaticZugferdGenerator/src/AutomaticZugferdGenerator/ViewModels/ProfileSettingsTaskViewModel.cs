@@ -27,7 +27,7 @@ public sealed class ProfileSettingsTaskViewModel : ViewModelBase
     });
 
     /// <summary>Shows the "active" mark while the task is active.</summary>
-    public string ActiveIndicator => Task.Active ? "ProfileSettings.TaskActive" : string.Empty;
+    public string ActiveIndicator => Task.Active ? UIStrings.Get("ProfileSettings.TaskActive") : string.Empty;
 
     /// <summary>Notifies the grid after a change of the task.</summary>
     public void Refresh()

@@ -21,11 +21,11 @@ namespace AutomaticZugferdGenerator.Views
             var f = vm.LogFilter;
 
             DeliveredCheck.IsChecked = f.Outcomes.Contains(FileOutcome.Delivered);
-            ReviewCheck.IsChecked    = f.Outcomes.Contains(FileOutcome.NeedsReview);
+            ReviewCheck.IsChecked    = f.Outcomes.Contains(FileOutcome.Review);
             RejectedCheck.IsChecked  = f.Outcomes.Contains(FileOutcome.Rejected);
             FilteredCheck.IsChecked  = f.Outcomes.Contains(FileOutcome.Filtered);
             ErrorCheck.IsChecked     = f.Outcomes.Contains(FileOutcome.Error);
-            SkippedCheck.IsChecked   = f.Outcomes.Contains(FileOutcome.AlreadyProcessed);
+            SkippedCheck.IsChecked   = f.Outcomes.Contains(FileOutcome.Skipped);
             ProfileBox.Text          = f.Profile;
             FromPicker.SelectedDate  = f.From.HasValue ? new DateTimeOffset(f.From.Value) : null;
             ToPicker.SelectedDate    = f.To.HasValue   ? new DateTimeOffset(f.To.Value)   : null;
@@ -40,13 +40,13 @@ namespace AutomaticZugferdGenerator.Views
                 if (DeliveredCheck.IsChecked == true)
                 {
                     f.Outcomes.Add(FileOutcome.Delivered);
-                    f.Outcomes.Add(FileOutcome.DeliveredByEmail);
+                    f.Outcomes.Add(FileOutcome.Sent);
                 }
-                if (ReviewCheck.IsChecked == true)   f.Outcomes.Add(FileOutcome.NeedsReview);
+                if (ReviewCheck.IsChecked == true)   f.Outcomes.Add(FileOutcome.Review);
                 if (RejectedCheck.IsChecked == true)  f.Outcomes.Add(FileOutcome.Rejected);
                 if (FilteredCheck.IsChecked == true)  f.Outcomes.Add(FileOutcome.Filtered);
                 if (ErrorCheck.IsChecked == true)     f.Outcomes.Add(FileOutcome.Error);
-                if (SkippedCheck.IsChecked == true)   f.Outcomes.Add(FileOutcome.AlreadyProcessed);
+                if (SkippedCheck.IsChecked == true)   f.Outcomes.Add(FileOutcome.Skipped);
 
                 f.Profile = ProfileBox.Text?.Trim() ?? string.Empty;
                 f.From    = FromPicker.SelectedDate?.Date;

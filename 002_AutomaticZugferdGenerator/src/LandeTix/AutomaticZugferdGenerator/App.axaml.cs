@@ -201,7 +201,7 @@ public class App : Application
         {
             // the latest record that offers help, else a record of an unrecognised invoice
             var entry = AppData.Log.Read(500).Select(e => new LogEntryViewModel(e, null!)).LastOrDefault(e => e.CanShowHelp)
-                ?? new LogEntryViewModel(new LogEntry { Profile = profile?.Name ?? string.Empty, File = "Rechnung.pdf", Outcome = FileOutcome.Unrecognized }, null!);
+                ?? new LogEntryViewModel(new LogEntry { Profile = profile?.Name ?? string.Empty, File = "Rechnung.pdf", Outcome = FileOutcome.Rejected }, null!);
             var owner = AppData.Store.Load().FirstOrDefault(p => p.Name == entry.ProfileName);
             return (new RejectionHelpWindow(entry, owner, null, recheck: false), help, null);
         }

@@ -85,7 +85,7 @@ public partial class ReviewWindow : Window
             var result = TrainingReview.Confirm(item.Profile, item.Review, AppData.Store, TaskEnvironment.Load(AppData.Root));
             AppData.Log.Add(new LogEntry
             {
-                Profile = item.ProfileName, File = item.FileName, Outcome = FileOutcome.Success,
+                Profile = item.ProfileName, File = item.FileName, Outcome = FileOutcome.Delivered,
                 InvoiceNo = invoiceNo, Gross = gross, Reasons = result.Notes,
                 OutputPath = result.OutputPath, MovedTo = result.ProcessedPath,
                 Tasks = result.Tasks.Select(t => t.ToString()).ToList()

@@ -4,6 +4,7 @@ using MelroLia;
 using PrisaRel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using AppData = AutomaticZugferdGenerator.Services.AppData;
 
 namespace AutomaticZugferdGenerator.ViewModels;
 
@@ -60,7 +61,7 @@ public partial class AboutViewModel : ViewModelBase
                 ValidationEngine engine = ValidationEngine.Instance;
                 if (!engine.IsAvailable)
                 {
-                    return Keys.AboutValidationUnavailable;
+                    return UIStrings.Get(Keys.AboutValidationUnavailable);
                 }
 
                 return string.Join("\n", engine.Catalog.Versions.Packages.Select(p => p.Name + ": " + p.Version));

@@ -237,7 +237,7 @@ public partial class MainWindowViewModel : ViewModelBase
         foreach (var profile in _allProfiles)
         {
             var last = _allLog
-                .Where(e => e.Entry.Profile == profile.Name && (e.Outcome == FileOutcome.Success || e.Outcome == FileOutcome.ValidationFailed))
+                .Where(e => e.Entry.Profile == profile.Name && (e.Outcome == FileOutcome.Delivered || e.Outcome == FileOutcome.Rejected))
                 .Select(e => e.Entry.Time).DefaultIfEmpty(DateTime.MinValue).Max();
             profile.LastApplicationRaw = last;
             profile.RefreshAll();

@@ -108,7 +108,7 @@ public partial class DraftSendWindow : Window
                 {
                     Profile = row.Info.ProfileName,
                     File = row.Info.FileName,
-                    Outcome = FileOutcome.DraftSent,
+                    Outcome = FileOutcome.Sent,
                     InvoiceNo = row.Info.InvoiceNo,
                     Gross = row.Info.Gross,
                     OutputPath = row.Info.OutputPath.Length > 0 ? row.Info.OutputPath : null,

@@ -32,6 +32,9 @@ public partial class RegistrationViewModel : ViewModelBase
 
     public bool RegistrationSuccessful { get; private set; }
 
+    /// <summary>The folder the licence file goes into (manual installation).</summary>
+    public string AppDataPath => AppData.LicenseFolder;
+
     public void OnNext()
     {
         if (ActivePage == 0)
