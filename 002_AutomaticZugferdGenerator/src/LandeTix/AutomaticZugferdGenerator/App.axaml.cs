@@ -109,6 +109,9 @@ public class App : Application
                 return;
             }
 
+            await VersionStartupCheck.RunAsync(mainWindow);
+            await LicenseStartupCheck.RunIfPendingAsync(mainWindow);
+
             if (vm.Profiles.Count == 0)
             {
                 var v = new ProfileSettingsWindow(new ProfileSettingsViewModel(), AppData.Store.Save);
