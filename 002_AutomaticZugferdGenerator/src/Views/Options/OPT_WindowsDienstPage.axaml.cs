@@ -121,12 +121,12 @@ public partial class OPT_WindowsDienstPage : UserControl
     {
         (string text, Color color) = result.State switch
         {
-            ServiceOverallState.InternalMode => (UIStrings.Get(LocKey.ServiceInternal), Colors.Gray),
-            ServiceOverallState.Working => (UIStrings.Get(LocKey.ServiceWorking), Color.Parse("#548235")),
-            ServiceOverallState.NoHeartbeat => (UIStrings.Get(LocKey.ServiceOkNoBeat), Color.Parse("#C55A11")),
-            ServiceOverallState.UntrustedSignature => (UIStrings.Get(LocKey.ServiceUntrusted), Color.Parse("#548235")),
+            ServiceOverallState.OptionOff => (UIStrings.Get(LocKey.ServiceInternal), Colors.Gray),
+            ServiceOverallState.Healthy => (UIStrings.Get(LocKey.ServiceWorking), Color.Parse("#548235")),
+            ServiceOverallState.RunningNoHeartbeat => (UIStrings.Get(LocKey.ServiceOkNoBeat), Color.Parse("#C55A11")),
+            ServiceOverallState.RunningOptionOff => (UIStrings.Get(LocKey.ServiceUntrusted), Color.Parse("#548235")),
             ServiceOverallState.Stopped => (UIStrings.Get(LocKey.ServiceOffline), Color.Parse("#C0392B")),
-            ServiceOverallState.NotInstalled => (UIStrings.Get(LocKey.ServiceNoAccess), Color.Parse("#C0392B")),
+            ServiceOverallState.NoServiceNoProcessing or ServiceOverallState.ExternalWithoutService => (UIStrings.Get(LocKey.ServiceNoAccess), Color.Parse("#C0392B")),
             ServiceOverallState.Misconfigured => (UIStrings.Get(LocKey.ServiceMisconfigured), Color.Parse("#C0392B")),
             _ => (UIStrings.Get(LocKey.ServiceBroken), Color.Parse("#C55A11")),
         };
@@ -167,7 +167,7 @@ public partial class OPT_WindowsDienstPage : UserControl
 
             KontoValue.Text = service.Account;
             PfadValue.Text = service.ImagePath + "  ·  " + UIStrings.Get(
-                service.ConfigState == ServiceConfigState.Mismatch ? LocKey.ServiceConfigMismatch : LocKey.ServiceConfigOk);
+                service.ConfigState == ServiceConfigState.WrongExecutable ? LocKey.ServiceConfigMismatch : LocKey.ServiceConfigOk);
             PruefungValue.Text = lastHeartbeatUtc == DateTime.MinValue
                 ? UIStrings.Get(LocKey.ServiceLastNone)
                 : lastHeartbeatUtc.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss");
