@@ -227,7 +227,7 @@ public partial class MainWindow
                 UIStrings.Format(ok ? "Backups.BackupDone" : "Backups.BackupFailed", result));
         };
         vm.RestoreBackupDialog = RestoreBackupAsync;
-        vm.SupportBackupDialog = () => ShowSupportRequestAsync(SupportConcern.PrepareArchive, null, this);
+        vm.SupportBackupDialog = () => ShowSupportRequestAsync(SupportConcern.Problem, null, this);
         vm.SupportRequestDialog = (concern, entry) => ShowSupportRequestAsync(concern, entry, this);
         vm.RejectionHelpDialog = RejectionHelpAsync;
         vm.ImportProfilePackageDialog = async () =>

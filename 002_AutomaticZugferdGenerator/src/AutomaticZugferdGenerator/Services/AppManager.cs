@@ -22,7 +22,7 @@ public sealed class AppManager
     // Externen Prozessor erkennen.
     public bool IsExternal { get; private set; } = false;
 
-    public ExternalProcessorState ExternalState { get; private set; } = ExternalProcessorState.NotRunning;
+    public ExternalProcessorState ExternalState { get; private set; } = ExternalProcessorState.None;
 
     public int ExternalPid { get; private set; } = 0;
 
@@ -96,7 +96,7 @@ public sealed class AppManager
         ExternalState = ClassifyExternal();
         DiagnosticsLog.Write("AppManager", $"Start-Diagnose: {ProcessDiagnostics.DescribeCurrent()}; ExternalProcessor={(AppData.Options.ExternalProcessor ? "ein" : "aus")}; Orphan von dieser Instanz?: {(ExternalBeat != null ? ExternalBeat.Describe() : "nein")}; Klasse: {ExternalState}");
 
-        if (AppData.Options.ExternalProcessor || ExternalState != ExternalProcessorState.NotRunning)
+        if (AppData.Options.ExternalProcessor || ExternalState != ExternalProcessorState.None)
         {
             IsExternal = true;
             DiagnosticsLog.Write("AppManager", "Externer Prozessor genutzt — UI startet keinen eigenen Prozessor " + (AppData.Options.ExternalProcessor ? "(bewusst extern)" : "(Orphan, " + ExternalState + ")"));
@@ -204,7 +204,7 @@ public sealed class AppManager
             }
             switch (ExternalState)
             {
-                case ExternalProcessorState.NotRunning:
+                case ExternalProcessorState.None:
                     IsExternal = false;
                     _orphanStopRequestedUtc = DateTime.MinValue;
                     StartProcess();

@@ -49,7 +49,7 @@ public class ProfileItemViewModel : ObservableObject
 
     public string Comment => Profile.Comment;
 
-    public string FormatShort => UIStrings.Get(Profile.OutputFormat == OutputFormat.FacturX ? "ProfileItem.FormatFacturX" : "ProfileItem.FormatZugferd");
+    public string FormatShort => UIStrings.Get(Profile.OutputFormat == OutputFormat.XRechnung ? "ProfileItem.FormatXRechnung" : "ProfileItem.FormatZugferd");
 
     public string MonitoredFoldersText => Profile.InputFolder;
 

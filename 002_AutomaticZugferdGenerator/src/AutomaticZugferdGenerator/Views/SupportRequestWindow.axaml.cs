@@ -33,7 +33,7 @@ public partial class SupportRequestWindow : Window
     private readonly System.Collections.ObjectModel.ObservableCollection<SupportInvoice> _invoices = new();
 
     /// <summary>IDE-Vorschau — keine Profile, keine Rechnungen.</summary>
-    public SupportRequestWindow() : this(SupportConcern.Question, System.Array.Empty<string>(), null,
+    public SupportRequestWindow() : this(SupportConcern.Problem, System.Array.Empty<string>(), null,
         System.Array.Empty<SupportInvoice>(), AppData.Root, null)
     { }
 
@@ -114,8 +114,8 @@ public partial class SupportRequestWindow : Window
         ConsentPanel.IsVisible = req.Invoices.Count > 0;
         InvoicesHint.Text = UIStrings.Get(req.Concern switch
         {
-            SupportConcern.Ergaenzung => "Hilfe_Rechnungen_Ergaenzung",
-            SupportConcern.Feedback => "Hilfe_Rechnungen_Feedback",
+            SupportConcern.Setup => "Hilfe_Rechnungen_Ergaenzung",
+            SupportConcern.Other => "Hilfe_Rechnungen_Feedback",
             _ => "Hilfe_Rechnungen"
         });
         RemoveButton.IsEnabled = !_busy && InvoicesList.SelectedItems is { Count: > 0 };

@@ -48,7 +48,7 @@ public partial class PS_TaskSendEmailPage : UserControl
         };
 
         _loading = true;
-        RecipientTypeCombo.SelectedIndex = _task.RecipientType == RecipientType.CsvColumn ? 1 : 0;
+        RecipientTypeCombo.SelectedIndex = _task.RecipientType == RecipientType.Csv ? 1 : 0;
         CsvKeyColumnUpDown.Value = Math.Max(1, _task.RecipientCsvKeyColumn);
         CsvEmailColumnUpDown.Value = Math.Max(1, _task.RecipientCsvEmailColumn);
         _loading = false;
@@ -98,7 +98,7 @@ public partial class PS_TaskSendEmailPage : UserControl
     /// </summary>
     private void ShowRecipientPanels()
     {
-        bool csv = _task.RecipientType == RecipientType.CsvColumn;
+        bool csv = _task.RecipientType == RecipientType.Csv;
         FixedRecipientPanel.IsVisible = !csv;
         CsvRecipientPanel.IsVisible = csv;
     }
@@ -107,7 +107,7 @@ public partial class PS_TaskSendEmailPage : UserControl
     {
         if (_loading || RecipientTypeCombo == null) return;
         _task.RecipientType = RecipientTypeCombo.SelectedIndex == 1
-            ? RecipientType.CsvColumn
+            ? RecipientType.Csv
             : RecipientType.Fixed;
         ShowRecipientPanels();
         UpdatePreview();
@@ -138,7 +138,7 @@ public partial class PS_TaskSendEmailPage : UserControl
 
     private void UpdateCsvPreview()
     {
-        if (_task.RecipientType != RecipientType.CsvColumn) return;
+        if (_task.RecipientType != RecipientType.Csv) return;
 
         if (!StoragePreviewContext.HasExample)
         {
@@ -159,7 +159,7 @@ public partial class PS_TaskSendEmailPage : UserControl
             string suffix = resolution.Origin switch
             {
                 RecipientOrigin.Fallback => "  " + UIStrings.Get("fallbackUsed"),
-                RecipientOrigin.FallbackKey => "  " + UIStrings.Get("fallbackKeyUsed"),
+                RecipientOrigin.Invoice => "  " + UIStrings.Get("fallbackKeyUsed"),
                 _ => string.Empty
             };
             preview = $"{keyText} → {resolution.Addresses}{suffix}";

@@ -107,7 +107,7 @@ public partial class MainWindow : Window
             {
                 if (Vm != null) await Vm.ReprocessLogFileCommand.ExecuteAsync(entry);
             },
-            PrepareSupport = owner => ShowSupportRequestAsync(SupportConcern.Rejected, entry, owner)
+            PrepareSupport = owner => ShowSupportRequestAsync(SupportConcern.Problem, entry, owner)
         };
         var win = new RejectionHelpWindow(entry, profile, helpHost, recheck: true);
         await win.ShowDialog(this);

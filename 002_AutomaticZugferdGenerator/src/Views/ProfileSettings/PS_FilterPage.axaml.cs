@@ -45,8 +45,8 @@ namespace AutomaticZugferdGenerator.Views.ProfileSettings
                 if (DataContext is not ProcessingProfile p) return;
                 _profile = p;
                 _loading = true;
-                ActionCombo.SelectedIndex = p.FilterMismatchAction == FilterMismatchAction.MoveToArchive ? 1
-                    : p.FilterMismatchAction == FilterMismatchAction.MoveToCustomFolder ? 2 : 0;
+                ActionCombo.SelectedIndex = p.FilterMismatchAction == FilterMismatchAction.ProcessedFolder ? 1
+                    : p.FilterMismatchAction == FilterMismatchAction.CustomFolder ? 2 : 0;
                 CustomFolderRow.IsVisible = ActionCombo.SelectedIndex == 2;
                 _loading = false;
                 CriteriaList.FilterSet = p.Filter;
@@ -69,9 +69,9 @@ namespace AutomaticZugferdGenerator.Views.ProfileSettings
             if (_loading || _profile is null) return;
             _profile.FilterMismatchAction = ActionCombo.SelectedIndex switch
             {
-                1 => FilterMismatchAction.MoveToArchive,
-                2 => FilterMismatchAction.MoveToCustomFolder,
-                _ => FilterMismatchAction.DoNothing
+                1 => FilterMismatchAction.ProcessedFolder,
+                2 => FilterMismatchAction.CustomFolder,
+                _ => FilterMismatchAction.ErrorFolder
             };
         }
 

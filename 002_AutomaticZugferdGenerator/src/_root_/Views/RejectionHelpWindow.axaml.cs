@@ -133,8 +133,7 @@ public partial class RejectionHelpWindow : Window
 
         switch (result.Destination)
         {
-            case PreviewDestination.Ok:
-            case PreviewDestination.Credit:
+            case PreviewDestination.Output:
 
                 SetStatus(UIStrings.Get(_entry.CanReprocess
                     ? "Die Datei geht mit den aktuellen Einstellungen durch – „Neu durchlaufen“ legt sie erneut ab."
@@ -143,7 +142,7 @@ public partial class RejectionHelpWindow : Window
                 ShowAdvice(Array.Empty<string>());
                 break;
 
-            case PreviewDestination.Hold:
+            case PreviewDestination.Review:
 
                 SetStatus(UIStrings.Get("Die Datei würde mit den aktuellen Einstellungen angehalten."), WarnBrush);
                 ReprocessTopButton.IsVisible = false;
@@ -181,7 +180,7 @@ public partial class RejectionHelpWindow : Window
         {
             switch (action)
             {
-                case AdviceAction.FieldSettings when _host != null && CanOpenEditor():
+                case AdviceAction.RulesEditor when _host != null && CanOpenEditor():
 
                     buttons.Add(new AdviceButton
                     {
@@ -218,7 +217,7 @@ public partial class RejectionHelpWindow : Window
 
                     break;
 
-                case AdviceAction.AuditReport:
+                case AdviceAction.Report:
 
                     var report = _entry?.ReportPath;
                     if (report != null)

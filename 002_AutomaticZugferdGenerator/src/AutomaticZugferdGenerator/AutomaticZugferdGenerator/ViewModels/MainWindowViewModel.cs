@@ -76,11 +76,11 @@ public partial class MainWindowViewModel : ViewModelBase
     // Status text for a processor that runs in an external service; unknown states fall back to the idle text.
     private static string ExternalStatusText(ExternalProcessorState state) => state switch
     {
-        ExternalProcessorState.Running => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQO7X6H91_SJB8159KMZZ79),
-        ExternalProcessorState.Paused => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQO7OW9PDK_M_WS8DZZNP5RA9KXJI),
-        ExternalProcessorState.WaitingForLicense => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOEO1_LYQFUIR4HF10UOUGOP8C),
-        ExternalProcessorState.Idle => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOIDLE),
-        ExternalProcessorState.Error => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOERROR),
+        ExternalProcessorState.Service => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQO7X6H91_SJB8159KMZZ79),
+        ExternalProcessorState.Restarting => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQO7OW9PDK_M_WS8DZZNP5RA9KXJI),
+        ExternalProcessorState.OtherInstance => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOEO1_LYQFUIR4HF10UOUGOP8C),
+        ExternalProcessorState.OtherProcess => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOIDLE),
+        ExternalProcessorState.Orphan => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOERROR),
         _ => UIStrings.Get(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_2V5BZFBA_Z45AP_9VSVQOUEJDP4MV6KSOI3_D_17XG9Y)
     };
 
@@ -807,20 +807,20 @@ public partial class MainWindowViewModel : ViewModelBase
     [RelayCommand]
     private async Task PrepareSupportArchive()
     {
-        if (SupportRequestDialog != null) await SupportRequestDialog(SupportConcern.PrepareArchive, null);
+        if (SupportRequestDialog != null) await SupportRequestDialog(SupportConcern.Problem, null);
     }
 
     [RelayCommand]
     private async Task RequestSetupBySupport()
     {
-        if (SupportRequestDialog != null) await SupportRequestDialog(SupportConcern.KnowledgeRequest, null);
+        if (SupportRequestDialog != null) await SupportRequestDialog(SupportConcern.Setup, null);
     }
 
     [RelayCommand]
     private async Task SupportArchiveForLogEntry(LogEntryViewModel? e)
     {
         if (e == null || SupportRequestDialog == null) return;
-        await SupportRequestDialog(SupportConcern.PrepareArchive, e);
+        await SupportRequestDialog(SupportConcern.Problem, e);
     }
 
     [RelayCommand]

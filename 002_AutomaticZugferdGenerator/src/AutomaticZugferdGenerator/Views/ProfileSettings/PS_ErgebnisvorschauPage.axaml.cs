@@ -257,68 +257,66 @@ public partial class PS_ErgebnisvorschauPage : UserControl
 
         SetState(FilterText, ok: r.FilterMatched, error: !r.FilterMatched);
 
-        var format = profile.OutputFormat == PrisaRel.OutputFormat.Xrechnung
-            ? "formatxr"
-            : "formatzf";
+        var format = profile.OutputFormat == PrisaRel.OutputFormat.XRechnung
+            ? UIStrings.Get("formatxr")
+            : UIStrings.Get("formatzf");
 
         var destination = r.Destination switch
         {
-            PreviewDestination.ProcessedFolder => UIStrings.Format(
+            PreviewDestination.Output => UIStrings.Format(
                 "profile.preview.result.destination.processed", format, r.DestinationPath) +
                 "\n" + UIStrings.Format("profile.preview.result.destination.wouldmove", r.ProcessedFolder),
 
-            PreviewDestination.OutputFolder => UIStrings.Format(
+            PreviewDestination.Review => UIStrings.Format(
                 "profile.preview.result.destination.output", r.DestinationPath),
 
-            PreviewDestination.SkippedFilter => UIStrings.Format(
+            PreviewDestination.FilterMismatch => UIStrings.Format(
                 "profile.preview.result.destination.filter", r.DestinationPath),
 
-            PreviewDestination.SkippedDuplicate => UIStrings.Format(
+            PreviewDestination.Duplicate => UIStrings.Format(
                 "profile.preview.result.destination.duplicate",
                 invoice.InvoiceNo,
                 r.PreviousDelivery?.Time.ToString("g", culture) ?? string.Empty,
                 r.PreviousDelivery?.File ?? string.Empty,
                 r.DestinationPath),
 
-            PreviewDestination.ErrorFolder => UIStrings.Format(
+            PreviewDestination.Rejected => UIStrings.Format(
                 "profile.preview.result.destination.error", r.DestinationPath),
 
             _ => UIStrings.Format(
                 "profile.preview.result.destination.reject", string.Join(", ", r.Reasons))
         };
 
-        var ok = r.Destination == PreviewDestination.ProcessedFolder;
-        var dangerous = r.Destination is not (PreviewDestination.ProcessedFolder
-                                              or PreviewDestination.OutputFolder);
+        var ok = r.Destination == PreviewDestination.Output;
+        var dangerous = r.Destination is not (PreviewDestination.Output
+                                              or PreviewDestination.Review);
 
         DestinationText.Text = destination;
         SetState(DestinationText, ok: ok, error: dangerous);
         DestinationNote.IsVisible = r.CustomerNoAsBuyerReference;
 
-        var moved = r.Destination is PreviewDestination.ProcessedFolder or PreviewDestination.OutputFolder;
+        var moved = r.Destination is PreviewDestination.Output or PreviewDestination.Review;
 
         TasksNote.IsVisible = r.Tasks.Count > 0 &&
-                              r.Destination is not PreviewDestination.ProcessedFolder;
-        TasksNote.Text = r.Destination == PreviewDestination.OutputFolder
+                              r.Destination is not PreviewDestination.Output;
+        TasksNote.Text = r.Destination == PreviewDestination.Review
             ? UIStrings.Get("profile.preview.result.tasks.errornote")
             : UIStrings.Get("profile.preview.result.tasks.note");
 
         NoTasksText.IsVisible = r.Tasks.Count == 0;
 
-        TasksItems.ItemsSource = r.Tasks.Select(t =>
+        TasksItems.ItemsSource = r.Tasks.Select(t => new ResultPreviewRow
         {
-            var item = new ResultPreviewRow();
-            item.Marker = t.Kind switch
+            Marker = t.Kind switch
             {
                 PrisaRel.TaskPreviewKind.Error   => "✗",
                 PrisaRel.TaskPreviewKind.Skipped => "–",
                 _                                 => "✓"
-            };
-            item.TaskName = ProfileSettingsTaskViewModel.DisplayNameOf(t.Task.Type);
-            item.ActionText = ActionText(t);
-            item.IsError = t.Kind == PrisaRel.TaskPreviewKind.Error && moved;
-            item.IsMuted = !moved || t.Kind == PrisaRel.TaskPreviewKind.Skipped;
-            return item;
+            },
+            TaskName = ProfileSettingsTaskViewModel.DisplayNameOf(t.Task.Type),
+            ActionText = ActionText(t),
+            IsError = t.Kind == PrisaRel.TaskPreviewKind.Error && moved,
+            IsMuted = !moved || t.Kind == PrisaRel.TaskPreviewKind.Skipped,
         }).ToList();
     }
 
@@ -331,19 +329,19 @@ public partial class PS_ErgebnisvorschauPage : UserControl
 
         return t.Kind switch
         {
-            PrisaRel.TaskPreviewKind.Copy =>
-                "mappingpreview.copy" + t.Target + (t.TargetExists ? UIStrings.Get("mappingpreview.overwrite") : ""),
+            PrisaRel.TaskPreviewKind.Target when t.Task.Type == PrisaRel.TaskType.Copy =>
+                UIStrings.Format("mappingpreview.copy", t.Target) + (t.TargetExists ? UIStrings.Get("mappingpreview.overwrite") : ""),
 
-            PrisaRel.TaskPreviewKind.Move =>
+            PrisaRel.TaskPreviewKind.Target or PrisaRel.TaskPreviewKind.Unchanged =>
                 UIStrings.Format("mappingpreview.move", t.Target),
 
-            PrisaRel.TaskPreviewKind.Mail =>
+            PrisaRel.TaskPreviewKind.Email =>
                 UIStrings.Format("mappingpreview.mail", t.Target, t.Subject, attachments),
 
-            PrisaRel.TaskPreviewKind.Email =>
+            PrisaRel.TaskPreviewKind.Draft =>
                 UIStrings.Format("mappingpreview.emailmessage", t.Target, t.Subject, attachments),
 
-            PrisaRel.TaskPreviewKind.EmailInline =>
+            PrisaRel.TaskPreviewKind.Letter or PrisaRel.TaskPreviewKind.DraftNotConfigured =>
                 UIStrings.Format("mappingpreview.emailinline", t.Target, t.Subject, attachments),
 
             PrisaRel.TaskPreviewKind.Skipped =>

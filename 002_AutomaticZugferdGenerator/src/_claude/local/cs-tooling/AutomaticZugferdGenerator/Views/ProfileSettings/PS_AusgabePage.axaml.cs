@@ -17,7 +17,7 @@ public partial class PS_AusgabePage : UserControl
         _vm = vm;
         InitializeComponent();
         _loading = true;
-        FormatCombo.SelectedIndex = vm.Profile.OutputFormat == PrisaRel.OutputFormat.ZUGFeRD_XML ? 1 : 0;
+        FormatCombo.SelectedIndex = vm.Profile.OutputFormat == PrisaRel.OutputFormat.XRechnung ? 1 : 0;
         _loading = false;
 
         AttachedToVisualTree += (_, _) => VatRoundingCheck.IsChecked = _vm.Rules.VatFromGrossRounding;
@@ -30,7 +30,7 @@ public partial class PS_AusgabePage : UserControl
     {
         if (_loading) return;
         _vm.Profile.OutputFormat = FormatCombo.SelectedIndex == 1
-            ? PrisaRel.OutputFormat.ZUGFeRD_XML
-            : PrisaRel.OutputFormat.PDF;
+            ? PrisaRel.OutputFormat.XRechnung
+            : PrisaRel.OutputFormat.ZugferdEn16931;
     }
 }
