@@ -71,7 +71,7 @@ public partial class ProfileSettingsWindow : Window
         flyout.Items.Clear();
         foreach (var type in ProfileSettingsViewModel.AvailableTaskTypes)
         {
-            if (type == TaskType.AZGExportEmailTask)
+            if (type == TaskType.SendEmail)
                 flyout.Items.Add(new Separator());
             flyout.Items.Add(new MenuItem
             {

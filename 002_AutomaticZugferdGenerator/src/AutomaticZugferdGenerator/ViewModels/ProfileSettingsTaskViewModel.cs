@@ -20,9 +20,10 @@ public sealed class ProfileSettingsTaskViewModel : ViewModelBase
     /// <summary>Localized name of a task type.</summary>
     public static string DisplayNameOf(TaskType type) => UIStrings.Get(type switch
     {
-        TaskType.Email => "Task.Email",
-        TaskType.ExternalProgram => "Task.ExternalProgram",
-        TaskType.Print => "Task.Print",
+        TaskType.SendEmail => "Task.Email",
+        TaskType.NetDirectory => "Task.NetDirectory",
+        TaskType.Rename => "Task.Rename",
+        TaskType.Move => "Task.Move",
         _ => "Task.CopyPdf"
     });
 

@@ -753,7 +753,7 @@ public partial class MainWindowViewModel : ViewModelBase
                         };
                         ShowLicenseExpiryUpcoming = true;
                         break;
-                    case LicenseExpiryHintKind.Expired:
+                    case LicenseExpiryHintKind.GracePeriod:
                         LicenseWarningText = UIStrings.Format(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_JP9MAPCA2_ZZA_JPM, expiration);
                         _licenseWarningOpensOrderPage = true;
                         ShowLicenseWarning = true;
