@@ -192,7 +192,7 @@ namespace AutomaticZugferdGenerator.Views.ProfileSettings
 
             if (await dialog.ShowDialog<bool>(parent))
             {
-                if (dialog.ApplyTo(_filterSet, targetCriterion: null))
+                if (dialog.ApplyTo(_filterSet, sourceForEdit: null))
                 {
                     RefreshGrid();
                     RaiseChanged();

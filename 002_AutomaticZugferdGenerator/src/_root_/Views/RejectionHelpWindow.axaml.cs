@@ -209,10 +209,9 @@ public partial class RejectionHelpWindow : Window
                     {
                         buttons.Add(new AdviceButton
                         {
-                            Text = UIStrings.Get("Prüfung wiederholen")
+                            Text = UIStrings.Get("Prüfung wiederholen"),
+                            Command = new AsyncRelayCommand(() => RunAsync(_host.Reprocess, close: true))
                         });
-
-                        buttons.Last().Command = new AsyncRelayCommand(() => RunAsync(_host.Reprocess, close: true));
                     }
 
                     break;
