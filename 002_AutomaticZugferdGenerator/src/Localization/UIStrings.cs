@@ -10,8 +10,9 @@ namespace AutomaticZugferdGenerator.Localization
     /// </summary>
     public static class UIStrings
     {
+        // keys differ in case only where they mean the same text (Common.Ok, common.ok)
         private static readonly ResourceManager Resources =
-            new("AutomaticZugferdGenerator.Localization.UIStrings", typeof(UIStrings).Assembly);
+            new("AutomaticZugferdGenerator.Localization.UIStrings", typeof(UIStrings).Assembly) { IgnoreCase = true };
 
         /// <summary>Language of the texts; set by LocalizationService.SetLanguage.</summary>
         public static CultureInfo Culture { get; set; } = CultureInfo.CurrentUICulture;
