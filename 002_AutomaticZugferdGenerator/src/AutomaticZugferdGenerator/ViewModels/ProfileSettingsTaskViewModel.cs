@@ -20,14 +20,15 @@ public sealed class ProfileSettingsTaskViewModel : ViewModelBase
     /// <summary>Localized name of a task type.</summary>
     public static string DisplayNameOf(TaskType type) => UIStrings.Get(type switch
     {
-        TaskType.Email => "Task.Email",
-        TaskType.ExternalProgram => "Task.ExternalProgram",
-        TaskType.Print => "Task.Print",
+        TaskType.SendEmail => "Task.Email",
+        TaskType.NetDirectory => "Task.NetDirectory",
+        TaskType.Rename => "Task.Rename",
+        TaskType.Move => "Task.Move",
         _ => "Task.CopyPdf"
     });
 
     /// <summary>Shows the "active" mark while the task is active.</summary>
-    public string ActiveIndicator => Task.Active ? "ProfileSettings.TaskActive" : string.Empty;
+    public string ActiveIndicator => Task.Active ? UIStrings.Get("ProfileSettings.TaskActive") : string.Empty;
 
     /// <summary>Notifies the grid after a change of the task.</summary>
     public void Refresh()

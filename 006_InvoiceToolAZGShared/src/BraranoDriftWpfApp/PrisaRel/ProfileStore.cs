@@ -18,8 +18,11 @@ public sealed class ProfileStore
     public string Root { get; }
     public string ProfilesFolder => Path.Combine(Root, "profiles");
 
+    /// <summary>Unterordner des Beispielordners mit den bestätigten Ergebnissen (siehe <see cref="RegressionCheck.ConfirmedPathFor"/>).</summary>
+    public const string SampleResultFolderName = "Confirmed";
+
     public static string DefaultRoot =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PrisaRel");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppInfo.DataFolderName);
 
     public string PathOf(ProcessingProfile p) => Path.Combine(ProfilesFolder, p.Id + ".json");
 
