@@ -10,8 +10,14 @@ namespace MelroLia
 
         public string I18n(int id, string defaultText = null)
         {
-            string text = dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(id);
-            return text.Length > 0 ? text : defaultText ?? string.Empty;
+            try
+            {
+                return dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(id);
+            }
+            catch (System.Collections.Generic.KeyNotFoundException) when (defaultText != null)
+            {
+                return defaultText;
+            }
         }
     }
 }
