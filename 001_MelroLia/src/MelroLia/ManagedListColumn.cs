@@ -4,6 +4,13 @@ namespace MelroLia
 {
     public class ManagedListColumn
     {
+        /// <summary>Values of <see cref="DataSource"/>: a column of the source file, or a fixed value.</summary>
+        public static class DataSources
+        {
+            public const int SourceFile = 0;
+            public const int FixedValue = 1;
+        }
+
         private int dataSource;
 
         private int fileColumnIndex;
