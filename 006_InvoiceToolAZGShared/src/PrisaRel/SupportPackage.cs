@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using MimeKit;
 namespace PrisaRel
 {
@@ -17,6 +18,14 @@ namespace PrisaRel
         public const long MaxMailBytes = 20L * 1024 * 1024;
 
         private const string RecipientEmail = "support@helpdesk.example";
+
+        /// <summary>Who receives the package (named in the help window).</summary>
+        public const string Target = RecipientEmail;
+        /// <summary>File name of a package: BaseName + case id + Extension.</summary>
+        public const string BaseName = "Supportpaket ";
+        public const string Extension = ".zip";
+        /// <summary>Version of the agreement the requester confirms.</summary>
+        public const string AgreementVersion = AppInfo.AgreementVersion;
 
         private static readonly System.Text.Json.JsonSerializerOptions
             Json = new()
@@ -146,7 +155,7 @@ namespace PrisaRel
             Uniquify(request.Invoices);
 
             // Grundlage ist die Sicherung samt Protokollen; die Anfrage kommt hinzu.
-            BackupArchiver.Create(root, new ProfileStore(root).Load(), zipPath, includeLogs: true, progress: null,
+            BackupArchiver.Create(root, new ProfileStore(root).Load(), zipPath, support: true,
                 diagnostics: diagnostics);
 
             try
@@ -277,13 +286,8 @@ namespace PrisaRel
             var sender = (settings.SenderEmailAddress?.Trim() ?? string.Empty);
             var orgSend = MailSender.IsValidAddress(sender) ? sender : null;
 
-            MimeMessage message = MailSender.Build(
-                settings: settings,
-                recipients: [RecipientEmail],
-                orgSendAddress: null, billerEmail: orgSend,
-                subject: Subject(request),
-                body: MailText(request),
-                files: [zipPath]);
+            MimeMessage message = MailSender.Build(settings, [RecipientEmail], string.Empty, string.Empty,
+                Subject(request), MailText(request), [zipPath]);
 
             var c = request.Email.Trim();
             if (c.Length > 0 && MailSender.IsValidAddress(c) &&

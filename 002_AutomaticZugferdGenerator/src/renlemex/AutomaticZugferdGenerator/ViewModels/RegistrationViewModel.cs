@@ -1,6 +1,5 @@
 using AutomaticZugferdGenerator.Services;
 using PelmeLor_;
-using AZG_;
 using PrisaRel;
 using Decryption;
 using Decryption.Version4;
@@ -32,6 +31,9 @@ public partial class RegistrationViewModel : ViewModelBase
     }
 
     public bool RegistrationSuccessful { get; private set; }
+
+    /// <summary>The folder the licence file goes into (manual installation).</summary>
+    public string AppDataPath => AppData.LicenseFolder;
 
     public void OnNext()
     {
@@ -94,7 +96,7 @@ public partial class RegistrationViewModel : ViewModelBase
 
         //lizenzen neu laden
         var lm = AZGLManager.Instance;
-        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, strict: true);
+        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, forceServerRefresh: true);
         if (lm.Valid)
         {
             ShowSuccess();
@@ -116,7 +118,7 @@ public partial class RegistrationViewModel : ViewModelBase
     private void ProcessLicenseFilePage()
     {
         var lm = AZGLManager.Instance;
-        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, strict: true);
+        lm.ReadLicenseFilesAndNotify(AppData.LicenseFolder, forceServerRefresh: true);
         if (lm.Valid)
         {
             ShowSuccess();
