@@ -167,17 +167,4 @@ namespace MelroLia
             [SharedData.Separator.ClosingParenthesis] = ")",
         };
     }
-
-    public static class DmsResources
-    {
-        /// <summary>Separator between a message and the name it concerns.</summary>
-        public static string NameSeparator() => ": ";
-    }
-
-    /// <summary>Texts of FilterSet.ToString().</summary>
-    public static class Strings
-    {
-        public static string FilterSet_ToString_FILTER_ => "Filter";
-        public static string FilterSet_ToString_criteria => "criteria";
-    }
 }
