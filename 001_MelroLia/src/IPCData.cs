@@ -398,7 +398,7 @@ namespace MelroLia
 		{
 			try
 			{
-				return (string)Registry.GetValue(AppData.RegistryKeyName , valueName , "ReadError") ?? "ReadError";
+				return (string)RegistryValues.GetValue(AppData.RegistryKeyName , valueName , "ReadError") ?? "ReadError";
 			}
 			catch (Exception ex)
 			{
@@ -411,7 +411,7 @@ namespace MelroLia
 		{
 			try
 			{
-				Registry.SetValue(AppData.RegistryKeyName , valueName , value, RegistryValueKind.String);
+				RegistryValues.SetValue(AppData.RegistryKeyName , valueName , value, RegistryValueKind.String);
 			}
 			catch (Exception ex)
 			{
@@ -427,10 +427,10 @@ namespace MelroLia
 		{
 			try
 			{
-				string hkcu = Registry.GetValue(AppData.RegistryKeyName, valueName, null) as string;
+				string hkcu = RegistryValues.GetValue(AppData.RegistryKeyName, valueName, null) as string;
 				if (!string.IsNullOrEmpty(hkcu))
 					return hkcu;
-				string hklm = Registry.GetValue(SystemRegistryKeyName, valueName, null) as string;
+				string hklm = RegistryValues.GetValue(SystemRegistryKeyName, valueName, null) as string;
 				return hklm ?? "ReadError";
 			}
 			catch (Exception ex)
@@ -450,7 +450,7 @@ namespace MelroLia
 			// Always write to the user-level key.
 			try
 			{
-				Registry.SetValue(AppData.RegistryKeyName, valueName, value, RegistryValueKind.String);
+				RegistryValues.SetValue(AppData.RegistryKeyName, valueName, value, RegistryValueKind.String);
 			}
 			catch (Exception ex)
 			{
@@ -460,7 +460,7 @@ namespace MelroLia
 			// Also write to the system-level key.
 			try
 			{
-				Registry.SetValue(SystemRegistryKeyName, valueName, value, RegistryValueKind.String);
+				RegistryValues.SetValue(SystemRegistryKeyName, valueName, value, RegistryValueKind.String);
 			}
 			catch (System.UnauthorizedAccessException) { } // HKCU-only deployment — expected.
 			catch (System.Security.SecurityException) { }  // same
@@ -475,7 +475,7 @@ namespace MelroLia
 			// Write "False" into the system-level key; missing access is ignored.
 			try
 			{
-				Registry.SetValue(SystemRegistryKeyName, valueName, "False", RegistryValueKind.String);
+				RegistryValues.SetValue(SystemRegistryKeyName, valueName, "False", RegistryValueKind.String);
 			}
 			catch (UnauthorizedAccessException) { }
 			catch (System.Security.SecurityException) { }
@@ -491,9 +491,9 @@ namespace MelroLia
 			// write "False" to the user-level key, which takes priority when read.
 			try
 			{
-				string systemValue = Registry.GetValue(SystemRegistryKeyName, valueName, null) as string;
+				string systemValue = RegistryValues.GetValue(SystemRegistryKeyName, valueName, null) as string;
 				if (Boolean.TryParse(systemValue, out var stale) && stale)
-					Registry.SetValue(AppData.RegistryKeyName, valueName, "False", RegistryValueKind.String);
+					RegistryValues.SetValue(AppData.RegistryKeyName, valueName, "False", RegistryValueKind.String);
 			}
 			catch (Exception ex)
 			{
@@ -515,8 +515,7 @@ namespace MelroLia
 				if (!fullKey.StartsWith(@"HKEY_CURRENT_USER\", StringComparison.OrdinalIgnoreCase))
 					return;
 				string userSubKey = fullKey.Substring(18); // strip "HKEY_CURRENT_USER\"
-				using (var rk = Registry.CurrentUser.OpenSubKey(userSubKey, writable: true))
-					rk?.DeleteValue(valueName, throwOnMissingValue: false);
+				RegistryValues.DeleteValue(fullKey, valueName);
 			}
 			catch (Exception ex)
 			{

@@ -24,17 +24,17 @@ public static class AppData
     public const string TokenCacheOverrideEnvVar = "AXP2_TOKENCACHE_OVERRIDE";
 
     private static string GetSystemRegistryKeyName()
-        => string.IsNullOrEmpty(Environment.GetEnvironmentVariable(AppDataOverrideEnvVar)) ? $@"Software\AlreZa\Automatic X-Invoice Processor\{cVersion}" : RegistryKeyName + @"System\";
+        => string.IsNullOrEmpty(Environment.GetEnvironmentVariable(AppDataOverrideEnvVar)) ? $@"HKEY_LOCAL_MACHINE\Software\AlreZa\Automatic X-Invoice Processor\{cVersion}" : RegistryKeyName + @"System\";
 
     private static string ComputeRegistryKeyName()
     {
         string? overrideDir = Environment.GetEnvironmentVariable(AppDataOverrideEnvVar);
         if (string.IsNullOrEmpty(overrideDir))
-            return $@"Software\AlreZa\{cAppName}\{cVersion}";
+            return $@"HKEY_CURRENT_USER\Software\AlreZa\{cAppName}\{cVersion}";
 
         // 8 hex characters derived from a SHA256 of the normalised override value.
         byte[] bytes = SHA256.HashData(Encoding.UTF8.GetBytes(Path.TrimEndingDirectorySeparator(overrideDir.Trim()).ToLowerInvariant()));
-        return $@"Software\AlreZa\{cAppName}\{cVersion}_" + Convert.ToHexString(bytes, 0, 4);
+        return $@"HKEY_CURRENT_USER\Software\AlreZa\{cAppName}\{cVersion}_" + Convert.ToHexString(bytes, 0, 4);
     }
     #endregion
     #region GetDirectory
