@@ -662,6 +662,9 @@ namespace MelroLia
 
         private static int SendToRecycleBinOnce(string path)
         {
+            if (!OperatingSystem.IsWindows())
+                return MoveToTrash(path);
+
             SHFILEOPSTRUCT fileop = new SHFILEOPSTRUCT
             {
                 wFunc = 3, // FO_DELETE
@@ -674,6 +677,37 @@ namespace MelroLia
                 return result;
 
             return 1223; // ERROR_CANCELLED
+        }
+
+        /// <summary>
+        /// Stand-in for the Windows recycle bin elsewhere: moves the file into the user's trash as the
+        /// freedesktop.org trash specification describes it (files/ plus an info/*.trashinfo entry), so that
+        /// file managers can restore it. Returns 0 on success, otherwise an error code as SHFileOperation would.
+        /// </summary>
+        private static int MoveToTrash(string path)
+        {
+            try
+            {
+                string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                if (string.IsNullOrEmpty(dataHome))
+                    dataHome = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share");
+                string trash = Path.Combine(dataHome, "Trash");
+                Directory.CreateDirectory(Path.Combine(trash, "files"));
+                Directory.CreateDirectory(Path.Combine(trash, "info"));
+
+                string name = Path.GetFileName(path);
+                for (int n = 2; File.Exists(Path.Combine(trash, "files", name)) || File.Exists(Path.Combine(trash, "info", name + ".trashinfo")); n++)
+                    name = Path.GetFileNameWithoutExtension(path) + "." + n + Path.GetExtension(path);
+
+                File.WriteAllText(Path.Combine(trash, "info", name + ".trashinfo"),
+                    "[Trash Info]\nPath=" + Uri.EscapeDataString(Path.GetFullPath(path)).Replace("%2F", "/") + "\nDeletionDate=" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "\n");
+                File.Move(path, Path.Combine(trash, "files", name));
+                return 0;
+            }
+            catch (Exception)
+            {
+                return 5; // ERROR_ACCESS_DENIED
+            }
         }
 
         #endregion
