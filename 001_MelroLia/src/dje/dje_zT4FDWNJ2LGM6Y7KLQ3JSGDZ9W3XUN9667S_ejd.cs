@@ -106,6 +106,7 @@ namespace MelroLia
 
             // SEPA, payment terms, log search
             [1760311365] = "EUR",
+            [1760345799] = "EUR",
             [1760311753] = "NOTPROVIDED",
             [1760362093] = ".*",
 
