@@ -31,6 +31,7 @@ namespace MailSink
             {
                 HttpListenerContext context;
                 try { context = await listener.GetContextAsync(); }
+                catch (Exception) when (listener.IsListening) { continue; }
                 catch (Exception) { return; }
                 HttpListenerRequest request = context.Request;
                 using HttpListenerResponse response = context.Response;

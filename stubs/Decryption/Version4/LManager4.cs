@@ -7,6 +7,8 @@ using System.Globalization;
 
 namespace Decryption.Version4
 {
+    public delegate void StringEventHandler(object sender, StringEventArgs e);
+
     public class LManager4
     {
         /// <summary>Licence files read from the licence folder.</summary>
@@ -21,7 +23,7 @@ namespace Decryption.Version4
 
         public static Action<Exception, string>? OnServerCallFailed { get; set; }
 
-        public EventHandler<StringEventArgs>? OnFileRead { get; set; }
+        public StringEventHandler? OnFileRead { get; set; }
 
         public bool Valid { get; protected set; }
 
