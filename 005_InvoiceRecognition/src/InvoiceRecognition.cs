@@ -20,7 +20,7 @@ sealed class ChapterExporter {
     /// </summary>
     /// <param name="textData">The recognized document.</param>
     /// <param name="options">Splitting options; null falls back to defaults.</param>
-    public List<ExportEntry> CreateEntries(PageTextData textData,
+    public List<StringTriple> CreateEntries(PageTextData textData,
         ProcessingOptions? options) {
         options ??= new ProcessingOptions();
 
@@ -42,7 +42,7 @@ sealed class ChapterExporter {
         var indexDigitCount = Math.Max(minIndexDigits, documents.Count.ToString().Length);
         var usedFileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-        var renamed = new List<ExportEntry>();
+        var renamed = new List<StringTriple>();
         for (var i = 0; i < documents.Count; i++) {
             var baseName = (i + 1).ToString().PadLeft(indexDigitCount, '0') + "_" +
                            MakeSafeFileName(documents[i].GetSecond(), options.GetTimeoutSeconds());
@@ -59,7 +59,7 @@ sealed class ChapterExporter {
         return renamed;
     }
 
-    public List<ExportEntry> ExportToDirectory(PageTextData textData,
+    public List<StringTriple> ExportToDirectory(PageTextData textData,
         string outputDirectory, ProcessingOptions? options) {
         options ??= new ProcessingOptions();
 
@@ -106,7 +106,7 @@ sealed class ChapterExporter {
         return documents;
     }
 
-    private List<ExportEntry> SplitByCandidates(PageTextData textData,
+    private List<StringTriple> SplitByCandidates(PageTextData textData,
         ProcessingOptions options) {
         var rangeStart = FindRangeStart(textData, options);
 
@@ -117,7 +117,7 @@ sealed class ChapterExporter {
             .OrderBy(x => x.GetEndIndex() ?? 0)
             .ToList();
 
-        var list = new List<ExportEntry>();
+        var list = new List<StringTriple>();
         if (mergedRecognizedInvoices[0].GetEndIndex().Value > 0) {
             list.Add(CreateEntry(textData, "Anlage", 0, mergedRecognizedInvoices[0].GetEndIndex().Value - 1,
                 options));
@@ -163,7 +163,7 @@ sealed class ChapterExporter {
         return num;
     }
 
-    private ExportEntry CreateEntry(PageTextData textData,
+    private StringTriple CreateEntry(PageTextData textData,
         string title, int startPage, int endPage,
         ProcessingOptions options) {
         var stringBuilder = new System.Text.StringBuilder();
@@ -172,13 +172,13 @@ sealed class ChapterExporter {
                 options.GetLayout());
         }
 
-        return new ExportEntry(string.Empty, title.Trim(),
+        return new StringTriple(string.Empty, title.Trim(),
             FinishContent(stringBuilder, title.Trim(), options.GetLayout()));
     }
 
-    private List<ExportEntry> SplitByHeadings(PageTextData textData,
+    private List<StringTriple> SplitByHeadings(PageTextData textData,
         ProcessingOptions options) {
-        var pagesOfCurrentInvoice = new List<ExportEntry>();
+        var pagesOfCurrentInvoice = new List<StringTriple>();
         var stringBuilder = new System.Text.StringBuilder();
         var item = textData.GetAuthor() ?? "Anlage";
         var flag = false;
@@ -187,7 +187,7 @@ sealed class ChapterExporter {
                 if (item2 is Heading heading &&
                     heading.PageNumber <= options.GetMode()) {
                     if (stringBuilder.Length > 0 | flag) {
-                        pagesOfCurrentInvoice.Add(new ExportEntry(string.Empty, item,
+                        pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, item,
                             FinishContent(stringBuilder, item, options.GetLayout())));
                     }
 
@@ -201,7 +201,7 @@ sealed class ChapterExporter {
         }
 
         if (stringBuilder.Length > 0) {
-            pagesOfCurrentInvoice.Add(new ExportEntry(string.Empty, item,
+            pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, item,
                 FinishContent(stringBuilder, item, options.GetLayout())));
         }
 

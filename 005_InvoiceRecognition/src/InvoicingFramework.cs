@@ -131,7 +131,7 @@ namespace InvoiceRecognition
             }
         }
 
-        private sealed class RowLabelTest
+        private sealed partial class RowLabelTest
         {
             public VisualRow row;
 

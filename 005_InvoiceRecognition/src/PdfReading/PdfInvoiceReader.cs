@@ -15,10 +15,8 @@ public sealed partial class PdfInvoiceReader
         }
     }
 
-    private sealed class RowLabelTest
+    private sealed partial class RowLabelTest
     {
-        public VisualRow row;
-
         internal bool MatchesLabel(string label)
         {
             return PageText.TryMatchLabel(row, label, out _, out _);

@@ -5,7 +5,6 @@ using System.Linq;
 
 internal sealed partial class ColumnDetector2
 {
-    private ColumnList Context;
 
     private static void MergeBlockInto(TextLine line, ref BlockListHolder holder, ref IndexHolder indexHolder, ref BlockHolder blockHolder)
     {

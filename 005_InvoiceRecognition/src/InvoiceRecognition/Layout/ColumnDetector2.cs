@@ -4,23 +4,23 @@ using PdfParserLibrary.DocumentModel;
 
 internal sealed partial class ColumnDetector2
 {
-    internal sealed partial class ColumnLayout : IEquatable<ColumnLayout>
+    internal sealed partial class PageLayout : IEquatable<PageLayout>
     {
-        public bool Equals(ColumnLayout? other)
+        public bool Equals(PageLayout? other)
         {
             return ReferenceEquals(this, other)
                 || (other is not null
                     && GetRuntimeType() == other.GetRuntimeType()
                     && EqualityComparer<LayoutNode>.Default.Equals(Style, other.Style)
                     && EqualityComparer<List<TextLine>>.Default.Equals(Blocks, other.Blocks)
-                    && EqualityComparer<List<TextLine>>.Default.Equals(dje_z4VVKPEEPYW4GYLWQ5RWLE8Q8D3RA_ejd, other.dje_z4VVKPEEPYW4GYLWQ5RWLE8Q8D3RA_ejd)
+                    && EqualityComparer<List<TextLine>>.Default.Equals(ExtraBlocks, other.ExtraBlocks)
                     && EqualityComparer<IReadOnlyList<Chunk>>.Default.Equals(Lines, other.Lines)
                     && EqualityComparer<IReadOnlyList<Placement>>.Default.Equals(Runs, other.Runs));
         }
 
-        public ColumnLayout Clone()
+        public PageLayout Clone()
         {
-            return new ColumnLayout(this);
+            return new PageLayout(this);
         }
 
         public void Deconstruct(

@@ -28,7 +28,7 @@ internal sealed partial class ColumnAssigner
             result.Outline.Add(new Candidate(bookmark.GetName(), bookmark.GetIndex(), bookmark.GetLimit()));
         }
 
-        var profiles = new Dictionary<string, CaesarDecoder.FontProfile>();
+        var profiles = new Dictionary<string, CaesarDecoder.FontShift>();
         var pageRuns = new List<IReadOnlyList<TextRun>>();
 
         if (options.GetFlag01())

@@ -118,7 +118,7 @@ internal sealed partial class ColumnAssigner
 		return new PageBitmap(i, j, num, pixels);
 	}
 
-	private void RepairSplitWords(PageTextData document, IInvoiceDocument pdf, HashSet<int> skippedPages, Dictionary<string, CaesarDecoder.Replacement> replacements)
+	private void RepairSplitWords(PageTextData document, IInvoiceDocument pdf, HashSet<int> skippedPages, Dictionary<string, CaesarDecoder.FontShift> replacements)
 	{
 		if (replacements.Count == 0)
 		{

@@ -395,5 +395,14 @@ public sealed partial class PdfInvoiceReader
    {
      top = value;
    }
+
+   public bool Equals(ColumnLabel? other)
+   {
+     return ReferenceEquals(this, other) || other is not null && EqualityContract() == other.EqualityContract() && text == other.text && left == other.left && top == other.top;
+   }
+
+   public override bool Equals(object? obj) => Equals(obj as ColumnLabel);
+
+   public override int GetHashCode() => HashCode.Combine(EqualityContract(), text, left, top);
  }
 }

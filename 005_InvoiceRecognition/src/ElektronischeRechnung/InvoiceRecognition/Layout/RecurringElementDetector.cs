@@ -106,7 +106,7 @@ internal sealed class ColumnClusterer(ClusteringOptions parameter = null)
                     FirstRow = group.GetRowIndices().Count,
                     LastRow = pageCount,
                     ColumnCount = group.GetMergeCount(),
-                    Text = group.GetText()
+                    Content = group.GetText()
                 };
                 items.Add(candidate);
                 itemsByGroup[group] = candidate;

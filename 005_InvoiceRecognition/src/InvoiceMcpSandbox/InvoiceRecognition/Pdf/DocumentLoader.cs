@@ -97,7 +97,7 @@ internal sealed class DocumentLoader
         List<PageTextData> pages = files.Select(ReadPage).ToList();
         ColumnClusterer clusterer = new ColumnClusterer(null);
         LookupSnapshot snapshot = clusterer.Cluster(pages);
-        if (useInformationDetection && new SplitChecker(null).BuildPlacements(pages, snapshot).Count > 0)
+        if (useInformationDetection && new PdfPageCandidateFilterService(null).BuildPlacements(pages, snapshot).Count > 0)
         {
             snapshot = clusterer.Cluster(pages);
         }
