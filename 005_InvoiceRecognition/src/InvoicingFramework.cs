@@ -13,6 +13,8 @@ namespace InvoiceRecognition
     {
         private sealed partial class DelegateCache
         {
+            public static readonly DelegateCache Instance = new();
+
             internal bool IsFirstItemMarker(ValueTuple<string, string, string, VisualRow> entry)
             {
                 return entry.Item1 == StringTable.Decode(-430503887);

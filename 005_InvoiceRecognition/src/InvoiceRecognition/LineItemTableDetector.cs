@@ -37,7 +37,9 @@ internal sealed partial class ColumnDetector2 {
         }
         LayoutNode layout = new LayoutNode
         {
-            PageNumber = page.PageIndex() + 1,
+            Page = page.PageIndex() + 1,
+            Top = 0,
+            Bottom = height,
             Width = width,
             Height = height,
         };

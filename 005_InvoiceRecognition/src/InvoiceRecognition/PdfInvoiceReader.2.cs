@@ -191,7 +191,7 @@ public sealed partial class PdfInvoiceReader
                 scan.State = group.Lines[lineIndex];
                 var lineText = string.Join(
                     StringTable.Decode(-430504252),
-                    scan.State.WordList
+                    scan.State.Items
                         .Select(DelegateCache.Instance.BlockTextNormalized)
                         .Where(DelegateCache.Instance.HasContent));
 

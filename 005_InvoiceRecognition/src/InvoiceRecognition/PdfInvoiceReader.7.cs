@@ -87,6 +87,6 @@ public sealed partial class PdfInvoiceReader
   [StructLayout(LayoutKind.Auto)]
   private struct ScanStateHolder
   {
-    public ScanState State;
+    public PageContent State;
   }
 }

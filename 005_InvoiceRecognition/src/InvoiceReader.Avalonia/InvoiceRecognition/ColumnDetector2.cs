@@ -81,6 +81,8 @@ internal sealed partial class ColumnDetector2
     [Serializable]
     private sealed partial class DelegateCache
     {
+        public static readonly DelegateCache Instance = new();
+
         public static Func<char, bool> CharFilterOne;
         public static Func<(int, List<Glyph>), int> CountGlyphsByRow;
         public static Func<Glyph, Rect> GlyphBounds;
@@ -103,7 +105,7 @@ internal sealed partial class ColumnDetector2
         public static Func<SearchHit, int> ItemIntKeyD;
         public static Func<IGrouping<double, SearchHit>, int> DoubleGroupCountB;
         public static Func<Chunk, bool> RowEntryPredicate;
-        public static Func<LayoutCandidate, bool> CandidatePredicate;
+        public static Func<TableCandidate, bool> CandidatePredicate;
         public static Func<Glyph, bool> GlyphPredicateB;
         public static Func<Glyph, double> GlyphMeasureB;
         public static Func<double, double> DoubleTransformB;

@@ -6,7 +6,7 @@ using PdfParserLibrary;
 
 internal sealed partial class ColumnDetector2
 {
-    public LayoutNode Extract(ColumnDetector2.PageContent page, HashSet<TextLine> excludedBlocks, HashSet<TextLine> forcedBlocks, bool simplified)
+    public LayoutNode Extract(ColumnDetector2.PageLayout page, HashSet<TextLine> excludedBlocks, HashSet<TextLine> forcedBlocks, bool simplified)
     {
         var exclusionFilter = new BlockExclusionFilter();
         exclusionFilter.ExcludedBlocks = excludedBlocks;

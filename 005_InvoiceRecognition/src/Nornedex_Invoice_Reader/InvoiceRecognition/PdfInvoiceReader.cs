@@ -206,12 +206,12 @@ public sealed partial class PdfInvoiceReader
 
     private static string GetWordText(int? index, ref ScanStateHolder holder)
     {
-        if (index == null || index.Value >= holder.State.WordList.Count)
+        if (index == null || index.Value >= holder.State.Items.Count)
         {
             return string.Empty;
         }
 
-        return PageText.Nfc(holder.State.WordList[index.Value].GetText()).Replace('\n', ' ').Trim();
+        return PageText.Nfc(holder.State.Items[index.Value].GetText()).Replace('\n', ' ').Trim();
     }
 
     private static string JoinGroupValues(string field, ref FieldGroups groups)

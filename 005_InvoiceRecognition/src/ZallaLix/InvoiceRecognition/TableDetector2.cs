@@ -7,7 +7,9 @@ internal sealed partial class TableDetector2
 {
     private sealed partial class DelegateCache
     {
-        internal TextBlock FirstCell(Row row) { return row.Items[0]; }
+        public static readonly DelegateCache Instance = new();
+
+        internal TextBlock FirstCell(PageContent row) { return row.Items[0]; }
 
         internal bool IsNotEmpty(TextBlock block) { return !block.IsEmpty(); }
 
@@ -37,7 +39,7 @@ internal sealed partial class TableDetector2
 
         internal bool IsCurrencySign(SearchHit hit) { return TableDetector2.CurrencySignPattern().IsMatch(hit.Label); }
 
-        internal TextBlock FirstCell2(Row row) { return row.Items[0]; }
+        internal TextBlock FirstCell2(PageContent row) { return row.Items[0]; }
 
         internal bool IsNotEmpty2(TextBlock block) { return !block.IsEmpty(); }
 
@@ -53,7 +55,7 @@ internal sealed partial class TableDetector2
 
         internal Rect SelectArea2(SearchHit hit) { return hit.Area; }
 
-        internal Rect SelectRowBounds(Row row) { return row.Bounds; }
+        internal Rect SelectRowBounds(PageContent row) { return row.Bounds; }
 
         internal IEnumerable<TextLine> SelectRuns(TextBlock block) { return block.Runs; }
 
@@ -92,7 +94,7 @@ internal sealed partial class TableDetector2
     {
         public int Index;
 
-        internal bool IsFilled(Row row) { return !row.Items[Index].IsEmpty(); }
+        internal bool IsFilled(PageContent row) { return !row.Items[Index].IsEmpty(); }
     }
 
     private sealed class CandidateTracker
@@ -128,16 +130,16 @@ internal sealed partial class TableDetector2
     {
         public int Index;
 
-        internal TextBlock SelectAt(Row row) { return row.Items[Index]; }
+        internal TextBlock SelectAt(PageContent row) { return row.Items[Index]; }
     }
 
     private sealed class IndexedCellChecker
     {
         public int Index;
 
-        internal TextBlock GetAt(Row row) { return row.Items[Index]; }
+        internal TextBlock GetAt(PageContent row) { return row.Items[Index]; }
 
-        internal bool IsNotEmptyAt(Row row) { return !row.Items[Index].IsEmpty(); }
+        internal bool IsNotEmptyAt(PageContent row) { return !row.Items[Index].IsEmpty(); }
     }
 
     private sealed class EdgeAlignmentTest

@@ -13,6 +13,26 @@ internal sealed class Region
 
     public double Rank { get; set; }
 
+    public List<TextLine> GetChildren() => Children;
+
+    public Rect GetBounds() => Bounds;
+
+    public void SetBounds(Rect value) => Bounds = value;
+
+    public double GetRank() => Rank;
+
+    public void SetRank(double value) => Rank = value;
+
+    public double Left => Bounds.X;
+
+    public double Top => Bounds.Y;
+
+    public double Right => Bounds.Right;
+
+    public double Bottom => Bounds.Bottom;
+
+    public double Height => Bounds.Height;
+
     /// <summary>
     /// All hits of all lines, ordered by their horizontal position.
     /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using PdfParserLibrary.DocumentModel;
 
@@ -22,5 +23,20 @@ internal sealed partial class ColumnDetector2
             if (glyph.GetBounds().Height > _tallest.GetBounds().Height)
                 _tallest = glyph;
         }
+    }
+}
+
+internal sealed partial class TableDetector
+{
+    /// <summary>Segments of one cluster while MergeSegments merges lines lying on one position.</summary>
+    private struct ClusterState<TSeg>
+    {
+        public Func<TSeg, double> LeftSelector;
+        public Func<TSeg, double> RightSelector;
+        public Func<TSeg, double> TopSelector;
+        public Func<double, double, double, TSeg> Factory;
+        public double Tolerance;
+        public List<TSeg> Candidates;
+        public List<TSeg> Items;
     }
 }
