@@ -26,7 +26,7 @@ public static class MelroLiaGate
         catch
         {
         }
-        Environment.SetEnvironmentVariable(MelroLia.AppData.AppDataOverrideEnvVar, folder);
+        Environment.SetEnvironmentVariable("AXP2_APPDATA_OVERRIDE", folder);
     }
 }
 
