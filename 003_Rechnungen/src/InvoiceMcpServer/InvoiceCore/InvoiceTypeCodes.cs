@@ -8,7 +8,7 @@ public static class InvoiceTypeCodes {
     InvoiceType.CreditNote => "381",
     InvoiceType.DebitNote => "383",
     InvoiceType.Invoice => "380",
-    _ => t.ToString()
+    _ => ((int)t).ToString()
   };
   public static string Describe(InvoiceType t) => $"{Code(t)} ({t})";
 }

@@ -1,0 +1,70 @@
+using System.Xml.Linq;
+using InvoiceCore;
+using s2industries.ZUGFeRD;
+using Xunit;
+
+namespace AZG.Tests.InvoiceCore;
+
+/// <summary>Issues 11 and 29: payment terms, the CII mapping and the invoice comparison of InvoiceCore.</summary>
+public class InvoiceCoreTests
+{
+    [Fact]
+    public void CashDiscountTermsReadRateDaysAndNetDays()
+    {
+        var result = CashDiscountTerms.Parse("2 % Skonto bei Zahlung innerhalb 10 Tagen, 30 Tage netto", new DateTime(2026, 12, 1));
+
+        var stage = Assert.Single(result.Stages);
+        Assert.Equal((10, 2m), (stage.Days, stage.Percent));
+        Assert.Equal(30, result.NetDays);
+        Assert.False(result.Unparsed);
+    }
+
+    [Fact]
+    public void CashDiscountTermsWithoutRateAreUnparsed()
+    {
+        var result = CashDiscountTerms.Parse("Skonto bei Zahlung innerhalb 10 Tagen\n30 Tage netto", new DateTime(2026, 12, 1));
+
+        Assert.True(result.MentionsCashDiscount);
+        Assert.Empty(result.Stages);
+        Assert.True(result.Unparsed);
+    }
+
+    [Fact]
+    public void MapperWritesModelAsCiiAndComparerFindsChangedTotal()
+    {
+        var xml = XDocument.Load(new MemoryStream(ZugferdMapper.ToXml(Build(100m), Profile.EN16931)));
+        XNamespace ram = "urn:un:unece:uncefact:data:standard:ReusableAggregateBusinessInformationEntity:100";
+        XNamespace rsm = "urn:un:unece:uncefact:data:standard:CrossIndustryInvoice:100";
+        Assert.Equal("RE-2026-7", xml.Descendants(rsm + "ExchangedDocument").Single().Element(ram + "ID")!.Value);
+        Assert.Equal(119m, decimal.Parse(xml.Descendants(ram + "GrandTotalAmount").Single().Value, System.Globalization.CultureInfo.InvariantCulture));
+
+        var differences = InvoiceComparer.Compare(Build(100m), Build(90m)).Where(field => !field.Ok).Select(field => field.Field).ToList();
+        Assert.Contains("Rechnungsbetrag", differences);
+        Assert.DoesNotContain("Rechnungsnummer", differences);
+    }
+
+    [Fact]
+    public void TypeCodesAreNumeric()
+    {
+        Assert.Equal("326 (PartialInvoice)", InvoiceTypeCodes.Describe(InvoiceType.PartialInvoice));
+    }
+
+    private static InvoiceDescriptor Build(decimal amount)
+    {
+        var model = new InvoiceModel
+        {
+            InvoiceNo = "RE-2026-7",
+            InvoiceDate = new DateTime(2026, 12, 1),
+            BuyerName = "Kunde AG",
+            BuyerStreet = "Marienplatz 2",
+            BuyerPostcode = "80331",
+            BuyerCity = "München",
+            BuyerCountryCode = "DE",
+            PaymentTermsText = "2 % Skonto bei Zahlung innerhalb 10 Tagen, 30 Tage netto"
+        };
+        model.Lines.Add(new InvoiceLine { Pos = "1", Name = "Beratung", Quantity = 1, UnitPrice = amount, LineTotal = amount, TaxRate = 19m });
+        model.Compute();
+        var seller = new SellerConfig { Name = "Muster GmbH", Street = "Hauptstr. 1", Postcode = "10115", City = "Berlin", VatId = "DE123456789", Iban = "DE02120300000000202051" };
+        return ZugferdMapper.Build(model, seller, false, null, null);
+    }
+}
