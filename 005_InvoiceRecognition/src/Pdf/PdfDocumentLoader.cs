@@ -124,7 +124,7 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
             var characters = new List<Annotation>();
             foreach (Letter letter in page.Letters)
             {
-                Quad box = Box(page, letter.GlyphRectangle);
+                Quad box = Box(page, letter.BoundingBox);
                 string value = letter.Value ?? string.Empty;
                 double width = value.Length == 0 ? 0 : box.Width / value.Length;
                 for (int i = 0; i < value.Length; i++)
@@ -161,7 +161,7 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
 
         private TextRun CreateRun(List<Letter> letters)
         {
-            List<Quad> boxes = letters.Select(letter => Box(page, letter.GlyphRectangle)).ToList();
+            List<Quad> boxes = letters.Select(letter => Box(page, letter.BoundingBox)).ToList();
             double left = boxes.Min(box => box.X), top = boxes.Min(box => box.Y);
             var bounds = new Quad(left, top, boxes.Max(box => box.Right) - left, boxes.Max(box => box.Bottom) - top);
             int rotation = letters[0].TextOrientation switch
@@ -187,7 +187,7 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
 
         /// <summary>Images with their box; row and column count are the image's samples.</summary>
         public IReadOnlyList<Placement> GetImages()
-            => page.GetImages().Select(image => new Placement(Box(page, image.Bounds), image.HeightInSamples, image.WidthInSamples)).ToList();
+            => page.GetImages().Select(image => new Placement(Box(page, image.BoundingBox), image.HeightInSamples, image.WidthInSamples)).ToList();
 
         /// <summary>The region at the resolution of the image that covers it; null when no image covers it.</summary>
         public PageBitmap GetImageBitmap(Quad region)
