@@ -8,9 +8,9 @@ public sealed partial class PdfInvoiceReader
 {
     private void ParsePeriod()
     {
-        if (dje_z3AJMAK3J_ejd.Period == null) return;
+        if (rules.Period == null) return;
 
-        string? periodText = ReadLabeledValue(dje_z3AJMAK3J_ejd.Period, "ABRECHNUNGSZEITRAUM");
+        string? periodText = ReadLabeledValue(rules.Period, "ABRECHNUNGSZEITRAUM");
         if (periodText == null) return;
 
         var match = Regex.Match(periodText, "(.*)\\s+-\\s+(.*)", RegexOptions.IgnoreCase);
@@ -31,13 +31,13 @@ public sealed partial class PdfInvoiceReader
 
     private void ExtractTable() /* loads the table cells either from an xml template or searches the page */
     {
-        var lines = dje_z3AJMAK3J_ejd.Regions.ContainsKey("basisdaten") ? null : ExtractLineItems();
+        var lines = rules.Regions.ContainsKey("basisdaten") ? null : ExtractLineItems();
         if (lines != null && lines.Count > 0)
             invoice.TableSource = "xml template";
         else
         {
             lines = ExtractLineItems(0);
-            if (lines != null && lines.Count == 0 && !dje_z3AJMAK3J_ejd.Regions.ContainsKey("basisdaten"))
+            if (lines != null && lines.Count == 0 && !rules.Regions.ContainsKey("basisdaten"))
                 lines = SearchHeaderRows(lines);
 
             invoice.TableSource = lines == null ? "not found" : "page search";

@@ -15,7 +15,7 @@ public sealed partial class PdfInvoiceReader
             return null;
 
         var found = new List<(int Page, TextBlockGroup Group)>();
-        foreach (var page in _page.Pages)
+        foreach (var page in pageText.Pages)
             foreach (var item in layout.Annotations.First(d => d.Page == page).GetElements())
                 if (item is TextBlockGroup row)
                     found.Add((page, row));
@@ -44,7 +44,7 @@ public sealed partial class PdfInvoiceReader
 
             for (var k = 0; k < state.OrderedLabels.Count; k++)
             {
-                if (state.OrderedLabels[k] is not { } cell || _rules.Table.RoleOf(cell) is not { } role)
+                if (state.OrderedLabels[k] is not { } cell || rules.Table.RoleOf(cell) is not { } role)
                     continue;
 
                 state.PageNumbers.Add(k);
@@ -54,19 +54,19 @@ public sealed partial class PdfInvoiceReader
                     state.PositionByLabel.TryAdd(role, k);
             }
 
-            var foundDiscount = ResolveIndexedValue(StringTable.Decode(-430501285), _rules.Table.Discount, ref state);
-            var foundPriceUnit = ResolveIndexedValue(StringTable.Decode(-430501276), _rules.Table.PriceUnit, ref state);
-            var foundUnit = ResolveIndexedValue(StringTable.Decode(-430503436), _rules.Table.Unit, ref state);
-            var foundVat = ResolveIndexedValue(StringTable.Decode(-430501265), _rules.Table.Vat, ref state);
-            var foundLineTotal = ResolveIndexedValue(StringTable.Decode(-430503460), _rules.Table.LineTotal, ref state);
-            var foundUnitPrice = ResolveIndexedValue(StringTable.Decode(-430503477), _rules.Table.UnitPrice, ref state);
-            var foundQuantity = ResolveIndexedValue(StringTable.Decode(-430503487), _rules.Table.Quantity, ref state);
-            var foundName = ResolveIndexedValue(StringTable.Decode(-430501255), _rules.Table.Name, ref state);
-            var foundPos = ResolveIndexedValue(StringTable.Decode(-430501246), _rules.Table.Pos, ref state);
+            var foundDiscount = ResolveIndexedValue(StringTable.Decode(-430501285), rules.Table.Discount, ref state);
+            var foundPriceUnit = ResolveIndexedValue(StringTable.Decode(-430501276), rules.Table.PriceUnit, ref state);
+            var foundUnit = ResolveIndexedValue(StringTable.Decode(-430503436), rules.Table.Unit, ref state);
+            var foundVat = ResolveIndexedValue(StringTable.Decode(-430501265), rules.Table.Vat, ref state);
+            var foundLineTotal = ResolveIndexedValue(StringTable.Decode(-430503460), rules.Table.LineTotal, ref state);
+            var foundUnitPrice = ResolveIndexedValue(StringTable.Decode(-430503477), rules.Table.UnitPrice, ref state);
+            var foundQuantity = ResolveIndexedValue(StringTable.Decode(-430503487), rules.Table.Quantity, ref state);
+            var foundName = ResolveIndexedValue(StringTable.Decode(-430501255), rules.Table.Name, ref state);
+            var foundPos = ResolveIndexedValue(StringTable.Decode(-430501246), rules.Table.Pos, ref state);
 
             if (!foundLineTotal.HasValue && foundUnitPrice.HasValue)
             {
-                var candidate = FindColumnIndex(state.OrderedLabels, _rules.Table.UnitPrice, state.PageNumbers);
+                var candidate = FindColumnIndex(state.OrderedLabels, rules.Table.UnitPrice, state.PageNumbers);
                 if (candidate > foundUnitPrice)
                     foundLineTotal = candidate;
                 else if (candidate.HasValue)
@@ -173,7 +173,7 @@ public sealed partial class PdfInvoiceReader
                     {
                         var text2 = state.OrderedLabels[m];
                         if (text2 != null && text2.Trim().Length > 0)
-                            invoice.TableHeaderCells.Add(new TableHeaderCell(text2.Trim(), excludedColumns.Contains(m) ? StringTable.Decode(-430503813) : dictionary.GetValueOrDefault(m, string.Empty), NormalizeLabel(text2), _rules.Table.RoleOf(text2) != null));
+                            invoice.TableHeaderCells.Add(new TableHeaderCell(text2.Trim(), excludedColumns.Contains(m) ? StringTable.Decode(-430503813) : dictionary.GetValueOrDefault(m, string.Empty), NormalizeLabel(text2), rules.Table.RoleOf(text2) != null));
                     }
 
                     invoice.TableHeaderFound = true;

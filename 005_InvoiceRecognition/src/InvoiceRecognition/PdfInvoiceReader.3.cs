@@ -10,15 +10,15 @@ public sealed partial class PdfInvoiceReader
         var headerTexts = new List<string> { headerText };
         var columnCandidates = new[]
         {
-            (StringTable.Decode(-430501285), dje_z3AJMAK3J_ejd.Table.Discount),
-            (StringTable.Decode(-430501276), dje_z3AJMAK3J_ejd.Table.PriceUnit),
-            (StringTable.Decode(-430503436), dje_z3AJMAK3J_ejd.Table.Unit),
-            (StringTable.Decode(-430501265), dje_z3AJMAK3J_ejd.Table.Vat),
-            (StringTable.Decode(-430503460), dje_z3AJMAK3J_ejd.Table.LineTotal),
-            (StringTable.Decode(-430503477), dje_z3AJMAK3J_ejd.Table.UnitPrice),
-            (StringTable.Decode(-430503487), dje_z3AJMAK3J_ejd.Table.Quantity),
-            (StringTable.Decode(-430501255), dje_z3AJMAK3J_ejd.Table.Name),
-            (StringTable.Decode(-430501246), dje_z3AJMAK3J_ejd.Table.Pos),
+            (StringTable.Decode(-430501285), rules.Table.Discount),
+            (StringTable.Decode(-430501276), rules.Table.PriceUnit),
+            (StringTable.Decode(-430503436), rules.Table.Unit),
+            (StringTable.Decode(-430501265), rules.Table.Vat),
+            (StringTable.Decode(-430503460), rules.Table.LineTotal),
+            (StringTable.Decode(-430503477), rules.Table.UnitPrice),
+            (StringTable.Decode(-430503487), rules.Table.Quantity),
+            (StringTable.Decode(-430501255), rules.Table.Name),
+            (StringTable.Decode(-430501246), rules.Table.Pos),
         };
         foreach (var (columnKey, columnLabels) in columnCandidates)
         {

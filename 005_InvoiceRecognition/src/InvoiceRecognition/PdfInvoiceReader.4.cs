@@ -69,7 +69,7 @@ public sealed partial class PdfInvoiceReader
         {
             return QuantityCodes.C62;
         }
-        foreach (KeyValuePair<string, string> unit in dje_z3AJMAK3J_ejd.Units)
+        foreach (KeyValuePair<string, string> unit in rules.Units)
         {
             if (string.Equals(unit.Key.TrimEnd('.'), trimmed.TrimEnd('.'), StringComparison.OrdinalIgnoreCase) && Enum.TryParse<QuantityCodes>(unit.Value, out var result))
             {
@@ -163,7 +163,7 @@ public sealed partial class PdfInvoiceReader
         RegionScope scope = new RegionScope();
         decimal? amount;
         (VisualRow, int, int)? found;
-        if (dje_z3AJMAK3J_ejd.Regions.TryGetValue(fieldName, out scope.region))
+        if (rules.Regions.TryGetValue(fieldName, out scope.region))
         {
             foreach (VisualRow row in dje_zLTYBAAPAT7NBLPQ_ejd(scope.region))
             {
@@ -186,7 +186,7 @@ public sealed partial class PdfInvoiceReader
             invoice.Infos.Add(fieldName + StringTable.Decode(-430502513) + ResolvePage(scope.region) + StringTable.Decode(-430498433));
             return null;
         }
-        found = dje_zHT9FPESQ_ejd.FindLabel(labels, 0, lowerRowIndex, requireAmount, searchDepth, rowFilter);
+        found = pageText.FindLabel(labels, 0, lowerRowIndex, requireAmount, searchDepth, rowFilter);
         if (!found.HasValue)
         {
             return null;

@@ -10,27 +10,27 @@ public sealed partial class PdfInvoiceReader
 {
     private VisualRow? FindTotalsRow()
     {
-        if (dje_z3AJMAK3J_ejd.Regions.Keys.Any(IsSummaryKeyword))
+        if (rules.Regions.Keys.Any(IsSummaryKeyword))
         {
             return null;
         }
-        if (dje_zHT9FPESQ_ejd.FindLabel(dje_z3AJMAK3J_ejd.Totals.Net, 0, StartPage).HasValue ||
-            dje_zHT9FPESQ_ejd.FindLabel(dje_z3AJMAK3J_ejd.Totals.Gross, 0, StartPage, true, int.MaxValue, IsPostcodeRow).HasValue)
+        if (pageText.FindLabel(rules.Totals.Net, 0, StartPage).HasValue ||
+            pageText.FindLabel(rules.Totals.Gross, 0, StartPage, true, int.MaxValue, IsPostcodeRow).HasValue)
         {
             return null;
         }
-        foreach (VisualRow row in dje_zHT9FPESQ_ejd.Rows.Where(IsInnerRow))
+        foreach (VisualRow row in pageText.Rows.Where(IsInnerRow))
         {
-            if (row.Words.Any(word => Regex.IsMatch(word.Text, StringLookup.Decode(-429938044))) &&
-                !dje_z3AJMAK3J_ejd.PreviousPayments.HeaderLabels.Any(label => Regex.IsMatch(row.Text, label, RegexOptions.IgnoreCase)))
+            if (row.Words.Any(word => Regex.IsMatch(word.Text, StringTable.Decode(-429938044))) &&
+                !rules.PreviousPayments.HeaderLabels.Any(label => Regex.IsMatch(row.Text, label, RegexOptions.IgnoreCase)))
             {
-                VisualRow nextRow = dje_zHT9FPESQ_ejd.Rows[row.Index + 1];
+                VisualRow nextRow = pageText.Rows[row.Index + 1];
                 if (nextRow.Page == row.Page &&
                     nextRow.CenterY - row.CenterY <= 2.5 * Math.Max(6, row.Words.Max(word => word.Height)))
                 {
-                    (decimal Amount, PdfWord Word, string Label)? net = FindAmountForLabel(row, nextRow, dje_z3AJMAK3J_ejd.Totals.Net);
-                    (decimal Amount, PdfWord Word, string Label)? vat = FindAmountForLabel(row, nextRow, dje_z3AJMAK3J_ejd.Totals.Vat);
-                    (decimal Amount, PdfWord Word, string Label)? gross = FindAmountForLabel(row, nextRow, dje_z3AJMAK3J_ejd.Totals.Gross.Concat(Vocabulary.ColumnGrossLabels));
+                    (decimal Amount, PdfWord Word, string Label)? net = FindAmountForLabel(row, nextRow, rules.Totals.Net);
+                    (decimal Amount, PdfWord Word, string Label)? vat = FindAmountForLabel(row, nextRow, rules.Totals.Vat);
+                    (decimal Amount, PdfWord Word, string Label)? gross = FindAmountForLabel(row, nextRow, rules.Totals.Gross.Concat(Vocabulary.ColumnGrossLabels));
                     if (net.HasValue && vat.HasValue && gross.HasValue &&
                         !ReferenceEquals(net.Value.Word, vat.Value.Word) &&
                         !ReferenceEquals(vat.Value.Word, gross.Value.Word) &&
@@ -38,32 +38,32 @@ public sealed partial class PdfInvoiceReader
                         Math.Abs(net.Value.Amount + vat.Value.Amount - gross.Value.Amount) <= 0.01m)
                     {
                         invoice.DisplayedNet = net.Value.Amount;
-                        AddValueSource(StringLookup.Decode(-430505205), nextRow.Page, new[]
+                        AddValueSource(StringTable.Decode(-430505205), nextRow.Page, new[]
                         {
                             net.Value.Word
                         }, net.Value.Word.Text, net.Value.Label);
                         invoice.DisplayedVat = vat.Value.Amount;
-                        AddValueSource(StringLookup.Decode(-430505190), nextRow.Page, new[]
+                        AddValueSource(StringTable.Decode(-430505190), nextRow.Page, new[]
                         {
                             vat.Value.Word
                         }, vat.Value.Word.Text, vat.Value.Label);
                         invoice.DisplayedGross = gross.Value.Amount;
-                        AddValueSource(StringLookup.Decode(-430505171), nextRow.Page, new[]
+                        AddValueSource(StringTable.Decode(-430505171), nextRow.Page, new[]
                         {
                             gross.Value.Word
                         }, gross.Value.Word.Text, gross.Value.Label);
                         decimal? taxRate = PageText.ParsePercent(nextRow.Text);
-                        invoice.TaxRate = taxRate ?? dje_z3AJMAK3J_ejd.DefaultTaxRate;
+                        invoice.TaxRate = taxRate ?? rules.DefaultTaxRate;
                         if (taxRate.HasValue)
                         {
                             invoice.DisplayedVatRows.Add((taxRate.Value, vat.Value.Amount));
                         }
                         else
                         {
-                            invoice.Infos.Add(StringLookup.Decode(-430498413) + Shorten(nextRow.Text) + StringLookup.Decode(-430498369) + dje_z3AJMAK3J_ejd.DefaultTaxRate + StringLookup.Decode(-430498346));
+                            invoice.Infos.Add(StringTable.Decode(-430498413) + Shorten(nextRow.Text) + StringTable.Decode(-430498369) + rules.DefaultTaxRate + StringTable.Decode(-430498346));
                         }
                         invoice.TotalsPage = nextRow.Page;
-                        invoice.Infos.Add($"{StringLookup.Decode(-430498336)}{nextRow.Page}{StringLookup.Decode(-430498805)}{row.Index}{StringLookup.Decode(-430498786)}{nextRow.Index}{StringLookup.Decode(-430498774)}{net.Value.Label}{StringLookup.Decode(-430498748)}{vat.Value.Label}{StringLookup.Decode(-430498748)}{gross.Value.Label}{StringLookup.Decode(-430502837)}");
+                        invoice.Infos.Add($"{StringTable.Decode(-430498336)}{nextRow.Page}{StringTable.Decode(-430498805)}{row.Index}{StringTable.Decode(-430498786)}{nextRow.Index}{StringTable.Decode(-430498774)}{net.Value.Label}{StringTable.Decode(-430498748)}{vat.Value.Label}{StringTable.Decode(-430498748)}{gross.Value.Label}{StringTable.Decode(-430502837)}");
                         return nextRow;
                     }
                 }

@@ -21,7 +21,7 @@ public sealed partial class PdfInvoiceReader
 
         int searchStart = 0;
 
-        LabelMatch? net = FindTotal(StringTable.Decode(-430505205), dje_z3AJMAK3J_ejd.Totals.Net, StartPage, true,
+        LabelMatch? net = FindTotal(StringTable.Decode(-430505205), rules.Totals.Net, StartPage, true,
             int.MaxValue, null);
 
         if (net != null)
@@ -30,9 +30,9 @@ public sealed partial class PdfInvoiceReader
             searchStart = net.GetRow().Index;
         }
 
-        if (dje_z3AJMAK3J_ejd.Totals.LineSum.Count > 0 || dje_z3AJMAK3J_ejd.Regions.ContainsKey("table"))
+        if (rules.Totals.LineSum.Count > 0 || rules.Regions.ContainsKey("table"))
         {
-            LabelMatch? lineSum = FindTotal("table", dje_z3AJMAK3J_ejd.Totals.LineSum, StartPage, true,
+            LabelMatch? lineSum = FindTotal("table", rules.Totals.LineSum, StartPage, true,
                 (net?.GetRow().Index ?? int.MaxValue) - 1, null);
 
             if (lineSum != null && net != null &&
@@ -50,16 +50,16 @@ public sealed partial class PdfInvoiceReader
                 int lineSumSearchBound = net?.GetRow().Index ?? int.MaxValue;
 
                 // Allowances/charges between the line sum and the net total.
-                foreach (VisualRow row in dje_zHT9FPESQ_ejd.Rows.Where(candidate =>
+                foreach (VisualRow row in pageText.Rows.Where(candidate =>
                              candidate.Index > lineSumIndex && candidate.Index < lineSumSearchBound))
                 {
-                    if (dje_z3AJMAK3J_ejd.Totals.Vat.Any(label => row.Text.Contains(label)) ||
+                    if (rules.Totals.Vat.Any(label => row.Text.Contains(label)) ||
                         CashDiscountTerms.Mentions(row.Text)) continue;
 
-                    bool isAllowance = dje_z3AJMAK3J_ejd.Totals.Allowance.Any(label => row.Text.Contains(label));
+                    bool isAllowance = rules.Totals.Allowance.Any(label => row.Text.Contains(label));
 
                     bool isCharge = !isAllowance &&
-                                    dje_z3AJMAK3J_ejd.Totals.Charge.Any(label => row.Text.Contains(label));
+                                    rules.Totals.Charge.Any(label => row.Text.Contains(label));
 
                     if (!isAllowance && !isCharge)
                         continue;
@@ -95,45 +95,45 @@ public sealed partial class PdfInvoiceReader
             }
         }
 
-        LabelMatch? gross = FindTotal(StringTable.Decode(-430505171), dje_z3AJMAK3J_ejd.Totals.Gross, searchStart,
+        LabelMatch? gross = FindTotal(StringTable.Decode(-430505171), rules.Totals.Gross, searchStart,
             true, int.MaxValue, IsGrossCandidate);
 
         int grossIndex = gross?.GetRow().Index ?? int.MaxValue;
 
         invoice.TotalsPage = gross?.GetRow().Page ?? net?.GetRow().Page ?? 0;
 
-        List<VisualRow> vatRows = dje_z3AJMAK3J_ejd.Regions.ContainsKey("header")
+        List<VisualRow> vatRows = rules.Regions.ContainsKey("header")
             ? new List<VisualRow>()
-            : dje_zHT9FPESQ_ejd.Rows
+            : pageText.Rows
                 .Where(row => row.Index > searchStart && row.Index < grossIndex && ParseVatRate(row).HasValue)
                 .Where(row => PageText.RightmostAmount(row, 0).HasValue)
                 .ToList();
 
-        if (dje_z3AJMAK3J_ejd.Regions.ContainsKey("header"))
+        if (rules.Regions.ContainsKey("header"))
         {
-            LabelMatch? vat = FindTotal("header", dje_z3AJMAK3J_ejd.Totals.Vat, searchStart, true, int.MaxValue, null);
+            LabelMatch? vat = FindTotal("header", rules.Totals.Vat, searchStart, true, int.MaxValue, null);
 
             if (vat != null)
             {
                 invoice.DisplayedVat = GetAmountOrRightmost(vat);
                 decimal? rate = ParseVatRate(vat.GetRow());
 
-                invoice.TaxRate = rate ?? dje_z3AJMAK3J_ejd.DefaultTaxRate;
+                invoice.TaxRate = rate ?? rules.DefaultTaxRate;
 
                 if (!rate.HasValue)
                 {
                     invoice.Infos.Add(
-                        $"Tax rate printed as '{Shorten(vat.GetRow().Text)}' could not be read, assuming {dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+                        $"Tax rate printed as '{Shorten(vat.GetRow().Text)}' could not be read, assuming {rules.DefaultTaxRate}%");
                 }
 
                 searchStart = Math.Max(searchStart, vat.GetRow().Index);
             }
             else
             {
-                invoice.TaxRate = dje_z3AJMAK3J_ejd.DefaultTaxRate;
+                invoice.TaxRate = rules.DefaultTaxRate;
 
                 invoice.Infos.Add(
-                    $"DefaultTaxRate is {dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+                    $"DefaultTaxRate is {rules.DefaultTaxRate}%");
             }
         }
         else if (vatRows.Count > 0)
@@ -159,11 +159,11 @@ public sealed partial class PdfInvoiceReader
 
             invoice.TaxRate = invoice.DisplayedVatRows.Count == 1
                 ? invoice.DisplayedVatRows[0].Item1
-                : dje_z3AJMAK3J_ejd.DefaultTaxRate;
+                : rules.DefaultTaxRate;
 
-            VisualRow? vatTotal = dje_zHT9FPESQ_ejd.Rows.FirstOrDefault(row =>
+            VisualRow? vatTotal = pageText.Rows.FirstOrDefault(row =>
                 row.Index > searchStart && row.Index < grossIndex &&
-                dje_z3AJMAK3J_ejd.Totals.Vat.Any(label => row.Text.Contains(label)) &&
+                rules.Totals.Vat.Any(label => row.Text.Contains(label)) &&
                 PageText.RightmostAmount(row, 0).HasValue);
 
             if (vatTotal != null)
@@ -175,7 +175,7 @@ public sealed partial class PdfInvoiceReader
         }
         else
         {
-            (VisualRow, int, int)? hit = dje_zHT9FPESQ_ejd.FindLabel(dje_z3AJMAK3J_ejd.Totals.Vat, 0, searchStart,
+            (VisualRow, int, int)? hit = pageText.FindLabel(rules.Totals.Vat, 0, searchStart,
                 true, int.MaxValue, (row, _, _) => row.Words.Any());
 
             if (hit.HasValue && hit.Value.Item1.Index < grossIndex)
@@ -193,20 +193,20 @@ public sealed partial class PdfInvoiceReader
                 }
                 else
                 {
-                    invoice.TaxRate = dje_z3AJMAK3J_ejd.DefaultTaxRate;
+                    invoice.TaxRate = rules.DefaultTaxRate;
 
                     invoice.Infos.Add(
-                        $"{StringTable.Decode(-430498595)}{Shorten(vatRow.Text)}' could not be read, assuming {dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+                        $"{StringTable.Decode(-430498595)}{Shorten(vatRow.Text)}' could not be read, assuming {rules.DefaultTaxRate}%");
                 }
 
                 searchStart = Math.Max(searchStart, vatRow.Index);
             }
             else
             {
-                invoice.TaxRate = dje_z3AJMAK3J_ejd.DefaultTaxRate;
+                invoice.TaxRate = rules.DefaultTaxRate;
 
                 invoice.Infos.Add(
-                    $"{StringTable.Decode(-430498566)}{dje_z3AJMAK3J_ejd.DefaultTaxRate}%");
+                    $"{StringTable.Decode(-430498566)}{rules.DefaultTaxRate}%");
             }
         }
 

@@ -23,7 +23,7 @@ public sealed partial class PdfInvoiceReader
     {
       var context = new VatRowContext { row = row };
       if (context.row.Index > LowerRowIndex && context.row.Index < UpperRowIndex && Reader.ParseVatRate(context.row).HasValue && PageText.RightmostAmount(context.row, 0).HasValue && !IsPatternRow(context.row) && !CashDiscountTerms.Mentions(context.row.Text))
-        return Reader.fieldLabels.Totals.Vat.Any(context.MatchesVisualRowLabel) || Regex.IsMatch(context.row.Text, Literals.Decode(-430503872));
+        return Reader.fieldLabels.Totals.Vat.Any(context.MatchesVisualRowLabel) || Regex.IsMatch(context.row.Text, StringTable.Decode(-430503872));
       return false;
     }
 

@@ -41,8 +41,8 @@ public sealed partial class PdfInvoiceReader
                 && v == null)
             {
                 var beside = where == VocabularyMatch.WhereRectangle && after.Length > 0
-                    ? (RowHasOtherTableLabel(line, p, c) ? new List<PdfWord>() : dje_zHT9FPESQ_ejd.SingleValueBelowLabel(line, p, c, r.Regex))
-                    : dje_zHT9FPESQ_ejd.WordsBelowLabel(line, p, c);
+                    ? (RowHasOtherTableLabel(line, p, c) ? new List<PdfWord>() : pageText.SingleValueBelowLabel(line, p, c, r.Regex))
+                    : pageText.WordsBelowLabel(line, p, c);
                 if (beside.Count > 0) { v = line.TextOf(beside); used = beside; }
             }
         }
@@ -67,8 +67,8 @@ public sealed partial class PdfInvoiceReader
 
     /// <summary>True when the visual row carries one of the invoice table's own column headers.</summary>
     private bool RowHasOtherTableLabel(VisualRow line, int p, int c) => PageText.RowHasOtherLabel(line,
-        dje_z3AJMAK3J_ejd.Table.Pos.Concat(dje_z3AJMAK3J_ejd.Table.Quantity).Concat(dje_z3AJMAK3J_ejd.Table.Unit)
-            .Concat(dje_z3AJMAK3J_ejd.Table.UnitPrice).Concat(dje_z3AJMAK3J_ejd.Table.LineTotal), p, c);
+        rules.Table.Pos.Concat(rules.Table.Quantity).Concat(rules.Table.Unit)
+            .Concat(rules.Table.UnitPrice).Concat(rules.Table.LineTotal), p, c);
 
     /// <summary>Word runs that make up a value.</summary>
     private static List<PdfWord> NarrowToValue(IEnumerable<PdfWord> words, string covers) => PageText.NarrowToValue(words, covers);
@@ -82,8 +82,8 @@ public sealed partial class PdfInvoiceReader
 
     private BuyerRules GetBuyerRules()
     {
-        if (!dje_z3AJMAK3J_ejd.Regions.TryGetValue(VocabularyMatch.WhereBuyerAddress, out RegionRule region))
-            return dje_z3AJMAK3J_ejd.Buyer;
+        if (!rules.Regions.TryGetValue(VocabularyMatch.WhereBuyerAddress, out RegionRule region))
+            return rules.Buyer;
         return new BuyerRules { X = region.X, Y = region.Y, Width = region.Width, Height = region.Height };
     }
 
@@ -94,35 +94,35 @@ public sealed partial class PdfInvoiceReader
     }
 
     private string GetFirstPageText() =>
-        string.Join("\n", dje_zHT9FPESQ_ejd.RowsOnPage(dje_zHT9FPESQ_ejd.Pages.Count > 0 ? dje_zHT9FPESQ_ejd.Pages[0] : 0).Select(r => r.Text));
+        string.Join("\n", pageText.RowsOnPage(pageText.Pages.Count > 0 ? pageText.Pages[0] : 0).Select(r => r.Text));
 
     private bool IsProforma(string documentText)
     {
         string norm = PageText.Norm(documentText);
-        return dje_z3AJMAK3J_ejd.Types.Proforma.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal));
+        return rules.Types.Proforma.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal));
     }
 
     private InvoiceType ClassifyDocumentType(string documentText)
     {
         string norm = PageText.Norm(documentText);
-        if (dje_z3AJMAK3J_ejd.Types.CreditNote.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal))) return InvoiceType.CreditNote;
-        if (dje_z3AJMAK3J_ejd.Types.Correction.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal))) return InvoiceType.Correction;
-        if (dje_z3AJMAK3J_ejd.Types.PartialInvoice.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal))) return InvoiceType.PartialInvoice;
+        if (rules.Types.CreditNote.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal))) return InvoiceType.CreditNote;
+        if (rules.Types.Correction.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal))) return InvoiceType.Correction;
+        if (rules.Types.PartialInvoice.Any(marker => norm.Contains(PageText.Norm(marker), StringComparison.Ordinal))) return InvoiceType.PartialInvoice;
         return InvoiceType.Invoice;
     }
 
     private void ReadBuyer()
     {
-        RegionRule region = dje_z3AJMAK3J_ejd.Regions.GetValueOrDefault(VocabularyMatch.WhereBuyerAddress);
+        RegionRule region = rules.Regions.GetValueOrDefault(VocabularyMatch.WhereBuyerAddress);
         BuyerRules readingBox = GetBuyerRules();
         int page = region != null ? ResolvePage(region) :
-            (dje_zHT9FPESQ_ejd.Pages.Count > 0 ? dje_zHT9FPESQ_ejd.Pages[0] : 1);
+            (pageText.Pages.Count > 0 ? pageText.Pages[0] : 1);
         var used = new List<PdfWord>();
         if (readingBox.HasBox)
         {
             VisualRow anchorRow = null;
             double anchorX = 0;
-            foreach (VisualRow row in dje_zHT9FPESQ_ejd.RowsOnPage(page))
+            foreach (VisualRow row in pageText.RowsOnPage(page))
             {
                 List<PdfWord> words = row.Words.Where(w => OverlapFraction(w, readingBox) >= MinOverlap).ToList();
                 if (words.Count == 0) continue;
@@ -144,10 +144,10 @@ public sealed partial class PdfInvoiceReader
         }
         else if (!string.IsNullOrEmpty(readingBox.AfterLineContaining))
         {
-            double maxX = dje_zHT9FPESQ_ejd.PageSizes[page].Item1 * readingBox.MaxXFraction;
+            double maxX = pageText.PageSizes[page].Item1 * readingBox.MaxXFraction;
             string anchor = PageText.Squash(readingBox.AfterLineContaining);
             bool found = false;
-            foreach (VisualRow row in dje_zHT9FPESQ_ejd.RowsOnPage(page))
+            foreach (VisualRow row in pageText.RowsOnPage(page))
             {
                 if (!found)
                 {
@@ -179,7 +179,7 @@ public sealed partial class PdfInvoiceReader
     private void AddSplitWordWarnings(List<PdfWord> words)
     {
         if (words.Count == 0) return;
-        foreach (VisualRow row in dje_zHT9FPESQ_ejd.Rows.Where(r => r.Words.Any(words.Contains)))
+        foreach (VisualRow row in pageText.Rows.Where(r => r.Words.Any(words.Contains)))
         {
             int last = -1;
             for (int i = 0; i < row.Words.Count; i++)
@@ -202,7 +202,7 @@ public sealed partial class PdfInvoiceReader
     {
         bool hasPostcode = invoice.BuyerLines.Skip(1).Any(PageText.IsPostcodeLine);
         if (invoice.BuyerLines.Count > 1 && ParseCountryCode(invoice.BuyerLines[^1]) != null) return;
-        foreach (VisualRow below in dje_zHT9FPESQ_ejd.RowsOnPage(page).Where(r => r.CenterY > anchorRow.CenterY))
+        foreach (VisualRow below in pageText.RowsOnPage(page).Where(r => r.CenterY > anchorRow.CenterY))
         {
             if (invoice.BuyerLines.Count >= 7) return;
             if (below.CenterY - anchorRow.CenterY > 1.6 * Math.Max(8, anchorRow.Box.Height)) return;

@@ -27,7 +27,7 @@ public sealed partial class PdfInvoiceReader
         }
         else
         {
-            foreach (var row in dje_zHT9FPESQ_ejd.Rows.Where(candidateRow =>
+            foreach (var row in pageText.Rows.Where(candidateRow =>
                          CashDiscountTerms.Mentions(candidateRow.Text)))
             {
                 var candidate = (row.Text + ". " + ReadWrappedText(row, null)).Trim();
@@ -45,7 +45,7 @@ public sealed partial class PdfInvoiceReader
 
             if (termsText == null)
             {
-                if (dje_zHT9FPESQ_ejd.Rows.FirstOrDefault(candidateRow =>
+                if (pageText.Rows.FirstOrDefault(candidateRow =>
                         CashDiscountTerms.Mentions(candidateRow.Text) && candidateRow.Text.Contains('%')) is { } sectionRow)
                 {
                     invoice.Infos.Add($"Zahlungsbedingungen (aus Abschnitt): \"{Shorten(sectionRow.Text)}\"");
@@ -105,7 +105,7 @@ public sealed partial class PdfInvoiceReader
         }
 
         var centerY = source.Y + source.Height / 2;
-        return dje_zHT9FPESQ_ejd.Rows.FirstOrDefault(row =>
+        return pageText.Rows.FirstOrDefault(row =>
             row.Page == source.Page &&
             row.Text.Length > 0 &&
             row.CenterY >= centerY - 11 && row.CenterY <= centerY + 11 &&
@@ -129,12 +129,12 @@ public sealed partial class PdfInvoiceReader
             : row.Text;
         for (var step = 0; step < 2 && !lastText.TrimEnd().EndsWith('.'); step++)
         {
-            if (dje_zHT9FPESQ_ejd.Rows.Count <= current.Index + 1)
+            if (pageText.Rows.Count <= current.Index + 1)
             {
                 break;
             }
 
-            var next = dje_zHT9FPESQ_ejd.Rows[current.Index + 1];
+            var next = pageText.Rows[current.Index + 1];
             if (next == null || next.Page != current.Page)
             {
                 break;
@@ -266,9 +266,9 @@ public sealed partial class PdfInvoiceReader
     {
         return PageText.ParseAmount(fields.GetCustomer()) != null && (fields.GetNumber() != null ||
                                                             (fields.GetDate() != null && Regex.IsMatch(fields.GetDate(), @"%|Pos|Artikel"))) &&
-                                                           !dje_z3AJMAK3J_ejd.Table.SkipPatterns.Any(pattern => fields.Text.Contains(pattern, StringComparison.OrdinalIgnoreCase)) &&
-                                                           !dje_z3AJMAK3J_ejd.Table.EndLabels.Any(label => PageText.StartsWithLabel(fields.Text, label));
+                                                           !rules.Table.SkipPatterns.Any(pattern => fields.Text.Contains(pattern, StringComparison.OrdinalIgnoreCase)) &&
+                                                           !rules.Table.EndLabels.Any(label => PageText.StartsWithLabel(fields.Text, label));
     }
 
-    private bool IsInnerRow(VisualRow row) => row.Index > StartPage && row.Index + 1 < dje_zHT9FPESQ_ejd.Rows.Count;
+    private bool IsInnerRow(VisualRow row) => row.Index > StartPage && row.Index + 1 < pageText.Rows.Count;
 }

@@ -9,31 +9,31 @@ public sealed partial class PdfInvoiceReader
     private List<InvoiceFields>? ExtractLineItems(int startRow)
     {
         var specs = new[] {
-            ("Discount", Vocabulary.Table.Discount), ("PriceUnit", Vocabulary.Table.PriceUnit), ("Unit", Vocabulary.Table.Unit),
-            ("Vat", Vocabulary.Table.Vat), ("LineTotal", Vocabulary.Table.LineTotal), ("UnitPrice", Vocabulary.Table.UnitPrice),
-            ("Quantity", Vocabulary.Table.Quantity), ("Name", Vocabulary.Table.Name), ("Pos", Vocabulary.Table.Pos) };
+            ("Discount", rules.Table.Discount), ("PriceUnit", rules.Table.PriceUnit), ("Unit", rules.Table.Unit),
+            ("Vat", rules.Table.Vat), ("LineTotal", rules.Table.LineTotal), ("UnitPrice", rules.Table.UnitPrice),
+            ("Quantity", rules.Table.Quantity), ("Name", rules.Table.Name), ("Pos", rules.Table.Pos) };
         VisualRow? header = null;
         var columns = new List<(string role, double cx, double right)>();
         List<TableHeaderCell>? fallbackHeader = null;
         int headerScore = 0;
 
-        var itemsRegion = Vocabulary.Regions.GetValueOrDefault(StringTable.Decode(-430501038));
+        var itemsRegion = rules.Regions.GetValueOrDefault(StringTable.Decode(-430501038));
 
         var startRows = itemsRegion == null
-            ? Enumerable.Range(startRow, Math.Max(0, doc.Rows.Count - startRow))
+            ? Enumerable.Range(startRow, Math.Max(0, pageText.Rows.Count - startRow))
             : RegionRows(itemsRegion).Select(DelegateCache.Instance.RowIndexOf);
 
         foreach (var r in startRows)
         {
             var candidate = new HeaderRowScan();
-            var row = doc.Rows[r];
+            var row = pageText.Rows[r];
             var rowAmt = PageText.RightmostAmount(row, 0);
             if (rowAmt != null && row.Words.Count > 2)
                 if (row.Words.Count(DelegateCache.Instance.IsNumericWord) >= 2) continue;
             candidate.cells = row.Words.Select(DelegateCache.Instance.ToColumnSpan).ToList();
             if (r > 0)
             {
-                var prev = doc.Rows[r - 1];
+                var prev = pageText.Rows[r - 1];
                 var gap = row.Words.Select(DelegateCache.Instance.WordFontSizeOf).Order().ElementAt(row.Words.Count / 2);
                 if (prev.Page == row.Page && row.CenterY - prev.CenterY < 1.8 * Math.Max(gap, 6)
                  && PageText.RightmostAmount(prev, 0) == null)
@@ -53,7 +53,7 @@ public sealed partial class PdfInvoiceReader
             candidate.columnLabels = new string[candidate.cells.Count];
             for (var i = 0; i < candidate.cells.Count; i++)
             {
-                candidate.columnKinds[i] = Vocabulary.Table.RoleOf(candidate.cells[i].GetText());
+                candidate.columnKinds[i] = rules.Table.RoleOf(candidate.cells[i].GetText());
                 var bestLen = 0;
                 foreach (var (role, keys) in specs)
                     foreach (var k in keys)
@@ -82,7 +82,7 @@ public sealed partial class PdfInvoiceReader
                 {
                     var i = matcher.columnIndex;
                     if (candidate.columnNames.ContainsKey(i) || candidate.columnKinds[i] != null || candidate.cells[i].GetX() <= unitPriceCol.Item2) continue;
-                    if (Vocabulary.Table.UnitPrice.Any(matcher.MatchesHeader))
+                    if (rules.Table.UnitPrice.Any(matcher.MatchesHeader))
                     {
                         candidate.assigned["LineTotal"] = (candidate.cells[i].GetX(), candidate.cells[i].GetRight());
                         candidate.columnNames[i] = "LineTotal";
@@ -173,9 +173,9 @@ public sealed partial class PdfInvoiceReader
 
         var endCandidates = new int?[]
         {
-            doc.FindLabel(Vocabulary.Totals.Gross, 0, header.Index + 1, true, int.MaxValue, null)?.Item1.Index,
-            doc.FindLabel(Vocabulary.PreviousPayments.HeaderLabels, 0, header.Index + 1, false, int.MaxValue, null)?.Item1.Index,
-            Vocabulary.PaymentTerms == null ? null : doc.FindLabel(Vocabulary.PaymentTerms.Labels, 0, header.Index + 1, false, int.MaxValue, null)?.Item1.Index,
+            pageText.FindLabel(rules.Totals.Gross, 0, header.Index + 1, true, int.MaxValue, null)?.Item1.Index,
+            pageText.FindLabel(rules.PreviousPayments.HeaderLabels, 0, header.Index + 1, false, int.MaxValue, null)?.Item1.Index,
+            rules.PaymentTerms == null ? null : pageText.FindLabel(rules.PaymentTerms.Labels, 0, header.Index + 1, false, int.MaxValue, null)?.Item1.Index,
         };
         var endIndex = endCandidates.Where(DelegateCache.Instance.IsIntPresent).Select(DelegateCache.Instance.IntValueOf).DefaultIfEmpty(int.MaxValue).Min();
 
@@ -188,7 +188,7 @@ public sealed partial class PdfInvoiceReader
         double amountSize = 0;
         var groups = new FieldGroups();
 
-        foreach (var current in doc.Rows)
+        foreach (var current in pageText.Rows)
         {
             var cursor = new RowCursor { Row = current };
             if (!started)
@@ -216,8 +216,8 @@ public sealed partial class PdfInvoiceReader
                 invoice.Infos.Add(StringTable.Decode(-430499946) + cursor.Row.Index + StringTable.Decode(-430499928) + Shorten(cursor.Row.Text) + StringTable.Decode(-430499956));
                 continue;
             }
-            if (Vocabulary.PreviousPayments.HeaderLabels.Any(cursor.MatchesLabel)) break;
-            var endLabel = Vocabulary.Table.EndLabels.Concat(Vocabulary.Totals.Net).Concat(Vocabulary.Totals.LineSum).Any(cursor.MatchesLabelAlt);
+            if (rules.PreviousPayments.HeaderLabels.Any(cursor.MatchesLabel)) break;
+            var endLabel = rules.Table.EndLabels.Concat(rules.Totals.Net).Concat(rules.Totals.LineSum).Any(cursor.MatchesLabelAlt);
             if (endLabel && !HasItemsBelow(cursor.Row.Index, endIndex, bounds, totalColumn))
             {
                 invoice.Infos.Add(StringTable.Decode(-430499864) + cursor.Row.Index + StringTable.Decode(-430500342) + Shorten(cursor.Row.Text)
@@ -361,7 +361,7 @@ public sealed partial class PdfInvoiceReader
                 var hasAmounts = amounts.Count > 0;
                 var vatInName = groups.AliasesByLabel.TryGetValue("Name", out var nameList) && nameList.Any(DelegateCache.Instance.TextMatchesPattern);
                 var percentInPos = groups.AliasesByLabel.TryGetValue("Pos", out var posList) && posList.Any(DelegateCache.Instance.LooksLikePercent);
-                var skipMatch = Vocabulary.Table.SkipPatterns.Any(cursor.MatchesSkipPattern);
+                var skipMatch = rules.Table.SkipPatterns.Any(cursor.MatchesSkipPattern);
                 if (hasAmounts && (vatInName || percentInPos || skipMatch))
                     pageConfirmed = true;
                 else

@@ -8,15 +8,15 @@ public sealed partial class PdfInvoiceReader
     private void ReadPaymentsAndDue(int gpFrom, int? vatRowIndex)
     {
         // Prepaid/Downpayment amounts of this document.
-        var header = _pageText.FindLabel(_rules.PreviousPayments.HeaderLabels, 0, gpFrom, false, int.MaxValue, null);
+        var header = pageText.FindLabel(rules.PreviousPayments.HeaderLabels, 0, gpFrom, false, int.MaxValue, null);
         if (header.HasValue)
         {
             AddValueSource("prepaidLabel", header.Value.Item1, null);
-            foreach (var row in _pageText.Rows.Where(row => row.Index > header.Value.Item1.Index))
+            foreach (var row in pageText.Rows.Where(row => row.Index > header.Value.Item1.Index))
             {
-                if (_rules.PreviousPayments.SumLabels.Any(label => row.StartsWithCI(label)))
+                if (rules.PreviousPayments.SumLabels.Any(label => row.StartsWithCI(label)))
                 {
-                    if (!_rules.Regions.ContainsKey("prepaidSum"))
+                    if (!rules.Regions.ContainsKey("prepaidSum"))
                     {
                         var sum = PageText.RightmostAmount(row, 0);
                         invoice.DisplayedPrepaid = sum is null ? null : Math.Abs(sum.Value);
@@ -45,16 +45,16 @@ public sealed partial class PdfInvoiceReader
             }
         }
 
-        if (_rules.Regions.ContainsKey("prepaidSum") || (!header.HasValue && _rules.Totals.Prepaid.Count > 0))
+        if (rules.Regions.ContainsKey("prepaidSum") || (!header.HasValue && rules.Totals.Prepaid.Count > 0))
         {
-            var due = ResolveTotal("prepaidSum", _rules.Totals.Prepaid, gpFrom, true, int.MaxValue, null);
+            var due = ResolveTotal("prepaidSum", rules.Totals.Prepaid, gpFrom, true, int.MaxValue, null);
             if (due is not null)
             {
                 var prepaid = GetAmountOrRightmost(due);
                 invoice.DisplayedPrepaid = prepaid is null ? null : Math.Abs(prepaid.Value);
             }
         }
-        var total = ResolveTotal("totalDue", _rules.Totals.Due, gpFrom, true, int.MaxValue, IsDueRowCandidate);
+        var total = ResolveTotal("totalDue", rules.Totals.Due, gpFrom, true, int.MaxValue, IsDueRowCandidate);
         if (total is not null && vatRowIndex is not null && total.GetRow().Index == vatRowIndex.Value)
         {
             // due and VAT kept the same line
@@ -75,7 +75,7 @@ public sealed partial class PdfInvoiceReader
         if (positional is not null)
             return positional;
 
-        if (!_rules.Totals.Vat.Any(row.Contains))
+        if (!rules.Totals.Vat.Any(row.Contains))
             return null;
         var percents = row.Words.Select(AmountCells.Amount)
             .Where(a => a is not null).Select(a => a!.Value).ToList();
@@ -85,7 +85,7 @@ public sealed partial class PdfInvoiceReader
 
     private void ReadVatNotes()
     {
-        if (_rules.PaymentTerms is null)
+        if (rules.PaymentTerms is null)
         {
             invoice.Infos.Add("payment-terms-missing");
             return;
@@ -93,7 +93,7 @@ public sealed partial class PdfInvoiceReader
 
         // The due date is the invoice date plus the number of days captured by the
         // pattern; otherwise a date printed in the terms is taken.
-        string? paymentTermsText = ReadLabeledValue(_rules.PaymentTerms, @"paymentterms");
+        string? paymentTermsText = ReadLabeledValue(rules.PaymentTerms, @"paymentterms");
         if (paymentTermsText is null)
         {
             invoice.Infos.Add("payment-terms-missing2");
@@ -120,21 +120,21 @@ public sealed partial class PdfInvoiceReader
     {
         // Tax treatment notes, built from every printed notes.
         var notes = new List<(string Cue, string Category, string? Code, string? Reason)>();
-        if (!string.IsNullOrWhiteSpace(_rules.ZeroRateExemptionReason))
-            notes.Add((Regex.Replace(Regex.Escape(_rules.ZeroRateExemptionReason!.Trim()), @"\s+", "\\s+"), _rules.ZeroRateCategory!, null, _rules.ZeroRateExemptionReason!.Trim()));
+        if (!string.IsNullOrWhiteSpace(rules.ZeroRateExemptionReason))
+            notes.Add((Regex.Replace(Regex.Escape(rules.ZeroRateExemptionReason!.Trim()), @"\s+", "\\s+"), rules.ZeroRateCategory!, null, rules.ZeroRateExemptionReason!.Trim()));
         notes.AddRange(Vocabulary.TaxNotes);
 
         var hits = new List<(string Category, string? Code, string Reason, VisualRow Row)>();
         foreach (var (cue, category, code, reason) in notes)
         {
             var pattern = new Regex(cue, RegexOptions.IgnoreCase);
-            foreach (var row in _pageText.Rows)
+            foreach (var row in pageText.Rows)
             {
                 string text = row.Text;
                 var match = pattern.Match(text);
-                if (!match.Success && _pageText.Rows.Count > row.Index + 1)
+                if (!match.Success && pageText.Rows.Count > row.Index + 1)
                 {
-                    var next = _pageText.Rows[row.Index + 1];
+                    var next = pageText.Rows[row.Index + 1];
                     if (next is not null && next.Page == row.Page)
                     {
                         text = row.Text + " " + next.Text;
@@ -172,7 +172,7 @@ public sealed partial class PdfInvoiceReader
         var categories = hits.Select(hit => hit.Category).Distinct().ToList();
         if (categories.Count == 0)
         {
-            invoice.TaxCategory = _rules.ZeroRateCategory == DocumentTaxCategoryCodes.Zero
+            invoice.TaxCategory = rules.ZeroRateCategory == DocumentTaxCategoryCodes.Zero
                 ? DocumentTaxCategoryCodes.Zero
                 : DocumentTaxCategoryCodes.Standard;
             return;

@@ -28,7 +28,7 @@ public sealed class RulesBuilder
             Seller = seller,
             Units = baseProfile?.Units ?? new Dictionary<string, string>(),
             DefaultTaxRate = baseProfile?.DefaultTaxRate ?? 19m,
-            ZeroRateCategory = baseProfile?.ZeroRateCategory ?? Literals.Decode(-430505958),
+            ZeroRateCategory = baseProfile?.ZeroRateCategory ?? StringTable.Decode(-430505958),
             ZeroRateExemptionReason = baseProfile?.ZeroRateExemptionReason,
             VatFromGrossRounding = baseProfile?.VatFromGrossRounding ?? false,
             Regions = baseProfile?.Regions ?? new Dictionary<string, RegionRule>(),
@@ -36,16 +36,16 @@ public sealed class RulesBuilder
             Totals = Vocabulary.Totals(),
             PreviousPayments = Vocabulary.PreviousPayments(),
             Types = Vocabulary.Types(),
-            PaymentTerms = new LabelRule { Labels = [.. Vocabulary.PaymentTermsLabels], Where = Literals.Decode(-430496519) },
+            PaymentTerms = new LabelRule { Labels = [.. Vocabulary.PaymentTermsLabels], Where = StringTable.Decode(-430496519) },
             Period = new LabelRule { Labels = [.. Vocabulary.PeriodLabels], Where = "right" },
         };
         if (baseProfile != null) rules.Table.Columns = baseProfile.Table.Columns;
-        rules.Fields["SellerAccountNumber"] = new LabelRule { Labels = [], Where = Literals.Decode(-430505358), Regex = @"\b(\d{5,})\b", Page = 0 };
+        rules.Fields["SellerAccountNumber"] = new LabelRule { Labels = [], Where = StringTable.Decode(-430505358), Regex = @"\b(\d{5,})\b", Page = 0 };
 
         List<PageText> pages = [.. samples.Select(static d => PageText.FromDocument(d, null))];
         int invLo = pages.Sum(static pt => System.Text.RegularExpressions.Regex.Matches(pt.FullText, @"(?i)Invoice\s*(?:No|Number|#)").Count);
         int invHi = pages.Sum(static pt => System.Text.RegularExpressions.Regex.Matches(pt.FullText, @"(?i)(?:Buyer|Deliver\w*|Bill\w*|Ship\w*)\s+(?:To|Address)").Count);
-        rules.NumberFormat = invHi > invLo ? Literals.Decode(-430504215) : Literals.Decode(-430505965);
+        rules.NumberFormat = invHi > invLo ? StringTable.Decode(-430504215) : StringTable.Decode(-430505965);
         PageText.NumberFormat = rules.NumberFormat;
         Log.Add($"_summary: assumed decimal separator {rules.NumberFormat}, invoice keywords {invLo} (Inv. No … ) vs {invHi} (Buyer/Deliver/Bill/Ship… labels)");
         var provisional = ReadModels(rules, samples);
@@ -60,7 +60,7 @@ public sealed class RulesBuilder
         foreach (var (fieldKey, labels) in Vocabulary.FieldLabels)
         {
             string? regex = Vocabulary.FieldRegex[fieldKey];
-            bool strict = fieldKey != Literals.Decode(-430505866) && fieldKey != Literals.Decode(-430505849);
+            bool strict = fieldKey != StringTable.Decode(-430505866) && fieldKey != StringTable.Decode(-430505849);
             List<(string Label, int Hits, int Rank, string SampleValue)> located = [];
             for (int rank = 0; rank < labels.Length; rank++)
             {
@@ -87,7 +87,7 @@ public sealed class RulesBuilder
             if (fieldKey == "InvoiceNumber")
             {
                 // value as a long digit run
-                var numFmt = new LabelRule { Labels = [], Where = Literals.Decode(-430505358), Regex = @"(?<!\d)(\d{8,})(?!\d)" };
+                var numFmt = new LabelRule { Labels = [], Where = StringTable.Decode(-430505358), Regex = @"(?<!\d)(\d{8,})(?!\d)" };
                 var hits = pages.Select(pt => FindByRegex(pt, numFmt, fieldKey)).Where(static v => v != null).ToList();
                 if (hits.Count > 0)
                 {
@@ -114,10 +114,10 @@ public sealed class RulesBuilder
                 Log.Add($"OrderReference: column-text block ({found} of {pages.Count} samples)");
             }
         }
-        else if (numberRule != null && numberRule.Where == Literals.Decode(-430505358))
+        else if (numberRule != null && numberRule.Where == StringTable.Decode(-430505358))
         {
-            string regex = @"(?<!\d)(\d{8,})(?!\d)".Replace(Literals.Decode(-430494943), Literals.Decode(-430494907)) + @"\s*(?:$|\n)";
-            var hit = new LabelRule { Labels = [], Where = Literals.Decode(-430505358), Regex = regex, SkipBuyerBox = false };
+            string regex = @"(?<!\d)(\d{8,})(?!\d)".Replace(StringTable.Decode(-430494943), StringTable.Decode(-430494907)) + @"\s*(?:$|\n)";
+            var hit = new LabelRule { Labels = [], Where = StringTable.Decode(-430505358), Regex = regex, SkipBuyerBox = false };
             int found = pages.Count(pt => FindByRegex(pt, hit, "OrderReference") != null);
             if (found > 0)
             {
@@ -127,7 +127,7 @@ public sealed class RulesBuilder
         }
         if (!rules.Fields.ContainsKey("OrderReference"))
         {
-            rules.Fields["OrderReference"] = new LabelRule { Labels = [], Where = Literals.Decode(-430505358), Regex = @"\b\d{10,}\b", Page = 0 };
+            rules.Fields["OrderReference"] = new LabelRule { Labels = [], Where = StringTable.Decode(-430505358), Regex = @"\b\d{10,}\b", Page = 0 };
             Log.Add("OrderReference: no placement confirmed funds in the samples");
         }
 
@@ -142,12 +142,12 @@ public sealed class RulesBuilder
         foreach (var (model, index) in finalModels.Select(static (r, i) => (r, i)))
         {
             List<string> warnings = [.. model.Warnings.Where(static w =>
-                w.Contains(Literals.Decode(-430496704)) || w.Contains(Literals.Decode(-430496686)) ||
-                w.Contains(Literals.Decode(-430496670)) || w.Contains(Literals.Decode(-430496650)))];
+                w.Contains(StringTable.Decode(-430496704)) || w.Contains(StringTable.Decode(-430496686)) ||
+                w.Contains(StringTable.Decode(-430496670)) || w.Contains(StringTable.Decode(-430496650)))];
             if (warnings.Count == 0) clean++;
-            else Log.Add("page" + Path.GetFileName(samples[index].SourceFilePath ?? (index + 1).ToString()) + Literals.Decode(-430494415) + string.Join(" ", warnings));
+            else Log.Add("page" + Path.GetFileName(samples[index].SourceFilePath ?? (index + 1).ToString()) + StringTable.Decode(-430494415) + string.Join(" ", warnings));
         }
-        Log.Add($"{Literals.Decode(-430494366)}{clean} of {samples.Count}{Literals.Decode(-430494325)}");
+        Log.Add($"{StringTable.Decode(-430494366)}{clean} of {samples.Count}{StringTable.Decode(-430494325)}");
         return rules;
     }
 
@@ -191,7 +191,7 @@ public sealed class RulesBuilder
             if (!match.Success) return null;
             value = match.Groups.Count > 1 ? match.Groups[1].Value : match.Value;
         }
-        value = Regex.Replace(value, Literals.Decode(-430504262), " ").Trim();
+        value = Regex.Replace(value, StringTable.Decode(-430504262), " ").Trim();
         if (value.Length == 0) return null;
         if (strictAddress && (value.Length > 40 || value.Split(' ').Length > 4)) return null;
         return value;
@@ -274,7 +274,7 @@ public sealed class RulesBuilder
         void ApplySectionBuyer()
         {
             profile.Buyer = new BuyerRules { SectionLabels = addressHeaders, MaxXFraction = cap };
-            Log.Add(Literals.Decode(-430496609) + addressHeaders[0] + Literals.Decode(-430496576));
+            Log.Add(StringTable.Decode(-430496609) + addressHeaders[0] + StringTable.Decode(-430496576));
         }
 
         bool deliveryOnly = addressHeaders.Count > 0 && addressHeaders.All(static h => Vocabulary.DeliveryAddressHeaders.Contains(h, StringComparer.OrdinalIgnoreCase));
@@ -303,7 +303,7 @@ public sealed class RulesBuilder
         }
         if (!minX.HasValue || !minY.HasValue || !maxRight.HasValue || !maxBottom.HasValue)
         {
-            Log.Add(Literals.Decode(-430494305));
+            Log.Add(StringTable.Decode(-430494305));
             return;
         }
         profile.Buyer = new BuyerRules
@@ -313,10 +313,10 @@ public sealed class RulesBuilder
             Width = maxRight.Value - minX.Value + 50d,
             Height = maxBottom.Value - minY.Value + 4d,
         };
-        string format = Literals.Decode(-430494720);
-        Log.Add($"{Literals.Decode(-430494234)}{profile.Buyer.X.ToString(format)}{Literals.Decode(-430494712)}{profile.Buyer.Y.ToString(format)}" +
-            $"{Literals.Decode(-430494702)}{profile.Buyer.Width.ToString(format)}{Literals.Decode(-430494692)}{profile.Buyer.Height.ToString(format)}" +
-            $"{Literals.Decode(-430494682)}{found} of {pages.Count}{Literals.Decode(-430494647)}" +
-            (deliveryOnly ? Literals.Decode(-430494627) + addressHeaders[0] + Literals.Decode(-430494606) : string.Empty));
+        string format = StringTable.Decode(-430494720);
+        Log.Add($"{StringTable.Decode(-430494234)}{profile.Buyer.X.ToString(format)}{StringTable.Decode(-430494712)}{profile.Buyer.Y.ToString(format)}" +
+            $"{StringTable.Decode(-430494702)}{profile.Buyer.Width.ToString(format)}{StringTable.Decode(-430494692)}{profile.Buyer.Height.ToString(format)}" +
+            $"{StringTable.Decode(-430494682)}{found} of {pages.Count}{StringTable.Decode(-430494647)}" +
+            (deliveryOnly ? StringTable.Decode(-430494627) + addressHeaders[0] + StringTable.Decode(-430494606) : string.Empty));
     }
 }
