@@ -253,7 +253,7 @@ internal sealed partial class TableDetector
         var pairs = context.BuildTableRegions(headerRows);
         var table = new TextBlockGroup
         {
-            Bounds = context.Bounds,
+            Bounds2 = context.Bounds,
             Lines = context.Characters,
             Pairs = pairs
         };

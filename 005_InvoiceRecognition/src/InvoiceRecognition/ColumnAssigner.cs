@@ -227,10 +227,10 @@ internal sealed partial class ColumnAssigner {
         public int minimumLength;
         public System.Func<Candidate, bool> predicate;
         internal bool HasNonBlankTextAt(Candidate candidate) {
-            return candidate.GetEndIndex() != null && candidate.GetEndIndex().Value < this.container.Annotations.Count && !string.IsNullOrWhiteSpace(candidate.GetLabel());
+            return candidate.EndIndex != null && candidate.EndIndex.Value < this.container.Annotations.Count && !string.IsNullOrWhiteSpace(candidate.Label);
         }
         internal bool MeetsMinimumLength(Candidate candidate) {
-            return candidate.GetPageIndex() >= this.minimumLength;
+            return candidate.PageIndex >= this.minimumLength;
         }
     }
     private sealed class FieldMatcher {

@@ -202,20 +202,20 @@ public sealed partial class PdfInvoiceReader
 
     private static decimal? GetAmountOrRightmostAfter(LabelMatch match)
     {
-        decimal? amount = match.GetAmount();
+        decimal? amount = match.Amount;
         if (!amount.HasValue)
         {
-            return PageText.RightmostAmount(match.GetRow(), match.GetIndex() + 1);
+            return PageText.RightmostAmount(match.Row, match.Index + 1);
         }
         return amount;
     }
 
     private static decimal? GetAmountOrRightmost(LabelMatch match)
     {
-        decimal? amount = match.GetAmount();
+        decimal? amount = match.Amount;
         if (!amount.HasValue)
         {
-            return PageText.RightmostAmount(match.GetRow(), 0);
+            return PageText.RightmostAmount(match.Row, 0);
         }
         return amount;
     }

@@ -26,7 +26,7 @@ public sealed partial class PdfInvoiceReader
             {
                 VisualRow nextRow = pageText.Rows[row.Index + 1];
                 if (nextRow.Page == row.Page &&
-                    nextRow.CenterY - row.CenterY <= 2.5 * Math.Max(6, row.Words.Max(word => word.Height)))
+                    nextRow.CenterY - row.CenterY <= 2.5 * Math.Max(6, row.Words.Max(word => word.Box.Height)))
                 {
                     (decimal Amount, PdfWord Word, string Label)? net = FindAmountForLabel(row, nextRow, rules.Totals.Net);
                     (decimal Amount, PdfWord Word, string Label)? vat = FindAmountForLabel(row, nextRow, rules.Totals.Vat);

@@ -27,16 +27,16 @@ public sealed partial class PdfInvoiceReader
         if (net != null)
         {
             invoice.DisplayedNet = GetAmountOrRightmostAfter(net);
-            searchStart = net.GetRow().Index;
+            searchStart = net.Row.Index;
         }
 
         if (rules.Totals.LineSum.Count > 0 || rules.Regions.ContainsKey("table"))
         {
             LabelMatch? lineSum = FindTotal("table", rules.Totals.LineSum, StartPage, true,
-                (net?.GetRow().Index ?? int.MaxValue) - 1, null);
+                (net?.Row.Index ?? int.MaxValue) - 1, null);
 
             if (lineSum != null && net != null &&
-                lineSum.GetRow().Index == net.GetRow().Index)
+                lineSum.Row.Index == net.Row.Index)
             {
                 invoice.Sources.Remove("table");
                 lineSum = null;
@@ -46,8 +46,8 @@ public sealed partial class PdfInvoiceReader
             {
                 invoice.DisplayedLineSum = GetAmountOrRightmostAfter(lineSum);
 
-                int lineSumIndex = lineSum.GetRow().Index;
-                int lineSumSearchBound = net?.GetRow().Index ?? int.MaxValue;
+                int lineSumIndex = lineSum.Row.Index;
+                int lineSumSearchBound = net?.Row.Index ?? int.MaxValue;
 
                 // Allowances/charges between the line sum and the net total.
                 foreach (VisualRow row in pageText.Rows.Where(candidate =>
@@ -98,9 +98,9 @@ public sealed partial class PdfInvoiceReader
         LabelMatch? gross = FindTotal(StringTable.Decode(-430505171), rules.Totals.Gross, searchStart,
             true, int.MaxValue, IsGrossCandidate);
 
-        int grossIndex = gross?.GetRow().Index ?? int.MaxValue;
+        int grossIndex = gross?.Row.Index ?? int.MaxValue;
 
-        invoice.TotalsPage = gross?.GetRow().Page ?? net?.GetRow().Page ?? 0;
+        invoice.TotalsPage = gross?.Row.Page ?? net?.Row.Page ?? 0;
 
         List<VisualRow> vatRows = rules.Regions.ContainsKey("header")
             ? new List<VisualRow>()
@@ -116,17 +116,17 @@ public sealed partial class PdfInvoiceReader
             if (vat != null)
             {
                 invoice.DisplayedVat = GetAmountOrRightmost(vat);
-                decimal? rate = ParseVatRate(vat.GetRow());
+                decimal? rate = ParseVatRate(vat.Row);
 
                 invoice.TaxRate = rate ?? rules.DefaultTaxRate;
 
                 if (!rate.HasValue)
                 {
                     invoice.Infos.Add(
-                        $"Tax rate printed as '{Shorten(vat.GetRow().Text)}' could not be read, assuming {rules.DefaultTaxRate}%");
+                        $"Tax rate printed as '{Shorten(vat.Row.Text)}' could not be read, assuming {rules.DefaultTaxRate}%");
                 }
 
-                searchStart = Math.Max(searchStart, vat.GetRow().Index);
+                searchStart = Math.Max(searchStart, vat.Row.Index);
             }
             else
             {
@@ -213,9 +213,9 @@ public sealed partial class PdfInvoiceReader
         if (gross != null)
         {
             invoice.DisplayedGross = GetAmountOrRightmostAfter(gross);
-            searchStart = Math.Max(searchStart, gross.GetRow().Index);
+            searchStart = Math.Max(searchStart, gross.Row.Index);
         }
 
-        ReadPaymentsAndDue(searchStart, gross?.GetRow().Index);
+        ReadPaymentsAndDue(searchStart, gross?.Row.Index);
     }
 }

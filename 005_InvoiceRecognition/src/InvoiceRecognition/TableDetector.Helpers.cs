@@ -10,15 +10,15 @@ internal sealed partial class TableDetector
     {
         internal double BaselineStart(Baseline baseline)
         {
-            return baseline.GetX();
+            return baseline.X;
         }
         internal double BaselineMid(Baseline baseline)
         {
-            return baseline.GetY();
+            return baseline.Y;
         }
         internal double BaselineEnd(Baseline baseline)
         {
-            return baseline.GetZ();
+            return baseline.Z;
         }
         internal Baseline CreateBaseline(double position, double lower, double upper)
         {
@@ -26,15 +26,15 @@ internal sealed partial class TableDetector
         }
         internal double ColumnStart(Column column)
         {
-            return column.GetX();
+            return column.X;
         }
         internal double ColumnMid(Column column)
         {
-            return column.GetY();
+            return column.Y;
         }
         internal double ColumnEnd(Column column)
         {
-            return column.GetZ();
+            return column.Z;
         }
         internal Column CreateColumn(double target, double lower, double upper)
         {
@@ -50,23 +50,23 @@ internal sealed partial class TableDetector
         }
         internal double BaselineOrigin(Baseline baseline)
         {
-            return baseline.GetX();
+            return baseline.X;
         }
         internal double ColumnOrigin(Column column)
         {
-            return column.GetY();
+            return column.Y;
         }
         internal double BaselineExtent(Baseline baseline)
         {
-            return baseline.GetX();
+            return baseline.X;
         }
         internal double ColumnExtent(Column column)
         {
-            return column.GetZ();
+            return column.Z;
         }
         internal double ColumnLeadingEdge(Column column)
         {
-            return column.GetX();
+            return column.X;
         }
         internal IEnumerable<Baseline> GetBaselines((List<Baseline>, List<Column>, double, double, List<double>) result)
         {
@@ -82,11 +82,11 @@ internal sealed partial class TableDetector
         }
         internal double BaselineFirst(Baseline baseline)
         {
-            return baseline.GetX();
+            return baseline.X;
         }
         internal double ColumnFirst(Column column)
         {
-            return column.GetX();
+            return column.X;
         }
         internal IEnumerable<SearchHit> GetLineFragments(TextLine line)
         {
@@ -215,7 +215,7 @@ internal sealed partial class TableDetector
         public BandMatcher() { }
         internal bool MatchesBand(Baseline baseline)
         {
-            return System.Math.Abs(baseline.GetX() - Anchor) <= Options.Tolerance && System.Math.Min(baseline.GetZ(), UpperBound) - System.Math.Max(baseline.GetY(), LowerBound) >= (UpperBound - LowerBound) * 0.5;
+            return System.Math.Abs(baseline.X - Anchor) <= Options.Tolerance && System.Math.Min(baseline.Z, UpperBound) - System.Math.Max(baseline.Y, LowerBound) >= (UpperBound - LowerBound) * 0.5;
         }
     }
     private sealed class BlockerFilter

@@ -109,12 +109,12 @@ internal sealed partial class TableDetector2
             return ColumnAlignment.Mixed;
         }
 
-        var leftAligned = Spread(cells.Select(cell => cell.Bounds.Left)) <= tolerance;
+        var leftAligned = Spread(cells.Select(cell => cell.Bounds.X)) <= tolerance;
         var rightAligned = Spread(cells.Select(cell => cell.Bounds.Right)) <= tolerance;
-        var centerAligned = Spread(cells.Select(cell => (cell.Bounds.Left + cell.Bounds.Right) / 2)) <= tolerance;
+        var centerAligned = Spread(cells.Select(cell => (cell.Bounds.X + cell.Bounds.Right) / 2)) <= tolerance;
         if (leftAligned && rightAligned)
         {
-            double leftGap = cells.Average(cell => cell.Bounds.Left) - left;
+            double leftGap = cells.Average(cell => cell.Bounds.X) - left;
             double rightGap = right - cells.Average(cell => cell.Bounds.Right);
             return rightGap < leftGap ? ColumnAlignment.Right : ColumnAlignment.Left;
         }

@@ -124,8 +124,8 @@ public sealed partial class PdfInvoiceReader
         var columnRight = hasColumn ? source!.X + source.Width : 0;
         var lastText = hasColumn
             ? row.TextOf(row.Words.Where(word =>
-                word.Right > columnLeft - 2 &&
-                word.X < columnRight + 2))
+                word.Box.Right > columnLeft - 2 &&
+                word.Box.X < columnRight + 2))
             : row.Text;
         for (var step = 0; step < 2 && !lastText.TrimEnd().EndsWith('.'); step++)
         {
@@ -141,7 +141,7 @@ public sealed partial class PdfInvoiceReader
             }
 
             var lineHeight = Math.Max(6, current.Words.Max(word =>
-                word.Box.H));
+                word.Box.Height));
             if (next.CenterY - current.CenterY > 1.8 * lineHeight)
             {
                 break;
@@ -164,7 +164,7 @@ public sealed partial class PdfInvoiceReader
                 }
 
                 if (columnWords.Any(word =>
-                        word.Box.H <= 0))
+                        word.Box.Height <= 0))
                 {
                     break;
                 }

@@ -392,4 +392,8 @@ public sealed partial class PdfInvoiceReader
         }
         return items;
     }
+
+    /// <summary>The values read into one column of a line, joined.</summary>
+    private static string GroupValue(string field, ref FieldGroups groups)
+        => groups.AliasesByLabel.TryGetValue(field, out var values) ? string.Join(" ", values) : string.Empty;
 }

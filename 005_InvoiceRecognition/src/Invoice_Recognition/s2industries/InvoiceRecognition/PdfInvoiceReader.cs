@@ -195,8 +195,8 @@ public sealed partial class PdfInvoiceReader
         invoice.TaxExemptionReasonCode = best.Category == DocumentTaxCategoryCodes.Zero ? null : best.Code;
         invoice.Infos.Add($"tax-treatment: rate={best.Category} from \"{Shorten(best.Reason)}\"");
 
-        if ((best.Category == TaxCategoryCodes.ReverseChargeEu || best.Category == TaxCategoryCodes.IntraCommunitySupply) && string.IsNullOrWhiteSpace(invoice.BuyerVatId))
-            invoice.Warnings.Add((best.Category == TaxCategoryCodes.ReverseChargeEu ? "reverse-charge-no-customer-vat" : "intra-community-supply-no-customer-vat") + " - manual");
+        if ((best.Category == DocumentTaxCategoryCodes.ReverseChargeEu || best.Category == DocumentTaxCategoryCodes.IntraCommunitySupply) && string.IsNullOrWhiteSpace(invoice.BuyerVatId))
+            invoice.Warnings.Add((best.Category == DocumentTaxCategoryCodes.ReverseChargeEu ? "reverse-charge-no-customer-vat" : "intra-community-supply-no-customer-vat") + " - manual");
     }
 
     private static string BuildSnippet(string text, Match match)

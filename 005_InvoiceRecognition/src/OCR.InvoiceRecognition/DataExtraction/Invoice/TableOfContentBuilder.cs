@@ -41,7 +41,7 @@ internal sealed partial class TableDetector2
 
         var update = new TextBlockGroup
         {
-            Bounds = group.Lines.Select(DelegateCache.Instance.GetLineBounds).Aggregate(Rect.Union),
+            Bounds2 = group.Lines.Select(DelegateCache.Instance.GetLineBounds).Aggregate(Rect.Union),
             Lines = group.Lines,
             Pairs = group.Pairs
         };

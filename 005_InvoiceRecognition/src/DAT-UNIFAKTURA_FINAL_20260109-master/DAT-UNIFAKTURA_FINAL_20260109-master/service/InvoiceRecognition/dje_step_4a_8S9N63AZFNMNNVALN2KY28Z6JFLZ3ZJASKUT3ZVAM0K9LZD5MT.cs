@@ -149,8 +149,8 @@ internal sealed partial class TableDetector
         public DetectionContext context;
 
         internal bool IsInBand(Column column) =>
-            Math.Abs(column.GetX() - center) <= context.Tolerance
-            && Math.Min(column.GetZ(), upper) - Math.Max(column.GetY(), lower) >= (upper - lower) * 0.5;
+            Math.Abs(column.X - center) <= context.Tolerance
+            && Math.Min(column.Z, upper) - Math.Max(column.Y, lower) >= (upper - lower) * 0.5;
     }
 
     private sealed class ValueTester

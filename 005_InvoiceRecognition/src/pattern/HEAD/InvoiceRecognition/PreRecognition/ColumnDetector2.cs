@@ -169,7 +169,7 @@ internal sealed partial class ColumnDetector2
     var sortedItems = elements
         .OrderBy(d => state.GetColumnSlot(d))
         .ThenBy(d => d.GetLayer())
-        .ThenBy(d => d.Bounds2.Top)
+        .ThenBy(d => d.Bounds2.Y)
         .ThenBy(d => d.Bounds2.Left)
         .ToList();
     elements.Clear();

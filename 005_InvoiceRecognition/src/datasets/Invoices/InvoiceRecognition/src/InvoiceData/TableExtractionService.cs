@@ -77,7 +77,7 @@ internal sealed partial class TableDetector2
     private static List<ValueTuple<double, double>> MergeOverlapping(IEnumerable<Rect> textLines, double lineSeparatorSize)
     {
         // this method finds and merges YLines and, return coordinates for the found lines
-        List<ValueTuple<double, double>> YLines = textLines.Select(x => (x.Bottom, x.Top)).OrderBy(x => x.Bottom).ToList();
+        List<ValueTuple<double, double>> YLines = textLines.Select(x => (x.Bottom, x.Y)).OrderBy(x => x.Bottom).ToList();
         List<ValueTuple<double, double>> result = new List<ValueTuple<double, double>>();
         foreach (var YLine in YLines)
         {
