@@ -21,33 +21,33 @@ internal sealed partial class TableDetector
         {
             Boxes = boxes,
             Points = points,
-            UsedLines = usedLines,
+            VisitedLines = usedLines,
             Owner = this
         };
-        context.RowEdges = ClusterValues(context.Boxes.Select(DelegateCache.Instance.BaselineFirst));
-        context.ColumnEdges = ClusterValues(context.Points.Select(DelegateCache.Instance.ColumnCenter));
-        context.Tolerance = itemSource.GetTolerance();
+        context.YPositions = ClusterValues(context.Boxes.Select(DelegateCache.Instance.BaselineFirst));
+        context.XPositions = ClusterValues(context.Points.Select(DelegateCache.Instance.ColumnCenter));
+        context.Tolerance = _settings.GetTolerance();
 
         // Remove sparse edges until nothing changes
         bool changed = true;
         while (changed)
         {
-            changed = context.RowEdges.RemoveAll(context.HasSparseColumn) > 0;
-            changed |= context.ColumnEdges.RemoveAll(context.HasSparseRow) > 0;
+            changed = context.YPositions.RemoveAll(context.HasSparseColumn) > 0;
+            changed |= context.XPositions.RemoveAll(context.HasSparseRow) > 0;
         }
 
-        var rowCount = context.RowEdges.Count - 1;
-        context.PageNumber = context.ColumnEdges.Count - 1;
+        var rowCount = context.YPositions.Count - 1;
+        context.PageNumber = context.XPositions.Count - 1;
 
-        if (rowCount < itemSource.GetMinRows() || context.PageNumber < itemSource.GetMinColumns())
+        if (rowCount < _settings.GetMinRows() || context.PageNumber < _settings.GetMinColumns())
             return null;
 
         // Explicit table rectangle from actual edge coordinates
-        context.Bounds = new Rect(context.ColumnEdges[0], context.RowEdges[0],
-            context.ColumnEdges[^1] - context.ColumnEdges[0],
-            context.RowEdges[^1] - context.RowEdges[0]);
+        context.Bounds = new Rect(context.XPositions[0], context.YPositions[0],
+            context.XPositions[^1] - context.XPositions[0],
+            context.YPositions[^1] - context.YPositions[0]);
 
-        if (context.Bounds.Width * context.Bounds.Height > maxArea * itemSource.GetMaxAreaRatio())
+        if (context.Bounds.Width * context.Bounds.Height > maxArea * _settings.GetMaxAreaRatio())
             return null;
 
         var candidateLines = lines.Where(context.CanVisitCell).ToList();
@@ -61,7 +61,7 @@ internal sealed partial class TableDetector
             .OrderBy(DelegateCache.Instance.FragmentWeight)
             .ElementAt(blocks.Count / 2).Score, 1d);
 
-        if (CountGaps(candidateLines, context.Scale * itemSource.GetGapRatio()) > rowCount * itemSource.GetMaxGapsPerColumn())
+        if (CountGaps(candidateLines, context.Scale * _settings.GetGapRatio()) > rowCount * _settings.GetMaxGapsPerColumn())
             return null;
 
         // 2D cell grid: cellList[rowIndex, colIndex]
@@ -70,8 +70,8 @@ internal sealed partial class TableDetector
         // Position blocks on grid
         foreach (var block in blocks)
         {
-            var rowIdx = FindBinIndex(context.RowEdges, block.Area.Y + block.Area.Height / 2d);
-            var colIdx = FindBinIndex(context.ColumnEdges, block.Area.X + block.Area.Width / 2d);
+            var rowIdx = FindBinIndex(context.YPositions, block.Area.Y + block.Area.Height / 2d);
+            var colIdx = FindBinIndex(context.XPositions, block.Area.X + block.Area.Width / 2d);
 
             (cellList[rowIdx, colIdx] ??= []).Add(block);
         }
@@ -86,8 +86,8 @@ internal sealed partial class TableDetector
             {
                 var endCol = startCol;
                 for (; endCol + 1 < context.PageNumber
-                       && !context.HasNearbyPoint(context.ColumnEdges[endCol + 1],
-                           context.RowEdges[rowIdx], context.RowEdges[rowIdx + 1]); endCol++)
+                       && !context.HasNearbyPoint(context.XPositions[endCol + 1],
+                           context.YPositions[rowIdx], context.YPositions[rowIdx + 1]); endCol++)
                 {
                 }
 
@@ -111,8 +111,8 @@ internal sealed partial class TableDetector
                 var endRowIdx = i;
                 for (; endRowIdx + 1 < rowCount
                        && rowSpans[endRowIdx + 1].Contains((colIdx, endColIdx))
-                       && !context.HasNearbyBox(context.RowEdges[endRowIdx + 1],
-                           context.ColumnEdges[colIdx], context.ColumnEdges[endColIdx + 1]); endRowIdx++)
+                       && !context.HasNearbyBox(context.YPositions[endRowIdx + 1],
+                           context.XPositions[colIdx], context.XPositions[endColIdx + 1]); endRowIdx++)
                 {
                 }
 
@@ -147,18 +147,18 @@ internal sealed partial class TableDetector
                     }
 
                     col.Add(BuildBlock(borders.Count > 0 ? borders : null,
-                        context.ColumnEdges[colIdx], context.RowEdges[rowIdx],
-                        context.ColumnEdges[colIdx + item.SpanCols] - context.ColumnEdges[colIdx],
-                        context.RowEdges[rowIdx + item.SpanRows] - context.RowEdges[rowIdx],
+                        context.XPositions[colIdx], context.YPositions[rowIdx],
+                        context.XPositions[colIdx + item.SpanCols] - context.XPositions[colIdx],
+                        context.YPositions[rowIdx + item.SpanRows] - context.YPositions[rowIdx],
                         item.SpanCols, item.SpanRows));
                 }
                 else
                 {
                     var cell = new TextBlock
                     {
-                        Bounds = new Rect(context.ColumnEdges[colIdx], context.RowEdges[rowIdx],
-                            context.ColumnEdges[colIdx + 1] - context.ColumnEdges[colIdx],
-                            context.RowEdges[rowIdx + 1] - context.RowEdges[rowIdx]),
+                        Bounds = new Rect(context.XPositions[colIdx], context.YPositions[rowIdx],
+                            context.XPositions[colIdx + 1] - context.XPositions[colIdx],
+                            context.YPositions[rowIdx + 1] - context.YPositions[rowIdx]),
                         Runs = []
                     };
                     cell.SetIsHeader(true);
@@ -168,8 +168,8 @@ internal sealed partial class TableDetector
 
             context.Characters.Add(new PageContent
             {
-                Bounds = new Rect(context.Bounds.X, context.RowEdges[rowIdx],
-                    context.Bounds.Width, context.RowEdges[rowIdx + 1] - context.RowEdges[rowIdx]),
+                Bounds = new Rect(context.Bounds.X, context.YPositions[rowIdx],
+                    context.Bounds.Width, context.YPositions[rowIdx + 1] - context.YPositions[rowIdx]),
                 Items = col
             });
         }
@@ -181,7 +181,7 @@ internal sealed partial class TableDetector
             context.Characters.RemoveAt(0);
         }
 
-        if (context.Characters.Count < itemSource.GetMinRows())
+        if (context.Characters.Count < _settings.GetMinRows())
             return null;
 
         var matchingRows = context.Characters.Count(context.HasMatchingCharacter);
@@ -202,7 +202,7 @@ internal sealed partial class TableDetector
 
         foreach (var line in candidateLines)
         {
-            context.UsedLines.Add(line);
+            context.VisitedLines.Add(line);
         }
 
         // Count leading header rows and combine them into one
@@ -233,7 +233,7 @@ internal sealed partial class TableDetector
 
             extents[cursor.Index] = cells.Count > 0
                 ? (cells.Min(DelegateCache.Instance.CellRectLeft), cells.Max(DelegateCache.Instance.CellRectRight))
-                : (context.ColumnEdges[cursor.Index], context.ColumnEdges[cursor.Index + 1]);
+                : (context.XPositions[cursor.Index], context.XPositions[cursor.Index + 1]);
         }
 
         // Column boundaries halfway between neighbouring columns

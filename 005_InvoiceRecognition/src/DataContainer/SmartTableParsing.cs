@@ -118,7 +118,7 @@ internal sealed partial class TableDetector2
 
         var result = new TextBlockGroup
         {
-            Bounds22 = regions.Select(DelegateCache.Instance.GetGroupBounds)
+            Bounds2 = regions.Select(DelegateCache.Instance.GetGroupBounds)
                 .Aggregate(Rect.Union),
             Lines = lines,
             Pairs = columns

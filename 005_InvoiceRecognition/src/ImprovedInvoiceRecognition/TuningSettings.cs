@@ -302,4 +302,37 @@ internal sealed class TuningSettings
     public void SetRatio69(double value) { _ratio69 = value; }
     public int GetCount23() { return _count23; }
     public void SetCount23(int value) { _count23 = value; }
+
+    // The settings above under the names their callers read them by.
+    public int MinimumRowCount() { return _count13; }
+    public int GetMinRowCount() { return _count13; }
+    public int GetMinRows() { return _count13; }
+    public int GetMinTableLineCount() { return _count13; }
+    public int MinimumBandCount() { return _count13; }
+    public int GetMinColumns() { return _count17; }
+    public int GetMinimumEntryCount() { return _count17; }
+    public int DataPositionsCount() { return _count17; }
+    public double GetMaxGridSize() { return _ratio21; }
+    public double GetBaseWidth() { return _ratio21; }
+    public double GetSparseRatio() { return _ratio09; }
+    public double GetMinFillRatio() { return _ratio60; }
+    public double GetMinCoverageRatio() { return _ratio60; }
+    public double GetMaxGapsPerColumn() { return _ratio60; }
+    public double GetHeightFactor() { return _ratio36; }
+    public double GetHeightWeightRatio() { return _ratio36; }
+    public double GetUnitScale() { return _ratio36; }
+    public double GetMinimumOverlapRatio() { return _ratio57; }
+    public double GetCharWordDistance() { return _ratio23; }
+    public double GetElementOverlapRatio() { return _ratio33; }
+    public double GetMinimumWidth() { return _ratio62; }
+    public double GetMaxGap() { return _ratio62; }
+    public double GetMaxMedianLength() { return _ratio63; }
+    public bool GetRepairSplitWordsFlag() { return _flag05; }
+    public double GetExcludedShare() { return _ratio59; }
+    public double GetMaxGapToHeightRatio() { return _ratio69; }
+    public double GetMergeGapFactor() { return _ratio67; }
+    public double GetGapRatio() { return _ratio43; }
+    public double GapFactor() { return _ratio35; }
+    public double GetTolerance() { return _ratio64; }
+    public double GetMaxAreaRatio() { return _ratio66; }
 }

@@ -179,9 +179,9 @@ internal sealed partial class ColumnDetector2
 		{
 			if (group.Pairs.Count > 0)
 			{
-			    if (this.Anchor.Bounds.VerticalOverlap(group.Bounds22) >= this.Anchor.Bounds.Height * 0.5)
+			    if (this.Anchor.Bounds.VerticalOverlap(group.Bounds2) >= this.Anchor.Bounds.Height * 0.5)
 			    {
-			        return this.Anchor.Bounds.HorizontalOverlap(group.Bounds22) > 0.0;
+			        return this.Anchor.Bounds.HorizontalOverlap(group.Bounds2) > 0.0;
 			    }
 			}
 			return false;

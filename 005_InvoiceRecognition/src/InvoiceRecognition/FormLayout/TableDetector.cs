@@ -99,7 +99,7 @@ internal sealed partial class TableDetector
                     .Where(DelegateCache.PageIsScanned ?? (DelegateCache.PageIsScanned = DelegateCache.Instance.IsNotFlaggedCell))
                     .ToList();
                 result.Add(new ValuePair(
-                    TableDetector2.ClassifyAlignment(cells, Scale * Owner.itemSource.GetUnitScale(), Breaks[state.Index], Breaks[state.Index + 1]),
+                    TableDetector2.ClassifyAlignment(cells, Scale * Owner._settings.GetUnitScale(), Breaks[state.Index], Breaks[state.Index + 1]),
                     TableDetector2.InferColumnType(cells)));
                 state.Index++;
             }

@@ -59,11 +59,11 @@ internal sealed partial class ColumnDetector2
             if (group.Pairs.Count < 2)
                 return false;
 
-            double gap = group.Bounds22.Y - Anchor.Bounds.Bottom;
+            double gap = group.Bounds2.Y - Anchor.Bounds.Bottom;
             return gap >= -Anchor.Bounds.Height * 0.5
                 && gap <= MaxGap
-                && Anchor.Bounds.X >= group.Bounds22.X - Tolerance
-                && Anchor.Bounds.Right <= group.Bounds22.Right + Tolerance;
+                && Anchor.Bounds.X >= group.Bounds2.X - Tolerance
+                && Anchor.Bounds.Right <= group.Bounds2.Right + Tolerance;
         }
     }
 

@@ -13,7 +13,7 @@ internal sealed partial class TableDetector
         if (groups.Count < 2) {
             return groups;
         }
-        context.tolerance = itemSource.GetRatio64();
+        context.tolerance = _settings.GetRatio64();
         context.ColumnGroups = groups.Select(context.ComputeBounds).ToList();
         context.indexes = new int[context.ColumnGroups.Count];
         Array.Fill(context.indexes, -1);
@@ -47,7 +47,7 @@ internal sealed partial class TableDetector
         var selector = new CellSelector();
         selector.Boxes = left;
         selector.Points = right;
-        selector.Tolerance = itemSource.GetRatio64();
+        selector.Tolerance = _settings.GetRatio64();
 
         int total = selector.Boxes.Count + selector.Points.Count;
         selector.Indices = new int[total];

@@ -35,7 +35,7 @@ internal sealed partial class TableDetector
             var check = new BottomAlignmentCheck
             {
                 Anchor = hit,
-                Tolerance = Math.Max(hit.Score, 1) * itemSource.GetRatio37()
+                Tolerance = Math.Max(hit.Score, 1) * _settings.GetRatio37()
             };
 
             var line = lines.FirstOrDefault(check.IsBottomAligned);
@@ -74,7 +74,7 @@ internal sealed partial class TableDetector
 
         foreach (var value in sorted)
         {
-            if (current.Count > 0 && value - current[^1] > itemSource.GetRatio64())
+            if (current.Count > 0 && value - current[^1] > _settings.GetRatio64())
             {
                 clusters.Add(current.Average());
                 current.Clear();

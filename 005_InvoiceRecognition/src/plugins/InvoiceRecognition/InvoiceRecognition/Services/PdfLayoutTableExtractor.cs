@@ -26,7 +26,7 @@ internal sealed partial class TableDetector
             state.Parent = this;
             state.LineData = lineData;
 
-            if (Math.Max(state.LineData.Item3, frame.Item3) - Math.Min(state.LineData.Item4, frame.Item4) > Detector.itemSource.GetMaxGap())
+            if (Math.Max(state.LineData.Item3, frame.Item3) - Math.Min(state.LineData.Item4, frame.Item4) > Detector._settings.GetMaxGap())
                 return false;
 
             var matchCount = frame.Item5.Count(state.IsNearAnchor);
