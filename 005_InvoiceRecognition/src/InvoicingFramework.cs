@@ -312,7 +312,7 @@ namespace InvoiceRecognition
                     || text == StringTable.Decode(-430503748);
                 return isKnownToken
                     || roleWordLists.Any(context.AnyTextMatches)
-                    || reader.engine.Table.RoleOf(context.word.Text) != null;
+                    || reader.rules.Table.RoleOf(context.word.Text) != null;
             }
         }
 
@@ -417,19 +417,19 @@ namespace InvoiceRecognition
 
         private sealed partial class InvoiceFields : IEquatable<InvoiceFields>
         {
-            private readonly string number;
-            private readonly string dateText;
-            private readonly string dueDate;
-            private readonly string currency;
-            private readonly string taxText;
-            private readonly string currencyText;
-            private readonly string total;
-            private readonly string noteText;
-            private readonly string paymentTerms;
-            private readonly int lineNumber;
-            private readonly Rect? boundingBox;
-            private readonly string headerText;
-            private readonly string footerText;
+            private string number;
+            private string dateText;
+            private string dueDate;
+            private string currency;
+            private string taxText;
+            private string currencyText;
+            private string total;
+            private string noteText;
+            private string paymentTerms;
+            private int lineNumber;
+            private Rect? boundingBox;
+            private string headerText;
+            private string footerText;
         }
     }
 }

@@ -57,7 +57,7 @@ public sealed partial class PdfInvoiceReader
             var foundDiscount = ResolveIndexedValue(StringTable.Decode(-430501285), rules.Table.Discount, ref state);
             var foundPriceUnit = ResolveIndexedValue(StringTable.Decode(-430501276), rules.Table.PriceUnit, ref state);
             var foundUnit = ResolveIndexedValue(StringTable.Decode(-430503436), rules.Table.Unit, ref state);
-            var foundVat = ResolveIndexedValue(StringTable.Decode(-430501265), rules.Table.Vat, ref state);
+            var foundVat = ResolveIndexedValue(StringTable.Decode(-430501265), rules.Table.VatLabels, ref state);
             var foundLineTotal = ResolveIndexedValue(StringTable.Decode(-430503460), rules.Table.LineTotal, ref state);
             var foundUnitPrice = ResolveIndexedValue(StringTable.Decode(-430503477), rules.Table.UnitPrice, ref state);
             var foundQuantity = ResolveIndexedValue(StringTable.Decode(-430503487), rules.Table.Quantity, ref state);

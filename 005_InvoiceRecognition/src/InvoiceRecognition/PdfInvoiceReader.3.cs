@@ -13,7 +13,7 @@ public sealed partial class PdfInvoiceReader
             (StringTable.Decode(-430501285), rules.Table.Discount),
             (StringTable.Decode(-430501276), rules.Table.PriceUnit),
             (StringTable.Decode(-430503436), rules.Table.Unit),
-            (StringTable.Decode(-430501265), rules.Table.Vat),
+            (StringTable.Decode(-430501265), rules.Table.VatLabels),
             (StringTable.Decode(-430503460), rules.Table.LineTotal),
             (StringTable.Decode(-430503477), rules.Table.UnitPrice),
             (StringTable.Decode(-430503487), rules.Table.Quantity),

@@ -29,7 +29,7 @@ public sealed partial class PdfInvoiceReader
                     nextRow.CenterY - row.CenterY <= 2.5 * Math.Max(6, row.Words.Max(word => word.Box.Height)))
                 {
                     (decimal Amount, PdfWord Word, string Label)? net = FindAmountForLabel(row, nextRow, rules.Totals.Net);
-                    (decimal Amount, PdfWord Word, string Label)? vat = FindAmountForLabel(row, nextRow, rules.Totals.Vat);
+                    (decimal Amount, PdfWord Word, string Label)? vat = FindAmountForLabel(row, nextRow, rules.Totals.VatLabels);
                     (decimal Amount, PdfWord Word, string Label)? gross = FindAmountForLabel(row, nextRow, rules.Totals.Gross.Concat(Vocabulary.ColumnGrossLabels));
                     if (net.HasValue && vat.HasValue && gross.HasValue &&
                         !ReferenceEquals(net.Value.Word, vat.Value.Word) &&

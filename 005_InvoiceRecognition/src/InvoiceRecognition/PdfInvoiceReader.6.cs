@@ -53,7 +53,7 @@ public sealed partial class PdfInvoiceReader
                 foreach (VisualRow row in pageText.Rows.Where(candidate =>
                              candidate.Index > lineSumIndex && candidate.Index < lineSumSearchBound))
                 {
-                    if (rules.Totals.Vat.Any(label => row.Text.Contains(label)) ||
+                    if (rules.Totals.VatLabels.Any(label => row.Text.Contains(label)) ||
                         CashDiscountTerms.Mentions(row.Text)) continue;
 
                     bool isAllowance = rules.Totals.Allowance.Any(label => row.Text.Contains(label));
@@ -111,7 +111,7 @@ public sealed partial class PdfInvoiceReader
 
         if (rules.Regions.ContainsKey("header"))
         {
-            LabelMatch? vat = FindTotal("header", rules.Totals.Vat, searchStart, true, int.MaxValue, null);
+            LabelMatch? vat = FindTotal("header", rules.Totals.VatLabels, searchStart, true, int.MaxValue, null);
 
             if (vat != null)
             {
@@ -163,7 +163,7 @@ public sealed partial class PdfInvoiceReader
 
             VisualRow? vatTotal = pageText.Rows.FirstOrDefault(row =>
                 row.Index > searchStart && row.Index < grossIndex &&
-                rules.Totals.Vat.Any(label => row.Text.Contains(label)) &&
+                rules.Totals.VatLabels.Any(label => row.Text.Contains(label)) &&
                 PageText.RightmostAmount(row, 0).HasValue);
 
             if (vatTotal != null)
@@ -175,7 +175,7 @@ public sealed partial class PdfInvoiceReader
         }
         else
         {
-            (VisualRow, int, int)? hit = pageText.FindLabel(rules.Totals.Vat, 0, searchStart,
+            (VisualRow, int, int)? hit = pageText.FindLabel(rules.Totals.VatLabels, 0, searchStart,
                 true, int.MaxValue, (row, _, _) => row.Words.Any());
 
             if (hit.HasValue && hit.Value.Item1.Index < grossIndex)

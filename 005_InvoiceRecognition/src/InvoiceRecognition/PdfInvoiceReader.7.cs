@@ -23,7 +23,7 @@ public sealed partial class PdfInvoiceReader
     {
       var context = new VatRowContext { row = row };
       if (context.row.Index > LowerRowIndex && context.row.Index < UpperRowIndex && Reader.ParseVatRate(context.row).HasValue && PageText.RightmostAmount(context.row, 0).HasValue && !IsPatternRow(context.row) && !CashDiscountTerms.Mentions(context.row.Text))
-        return Reader.fieldLabels.Totals.Vat.Any(context.MatchesVisualRowLabel) || Regex.IsMatch(context.row.Text, StringTable.Decode(-430503872));
+        return Reader.rules.Totals.VatLabels.Any(context.MatchesVisualRowLabel) || Regex.IsMatch(context.row.Text, StringTable.Decode(-430503872));
       return false;
     }
 
@@ -31,8 +31,8 @@ public sealed partial class PdfInvoiceReader
     internal bool IsNotAllowanceOrChargeRow(VisualRow row)
     {
       var context = new AllowanceRowContext { row = row };
-      if (!Reader.fieldLabels.Totals.Allowance.Any(context.MatchesAllowanceLabel))
-        return !Reader.fieldLabels.Totals.Charge.Any(context.MatchesChargeLabel);
+      if (!Reader.rules.Totals.Allowance.Any(context.MatchesAllowanceLabel))
+        return !Reader.rules.Totals.Charge.Any(context.MatchesChargeLabel);
       return false;
     }
 
@@ -40,7 +40,7 @@ public sealed partial class PdfInvoiceReader
     internal bool MatchesAmountVatRow(VisualRow row)
     {
       var context = new AmountVatRowContext { row = row };
-      if (context.row.Index > LowerRowIndex && context.row.Index < UpperRowIndex && !PageText.ParsePercent(context.row.Text).HasValue && !IsPatternRow(context.row) && Reader.fieldLabels.Totals.Vat.Any(context.MatchesLabel))
+      if (context.row.Index > LowerRowIndex && context.row.Index < UpperRowIndex && !PageText.ParsePercent(context.row.Text).HasValue && !IsPatternRow(context.row) && Reader.rules.Totals.VatLabels.Any(context.MatchesLabel))
         return PageText.RightmostAmount(context.row, 0).HasValue;
       return false;
     }

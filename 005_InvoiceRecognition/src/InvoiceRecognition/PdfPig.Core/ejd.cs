@@ -53,4 +53,14 @@ sealed class TextBlock
 	{
 		return string.Join(StringTable.Decode(-430502782), Runs.Select(line => line.JoinedText()));
 	}
+
+	public string GetText() => JoinText();
+
+	/// <summary>An empty cell carries no word of its column.</summary>
+	public bool IsIgnored() => IsEmpty();
+
+	public bool HasDigits() => JoinText().Any(char.IsDigit);
+
+	/// <summary>The cell reads as a word (two letters or more).</summary>
+	public bool MatchesWordPattern() => System.Text.RegularExpressions.Regex.IsMatch(JoinText(), StringTable.Decode(-430503935));
 }

@@ -10,7 +10,7 @@ public sealed partial class PdfInvoiceReader
     {
         var specs = new[] {
             ("Discount", rules.Table.Discount), ("PriceUnit", rules.Table.PriceUnit), ("Unit", rules.Table.Unit),
-            ("Vat", rules.Table.Vat), ("LineTotal", rules.Table.LineTotal), ("UnitPrice", rules.Table.UnitPrice),
+            ("Vat", rules.Table.VatLabels), ("LineTotal", rules.Table.LineTotal), ("UnitPrice", rules.Table.UnitPrice),
             ("Quantity", rules.Table.Quantity), ("Name", rules.Table.Name), ("Pos", rules.Table.Pos) };
         VisualRow? header = null;
         var columns = new List<(string role, double cx, double right)>();

@@ -25,14 +25,14 @@ public sealed partial class PdfInvoiceReader
     string? Source = null)
    {
      number = Number;
-     dje_zECLF3XRKYL47JUQUSMHQR_ejd = Date;
+     dateText = Date;
      dueDate = DueDate;
      currency = Currency;
-     dje_zA7FGNKEAVM6W4APG7LDAF_ejd = Vendor;
+     taxText = Vendor;
      currencyText = Customer;
      total = Total;
      noteText = Reference;
-     dje_zBH97TYAEVT72JDSED7BUZ_ejd = Description;
+     paymentTerms = Description;
      lineNumber = Page;
      boundingBox = Bounds;
      headerText = Label;
@@ -42,14 +42,14 @@ public sealed partial class PdfInvoiceReader
    private InvoiceFields(InvoiceFields original)
    {
      number = original.number;
-     dje_zECLF3XRKYL47JUQUSMHQR_ejd = original.dje_zECLF3XRKYL47JUQUSMHQR_ejd;
+     dateText = original.dateText;
      dueDate = original.dueDate;
      currency = original.currency;
-     dje_zA7FGNKEAVM6W4APG7LDAF_ejd = original.dje_zA7FGNKEAVM6W4APG7LDAF_ejd;
+     taxText = original.taxText;
      currencyText = original.currencyText;
      total = original.total;
      noteText = original.noteText;
-     dje_zBH97TYAEVT72JDSED7BUZ_ejd = original.dje_zBH97TYAEVT72JDSED7BUZ_ejd;
+     paymentTerms = original.paymentTerms;
      lineNumber = original.lineNumber;
      boundingBox = original.boundingBox;
      headerText = original.headerText;
@@ -76,12 +76,12 @@ public sealed partial class PdfInvoiceReader
 
    public string GetDate()
    {
-     return dje_zECLF3XRKYL47JUQUSMHQR_ejd;
+     return dateText;
    }
 
    public void SetDate(string value)
    {
-     dje_zECLF3XRKYL47JUQUSMHQR_ejd = value;
+     dateText = value;
    }
 
    public string GetDueDate()
@@ -106,12 +106,12 @@ public sealed partial class PdfInvoiceReader
 
    public string GetVendor()
    {
-     return dje_zA7FGNKEAVM6W4APG7LDAF_ejd;
+     return taxText;
    }
 
    public void SetVendor(string value)
    {
-     dje_zA7FGNKEAVM6W4APG7LDAF_ejd = value;
+     taxText = value;
    }
 
    public string GetCustomer()
@@ -150,11 +150,11 @@ public sealed partial class PdfInvoiceReader
    {
      get
      {
-       return dje_zBH97TYAEVT72JDSED7BUZ_ejd;
+       return paymentTerms;
      }
      init
      {
-       dje_zBH97TYAEVT72JDSED7BUZ_ejd = value;
+       paymentTerms = value;
      }
    }
 
@@ -260,14 +260,14 @@ public sealed partial class PdfInvoiceReader
 
      int hash = EqualityComparer<Type>.Default.GetHashCode(EqualityContract);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(number);
-     hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(dje_zECLF3XRKYL47JUQUSMHQR_ejd);
+     hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(dateText);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(dueDate);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(currency);
-     hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(dje_zA7FGNKEAVM6W4APG7LDAF_ejd);
+     hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(taxText);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(currencyText);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(total);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(noteText);
-     hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(dje_zBH97TYAEVT72JDSED7BUZ_ejd);
+     hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(paymentTerms);
      hash = hash * factor + EqualityComparer<int>.Default.GetHashCode(lineNumber);
      hash = hash * factor + EqualityComparer<PdfParserLibrary.DocumentModel.Rect?>.Default.GetHashCode(boundingBox);
      hash = hash * factor + EqualityComparer<string>.Default.GetHashCode(headerText);
@@ -290,14 +290,14 @@ public sealed partial class PdfInvoiceReader
      return other is not null
       && EqualityContract == other.EqualityContract
       && EqualityComparer<string>.Default.Equals(number, other.number)
-      && EqualityComparer<string>.Default.Equals(dje_zECLF3XRKYL47JUQUSMHQR_ejd, other.dje_zECLF3XRKYL47JUQUSMHQR_ejd)
+      && EqualityComparer<string>.Default.Equals(dateText, other.dateText)
       && EqualityComparer<string>.Default.Equals(dueDate, other.dueDate)
       && EqualityComparer<string>.Default.Equals(currency, other.currency)
-      && EqualityComparer<string>.Default.Equals(dje_zA7FGNKEAVM6W4APG7LDAF_ejd, other.dje_zA7FGNKEAVM6W4APG7LDAF_ejd)
+      && EqualityComparer<string>.Default.Equals(taxText, other.taxText)
       && EqualityComparer<string>.Default.Equals(currencyText, other.currencyText)
       && EqualityComparer<string>.Default.Equals(total, other.total)
       && EqualityComparer<string>.Default.Equals(noteText, other.noteText)
-      && EqualityComparer<string>.Default.Equals(dje_zBH97TYAEVT72JDSED7BUZ_ejd, other.dje_zBH97TYAEVT72JDSED7BUZ_ejd)
+      && EqualityComparer<string>.Default.Equals(paymentTerms, other.paymentTerms)
       && EqualityComparer<int>.Default.Equals(lineNumber, other.lineNumber)
       && EqualityComparer<PdfParserLibrary.DocumentModel.Rect?>.Default.Equals(boundingBox, other.boundingBox)
       && EqualityComparer<string>.Default.Equals(headerText, other.headerText)

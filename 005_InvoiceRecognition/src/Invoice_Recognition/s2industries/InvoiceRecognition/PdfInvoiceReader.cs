@@ -54,7 +54,7 @@ public sealed partial class PdfInvoiceReader
                 invoice.DisplayedPrepaid = prepaid is null ? null : Math.Abs(prepaid.Value);
             }
         }
-        var total = ResolveTotal("totalDue", rules.Totals.Due, gpFrom, true, int.MaxValue, IsDueRowCandidate);
+        var total = ResolveTotal("totalDue", rules.Totals.DueLabels, gpFrom, true, int.MaxValue, IsDueRowCandidate);
         if (total is not null && vatRowIndex is not null && total.GetRow().Index == vatRowIndex.Value)
         {
             // due and VAT kept the same line
@@ -75,7 +75,7 @@ public sealed partial class PdfInvoiceReader
         if (positional is not null)
             return positional;
 
-        if (!rules.Totals.Vat.Any(row.Contains))
+        if (!rules.Totals.VatLabels.Any(row.Contains))
             return null;
         var percents = row.Words.Select(AmountCells.Amount)
             .Where(a => a is not null).Select(a => a!.Value).ToList();
