@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using SkiaSharp;
+using System.Runtime.InteropServices;
+using Patagames.Pdf.Enums;
+using PdfBitmap = Patagames.Pdf.Net.PdfBitmap;
+using PdfCommon = Patagames.Pdf.Net.PdfCommon;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.AcroForms;
 using UglyToad.PdfPig.AcroForms.Fields;
@@ -12,13 +15,14 @@ using UglyToad.PdfPig.Outline;
 
 /// <summary>
 /// Opens PDFs for recognition: text, paths, images, bookmarks, attachments and form fields
-/// through PdfPig, page bitmaps through PDFtoImage (PDFium).
+/// through PdfPig, page bitmaps through PDFium (the Patagames stand-in).
 /// </summary>
 internal sealed class PdfDocumentLoader : PdfLoaderBase
 {
-    /// <summary>PdfPig and PDFium need no licence; nothing to set up.</summary>
+    /// <summary>Starts the rendering engine (PDFium, through the Patagames stand-in).</summary>
     public static void InitializeLibrary(string licenseKey)
     {
+        PdfCommon.Initialize(licenseKey, null, null);
     }
 
     public IInvoiceDocument Open(string fileName, string basePassword)
@@ -201,10 +205,14 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
 
         public PageBitmap RenderBitmap(double scale)
         {
-            using SKBitmap rendered = PDFtoImage.Conversion.ToImage(bytes, pageIndex, string.IsNullOrEmpty(password) ? null : password,
-                new PDFtoImage.RenderOptions(Dpi: Math.Max(1, (int)Math.Round(72 * scale)), WithAnnotations: true, WithFormFill: true));
-            using SKBitmap bitmap = rendered.ColorType == SKColorType.Bgra8888 ? rendered.Copy() : rendered.Copy(SKColorType.Bgra8888);
-            return new PageBitmap(bitmap.Width, bitmap.Height, bitmap.RowBytes, bitmap.Bytes);
+            using var document = Patagames.Pdf.Net.PdfDocument.Load(bytes, null, string.IsNullOrEmpty(password) ? null : password);
+            var page = document.Pages[pageIndex];
+            int width = Math.Max(1, (int)Math.Round(page.Width * scale)), height = Math.Max(1, (int)Math.Round(page.Height * scale));
+            using var bitmap = new PdfBitmap(width, height, true, true);
+            page.RenderEx(bitmap, 0, 0, width, height, PageRotate.Normal, RenderFlags.FPDF_ANNOT);
+            byte[] pixels = new byte[bitmap.Stride * height];
+            Marshal.Copy(bitmap.Buffer, pixels, 0, pixels.Length);
+            return new PageBitmap(width, height, bitmap.Stride, pixels);
         }
 
         public PageBitmap RenderRegion(Quad region, double scale)
