@@ -1,0 +1,48 @@
+using InvoiceCore;
+using s2industries.ZUGFeRD;
+using Xunit;
+
+namespace AZG.Tests.InvoiceCore;
+
+/// <summary>Issue 29: the invoice XML goes into a PDF/A-3b and its seller is read back; the conversion's self-check passes.</summary>
+public class PdfEmbedderTests
+{
+    [Fact]
+    public void EmbeddedInvoiceGivesBackItsSeller()
+    {
+        Patagames.Pdf.Net.PdfCommon.Initialize(null, null, null);
+        var folder = Directory.CreateTempSubdirectory("azg-embed-").FullName;
+        try
+        {
+            var source = Path.Combine(folder, "rechnung.pdf");
+            using (var pdf = new PdfSharp.Pdf.PdfDocument())
+            {
+                pdf.AddPage();
+                pdf.Save(source);
+            }
+            var model = new InvoiceModel { InvoiceNo = "RE-1", InvoiceDate = new DateTime(2026, 12, 1), BuyerName = "Kunde AG", BuyerPostcode = "80331", BuyerCity = "München" };
+            model.Lines.Add(new InvoiceLine { Pos = "1", Name = "Beratung", UnitPrice = 100m, LineTotal = 100m, TaxRate = 19m });
+            model.Compute();
+            var seller = new SellerConfig { Name = "Muster GmbH", Postcode = "10115", City = "Berlin", VatId = "DE123456789", Iban = "DE02120300000000202051" };
+
+            var result = PdfEmbedder.Embed(source, ZugferdMapper.Build(model, seller, false, null, null), Profile.EN16931, Path.Combine(folder, "zugferd.pdf"));
+
+            Assert.True(result.PdfA, result.Failure);
+            var read = PdfEmbedder.SellerFromFile(result.TargetPdf);
+            Assert.Equal(("Muster GmbH", "DE123456789", "DE02120300000000202051"), (read?.Name, read?.VatId, read?.Iban));
+            Assert.Null(PdfEmbedder.TryLoadEmbedded(Path.Combine(folder, "fehlt.pdf"), out var error));
+            Assert.False(string.IsNullOrEmpty(error));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public void ConversionSelfCheckPasses()
+    {
+        Patagames.Pdf.Net.PdfCommon.Initialize(null, null, null);
+        Assert.Empty(PdfAConversion.SelfCheck());
+    }
+}
