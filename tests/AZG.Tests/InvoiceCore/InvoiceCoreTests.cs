@@ -44,6 +44,34 @@ public class InvoiceCoreTests
     }
 
     [Fact]
+    public void TextCheckNamesTheValueMissingOnThePage()
+    {
+        var model = new InvoiceModel { InvoiceNo = "RE-2026-7", InvoiceDate = new DateTime(2026, 12, 1) };
+        model.Lines.Add(new InvoiceLine { Pos = "1", Name = "Beratung", UnitPrice = 1000m, LineTotal = 1000m, TaxRate = 19m });
+        model.Compute();
+        var page = TextCheck.Normalize("Rechnung RE-2026-7 vom 01.12.2026\u00A0 Netto 1.000,00 EUR");
+
+        Assert.Equal(new[] { "Bruttobetrag: fehlt im gerenderten Text, sollte 1.190,00 sein" }, TextCheck.Check(model, page));
+        Assert.True(TextCheck.ValueOnText("1.000,00; 2026-12-01", page));
+    }
+
+    [Fact]
+    public void SignedAndProtectedPdfsAreRecognised()
+    {
+        var file = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(file, "%PDF-1.7\n1 0 obj << /Type /Sig /ByteRange [0 10 20 30] >> endobj\ntrailer << /Encrypt 2 0 R >>");
+            Assert.Equal((true, true), PdfFileMarkers.Read(file));
+            Assert.Equal((false, false), PdfFileMarkers.Read(file + ".fehlt"));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void TypeCodesAreNumeric()
     {
         Assert.Equal("326 (PartialInvoice)", InvoiceTypeCodes.Describe(InvoiceType.PartialInvoice));

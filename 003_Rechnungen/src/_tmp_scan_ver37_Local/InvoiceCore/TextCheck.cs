@@ -66,6 +66,11 @@ public static class TextCheck
         expected = expected.Normalize(NormalizationForm.FormC);
         foreach (var alt in expected.Split(';').Select(s => s.Trim()).Where(s => !string.IsNullOrEmpty(s)))
         {
+            if (DateTime.TryParseExact(alt, "yyyy-MM-dd", De, DateTimeStyles.None, out var d))
+            {
+                if (!DateVariants(d).Any(v => normalizedText.Contains(v, StringComparison.Ordinal))) return false;
+                continue;
+            }
             var nums = Regex.Matches(alt, @"\d[\d.,]*\d|\d").Select(x => x.Value).ToList();
             if (nums.Count > 0)
             {
@@ -76,11 +81,6 @@ public static class TextCheck
                         .Concat(new[] { Math.Abs(val).ToString("N2", De), Math.Abs(val).ToString("N2", CultureInfo.InvariantCulture) });
                     if (!variants.Any(v => normalizedText.Contains(v, StringComparison.Ordinal))) return false;
                 }
-                continue;
-            }
-            if (DateTime.TryParseExact(alt, "yyyy-MM-dd", De, DateTimeStyles.None, out var d))
-            {
-                if (!DateVariants(d).Any(v => normalizedText.Contains(v, StringComparison.Ordinal))) return false;
                 continue;
             }
             if (Regex.IsMatch(alt, @"^[A-Z]{2,3}$")) continue; // Waehrungscode
