@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using Product = MelroLia.Product;
 
 namespace PrisaRel
 {

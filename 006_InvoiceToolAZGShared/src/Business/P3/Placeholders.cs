@@ -78,7 +78,7 @@ public static class Placeholders
             case "buyercity": return inv?.Buyer?.City ?? string.Empty;
             case "buyercountrycode": return Convert.ToString(inv?.Buyer?.Country, CultureInfo.InvariantCulture) ?? string.Empty;
             case "buyeremail":
-                return inv?.BuyerElectronicAddress?.Address is { Length: > 0 } a ? a : inv?.BuyerContact?.EmailAddress ?? string.Empty;
+                return inv?.BuyerElectronicAddress?.Address is { Length: > 0 } mail ? mail : inv?.BuyerContact?.EmailAddress ?? string.Empty;
             case "sellername": return inv?.Seller?.Name ?? string.Empty;
             case "filename": return Path.GetFileNameWithoutExtension(ctx.FilePath);
             case "originalfilename": return Path.GetFileNameWithoutExtension(ctx.OriginalFileName);
