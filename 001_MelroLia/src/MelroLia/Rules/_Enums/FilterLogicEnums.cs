@@ -22,6 +22,11 @@ namespace MelroLia
         DateBetween,
         Is,
         IsNot,
+        // Used by PrisaRel's profile filter (ProfileFilter): value in / not in a list, outside a range.
+        InList,
+        NotInList,
+        NotInRange,
+        NotInDateRange,
     }
 
     /// <summary>
