@@ -81,6 +81,7 @@ namespace PrisaRel
                 FilterOperator.LessThan => v < lo,
                 FilterOperator.GreaterThan => v > lo,
                 FilterOperator.Between => v > lo && v < hi,
+                FilterOperator.NotInRange => v < lo || v > hi,
                 _ => true,
             };
         }
@@ -97,6 +98,7 @@ namespace PrisaRel
                 FilterOperator.Equals => v == a,
                 FilterOperator.NotEquals => v != a,
                 FilterOperator.Between => v >= min && v <= max,
+                FilterOperator.NotInRange => v < min || v > max,
                 _ => true,
             };
         }
