@@ -17,7 +17,7 @@ namespace MelroLia
   /// <summary>
   /// Stellt die Properties, welche angezeigt bzw. in einer Liste verfügbar sein sollen bequem in einer Klasse zur Verfügung.
   /// </summary>
-  public class InvoicePropertyReader
+  public partial class InvoicePropertyReader
   {
     private CustomInvoiceDescriptor customInvoiceDescriptor;
     private InvoiceDescriptor invoiceDescriptor;
@@ -89,7 +89,9 @@ namespace MelroLia
         xDoc.XmlResolver = null;
         using (var ms = new System.IO.MemoryStream(xmlFileContent))
           xDoc.Load(ms);
-        XmlNode guidelineIDNode = xDoc.SelectSingleNode("//ram:GuidelineSpecifiedDocumentContextParameter/ram:ID")
+        XmlNamespaceManager namespaces = new XmlNamespaceManager(xDoc.NameTable);
+        namespaces.AddNamespace("ram", xDoc.DocumentElement?.GetNamespaceOfPrefix("ram") ?? string.Empty);
+        XmlNode guidelineIDNode = xDoc.SelectSingleNode("//ram:GuidelineSpecifiedDocumentContextParameter/ram:ID", namespaces)
                                   ?? xDoc.SelectSingleNode("//GuidelineSpecifiedDocumentContextParameter/ID");
         return guidelineIDNode?.InnerText?.Trim() ?? string.Empty;
       }
@@ -391,7 +393,7 @@ namespace MelroLia
           Name = lineItem.Name,
           Description = lineItem.Description,
           BilledQuantity = lineItem.BilledQuantity,
-          UnitCode = lineItem.UnitCode.GetUnitCodeAsString(),
+          UnitCode = UnitCodeHelper.GetUnitCodeAsString(lineItem.UnitCode),
           TaxPercent = lineItem.TaxPercent,
           // Explizite Tax-Rate vorhanden = Kategorie gesetzt
           TaxRateIsExplicit = lineItem.TaxCategoryCode.HasValue,
@@ -411,7 +413,7 @@ namespace MelroLia
         if (additionalDocs != null)
           printableLineItem.AdditionalReferencedDocuments = additionalDocs.Select(doc => new PrintableReferencedDocument
           {
-            ReferenceTypeCode = doc.ReferenceTypeCode.GetReferenceTypeCodeAsString(),
+            ReferenceTypeCode = ReferenceTypeCodeHelper.GetReferenceTypeCodeAsString(doc.ReferenceTypeCode),
             ID = doc.ID
           }).ToList();
 
@@ -1147,7 +1149,7 @@ namespace MelroLia
         case InvoiceProperties.Quantity:
           return lineItem.BilledQuantity.ToString();
         case InvoiceProperties.ItemUnit:
-          return lineItem.UnitCode.GetUnitCodeAsString();
+          return UnitCodeHelper.GetUnitCodeAsString(lineItem.UnitCode);
         case InvoiceProperties.NetPrice:
           return CurrencyString(GetNettoPreis(lineItem));
         case InvoiceProperties.GrossPrice:

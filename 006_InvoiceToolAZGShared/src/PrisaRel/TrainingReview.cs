@@ -38,7 +38,7 @@ public static class TrainingReview
             items.Add(new ReviewItem(folder, stem, output, received,
                 Xml: xml,
                 Report: Directory.GetFiles(folder, "*" + ReportWriter.ReportSuffix).FirstOrDefault(),
-                Fields: Directory.GetFiles(folder, "*.fields.json").FirstOrDefault()));
+                Fields: Directory.GetFiles(folder, "*.Werte.txt").FirstOrDefault()));
         }
         return items;
     }
@@ -111,9 +111,9 @@ public static class TrainingReview
             if (p.OutputFormat == OutputFormat.XRechnung && raw.Length > 0)
             {
                 var invoice = PlaceholderContext.LoadInvoice(raw);
-                if (invoice is not null && InvoiceCore.ZugferdMapper.UsesCustomerNoAsBuyerReference(invoice))
+                if (invoice is not null && InvoiceCore.ZugferdMapper.UsesCustomerNoAsBuyerReference(invoice, true))
                 {
-                    notes.Add(XRechnungService.CustomerNoAsBuyerReferenceNote);
+                    notes.Add(InvoiceCore.ZugferdMapper.CustomerNoAsBuyerReferenceNote);
                 }
             }
         }
@@ -157,7 +157,7 @@ public static class TrainingReview
 
         if (item.Fields is not null)
         {
-            File.Copy(item.Fields, Path.Combine(p.EffectiveErrorFolder, targetStem + ".fields.json"), overwrite: true);
+            File.Copy(item.Fields, Path.Combine(p.EffectiveErrorFolder, targetStem + ".Werte.txt"), overwrite: true);
         }
 
         var log = Path.Combine(p.EffectiveErrorFolder, targetStem + ".error.log");
