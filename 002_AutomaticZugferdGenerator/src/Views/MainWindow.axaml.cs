@@ -240,8 +240,8 @@ public partial class MainWindow
             });
             var zip = files.Count > 0 ? files[0].TryGetLocalPath() : null;
             if (zip == null) return;
-            ProfilePackage package;
-            try { package = ProfilePackage.Read(zip); }
+            ProfilePackageFile package;
+            try { package = ProfilePackageFile.Read(zip); }
             catch (Exception ex)
             {
                 await MessageDialog.ShowInfoAsync(this, UIStrings.Get("WindowProfilePackageTitle"), ex.Message);
@@ -267,7 +267,7 @@ public partial class MainWindow
             });
             var path = file?.TryGetLocalPath();
             if (path == null) return;
-            try { ProfilePackage.Write(profile, path); }
+            try { ProfilePackageFile.Write(profile, path); }
             catch (Exception ex) { await MessageDialog.ShowInfoAsync(this, UIStrings.Get("Main.Menu.ExportProfilePackage"), ex.Message); }
         };
         vm.ImportProfilesDialog = async () =>

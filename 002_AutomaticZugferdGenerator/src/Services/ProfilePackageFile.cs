@@ -8,23 +8,13 @@ using System.Text;
 using System.Text.Json;
 using PrisaRel;
 
-namespace AutomaticZugferdGenerator;
-
-/// <summary>Where and under which name a profile package is installed (ProfilePackageImportWindow).</summary>
-public sealed class ProfilePackageInstall
-{
-    public string Name { get; set; } = string.Empty;
-    public string InputFolder { get; set; } = string.Empty;
-    public string OutputFolder { get; set; } = string.Empty;
-    public string SampleFolder { get; set; } = string.Empty;
-    public int TrainingInvoices { get; set; } = 3;
-}
+namespace AutomaticZugferdGenerator.Services;
 
 /// <summary>
-/// A profile package: one ZIP with manifest.json, profile.json and the files of the
+/// The file of a profile package (PrisaRel.ProfilePackage): one ZIP with manifest.json, profile.json and the files of the
 /// profile's sample folder under samples/ (sample PDFs, confirmations, extraction rules).
 /// </summary>
-public sealed class ProfilePackage
+public sealed class ProfilePackageFile
 {
     private const string ManifestEntry = "manifest.json";
     private const string ProfileEntry = "profile.json";
@@ -32,7 +22,7 @@ public sealed class ProfilePackage
 
     private readonly string _zipPath;
 
-    private ProfilePackage(string zipPath, ProfilePackageManifest manifest, ProcessingProfile profile)
+    private ProfilePackageFile(string zipPath, ProfilePackageManifest manifest, ProcessingProfile profile)
     {
         _zipPath = zipPath;
         Manifest = manifest;
@@ -41,25 +31,6 @@ public sealed class ProfilePackage
 
     public ProfilePackageManifest Manifest { get; }
     public ProcessingProfile Profile { get; }
-
-    /// <summary>What keeps the install options from being used; each code has a text "ProfilePackageImport" + code.</summary>
-    public static List<string> Problems(ProfilePackageInstall o)
-    {
-        var list = new List<string>();
-        if (string.IsNullOrWhiteSpace(o.Name)) list.Add("NameMissing");
-        else if (AppData.Store.Load().Any(p => string.Equals(p.Name, o.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
-            list.Add("NameExists");
-        if (string.IsNullOrWhiteSpace(o.InputFolder)) list.Add("InputMissing");
-        if (string.IsNullOrWhiteSpace(o.OutputFolder)) list.Add("OutputMissing");
-        if (string.IsNullOrWhiteSpace(o.SampleFolder)) list.Add("SamplesMissing");
-        if (!string.IsNullOrWhiteSpace(o.InputFolder) && SamePath(o.InputFolder, o.OutputFolder)) list.Add("SameFolders");
-        return list;
-    }
-
-    private static bool SamePath(string a, string b)
-        => string.Equals(Path.GetFullPath(a).TrimEnd(Path.DirectorySeparatorChar),
-                         Path.GetFullPath(b.Length == 0 ? "." : b).TrimEnd(Path.DirectorySeparatorChar),
-                         OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
 
     /// <summary>Writes the profile and its sample folder to a package.</summary>
     public static void Write(ProcessingProfile profile, string zipPath)
@@ -88,7 +59,7 @@ public sealed class ProfilePackage
     }
 
     /// <summary>Reads a package and checks the hashes of its parts.</summary>
-    public static ProfilePackage Read(string zipPath)
+    public static ProfilePackageFile Read(string zipPath)
     {
         using var zip = ZipFile.OpenRead(zipPath);
         var manifest = JsonSerializer.Deserialize<ProfilePackageManifest>(ReadText(zip, ManifestEntry))
@@ -102,7 +73,7 @@ public sealed class ProfilePackage
             using var s = entry.Open();
             if (Convert.ToHexString(SHA256.HashData(s)) != hash) throw new InvalidDataException(name + ": hash mismatch");
         }
-        return new ProfilePackage(zipPath, manifest, ProcessingProfile.FromJson(profileJson));
+        return new ProfilePackageFile(zipPath, manifest, ProcessingProfile.FromJson(profileJson));
     }
 
     /// <summary>Unpacks the samples into the chosen folder and returns the profile set up with the install options.</summary>
