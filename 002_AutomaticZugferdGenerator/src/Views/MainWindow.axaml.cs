@@ -8,6 +8,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Input;
 using Avalonia.Platform.Storage;
+using Avalonia.VisualTree;
 using AutomaticZugferdGenerator.Localization;
 using AutomaticZugferdGenerator.Services;
 using AutomaticZugferdGenerator.ViewModels;
@@ -107,7 +108,7 @@ public partial class MainWindow
         var editor = new RulesEditorWindow { DataContext = editorVm };
         editor.Opened += async (_, _) =>
         {
-            await editorVm.LoadFolderAsync(profile.SampleFolder);
+            await editorVm.LoadFolderAsync(profile.SampleFolder, profile.Name);
             editorVm.SelectFieldByKey(fieldKey);
         };
         await editor.ShowDialog(owner);
@@ -118,24 +119,23 @@ public partial class MainWindow
     {
         MenuItem Item(string key, Func<MainWindowViewModel, System.Windows.Input.ICommand> command) =>
             new() { Header = UIStrings.Get(key), Tag = command };
-        var menu = new ContextMenu
-        {
-            ItemsSource = new object[]
-            {
-                Item("Main.Log.OpenFile", v => v.OpenLogFileCommand),
-                Item("Main.Log.ShowInFolder", v => v.ShowLogFileInExplorerCommand),
-                Item("Main.Log.Visualize", v => v.ShowLogVisualizationCommand),
-                Item("Main.Log.ValidationReport", v => v.ShowValidationReportCommand),
-                new Separator(),
-                Item("Main.Log.Reprocess", v => v.ReprocessLogFileCommand),
-                Item("Main.Log.AddToSamples", v => v.AddLogFileToSamplesCommand),
-                Item("Main.Log.OpenProfile", v => v.OpenLogEntryProfileCommand),
-                Item("Hilfe zur Ablehnung", v => v.ShowRejectionHelpCommand),
-                Item("Main.Log.SendToSupport", v => v.SupportArchiveForLogEntryCommand),
-                new Separator(),
-                Item("Main.Log.Copy", v => v.CopyLogEntryCommand),
-            }
-        };
+        var menu = new ContextMenu();
+        foreach (var item in new object[]
+                 {
+                     Item("Main.Log.OpenFile", v => v.OpenLogFileCommand),
+                     Item("Main.Log.ShowInFolder", v => v.ShowLogFileInExplorerCommand),
+                     Item("Main.Log.Visualize", v => v.ShowLogVisualizationCommand),
+                     Item("Main.Log.ValidationReport", v => v.ShowValidationReportCommand),
+                     new Separator(),
+                     Item("Main.Log.Reprocess", v => v.ReprocessLogFileCommand),
+                     Item("Main.Log.AddToSamples", v => v.AddLogFileToSamplesCommand),
+                     Item("Main.Log.OpenProfile", v => v.OpenLogEntryProfileCommand),
+                     Item("Hilfe zur Ablehnung", v => v.ShowRejectionHelpCommand),
+                     Item("Main.Log.SendToSupport", v => v.SupportArchiveForLogEntryCommand),
+                     new Separator(),
+                     Item("Main.Log.Copy", v => v.CopyLogEntryCommand),
+                 })
+            menu.Items.Add(item);
         menu.Opening += (_, _) =>
         {
             var entry = grid.SelectedItem as LogEntryViewModel;
