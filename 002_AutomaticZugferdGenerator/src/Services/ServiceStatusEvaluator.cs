@@ -1,5 +1,4 @@
 using System;
-using System.ServiceProcess;
 using PrisaRel;
 
 namespace AutomaticZugferdGenerator.Services;

@@ -55,7 +55,7 @@ namespace AutomaticZugferdGenerator.Views {
                 LoadExisting(existing);
             }
             else {
-                SelectComboByTag(PropertyCombo!, FilterProperty.DocumentType);
+                SelectComboByTag(PropertyCombo!, FilterProperty.DocumentText);
                 OnPropertyChanged(null, null);
             }
         }
@@ -110,9 +110,9 @@ namespace AutomaticZugferdGenerator.Views {
         private static PropertyCategory GetPropertyCategory(FilterProperty prop) {
             return prop switch {
                 FilterProperty.FileSize => PropertyCategory.Size,
-                FilterProperty.FilesCount => PropertyCategory.Number,
-                FilterProperty.InvoiceDate or FilterProperty.ReceivedDate or
-                FilterProperty.ShippingDate => PropertyCategory.Date,
+                FilterProperty.InvoiceAmount => PropertyCategory.Number,
+                FilterProperty.InvoiceDate or FilterProperty.FileDateCreated or
+                FilterProperty.FileDateModified => PropertyCategory.Date,
                 FilterProperty.InvoiceType => PropertyCategory.Type,
                 _ => PropertyCategory.Text
             };

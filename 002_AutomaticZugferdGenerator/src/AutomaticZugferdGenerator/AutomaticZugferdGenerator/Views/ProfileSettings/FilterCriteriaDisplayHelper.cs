@@ -13,11 +13,11 @@ public static class FilterCriteriaDisplayHelper
     public static IReadOnlyList<(Group Group, FilterProperty[] Properties)> PropertyGroups { get; } =
         new (Group, FilterProperty[])[]
         {
-            (Group.Recipient,   new[] { FilterProperty.RecipientName, FilterProperty.RecipientAddress, FilterProperty.RecipientEmail }),
-            (Group.References,  new[] { FilterProperty.Reference1, FilterProperty.Reference2, FilterProperty.Reference4, FilterProperty.Reference5 }),
-            (Group.InvoiceData, new[] { FilterProperty.InvoiceNumber, FilterProperty.InvoiceType, FilterProperty.InvoiceDate }),
+            (Group.Recipient,   new[] { FilterProperty.InvoiceBuyerName, FilterProperty.InvoiceBuyerCountry, FilterProperty.InvoiceBuyerVatId }),
+            (Group.References,  new[] { FilterProperty.InvoiceBuyerReference, FilterProperty.InvoiceBuyerOrderReferenceId, FilterProperty.InvoiceContractReferenceId, FilterProperty.InvoiceSpecifiedProcuringProjectId }),
+            (Group.InvoiceData, new[] { FilterProperty.InvoiceAmount, FilterProperty.InvoiceType, FilterProperty.InvoiceDate }),
             (Group.Text,        new[] { FilterProperty.DocumentText }),
-            (Group.File,        new[] { FilterProperty.FileName, FilterProperty.FilePath, FilterProperty.ModificationDate, FilterProperty.CreationDate, FilterProperty.FileSize }),
+            (Group.File,        new[] { FilterProperty.FileName, FilterProperty.FilePath, FilterProperty.FileDateModified, FilterProperty.FileDateCreated, FilterProperty.FileSize }),
         };
 
     public static string GetGroupHeader(Group group) => group switch
@@ -34,16 +34,16 @@ public static class FilterCriteriaDisplayHelper
         FilterProperty.FileName         => UIStrings.Get("ProfileSettings.Prop.FileName"),
         FilterProperty.FilePath         => UIStrings.Get("ProfileSettings.Prop.FilePath"),
         FilterProperty.FileSize         => UIStrings.Get("ProfileSettings.Prop.FileSize"),
-        FilterProperty.ModificationDate => UIStrings.Get("ProfileSettings.Prop.ModificationDate"),
-        FilterProperty.CreationDate     => UIStrings.Get("ProfileSettings.Prop.CreationDate"),
-        FilterProperty.RecipientEmail   => UIStrings.Get("ProfileSettings.Prop.RecipientEmail"),
-        FilterProperty.RecipientName    => UIStrings.Get("ProfileSettings.Prop.RecipientName"),
-        FilterProperty.RecipientAddress => UIStrings.Get("ProfileSettings.Prop.RecipientAddress"),
-        FilterProperty.InvoiceNumber    => UIStrings.Get("ProfileSettings.Prop.InvoiceNumber"),
-        FilterProperty.Reference1       => UIStrings.Get("ProfileSettings.Prop.Reference1"),
-        FilterProperty.Reference2       => UIStrings.Get("ProfileSettings.Prop.Reference2"),
-        FilterProperty.Reference4       => UIStrings.Get("ProfileSettings.Prop.Reference4"),
-        FilterProperty.Reference5       => UIStrings.Get("ProfileSettings.Prop.Reference5"),
+        FilterProperty.FileDateModified => UIStrings.Get("ProfileSettings.Prop.ModificationDate"),
+        FilterProperty.FileDateCreated     => UIStrings.Get("ProfileSettings.Prop.CreationDate"),
+        FilterProperty.InvoiceBuyerVatId   => UIStrings.Get("ProfileSettings.Prop.RecipientEmail"),
+        FilterProperty.InvoiceBuyerName    => UIStrings.Get("ProfileSettings.Prop.RecipientName"),
+        FilterProperty.InvoiceBuyerCountry => UIStrings.Get("ProfileSettings.Prop.RecipientAddress"),
+        FilterProperty.InvoiceAmount    => UIStrings.Get("ProfileSettings.Prop.InvoiceAmount"),
+        FilterProperty.InvoiceBuyerReference       => UIStrings.Get("ProfileSettings.Prop.Reference1"),
+        FilterProperty.InvoiceBuyerOrderReferenceId       => UIStrings.Get("ProfileSettings.Prop.Reference2"),
+        FilterProperty.InvoiceContractReferenceId       => UIStrings.Get("ProfileSettings.Prop.Reference4"),
+        FilterProperty.InvoiceSpecifiedProcuringProjectId       => UIStrings.Get("ProfileSettings.Prop.Reference5"),
         FilterProperty.InvoiceDate      => UIStrings.Get("ProfileSettings.Prop.InvoiceDate"),
         FilterProperty.InvoiceType      => UIStrings.Get("ProfileSettings.Prop.InvoiceType"),
         FilterProperty.DocumentText     => UIStrings.Get("ProfileSettings.Prop.DocumentText"),
