@@ -17,7 +17,7 @@ public static class AppData
     public static string AppNamePlusVersion => appNamePlusVersion;
     public static readonly string RegistryKeyName = ComputeRegistryKeyName();
     public static readonly string SystemRegistryKeyName = GetSystemRegistryKeyName();
-    public const string AppDataOverrideEnvVar    = "MELROLIA_APPDATA_DIR";
+    public const string AppDataOverrideEnvVar    = "AXP2_APPDATA_OVERRIDE";
     public const string cAppDataDirOverrideEnvVar = AppDataOverrideEnvVar;
     public const string StandardFileFormatDate = "yyyy-MM-dd HH:mm";
     public static readonly string cPath_Profiles = "Profiles" + Path.DirectorySeparatorChar;
