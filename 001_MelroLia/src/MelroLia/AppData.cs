@@ -170,7 +170,7 @@ public static class AppData
 
     public static string GetDefaultBackupDirectory()
     {
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppNamePlusVersion + @"\backup");
+        return Path.Combine(GetAppDataDirectory(), "backup");
     }
 
     #endregion

@@ -1,0 +1,27 @@
+using Xunit;
+
+namespace AZG.Tests.Service;
+
+/// <summary>Service jobs read and write MelroLia's data folder: all of them run one after another on one temporary data folder.</summary>
+[CollectionDefinition("Service")]
+public class ServiceCollection : ICollectionFixture<ServiceRoot> { }
+
+public class ServiceRoot
+{
+    public string Root { get; } = Path.Combine(Path.GetTempPath(), "azg-service-" + Guid.NewGuid().ToString("N"));
+
+    public string AppData => Path.Combine(Root, "AppData");
+
+    public ServiceRoot()
+    {
+        Directory.CreateDirectory(AppData);
+        Environment.SetEnvironmentVariable("AXP2_APPDATA_OVERRIDE", AppData);
+    }
+
+    public string Folder(string name)
+    {
+        string path = Path.Combine(Root, name);
+        Directory.CreateDirectory(path);
+        return path;
+    }
+}
