@@ -349,11 +349,11 @@ namespace MelroLia
             CryptoConstants.ZugferdNamespaceRoot + ".",
         ];
 
-        private static readonly Regex _reGuid = new Regex("", RegexOptions.Compiled);
-        private static readonly Regex _rePath = new Regex("", RegexOptions.Compiled);
-        private static readonly Regex _reQuotedSingle = new Regex("", RegexOptions.Compiled);
-        private static readonly Regex _reQuotedDouble = new Regex("", RegexOptions.Compiled);
-        private static readonly Regex _reNumber = new Regex("", RegexOptions.Compiled);
+        private static readonly Regex _reGuid = new Regex(@"\b[0-9a-fA-F]{8}-[0-9a-fA-F]{4}-[0-9a-fA-F]{4}-[0-9a-fA-F]{4}-[0-9a-fA-F]{12}\b", RegexOptions.Compiled);
+        private static readonly Regex _rePath = new Regex(@"(?:[A-Za-z]:\\|\\\\|/)[^\s'""]+", RegexOptions.Compiled);
+        private static readonly Regex _reQuotedSingle = new Regex(@"'[^']*'", RegexOptions.Compiled);
+        private static readonly Regex _reQuotedDouble = new Regex(@"""[^""]*""", RegexOptions.Compiled);
+        private static readonly Regex _reNumber = new Regex(@"\d+", RegexOptions.Compiled);
 
         private static string GetTopStackFrame(string stackTrace)
         {
