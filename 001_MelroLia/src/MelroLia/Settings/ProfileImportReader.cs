@@ -20,7 +20,7 @@ namespace MelroLia
             try
             {
                 JToken root = JToken.Parse(File.ReadAllText(path, Encoding.UTF8));
-                if (!(root is JArray) && !(root is JObject obj && obj["Profiles"] is JArray))
+                if (!(root is JArray) && !(root is JObject obj && obj["List"] is JArray))
                 {
                     error = "The machting profile file contains no profiles";
                     return false;

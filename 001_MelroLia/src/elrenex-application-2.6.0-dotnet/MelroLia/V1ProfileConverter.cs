@@ -8,15 +8,15 @@ static public partial class V1ProfileConverter
 {
     private static readonly (string Name, string[] Keys)[] s_mappings = 
     [
-        ("SaveAttachments", ["", "", ""]),
-        ("Print"          , ["", "", ""]),
-        ("Rename"         , [""        ]),
-        ("Copy"           , ["", "", ""]),
-        ("EMail"          , ["", "", ""]),
-        ("SaveExtract"    , ["", "", ""]),
-        ("SaveAsPDFFile"  , ["", "", ""]),
-        ("Move"           , [""        ]),
-        ("Delete"         , [""        ])
+        ("SaveAttachments", ["SaveAttachments"]),
+        ("Print"          , ["Print"]),
+        ("Rename"         , ["Rename"]),
+        ("Copy"           , ["Copy"]),
+        ("EMail"          , ["EMail"]),
+        ("SaveExtract"    , ["SaveExtract"]),
+        ("SaveAsPDFFile"  , ["SaveAsPDFFile"]),
+        ("Move"           , ["Move"]),
+        ("Delete"         , ["Delete"])
     ];
 
     private static readonly HashSet<string> s_renameTaskGroups = new()
@@ -548,9 +548,9 @@ static public partial class V1ProfileConverter
 
     private static string GetSourceLabel(V1SourceType source) => source switch
     {
-        V1SourceType.Attachments => "",
-        V1SourceType.Xml => "",
-        V1SourceType.Pdf => "",
+        V1SourceType.Attachments => "Anhänge",
+        V1SourceType.Xml => "XML",
+        V1SourceType.Pdf => "PDF",
         _ => string.Empty
     };
 
