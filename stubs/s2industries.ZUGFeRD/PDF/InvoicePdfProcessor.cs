@@ -34,7 +34,7 @@ public static class InvoicePdfProcessor
 
         var fileStream = new PdfDictionary(document);
         fileStream.Elements.SetName("/Type", "/EmbeddedFile");
-        fileStream.Elements.SetName("/Subtype", "/text#2Fxml");
+        fileStream.Elements.SetName("/Subtype", "/text/xml");
         var parameters = new PdfDictionary(document);
         parameters.Elements.SetInteger("/Size", xmlBytes.Length);
         parameters.Elements.SetString("/ModDate", "D:" + DateTime.UtcNow.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + "Z");
@@ -84,16 +84,41 @@ public static class InvoicePdfProcessor
         }
         af.Elements.Add(fileSpec.Reference!);
 
-        var metadata = new PdfDictionary(document);
-        metadata.Elements.SetName("/Type", "/Metadata");
-        metadata.Elements.SetName("/Subtype", "/XML");
-        metadata.CreateStream(Encoding.UTF8.GetBytes(Xmp(document, fileName, version, profile)));
-        document.Internals.AddObject(metadata);
-        catalog.Elements.SetReference("/Metadata", metadata);
-
         AddOutputIntent(document, catalog);
         if (document.Version < 17) document.Version = 17;
-        document.Save(targetPath);
+        document.Info.ModificationDate = DateTime.Now;
+        var saved = new MemoryStream();
+        document.Save(saved, false);
+        // PDFsharp writes an XMP packet of its own on save; the PDF/A-3 packet replaces that object
+        // in an incremental update.
+        int metadataObject = (catalog.Elements["/Metadata"] as PdfReference)?.ObjectNumber ?? 0;
+        File.WriteAllBytes(targetPath, ReplaceObject(saved.ToArray(), metadataObject,
+            "<</Type/Metadata/Subtype/XML", Encoding.UTF8.GetBytes(Xmp(document, fileName, version, profile))));
+    }
+
+    /// <summary>Appends a new version of object <paramref name="number"/> (a stream) with its xref section and trailer.</summary>
+    private static byte[] ReplaceObject(byte[] pdf, int number, string dictionaryStart, byte[] content)
+    {
+        string text = Encoding.Latin1.GetString(pdf);
+        int startxref = text.LastIndexOf("startxref", StringComparison.Ordinal);
+        int trailerAt = startxref < 0 ? -1 : text.LastIndexOf("trailer", startxref, StringComparison.Ordinal);
+        if (number == 0 || trailerAt < 0)
+            throw new InvalidOperationException("The PDF has no metadata object or no classic trailer to update.");
+        string previous = text[(startxref + 9)..].Trim().Split('\r', '\n')[0].Trim();
+        string trailer = text[(trailerAt + 7)..startxref].Trim();
+        trailer = trailer[..trailer.LastIndexOf(">>", StringComparison.Ordinal)] + "/Prev " + previous + ">>";
+
+        using var output = new MemoryStream();
+        void Write(string s) => output.Write(Encoding.Latin1.GetBytes(s));
+        output.Write(pdf);
+        Write("\n");
+        long offset = output.Length;
+        Write($"{number} 0 obj\n{dictionaryStart}/Length {content.Length}>>\nstream\n");
+        output.Write(content);
+        Write("\nendstream\nendobj\n");
+        long xref = output.Length;
+        Write($"xref\n{number} 1\n{offset:D10} 00000 n \ntrailer\n{trailer}\nstartxref\n{xref}\n%%EOF\n");
+        return output.ToArray();
     }
 
     /// <summary>sRGB output intent (PDF/A), with the ICC profile PDFsharp carries; kept when one exists.</summary>
@@ -123,7 +148,9 @@ public static class InvoicePdfProcessor
     private static string Xmp(PdfDocument document, string fileName, ZUGFeRDVersion version, Profile profile)
     {
         static string Esc(string? s) => System.Security.SecurityElement.Escape(s ?? string.Empty);
-        string now = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
+        // Dates as in the document information written on save, so that Info and XMP agree.
+        static string XmpDate(DateTime date) => date.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture);
+        var info = document.Info;
         string conformance = profile switch
         {
             Profile.Minimum => "MINIMUM", Profile.BasicWL => "BASIC WL", Profile.Basic => "BASIC",
@@ -135,7 +162,6 @@ public static class InvoicePdfProcessor
             : "urn:factur-x:pdfa:CrossIndustryDocument:invoice:1p0#";
         string docVersion = version switch { ZUGFeRDVersion.Version1 => "1.0", ZUGFeRDVersion.Version20 => "2p0", _ => "1.0" };
         string schemaName = version == ZUGFeRDVersion.Version1 ? "ZUGFeRD PDFA Extension Schema" : "Factur-X PDFA Extension Schema";
-        var info = document.Info;
         return $"""
 <?xpacket begin="﻿" id="W5M0MpCehiHzreSzNTczkc9d"?>
 <x:xmpmeta xmlns:x="adobe:ns:meta/">
@@ -154,8 +180,9 @@ public static class InvoicePdfProcessor
   </rdf:Description>
   <rdf:Description rdf:about="" xmlns:xmp="http://ns.adobe.com/xap/1.0/">
    <xmp:CreatorTool>{Esc(info.Creator)}</xmp:CreatorTool>
-   <xmp:ModifyDate>{now}</xmp:ModifyDate>
-   <xmp:MetadataDate>{now}</xmp:MetadataDate>
+   <xmp:CreateDate>{XmpDate(info.CreationDate)}</xmp:CreateDate>
+   <xmp:ModifyDate>{XmpDate(info.ModificationDate)}</xmp:ModifyDate>
+   <xmp:MetadataDate>{XmpDate(info.ModificationDate)}</xmp:MetadataDate>
   </rdf:Description>
   <rdf:Description rdf:about="" xmlns:{prefix}="{ns}">
    <{prefix}:DocumentType>INVOICE</{prefix}:DocumentType>
