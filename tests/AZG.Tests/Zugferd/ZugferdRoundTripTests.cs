@@ -56,6 +56,33 @@ public class ZugferdRoundTripTests
     }
 
     [Fact]
+    public void ZugferdPdfEngine_EmbedsTheInvoiceThatIsReadBack()
+    {
+        var model = new InvoiceModel { InvoiceNo = "RE-815", InvoiceDate = new DateTime(2025, 5, 2), BuyerName = "Kunde AG", BuyerCity = "Kiel", BuyerCountryCode = "DE" };
+        model.Lines.Add(new InvoiceLine { Pos = "1", Name = "Wartung", Quantity = 1, UnitPrice = 100m, LineTotal = 100m });
+        model.Compute();
+        var seller = new SellerConfig { Name = "Muster GmbH", City = "Berlin", VatId = "DE123456789", Iban = "DE02120300000000202051" };
+        string dir = Directory.CreateTempSubdirectory("azg-zugferd-").FullName;
+        string source = Path.Combine(dir, "source.pdf"), target = Path.Combine(dir, "out", "invoice.pdf");
+        using (var plain = new PdfSharp.Pdf.PdfDocument())
+        {
+            plain.AddPage();
+            plain.Save(source);
+        }
+
+        var result = PdfEmbedder.Embed(source, ZugferdMapper.Build(model, seller, false, null, null),
+            s2industries.ZUGFeRD.Profile.Basic, target, EmbedEngine.ZugferdPdf);
+
+        Assert.Null(result.Failure);
+        Assert.Equal("RE-815", PdfEmbedder.TryLoadEmbedded(target, out string? error)?.InvoiceNo);
+        Assert.Null(error);
+        var read = PdfEmbedder.SellerFromFile(target);
+        Assert.Equal("Muster GmbH", read?.Name);
+        Assert.Equal("DE02120300000000202051", read?.Iban);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void UblInvoice_IsReadByThePropertyReader()
     {
         const string ubl = """
