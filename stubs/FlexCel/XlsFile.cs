@@ -74,6 +74,8 @@ namespace FlexCel.XlsAdapter
 
         public void MergeCells(int r1, int c1, int r2, int c2)
         {
+            (r1, r2) = (Math.Min(r1, r2), Math.Max(r1, r2));
+            (c1, c2) = (Math.Min(c1, c2), Math.Max(c1, c2));
             Current.Merged.RemoveAll(m => m.R1 <= r2 && r1 <= m.R2 && m.C1 <= c2 && c1 <= m.C2);
             if (r1 != r2 || c1 != c2) Current.Merged.Add((r1, c1, r2, c2));
         }
@@ -100,9 +102,9 @@ namespace FlexCel.XlsAdapter
 
         public void SetRowHeight(int row, int height) => Current.RowHeights[row] = height;
 
-        internal double ColWidthPoints(int col) => GetColWidth(col) / 256.0 * TextMeasure.CharWidth;
+        internal double ColWidthPoints(int col) => Math.Max(0, GetColWidth(col)) / 256.0 * TextMeasure.CharWidth;
 
-        internal double RowHeightPoints(int row) => GetRowHeight(row) / 20.0;
+        internal double RowHeightPoints(int row) => Math.Max(0, GetRowHeight(row)) / 20.0;
 
         /// <summary>Sets the column to the width of its widest text (merged cells are left out).</summary>
         public void AutofitCol(int col, bool ignoreStrings, double adjustment)
