@@ -32,3 +32,36 @@ public class InstanceControlTests(ServiceRoot env)
         Assert.InRange(elapsed, 299, 301);
     }
 }
+
+public class UpdateCheckTests
+{
+    [Fact]
+    public async Task NewerVersionOnTheUpdateServer_IsReported()
+    {
+        var server = new System.Net.HttpListener();
+        int port = new Random().Next(20000, 40000);
+        server.Prefixes.Add($"http://127.0.0.1:{port}/");
+        server.Start();
+        _ = Task.Run(async () =>
+        {
+            var context = await server.GetContextAsync();
+            byte[] csv = System.Text.Encoding.UTF8.GetBytes("Andere Software;9.9.9\r\n" + AppData.AppNamePlusVersion + ";99.1.0\r\n");
+            await context.Response.OutputStream.WriteAsync(csv);
+            context.Response.Close();
+        });
+        Environment.SetEnvironmentVariable(UpdateManager.UpdateListOverrideEnvVar, $"http://127.0.0.1:{port}/versions.csv");
+        try
+        {
+            string? available = null;
+            var manager = new UpdateManager();
+            manager.OnUpdateAvailable += version => available = version;
+            await manager.CheckForUpdateAsync();
+            Assert.Equal("99.1.0", available);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(UpdateManager.UpdateListOverrideEnvVar, null);
+            server.Stop();
+        }
+    }
+}

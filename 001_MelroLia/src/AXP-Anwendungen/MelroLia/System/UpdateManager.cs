@@ -20,6 +20,9 @@ namespace MelroLia
             return client;
         }
 
+        /// <summary>Umgebungsvariable, die die Update-Liste von einem anderen (z. B. lokalen) Server holen lässt.</summary>
+        public const string UpdateListOverrideEnvVar = "AXP2_UPDATE_LIST_OVERRIDE";
+
         /// <summary>Ermittelt die Download-URL des Programm-Updates (öffentlicher Einstieg).</summary>
         public static string GetDownloadUrl() => Norvero.Smk.Senf("sxA8xM4dCFxoQU`vQAݝ̢ͱунכңককܪ۩ܨ޳աݝۡ");
 
@@ -63,7 +66,7 @@ namespace MelroLia
         {
             try
             {
-                var content = await _httpClient.GetStringAsync(Norvero.Smk.Senf("sxA8xM4dCFxoQU`vQӏъӷҲכңঠঝতফѣकशԫझठࡠ"));
+                var content = await _httpClient.GetStringAsync(Environment.GetEnvironmentVariable(UpdateListOverrideEnvVar) is { Length: > 0 } url ? url : Norvero.Smk.Senf("sxA8xM4dCFxoQU`vQӏъӷҲכңঠঝতফѣकशԫझठࡠ"));
                 if (TryGetAvailableVersion(content, AppData.AppNamePlusVersion, out var available))
                 {
                     if (available > GetCurrentVersion())
