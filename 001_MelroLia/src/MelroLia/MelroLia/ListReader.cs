@@ -130,6 +130,8 @@ public class ListReader
         using var csvReader = new CsvReader(reader, csvConfiguration);
         try
         {
+            if (queryList.HasHeader && csvReader.Read())
+                csvReader.ReadHeader();
             while (csvReader.Read())
             {
                 var searchValue = csvReader.GetField(queryList.SearchValueColumnIndex - 1);
