@@ -20,4 +20,22 @@ public class ListTests(ServiceRoot env)
         var error = Assert.Throws<FileNotFoundException>(() => ListReader.GetListEntriesForQuery(list));
         Assert.StartsWith("Die Liste >Kunden< ist nicht versorgt.", error.Message);
     }
+
+    [Fact]
+    public void PlaceholderImport_CollectsStoragePathsOfAllProfiles_AndFindsThem()
+    {
+        Profile WithMoves(string name, params string[] folders)
+        {
+            var profile = new Profile { General = { Name = name } };
+            foreach (string folder in folders)
+                profile.Tasks.List.Add(new TaskSettingsMove { StorageManager = { FixedPath = folder } });
+            return profile;
+        }
+
+        var sources = PlaceholderImport.CollectSources([WithMoves("Lieferanten", "/archiv/lief", "/archiv/alt"), WithMoves("Eingang", "/eingang/ok")], PlaceholderImportField.Folder, null);
+
+        Assert.Equal(new[] { "Eingang: Move /eingang/ok", "Lieferanten: Move #1 /archiv/lief", "Lieferanten: Move #2 /archiv/alt" },
+            sources.Select(s => $"{s.ProfileName}: {s.TaskLabel} {s.Value}"));
+        Assert.Equal(2, PlaceholderImport.Filter(sources, "lieferanten archiv").Count);
+    }
 }
