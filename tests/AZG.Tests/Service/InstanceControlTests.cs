@@ -28,6 +28,12 @@ public class InstanceControlTests(ServiceRoot env)
         }
         Assert.True(OtherInstanceAcquires());
 
+        string setup = "AXP2Setup_" + Guid.NewGuid().ToString("N");
+        using (GuiSingleInstance.TryAcquire(setup, out GuiSingleInstance? gui) == GuiSingleInstance.Outcome.Acquired ? gui : null)
+            Assert.Equal(GuiSingleInstance.Outcome.AlreadyRunning, GuiSingleInstance.TryAcquire(setup, out _));
+        Assert.Equal(GuiSingleInstance.Outcome.Acquired, GuiSingleInstance.TryAcquire(setup, out GuiSingleInstance? again));
+        again!.Dispose();
+
         Assert.Equal(ProcessorWatchdog.Trigger.HeartbeatTimeout, ProcessorWatchdog.Evaluate(1, true, DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow, DateTime.UtcNow, 120, 600, out int elapsed));
         Assert.InRange(elapsed, 299, 301);
     }
