@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Pdf printing. The printer is a host that is not rebuilt here: the
 // PrinterHost below is a plain stand-in – a print-to-file job writes the PDF to the file, any other
-// job is handed to CUPS `lp` where it exists, else written to a spool folder in the temp directory.
+// job is stored as the file it would print in the printer's folder (one folder per printer under the
+// spool folder; the folders are the printers there are) and handed to CUPS `lp` where it exists.
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -73,6 +74,11 @@ namespace DevExpress.Pdf
     {
         public static string SpoolFolder { get; set; } = Path.Combine(Path.GetTempPath(), "AZG-Printer");
 
+        /// <summary>The printers: the folders under the spool folder.</summary>
+        public static List<string> Printers => Directory.Exists(SpoolFolder)
+            ? Directory.GetDirectories(SpoolFolder).Select(d => Path.GetFileName(d)).Order(StringComparer.OrdinalIgnoreCase).ToList()
+            : new List<string>();
+
         public static void Print(byte[] pdf, PdfPrinterSettings settings)
         {
             var ps = settings.Settings;
@@ -81,14 +87,22 @@ namespace DevExpress.Pdf
                 File.WriteAllBytes(ps.PrintFileName, pdf);
                 return;
             }
-            var job = Path.Combine(SpoolFolder, $"{DateTime.Now:yyyyMMdd-HHmmss}-{Guid.NewGuid():N}.pdf");
-            Directory.CreateDirectory(SpoolFolder);
-            File.WriteAllBytes(job, pdf);
+            PrintFile(ps.PrinterName, ".pdf", pdf, ps.Copies);
+        }
+
+        /// <summary>Stores a job (a PDF or an image) in the printer's folder and returns its path.</summary>
+        public static string PrintFile(string? printerName, string extension, byte[] content, short copies = 1)
+        {
+            var folder = Path.Combine(SpoolFolder, printerName ?? string.Empty);
+            if (string.IsNullOrWhiteSpace(printerName) || !Directory.Exists(folder))
+                throw new InvalidOperationException($"Printer '{printerName}' not found.");
+            var job = Path.Combine(folder, $"{DateTime.Now:yyyyMMdd-HHmmss}-{Guid.NewGuid():N}{extension}");
+            File.WriteAllBytes(job, content);
             if (!OperatingSystem.IsWindows() && File.Exists("/usr/bin/lp"))
             {
                 var lp = Process.Start(new ProcessStartInfo("/usr/bin/lp")
                 {
-                    ArgumentList = { "-d", ps.PrinterName ?? string.Empty, "-n", Math.Max((short)1, ps.Copies).ToString(), job },
+                    ArgumentList = { "-d", printerName, "-n", Math.Max((short)1, copies).ToString(), job },
                     RedirectStandardError = true,
                     RedirectStandardOutput = true,
                 });
@@ -96,6 +110,7 @@ namespace DevExpress.Pdf
                 if (lp is { ExitCode: not 0 })
                     throw new InvalidOperationException(lp.StandardError.ReadToEnd().Trim());
             }
+            return job;
         }
     }
 }

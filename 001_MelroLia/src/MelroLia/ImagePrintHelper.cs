@@ -1,3 +1,4 @@
+using DevExpress.Pdf;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -16,6 +17,26 @@ namespace MelroLia
         public static bool Print(string filePath, PagePrintSettings settings, string printerName, string printToFilePath, out string errorMsg)
         {
             errorMsg = string.Empty;
+
+            // The print document of System.Drawing reaches the Windows print spooler; elsewhere the printer host stand-in takes the job.
+            if (!OperatingSystem.IsWindows())
+            {
+                if (!string.IsNullOrEmpty(printToFilePath))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(printToFilePath)));
+                    File.Copy(filePath, printToFilePath, true);
+                }
+                else if (!PrinterHelper.IsValidPrinter(printerName))
+                {
+                    errorMsg = string.Format(SharedGlobalStrings.PrinterNotFound, printerName);
+                    return false;
+                }
+                else
+                {
+                    PrinterHost.PrintFile(printerName, Path.GetExtension(filePath), File.ReadAllBytes(filePath), settings.Copies);
+                }
+                return true;
+            }
 
             using (var printDoc = new PrintDocument())
             {

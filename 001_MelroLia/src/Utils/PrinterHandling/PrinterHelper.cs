@@ -1,3 +1,4 @@
+using DevExpress.Pdf;
 using System.Drawing.Printing;
 using System.Runtime.InteropServices;
 
@@ -8,12 +9,18 @@ public static class PrinterHelper
     private const string cPDFPrinteName = "PDF";
     /// <summary>
     /// Effective printer for a print job: the configured/explicit name when set, otherwise the Windows default.
+    /// Off Windows the printers are those of the printer host stand-in (PrinterHost), the first one is the default.
     /// </summary>
     public static string GetEffectivePrinterName(string printerName)
     {
         if (!string.IsNullOrWhiteSpace(printerName))
         {
             return printerName.Trim();
+        }
+
+        if (!OperatingSystem.IsWindows())
+        {
+            return PrinterHost.Printers.FirstOrDefault() ?? string.Empty;
         }
 
         return new PrinterSettings().PrinterName;
@@ -31,6 +38,11 @@ public static class PrinterHelper
             return false;
         }
 
+        if (!OperatingSystem.IsWindows())
+        {
+            return PrinterHost.Printers.Contains(printerName.Trim(), StringComparer.OrdinalIgnoreCase);
+        }
+
         try
         {
             return new PrinterSettings { PrinterName = printerName.Trim() }.IsValid;
@@ -43,6 +55,11 @@ public static class PrinterHelper
 
     public static List<string> GetInstalledPrinters()
     {
+        if (!OperatingSystem.IsWindows())
+        {
+            return PrinterHost.Printers;
+        }
+
         List<string> printers = new List<string>();
         foreach (string printer in PrinterSettings.InstalledPrinters)
         {
