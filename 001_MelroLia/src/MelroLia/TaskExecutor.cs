@@ -1637,7 +1637,7 @@ namespace MelroLia
                     case SQLServerSchemaSync.ColumnTotalRemainingAmountDue: dbc.Value = TaskExecutor.GetAmountOrDBNull(descriptor?.DuePayableAmount); break;
 
                     // Fallback
-                    default: dbc.Value = Enum.TryParse(dbc.Identifier, out InvoiceProperties prop) ? r.GetPropertyValue(prop) ?? string.Empty : string.Empty; break;
+                    default: dbc.Value = Enum.TryParse(invoiceDataTable.GetPropertyName(dbc), out InvoiceProperties prop) ? r.GetPropertyValue(prop) ?? string.Empty : string.Empty; break;
                 }
             }
         }

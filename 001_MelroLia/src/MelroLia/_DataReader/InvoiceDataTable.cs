@@ -176,6 +176,12 @@ namespace MelroLia
             return columns;
         }
 
+        /// <summary>Name of the property that holds the given column; the invoice property of the same name gives its value.</summary>
+        public string GetPropertyName(DBColumn column)
+        {
+            return _dbColumnProperties.FirstOrDefault(property => property.GetValue(this) == column)?.Name ?? string.Empty;
+        }
+
         /// <summary>Groups the columns for display in the UI.  Each tuple: (sectionTitle, columns).</summary>
         public List<(string, List<DBColumn>)> GetColumnGroups()
         {
