@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using SkiaSharp;
+using System.Runtime.InteropServices;
+using Patagames.Pdf.Enums;
+using PdfBitmap = Patagames.Pdf.Net.PdfBitmap;
+using PdfCommon = Patagames.Pdf.Net.PdfCommon;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.AcroForms;
 using UglyToad.PdfPig.AcroForms.Fields;
@@ -12,13 +15,14 @@ using UglyToad.PdfPig.Outline;
 
 /// <summary>
 /// Opens PDFs for recognition: text, paths, images, bookmarks, attachments and form fields
-/// through PdfPig, page bitmaps through PDFtoImage (PDFium).
+/// through PdfPig, page bitmaps through PDFium (the Patagames stand-in).
 /// </summary>
 internal sealed class PdfDocumentLoader : PdfLoaderBase
 {
-    /// <summary>PdfPig and PDFium need no licence; nothing to set up.</summary>
+    /// <summary>Starts the rendering engine (PDFium, through the Patagames stand-in).</summary>
     public static void InitializeLibrary(string licenseKey)
     {
+        PdfCommon.Initialize(licenseKey, null, null);
     }
 
     public IInvoiceDocument Open(string fileName, string basePassword)
@@ -124,7 +128,7 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
             var characters = new List<Annotation>();
             foreach (Letter letter in page.Letters)
             {
-                Quad box = Box(page, letter.GlyphRectangle);
+                Quad box = Box(page, letter.BoundingBox);
                 string value = letter.Value ?? string.Empty;
                 double width = value.Length == 0 ? 0 : box.Width / value.Length;
                 for (int i = 0; i < value.Length; i++)
@@ -161,7 +165,7 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
 
         private TextRun CreateRun(List<Letter> letters)
         {
-            List<Quad> boxes = letters.Select(letter => Box(page, letter.GlyphRectangle)).ToList();
+            List<Quad> boxes = letters.Select(letter => Box(page, letter.BoundingBox)).ToList();
             double left = boxes.Min(box => box.X), top = boxes.Min(box => box.Y);
             var bounds = new Quad(left, top, boxes.Max(box => box.Right) - left, boxes.Max(box => box.Bottom) - top);
             int rotation = letters[0].TextOrientation switch
@@ -187,7 +191,7 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
 
         /// <summary>Images with their box; row and column count are the image's samples.</summary>
         public IReadOnlyList<Placement> GetImages()
-            => page.GetImages().Select(image => new Placement(Box(page, image.Bounds), image.HeightInSamples, image.WidthInSamples)).ToList();
+            => page.GetImages().Select(image => new Placement(Box(page, image.BoundingBox), image.HeightInSamples, image.WidthInSamples)).ToList();
 
         /// <summary>The region at the resolution of the image that covers it; null when no image covers it.</summary>
         public PageBitmap GetImageBitmap(Quad region)
@@ -201,10 +205,14 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
 
         public PageBitmap RenderBitmap(double scale)
         {
-            using SKBitmap rendered = PDFtoImage.Conversion.ToImage(bytes, pageIndex, string.IsNullOrEmpty(password) ? null : password,
-                new PDFtoImage.RenderOptions(Dpi: Math.Max(1, (int)Math.Round(72 * scale)), WithAnnotations: true, WithFormFill: true));
-            using SKBitmap bitmap = rendered.ColorType == SKColorType.Bgra8888 ? rendered.Copy() : rendered.Copy(SKColorType.Bgra8888);
-            return new PageBitmap(bitmap.Width, bitmap.Height, bitmap.RowBytes, bitmap.Bytes);
+            using var document = Patagames.Pdf.Net.PdfDocument.Load(bytes, null, string.IsNullOrEmpty(password) ? null : password);
+            var page = document.Pages[pageIndex];
+            int width = Math.Max(1, (int)Math.Round(page.Width * scale)), height = Math.Max(1, (int)Math.Round(page.Height * scale));
+            using var bitmap = new PdfBitmap(width, height, true, true);
+            page.RenderEx(bitmap, 0, 0, width, height, PageRotate.Normal, RenderFlags.FPDF_ANNOT);
+            byte[] pixels = new byte[bitmap.Stride * height];
+            Marshal.Copy(bitmap.Buffer, pixels, 0, pixels.Length);
+            return new PageBitmap(width, height, bitmap.Stride, pixels);
         }
 
         public PageBitmap RenderRegion(Quad region, double scale)
