@@ -39,7 +39,9 @@ namespace MelroLia
             {
                 IsBackground = true
             };
-            thread.SetApartmentState(ApartmentState.STA);
+            // the single-threaded apartment exists on Windows only
+            if (OperatingSystem.IsWindows())
+                thread.SetApartmentState(ApartmentState.STA);
 
             var startedUtc = DateTime.UtcNow;
             thread.Start();

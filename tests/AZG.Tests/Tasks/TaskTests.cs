@@ -35,6 +35,26 @@ public class TaskTests
     }
 
     [Fact]
+    public void Filter_DecidesWhetherTheTasksRun()
+    {
+        string input = NewInput(out string root);
+        var profile = new Profile();
+        profile.General.ProcessingMode = ProcessingMode.Xml;
+        profile.Filter.Criteria.Add(new FilterCriteria { Property = FilterProperty.InvoiceSellerName, Operator = FilterOperator.Contains, TextValue = "Andere GmbH" });
+        var copy = new TaskSettingsCopy { Active = true };
+        copy.StorageManager.FixedPath = Path.Combine(root, "Kopie");
+        profile.Tasks.List.Add(copy);
+        var processor = new Processor { TaskExecutor = new TaskExecutor().Execute };
+
+        Assert.Equal(Processor.ProcessOutcome.FilterNotMatched, processor.ProcessFileGuarded(profile, input, 60).Outcome);
+        Assert.False(Directory.Exists(Path.Combine(root, "Kopie")));
+
+        profile.Filter.Criteria[0].TextValue = "Muster Büro";
+        Assert.Equal(Processor.ProcessOutcome.Processed, processor.ProcessFileGuarded(profile, input, 60, forceReprocess: true).Outcome);
+        Assert.True(File.Exists(Path.Combine(root, "Kopie", "RE-2025-0815.xml")));
+    }
+
+    [Fact]
     public void Delete_SendsTheFileToTheTrash()
     {
         var delete = new TaskSettingsDelete();
