@@ -135,8 +135,12 @@ public class TaskTests
     {
         string root = Path.Combine(Base, "smtp-" + Guid.NewGuid().ToString("N")[..6]);
         using var sink = new SmtpSink(root);
+        string list = Path.Combine(Base, "verteiler-" + Guid.NewGuid().ToString("N")[..6] + ".txt");
+        File.WriteAllLines(list, new[] { "einkauf@kunde.example", "archiv@kunde.example" });
+        Options.Instance.DynamicQueryLists.Items.Add(new DynamicQueryList { Name = Path.GetFileNameWithoutExtension(list), Path = list });
         var task = new TaskSettingsSendEmail
         {
+            CC = "{RecipientList:" + Path.GetFileNameWithoutExtension(list) + "}",
             RecipientFixedEmailAddress = "{BuyerContactEmailAddress}",
             Subject = "Rechnung {InvoiceId}",
             Message = "Anbei die Rechnung von {SellerName}.",
@@ -150,6 +154,7 @@ public class TaskTests
         MimeMessage mail = MimeMessage.Load(Assert.Single(Directory.GetFiles(root)));
         Assert.Equal("Rechnung RE-2025-0815", mail.Subject);
         Assert.Equal("buchhaltung@kunde.example", mail.To.Mailboxes.Single().Address);
+        Assert.Equal(new[] { "einkauf@kunde.example", "archiv@kunde.example" }, mail.Cc.Mailboxes.Select(m => m.Address));
         Assert.Equal("RE-2025-0815.xml", mail.Attachments.OfType<MimePart>().Single().FileName);
     }
 
