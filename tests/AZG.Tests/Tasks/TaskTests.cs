@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using System.Xml.Schema;
 using MailSink;
 using MelroLia;
 using MimeKit;
@@ -222,7 +223,11 @@ public class TaskTests
 
         Succeeded(item);
         XNamespace ns = "urn:iso:std:iso:20022:tech:xsd:pain.001.001.03";
-        XElement tx = XDocument.Load(Assert.Single(Directory.GetFiles(Path.Combine(root, "SEPA")))).Descendants(ns + "CdtTrfTxInf").Single();
+        XDocument file = XDocument.Load(Assert.Single(Directory.GetFiles(Path.Combine(root, "SEPA"))));
+        var schemas = new XmlSchemaSet();
+        schemas.Add(null, Path.Combine(Path.GetDirectoryName(InvoiceXml())!, "pain.001.001.03.subset.xsd"));
+        file.Validate(schemas, (_, e) => Assert.Fail(e.Message));
+        XElement tx = file.Descendants(ns + "CdtTrfTxInf").Single();
         Assert.Equal("1297.00", (string)tx.Element(ns + "Amt")!.Element(ns + "InstdAmt"));
         Assert.Equal("DE02120300000000202051", (string)tx.Element(ns + "CdtrAcct")!.Descendants(ns + "IBAN").Single());
 
