@@ -79,7 +79,7 @@ public static class AppData
 
     private static string ComputeTempDirectory()
     {
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Temp\XIT5");
+        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Temp", "XIT5");
     }
 
     private static DateTime LastCreateDirCheck = DateTime.MinValue;

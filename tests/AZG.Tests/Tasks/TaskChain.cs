@@ -19,6 +19,7 @@ public static class TaskChain
     {
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(AppData.AppDataOverrideEnvVar)))
             Environment.SetEnvironmentVariable(AppData.AppDataOverrideEnvVar, Path.Combine(Base, "data"));
+        Directory.CreateDirectory(Path.Combine(Base, "xdg"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Base, "xdg"));
         PrinterHost.SpoolFolder = Path.Combine(Base, "printers");
         Directory.CreateDirectory(Printer);
