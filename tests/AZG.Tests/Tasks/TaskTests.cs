@@ -256,7 +256,16 @@ public class TaskTests
         var task = new TaskSettingsSaveAttachments();
         task.StorageManager.FixedPath = Path.Combine(root, "XML");
 
+        string pdf2 = Path.Combine(root, "in2", "RE-2025-0815.pdf");
+        Directory.CreateDirectory(Path.GetDirectoryName(pdf2)!);
+        File.Copy(pdf, pdf2);
+        var saveXml = new TaskSettingsSaveFile();
+        saveXml.StorageManager.FixedPath = Path.Combine(root, "Extrahiert");
+
         Succeeded(Run(pdf, ProcessingMode.Pdf, task).Single());
+        Succeeded(Run(pdf2, ProcessingMode.PdfExtractedXml, saveXml).Single());
+
+        Assert.Equal(File.ReadAllBytes(Path.Combine(root, "XML", "factur-x.xml")), File.ReadAllBytes(Path.Combine(root, "Extrahiert", "RE-2025-0815.xml")));
 
         XNamespace rsm = "urn:un:unece:uncefact:data:standard:CrossIndustryInvoice:100", ram = "urn:un:unece:uncefact:data:standard:ReusableAggregateBusinessInformationEntity:100";
         Assert.Equal("RE-2025-0815", XDocument.Load(Path.Combine(root, "XML", "factur-x.xml")).Descendants(rsm + "ExchangedDocument").Elements(ram + "ID").Single().Value);

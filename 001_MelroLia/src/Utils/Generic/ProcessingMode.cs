@@ -7,7 +7,7 @@ public static class ProcessingModeHelper
 {
     public static string GetAcceptedExtension(ProcessingMode mode)
     {
-        return mode == ProcessingMode.Pdf ? ".pdf" : ".xml";
+        return mode == ProcessingMode.Xml ? ".xml" : ".pdf";
     }
 
     public static InvoiceFileExtensions GetTaskTargetFileType(ProcessingMode mode)
