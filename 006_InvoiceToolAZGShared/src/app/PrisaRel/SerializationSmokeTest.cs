@@ -50,7 +50,7 @@ public static class SerializationSmokeTest
                 "Seller",
                 "Buyer",
                 "VatFromGrossRounding",
-                "TrustInvoiceTotals",
+                "Totals",
                 "ZeroRateCategory",
                 "ZeroRateExemptionReason",
                 "Table",
