@@ -2,8 +2,8 @@ using Xunit;
 
 namespace AZG.Tests.Service;
 
-/// <summary>Service jobs read and write MelroLia's data folder: all of them run one after another on one temporary data folder.</summary>
-[CollectionDefinition("Service")]
+/// <summary>Service jobs read and write MelroLia's data folder: they run one after another on their own temporary data folder, after the tests that run in parallel.</summary>
+[CollectionDefinition("Service", DisableParallelization = true)]
 public class ServiceCollection : ICollectionFixture<ServiceRoot> { }
 
 public class ServiceRoot
