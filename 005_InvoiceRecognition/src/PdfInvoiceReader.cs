@@ -22,8 +22,8 @@ public sealed partial class PdfInvoiceReader
 
         invoice.PeriodStartText = match.Groups[1].Value;
         invoice.PeriodEndText = match.Groups[2].Value;
-        invoice.PeriodStart = PageText.ParsePeriodBoundary(invoice.PeriodStartText, isEnd: false);
-        invoice.PeriodEnd = PageText.ParsePeriodBoundary(invoice.PeriodEndText, isEnd: true);
+        invoice.PeriodStart = PageText.ParsePeriodBoundary(invoice.PeriodStartText, endOfMonth: false);
+        invoice.PeriodEnd = PageText.ParsePeriodBoundary(invoice.PeriodEndText, endOfMonth: true);
 
         if (!invoice.PeriodStart.HasValue || !invoice.PeriodEnd.HasValue)
             invoice.Infos.Add("Abrechnungszeitraum [" + invoice.PeriodStartText + " - " + invoice.PeriodEndText + "] konnte nicht geparst werden");
@@ -57,7 +57,7 @@ public sealed partial class PdfInvoiceReader
     {
         var savedHeaderCells = invoice.TableHeaderCells.ToList();
         int savedRow = extractedCount;
-        decimal? savedCenter = dje_zA38D7XNXYMXLM2AENC645_ejd;
+        decimal? savedCenter = firstColumnNumber;
 
         bool hasSource = invoice.Sources.TryGetValue("basisdaten", out var savedSource);
 
@@ -84,7 +84,7 @@ public sealed partial class PdfInvoiceReader
         invoice.TableHeaderCells.Clear();
         invoice.TableHeaderCells.AddRange(savedHeaderCells);
         extractedCount = savedRow;
-        dje_zA38D7XNXYMXLM2AENC645_ejd = savedCenter;
+        firstColumnNumber = savedCenter;
         if (hasSource)
             invoice.Sources["basisdaten"] = savedSource;
         else

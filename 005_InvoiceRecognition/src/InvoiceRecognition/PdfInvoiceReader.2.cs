@@ -82,7 +82,7 @@ public sealed partial class PdfInvoiceReader
                 if (page == prevPage)
                     break;
 
-                if (!HeadersMatch(state.OrderedLabels, prevCells))
+                if (!TextListsEqual(state.OrderedLabels, prevCells))
                     break;
 
                 invoice.Infos.Add(StringTable.Decode(-430501236) + page + StringTable.Decode(-430501207));
@@ -101,7 +101,7 @@ public sealed partial class PdfInvoiceReader
                 priceUnitIndex = foundPriceUnit;
 
                 if (unitPriceIndex.HasValue)
-                    _vatRate = ExtractFirstNumber(state.OrderedLabels[unitPriceIndex.Value]);
+                    firstColumnNumber = ExtractFirstNumber(state.OrderedLabels[unitPriceIndex.Value]);
 
                 if (!unitPriceIndex.HasValue && lineTotalIndex.HasValue)
                 {

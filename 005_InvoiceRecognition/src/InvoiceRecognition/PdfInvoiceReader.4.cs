@@ -165,7 +165,7 @@ public sealed partial class PdfInvoiceReader
         (VisualRow, int, int)? found;
         if (rules.Regions.TryGetValue(fieldName, out scope.region))
         {
-            foreach (VisualRow row in dje_zLTYBAAPAT7NBLPQ_ejd(scope.region))
+            foreach (VisualRow row in RowsInRegion(scope.region))
             {
                 amount = null;
                 foreach (PdfWord word in row.Words.Where(scope.IsInRegion).ToList().AsEnumerable().Reverse())

@@ -21,7 +21,7 @@ public sealed partial class PdfInvoiceReader
 
         int searchStart = 0;
 
-        LabelMatch? net = FindTotal(StringTable.Decode(-430505205), rules.Totals.Net, StartPage, true,
+        LabelMatch? net = FindLabelOrRegion(StringTable.Decode(-430505205), rules.Totals.Net, StartPage, true,
             int.MaxValue, null);
 
         if (net != null)
@@ -32,7 +32,7 @@ public sealed partial class PdfInvoiceReader
 
         if (rules.Totals.LineSum.Count > 0 || rules.Regions.ContainsKey("table"))
         {
-            LabelMatch? lineSum = FindTotal("table", rules.Totals.LineSum, StartPage, true,
+            LabelMatch? lineSum = FindLabelOrRegion("table", rules.Totals.LineSum, StartPage, true,
                 (net?.Row.Index ?? int.MaxValue) - 1, null);
 
             if (lineSum != null && net != null &&
@@ -95,8 +95,8 @@ public sealed partial class PdfInvoiceReader
             }
         }
 
-        LabelMatch? gross = FindTotal(StringTable.Decode(-430505171), rules.Totals.Gross, searchStart,
-            true, int.MaxValue, IsGrossCandidate);
+        LabelMatch? gross = FindLabelOrRegion(StringTable.Decode(-430505171), rules.Totals.Gross, searchStart,
+            true, int.MaxValue, IsNotCashDiscountRow);
 
         int grossIndex = gross?.Row.Index ?? int.MaxValue;
 
@@ -111,7 +111,7 @@ public sealed partial class PdfInvoiceReader
 
         if (rules.Regions.ContainsKey("header"))
         {
-            LabelMatch? vat = FindTotal("header", rules.Totals.VatLabels, searchStart, true, int.MaxValue, null);
+            LabelMatch? vat = FindLabelOrRegion("header", rules.Totals.VatLabels, searchStart, true, int.MaxValue, null);
 
             if (vat != null)
             {

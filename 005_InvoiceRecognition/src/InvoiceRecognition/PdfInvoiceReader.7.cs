@@ -21,7 +21,7 @@ public sealed partial class PdfInvoiceReader
     /// </summary>
     internal bool MatchesVatRow(VisualRow row)
     {
-      var context = new VatRowContext { row = row };
+      var context = new VisualRowLabelTest { row = row };
       if (context.row.Index > LowerRowIndex && context.row.Index < UpperRowIndex && Reader.ParseVatRate(context.row).HasValue && PageText.RightmostAmount(context.row, 0).HasValue && !IsPatternRow(context.row) && !CashDiscountTerms.Mentions(context.row.Text))
         return Reader.rules.Totals.VatLabels.Any(context.MatchesVisualRowLabel) || Regex.IsMatch(context.row.Text, StringTable.Decode(-430503872));
       return false;
@@ -31,15 +31,15 @@ public sealed partial class PdfInvoiceReader
     internal bool IsNotAllowanceOrChargeRow(VisualRow row)
     {
       var context = new AllowanceRowContext { row = row };
-      if (!Reader.rules.Totals.Allowance.Any(context.MatchesAllowanceLabel))
-        return !Reader.rules.Totals.Charge.Any(context.MatchesChargeLabel);
+      if (!Reader.rules.Totals.Allowance.Any(context.MatchesLabel))
+        return !Reader.rules.Totals.Charge.Any(context.MatchesAlternateLabel);
       return false;
     }
 
     /// <summary>Amount row for VAT: inside the bounds, not a bare percentage, not a pattern row, carrying a VAT label and an amount.</summary>
     internal bool MatchesAmountVatRow(VisualRow row)
     {
-      var context = new AmountVatRowContext { row = row };
+      var context = new RowCandidate { row = row };
       if (context.row.Index > LowerRowIndex && context.row.Index < UpperRowIndex && !PageText.ParsePercent(context.row.Text).HasValue && !IsPatternRow(context.row) && Reader.rules.Totals.VatLabels.Any(context.MatchesLabel))
         return PageText.RightmostAmount(context.row, 0).HasValue;
       return false;

@@ -93,7 +93,7 @@ public sealed partial class PdfInvoiceReader
 
         internal bool OverlapsSpan(ColumnLabel column)
         {
-            return Math.Min(column.GetRight(), word.Box.Right) - Math.Max(column.GetX(), word.Box.X) > 0d;
+            return Math.Min(column.GetY(), word.Box.Right) - Math.Max(column.GetX(), word.Box.X) > 0d;
         }
     }
 
@@ -108,7 +108,7 @@ public sealed partial class PdfInvoiceReader
 
         internal void AddColumn(int index, string name)
         {
-            columnBounds[name] = (cells[index].GetX(), cells[index].GetRight());
+            columnBounds[name] = (cells[index].GetX(), cells[index].GetY());
             columnNames[index] = name;
             if (name == StringTable.Decode(-430503477))
             {

@@ -99,4 +99,7 @@ public sealed class VisualRow
 
     public string TextFrom(int wordIndex) => string.Join(" ", Words.Skip(wordIndex).Select(w => w.Text));
     public string TextOf(IEnumerable<PdfWord> words) => string.Join(" ", words.Select(w => w.Text));
+    // whether the row carries the label (word-aligned, as label searches match it)
+    public bool Contains(string label) => PageText.TryMatchLabel(this, label, out _, out _);
+    public bool StartsWithCI(string label) => Text.StartsWith(label, StringComparison.OrdinalIgnoreCase);
 }

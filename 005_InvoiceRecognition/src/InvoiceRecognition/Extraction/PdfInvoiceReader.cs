@@ -38,7 +38,7 @@ public sealed partial class PdfInvoiceReader
 		invoice.TitleText = ReadField("DocumentTitle") ?? string.Empty;
 
 		var typeText = titleBlockText.Length > 0 ? titleBlockText : invoice.TitleText.Length > 0 ? invoice.TitleText : GetFirstPageText();
-		invoice.Type = DetermineType(typeText);
+		invoice.Type = ClassifyDocumentType(typeText);
 		if (IsProforma(typeText) || IsProforma(invoice.TitleText)) invoice.Warnings.Add("Belegart wirkt als Korrektur/Stornierung - Zahlungssinn prüfen.");
 
 		invoice.OrderText = ReadField("OrderReference");

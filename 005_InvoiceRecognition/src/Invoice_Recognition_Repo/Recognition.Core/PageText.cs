@@ -403,6 +403,9 @@ public sealed class PageText
     }
 
     /// <summary>True when the line is a postcode and city, in either order.</summary>
+    // whether a text begins with the label, spacing and case aside
+    public static bool StartsWithLabel(string text, string label) => Squash(text).StartsWith(Squash(label), StringComparison.Ordinal);
+
     public static bool IsPostcodeLine(string line) => PostcodeCityRx.IsMatch(line) || CityPostcodeRx.IsMatch(line);
 
     /// <summary>

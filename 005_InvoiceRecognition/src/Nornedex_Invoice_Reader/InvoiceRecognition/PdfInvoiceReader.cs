@@ -36,7 +36,7 @@ public sealed partial class PdfInvoiceReader
                     continue;
                 }
                 termsText = candidate;
-                AddValueSource("PaymentTermsText", row);
+                AddValueSource("PaymentTermsText", row, null);
                 invoice.PaymentTermsText = terms == null
                     ? termsText
                     : terms.TrimEnd() + ". " + termsText;
@@ -72,7 +72,7 @@ public sealed partial class PdfInvoiceReader
         }
 
         invoice.Infos.Add("Zahlungsbedingungen: " +
-                          string.Join(", ", result.Stages.Select(stage => "Skonto " + CashDiscountTerms.Format(stage))) + ".");
+                          string.Join(", ", result.Stages.Select(stage => "Skonto " + DelegateCache.Instance.FormatCashDiscount(stage))) + ".");
         if (result.NetDays is { } netDays && invoice.InvoiceDate is { } invoiceDate)
         {
             // Netto-Zahlungsziel: Tage übernehmen und die Fälligkeit ab dem Rechnungsdatum berechnen.
@@ -266,8 +266,8 @@ public sealed partial class PdfInvoiceReader
     {
         return PageText.ParseAmount(fields.GetCustomer()) != null && (fields.GetNumber() != null ||
                                                             (fields.GetDate() != null && Regex.IsMatch(fields.GetDate(), @"%|Pos|Artikel"))) &&
-                                                           !rules.Table.SkipPatterns.Any(pattern => fields.Text.Contains(pattern, StringComparison.OrdinalIgnoreCase)) &&
-                                                           !rules.Table.EndLabels.Any(label => PageText.StartsWithLabel(fields.Text, label));
+                                                           !rules.Table.SkipPatterns.Any(pattern => fields.Reference.Contains(pattern, StringComparison.OrdinalIgnoreCase)) &&
+                                                           !rules.Table.EndLabels.Any(label => PageText.StartsWithLabel(fields.Reference, label));
     }
 
     private bool IsInnerRow(VisualRow row) => row.Index > StartPage && row.Index + 1 < pageText.Rows.Count;

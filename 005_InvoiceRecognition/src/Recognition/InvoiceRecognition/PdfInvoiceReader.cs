@@ -21,11 +21,11 @@ public sealed partial class PdfInvoiceReader
 
         var startRows = itemsRegion == null
             ? Enumerable.Range(startRow, Math.Max(0, pageText.Rows.Count - startRow))
-            : RegionRows(itemsRegion).Select(DelegateCache.Instance.RowIndexOf);
+            : RowsInRegion(itemsRegion).Select(DelegateCache.Instance.RowIndexOf);
 
         foreach (var r in startRows)
         {
-            var candidate = new HeaderRowScan();
+            var candidate = new HeaderBuilder();
             var row = pageText.Rows[r];
             var rowAmt = PageText.RightmostAmount(row, 0);
             if (rowAmt != null && row.Words.Count > 2)
@@ -41,13 +41,13 @@ public sealed partial class PdfInvoiceReader
                     {
                         var overlap = new HorizontalOverlapFilter { word = fw };
                         var ci = candidate.cells.FindIndex(overlap.OverlapsSpan);
-                        if (ci >= 0) candidate.cells[ci] = new ColumnLabel(fw.Text + " " + candidate.cells[ci].GetText(), Math.Min(candidate.cells[ci].GetX(), fw.Box.X), Math.Max(candidate.cells[ci].GetRight(), fw.Box.Right));
+                        if (ci >= 0) candidate.cells[ci] = new ColumnLabel(fw.Text + " " + candidate.cells[ci].GetText(), Math.Min(candidate.cells[ci].GetX(), fw.Box.X), Math.Max(candidate.cells[ci].GetY(), fw.Box.Right));
                         else candidate.cells.Add(new ColumnLabel(fw.Text, fw.Box.X, fw.Box.Right));
                     }
             }
             candidate.cells.Sort(DelegateCache.Instance.CompareColumnSpans);
             candidate.firstColumnText = null;
-            candidate.assigned = new Dictionary<string, (double, double)>();
+            candidate.columnBounds = new Dictionary<string, (double, double)>();
             candidate.columnNames = new Dictionary<int, string>();
             candidate.columnKinds = new string[candidate.cells.Count];
             candidate.columnLabels = new string[candidate.cells.Count];
@@ -66,36 +66,36 @@ public sealed partial class PdfInvoiceReader
             for (var i = 0; i < candidate.cells.Count; i++)
             {
                 var role = candidate.columnKinds[i];
-                if (role == null || role == StringTable.Decode(-430503813) || candidate.assigned.ContainsKey(role)) continue;
+                if (role == null || role == StringTable.Decode(-430503813) || candidate.columnBounds.ContainsKey(role)) continue;
                 candidate.AddColumn(i, role);
             }
             for (var i = 0; i < candidate.cells.Count; i++)
             {
                 if (candidate.columnKinds[i] != null) continue;
                 var lbl = candidate.columnLabels[i];
-                if (lbl != null && !candidate.assigned.ContainsKey(lbl)) candidate.AddColumn(i, lbl);
+                if (lbl != null && !candidate.columnBounds.ContainsKey(lbl)) candidate.AddColumn(i, lbl);
             }
-            if (!candidate.assigned.ContainsKey("LineTotal") && candidate.assigned.TryGetValue("UnitPrice", out var unitPriceCol))
+            if (!candidate.columnBounds.ContainsKey("LineTotal") && candidate.columnBounds.TryGetValue("UnitPrice", out var unitPriceCol))
             {
-                var matcher = new ColumnMatcher { scan = candidate };
+                var matcher = new ColumnMatcher { builder = candidate };
                 for (matcher.columnIndex = 0; matcher.columnIndex < candidate.cells.Count; matcher.columnIndex++)
                 {
                     var i = matcher.columnIndex;
                     if (candidate.columnNames.ContainsKey(i) || candidate.columnKinds[i] != null || candidate.cells[i].GetX() <= unitPriceCol.Item2) continue;
                     if (rules.Table.UnitPrice.Any(matcher.MatchesHeader))
                     {
-                        candidate.assigned["LineTotal"] = (candidate.cells[i].GetX(), candidate.cells[i].GetRight());
+                        candidate.columnBounds["LineTotal"] = (candidate.cells[i].GetX(), candidate.cells[i].GetY());
                         candidate.columnNames[i] = "LineTotal";
                         break;
                     }
                 }
             }
-            var isHeader = candidate.assigned.ContainsKey("LineTotal") && candidate.assigned.ContainsKey("Name") && candidate.assigned.Count >= 2;
+            var isHeader = candidate.columnBounds.ContainsKey("LineTotal") && candidate.columnBounds.ContainsKey("Name") && candidate.columnBounds.Count >= 2;
             if (!isHeader)
-                if (candidate.assigned.Count >= 2 || itemsRegion != null && candidate.cells.Count > 0)
-                    if (candidate.assigned.Count > headerScore)
+                if (candidate.columnBounds.Count >= 2 || itemsRegion != null && candidate.cells.Count > 0)
+                    if (candidate.columnBounds.Count > headerScore)
                     {
-                        headerScore = candidate.assigned.Count;
+                        headerScore = candidate.columnBounds.Count;
                         fallbackHeader = candidate.BuildHeaders();
                     }
             if (isHeader)
@@ -104,19 +104,19 @@ public sealed partial class PdfInvoiceReader
                 invoice.TableHeaderCells.AddRange(candidate.BuildHeaders());
                 invoice.TableHeaderFound = true;
                 header = row;
-                columns = candidate.assigned.Select(DelegateCache.Instance.ToColumnEntry).OrderBy(DelegateCache.Instance.ColumnEntryStartOf).ToList();
+                columns = candidate.columnBounds.Select(DelegateCache.Instance.ToColumnEntry).OrderBy(DelegateCache.Instance.ColumnEntryStartOf).ToList();
                 firstColumnNumber = ExtractFirstNumber(candidate.firstColumnText);
                 var regularEnd = columns.Where(DelegateCache.Instance.IsRegularColumnLabel).Select(DelegateCache.Instance.ColumnEntryEndOf).DefaultIfEmpty(double.MaxValue).Min();
-                var lineTotalStart = candidate.assigned["LineTotal"].Item1;
+                var lineTotalStart = candidate.columnBounds["LineTotal"].Item1;
                 for (var i = 0; i < candidate.cells.Count; i++)
                 {
                     if (candidate.columnKinds[i] == StringTable.Decode(-430503813))
                     {
-                        columns.Add((StringTable.Decode(-430500403), candidate.cells[i].GetX(), candidate.cells[i].GetRight()));
+                        columns.Add((StringTable.Decode(-430500403), candidate.cells[i].GetX(), candidate.cells[i].GetY()));
                         invoice.Infos.Add(StringTable.Decode(-430500394) + candidate.cells[i].GetText() + StringTable.Decode(-430500359));
                     }
                     else if (!candidate.columnNames.ContainsKey(i) && candidate.columnKinds[i] == null
-                             && candidate.cells[i].GetX() > regularEnd && candidate.cells[i].GetRight() < lineTotalStart)
+                             && candidate.cells[i].GetX() > regularEnd && candidate.cells[i].GetY() < lineTotalStart)
                     {
                         var skip = !Regex.IsMatch(candidate.cells[i].GetText(), StringTable.Decode(-430503935));
                         if (!skip)
@@ -127,11 +127,11 @@ public sealed partial class PdfInvoiceReader
                         }
                         if (!skip)
                         {
-                            var gapLeft = i > 0 ? candidate.cells[i].GetX() - candidate.cells[i - 1].GetRight() : double.MaxValue;
-                            var gapRight = i + 1 < candidate.cells.Count ? candidate.cells[i + 1].GetX() - candidate.cells[i].GetRight() : double.MaxValue;
+                            var gapLeft = i > 0 ? candidate.cells[i].GetX() - candidate.cells[i - 1].GetY() : double.MaxValue;
+                            var gapRight = i + 1 < candidate.cells.Count ? candidate.cells[i + 1].GetX() - candidate.cells[i].GetY() : double.MaxValue;
                             if (gapLeft >= 6 && gapRight >= 6)
                             {
-                                columns.Add((StringTable.Decode(-430500403), candidate.cells[i].GetX(), candidate.cells[i].GetRight()));
+                                columns.Add((StringTable.Decode(-430500403), candidate.cells[i].GetX(), candidate.cells[i].GetY()));
                                 invoice.Infos.Add(StringTable.Decode(-430500394) + candidate.cells[i].GetText() + StringTable.Decode(-430500843));
                             }
                         }

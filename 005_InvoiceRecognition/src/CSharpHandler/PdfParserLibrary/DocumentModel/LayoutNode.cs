@@ -12,6 +12,8 @@ internal sealed class LayoutNode
 
   public int PageNumber => Page;
 
+  public int ColumnIndex { get; set; }
+
   public double Width { get; init; }
 
   public double Height { get; init; }

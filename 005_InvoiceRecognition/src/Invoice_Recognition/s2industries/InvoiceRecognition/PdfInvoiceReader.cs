@@ -47,15 +47,15 @@ public sealed partial class PdfInvoiceReader
 
         if (rules.Regions.ContainsKey("prepaidSum") || (!header.HasValue && rules.Totals.Prepaid.Count > 0))
         {
-            var due = ResolveTotal("prepaidSum", rules.Totals.Prepaid, gpFrom, true, int.MaxValue, null);
+            var due = FindLabelOrRegion("prepaidSum", rules.Totals.Prepaid, gpFrom, true, int.MaxValue, null);
             if (due is not null)
             {
                 var prepaid = GetAmountOrRightmost(due);
                 invoice.DisplayedPrepaid = prepaid is null ? null : Math.Abs(prepaid.Value);
             }
         }
-        var total = ResolveTotal("totalDue", rules.Totals.DueLabels, gpFrom, true, int.MaxValue, IsDueRowCandidate);
-        if (total is not null && vatRowIndex is not null && total.GetRow().Index == vatRowIndex.Value)
+        var total = FindLabelOrRegion("totalDue", rules.Totals.DueLabels, gpFrom, true, int.MaxValue, IsNotCashDiscountRow);
+        if (total is not null && vatRowIndex is not null && total.Row.Index == vatRowIndex.Value)
         {
             // due and VAT kept the same line
             invoice.Sources.Remove("totalDue"); total = null;
