@@ -220,11 +220,13 @@ public sealed partial class PdfInvoiceReader
            || new[] { rules.Table.Pos, rules.Table.Name, rules.Table.Quantity, rules.Table.Unit, rules.Table.UnitPrice, rules.Table.LineTotal, rules.Table.VatLabels }
                .Any(labels => labels.Any(label => IsHeaderMatch(word.Text, label)));
 
-    // whether an item line (an amount in the line-total column) follows before the table's end
+    // whether an item line follows before the table's end: a row that begins in the first two columns
+    // and has an amount in the line-total column (a totals row begins further right)
     private bool HasItemsBelow(int rowIndex, int endIndex, double[] bounds, int totalColumn)
     {
         foreach (var row in pageText.Rows.Where(r => r.Index > rowIndex && r.Index < endIndex))
         {
+            if (row.Words.Count == 0 || row.Words[0].CenterX > bounds[Math.Min(2, bounds.Length - 1)]) continue;
             foreach (var word in row.Words)
             {
                 if (PageText.ParseAmount(word.Text) == null) continue;
@@ -283,7 +285,7 @@ public sealed partial class PdfInvoiceReader
 
         internal IEnumerable<SearchHit> GetLineTokens(TextLine line) => line.Items;
 
-        internal PdfWord ToPdfWord(SearchHit hit) => new() { Text = hit.Label, Box = hit.Area, Page = hit.PageIndex, FontSize = hit.Area.Height };
+        internal PdfWord ToPdfWord(SearchHit hit) => new() { Text = hit.Label, Box = hit.Area, Page = hit.PageIndex, FontSize = hit.Score };
 
         internal int RowIndexOf(VisualRow row) => row.Index;
 

@@ -37,6 +37,9 @@ public sealed class PageText
     private static readonly System.Globalization.CultureInfo EN = System.Globalization.CultureInfo.GetCultureInfo("en-GB");
 
     /// <summary>European and Anglo number notation in one.</summary>
+    // an amount as a value: leading minus signs, currency, the number (cents, or a whole count of up to four digits), trailing minus or bracket
+    private static readonly Regex ReAmountValue = new(@"^(?<neg>-*)\(?(?:€|EUR)?(?<num>(?:[1-9]\d{0,2}(?:\.\d{3})*|0),\d{2,4}|\d{1,4})(?:€|EUR)?(?<trail>-|\))?$", RegexOptions.Compiled);
+    private static readonly Regex ReAmountValueEn = new(@"^(?<neg>-*)\(?(?:\$|€|USD|EUR)?(?<num>(?:[1-9]\d{0,2}(?:,\d{3})*|0)\.\d{2,4}|\d{1,4})(?:€|EUR|USD)?(?<trail>-|\))?$", RegexOptions.Compiled);
     private static readonly Regex ReAmount2 = new(@"^-?\s?(?:[1-9]\d{0,2}(?:\.\d{3})*|0),\d{2}$|^-?\(?(?:[1-9]\d{0,2}(?:,\d{3})*|0)\.\d{2}\)?$", RegexOptions.Compiled);
     private static readonly Regex ReDmy = new(@"(\d{1,2})/(\d{1,2})/(\d{4})", RegexOptions.Compiled);
     private static readonly Regex ReDmyDot = new(@"(\d{1,2})\.(\d{1,2})\.(\d{2,4})", RegexOptions.Compiled);
@@ -474,13 +477,13 @@ public sealed class PageText
     public static decimal? ParseAmount(string text)
     {
         if (string.IsNullOrWhiteSpace(text)) return null;
-        var s = text.Replace("\u2019", "").Replace("\u00a0", "").Replace(" ", "").Trim();
+        var s = text.Replace("\u2019", "").Replace("'", "").Replace("\u00a0", "").Replace(" ", "").Trim();
         var en = NumberFormat == "en-US";
-        var m = (en ? ReAmount2 : ReAmount).Match(s);
+        var m = (en ? ReAmountValueEn : ReAmountValue).Match(s);
         if (!m.Success) return null;
-        if (!decimal.TryParse(m.Groups[1].Value, System.Globalization.NumberStyles.Number, en ? EN : G, out var v)) return null;
-        var neg = m.Groups[2].Value.Length % 2 == 1;
-        if (m.Groups[3].Success) neg = !neg;
+        if (!decimal.TryParse(m.Groups["num"].Value, System.Globalization.NumberStyles.Number, en ? EN : G, out var v)) return null;
+        var neg = m.Groups["neg"].Value.Length % 2 == 1;
+        if (m.Groups["trail"].Success) neg = !neg;
         return neg ? -v : v;
     }
 

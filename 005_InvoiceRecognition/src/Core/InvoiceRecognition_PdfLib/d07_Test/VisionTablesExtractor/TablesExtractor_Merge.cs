@@ -71,7 +71,7 @@ internal sealed partial class ColumnAssigner
         Regex.Replace(Value, @"\s+", " ").Trim().ToLowerInvariant();
 
     private (HashSet<TextLine>[] LeftColumns, HashSet<TextLine>[] RightColumns) ResolveSharedSides(
-        List<ColumnDetector2.CandidateStrip> Strips)
+        List<ColumnDetector2.PageLayout> Strips)
     {
         var Assignments = Strips.Select(S => new HashSet<TextLine>()).ToArray();
         var Positions = Strips.Select(S => new HashSet<TextLine>()).ToArray();

@@ -1,0 +1,95 @@
+using InvoiceRecognition;
+using PdfParserLibrary.DocumentModel;
+using PdfSharp.Drawing;
+using PdfSharp.Fonts;
+using Xunit;
+
+namespace AZG.Tests.Recognition;
+
+/// <summary>Issue 13: the reader takes number, date, buyer, item lines and totals from a German invoice page.</summary>
+public class PdfInvoiceReaderTests
+{
+    [Fact]
+    public void GermanInvoiceYieldsNumberDateBuyerLinesAndTotals()
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory("azg-recog-").FullName, "rechnung.pdf");
+        DrawInvoice(file);
+
+        var rules = new ExtractionRules();
+        rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnummer"] };
+        rules.Fields["InvoiceDate"] = new LabelRule { Labels = ["Rechnungsdatum"] };
+        rules.Totals.Net = ["Nettobetrag"];
+        rules.Totals.VatLabels = ["MwSt"];
+        rules.Totals.Gross = ["Rechnungsbetrag"];
+        rules.Buyer.SectionLabels = ["Rechnungsempfänger"];
+
+        var invoice = new PdfInvoiceReader(rules).Read(new PdfDocument(ReadWords(file)), file, true);
+
+        Assert.Equal("RE-2024-0815", invoice.InvoiceNo);
+        Assert.Equal(new DateTime(2024, 3, 15), invoice.InvoiceDate);
+        Assert.Equal("Beispiel AG", invoice.BuyerName);
+        Assert.Equal(("10115", "Berlin", "Hauptstraße 5"), (invoice.BuyerPostcode, invoice.BuyerCity, invoice.BuyerStreet));
+        Assert.Equal(new[] { ("Beratung", 10m, 95m, 950m), ("Reisekosten", 1m, 50m, 50m) },
+            invoice.Lines.Select(line => (line.Name, line.Quantity, line.UnitPrice, line.LineTotal)));
+        Assert.Equal((1000m, 190m, 1190m), (invoice.DisplayedNet, invoice.DisplayedVat, invoice.DisplayedGross));
+        Assert.Equal(1190m, invoice.Gross);
+    }
+
+    private static void DrawInvoice(string file)
+    {
+        if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new SansResolver();
+        using var document = new PdfSharp.Pdf.PdfDocument();
+        var page = document.AddPage();
+        using var gfx = XGraphics.FromPdfPage(page);
+        var font = new XFont("Sans", 10);
+        void Text(string text, double x, double y) => gfx.DrawString(text, font, XBrushes.Black, x, y);
+        Text("Muster GmbH · Lindenweg 1 · 20095 Hamburg", 50, 110);
+        Text("Rechnungsempfänger", 50, 130);
+        Text("Beispiel AG", 50, 145);
+        Text("Hauptstraße 5", 50, 160);
+        Text("10115 Berlin", 50, 175);
+        Text("Rechnungsnummer: RE-2024-0815", 340, 145);
+        Text("Rechnungsdatum: 15.03.2024", 340, 160);
+        Text("Rechnung", 50, 230);
+        double[] columns = [50, 90, 300, 360, 460];
+        string[][] rows =
+        [
+            ["Pos", "Beschreibung", "Menge", "Einzelpreis", "Gesamtpreis"],
+            ["1", "Beratung", "10", "95,00", "950,00"],
+            ["2", "Reisekosten", "1", "50,00", "50,00"],
+        ];
+        for (var r = 0; r < rows.Length; r++)
+            for (var c = 0; c < columns.Length; c++)
+                Text(rows[r][c], columns[c], 270 + 18 * r);
+        Text("Nettobetrag", 340, 350); Text("1.000,00", 460, 350);
+        Text("MwSt 19 %", 340, 366); Text("190,00", 460, 366);
+        Text("Rechnungsbetrag", 340, 382); Text("1.190,00", 460, 382);
+        document.Save(file);
+    }
+
+    // the words of each page, as the layout analysis hands them on: one paragraph per word, boxes top-down
+    private static PageTextData ReadWords(string file)
+    {
+        var data = new PageTextData();
+        using var pdf = UglyToad.PdfPig.PdfDocument.Open(file);
+        foreach (var page in pdf.GetPages())
+        {
+            var node = new LayoutNode { Page = page.Number, Top = 0, Bottom = page.Height, Width = page.Width, Height = page.Height };
+            foreach (var word in page.GetWords())
+            {
+                var box = new Rect(word.BoundingBox.Left, page.Height - word.BoundingBox.Top, word.BoundingBox.Width, word.BoundingBox.Height);
+                var hit = new SearchHit { Label = word.Text, Area = box, PageIndex = page.Number, Score = word.Letters[0].PointSize };
+                node.GetElements().Add(new Paragraph { Bounds2 = box, Members = [new TextLine { Items = [hit], Bounds = box }] });
+            }
+            data.Annotations.Add(node);
+        }
+        return data;
+    }
+
+    private sealed class SansResolver : IFontResolver
+    {
+        public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic) => new("DejaVuSans");
+
+        public byte[] GetFont(string faceName) => File.ReadAllBytes("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf");
+    }
+}
