@@ -518,7 +518,7 @@ public sealed class PageText
             return iso;
 
         m = ReUs.Match(text);
-        if (m.Success && DateTime.TryParseExact($"{m.Groups[1].Value} {m.Groups[2].Value} {m.Groups[3].Value}", "MMM d yyyy", EN, System.Globalization.DateTimeStyles.None, out var usdate))
+        if (m.Success && DateTime.TryParseExact($"{m.Groups[1].Value} {m.Groups[2].Value} {m.Groups[3].Value}", ["MMM d yyyy", "MMMM d yyyy"], EN, System.Globalization.DateTimeStyles.None, out var usdate))
             return usdate;
 
         m = ReStdDot.Match(text);
