@@ -25,7 +25,7 @@ internal sealed class LayoutTextSerializer {
                         }
                         break;
                     }
-                    case dje_z529NR43944MV9LAEZYK877SUNY6BLXCQ5W_ejd list: {
+                    case TaggedEntryGroup list: {
                         foreach (TaggedEntry entry in list.Items) {
                             builder.AppendLine(string.Join(
                                 '\x09',

@@ -123,3 +123,11 @@ internal sealed class SignatureBlock : LabeledList
 internal sealed class ExtractedPageComponent : ElementBase
 {
 }
+
+/// <summary>A list block of the page: its tagged entries (item lines with their positions), with an optional label.</summary>
+internal sealed class TaggedEntryGroup : ElementBase
+{
+    public required List<TaggedEntry> Items { get; init; }
+
+    public string? Label { get; init; }
+}

@@ -62,7 +62,7 @@ internal static class Dehyphenator {
     /// </summary>
     internal static bool IsKnownCompound(string current, string next, WordDictionary dictionary) {
         string reconstructed = BuildJoinedCandidate(current, next);
-        return reconstructed != null && dictionary.Contains(reconstructed);
+        return reconstructed != null && dictionary.IsHyphenatedWord(reconstructed);
     }
 
     /// <summary>

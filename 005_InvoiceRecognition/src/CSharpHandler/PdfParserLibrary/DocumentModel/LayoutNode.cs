@@ -14,6 +14,8 @@ internal sealed class LayoutNode
 
   public int ColumnIndex { get; set; }
 
+  public int LineNumber { get; set; }
+
   public double Width { get; init; }
 
   public double Height { get; init; }

@@ -67,7 +67,7 @@ internal sealed class WordDictionary
     {
         for (int index = 0; index < line.Items.Count; index++)
         {
-            AddWord(line.Items[index].Text2, index == line.Items.Count - 1);
+            AddWord(line.Items[index].Label, index == line.Items.Count - 1);
         }
     }
 
