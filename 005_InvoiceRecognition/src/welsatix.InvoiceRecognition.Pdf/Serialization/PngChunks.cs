@@ -6,6 +6,49 @@ static internal class PngChunks
 {
     private static readonly uint[] CrcTable = BuildCrcTable();
 
+    /// <summary>
+    /// A rendered bitmap as PNG: width, height and row stride in the segment's offset, length and flags,
+    /// its pixels as 32-bit BGRA rows (as the page renderer fills them).
+    /// </summary>
+    public static byte[] Encode(Segment bitmap)
+    {
+        int width = bitmap.GetOffset(), height = bitmap.GetLength(), stride = bitmap.GetFlags();
+        byte[] pixels = bitmap.GetData();
+        var raw = new byte[height * (1 + width * 4)];
+        for (int y = 0, target = 0; y < height; y++)
+        {
+            raw[target++] = 0; // filter: none
+            for (int x = 0; x < width; x++, target += 4)
+            {
+                int source = y * stride + x * 4;
+                raw[target] = pixels[source + 2];
+                raw[target + 1] = pixels[source + 1];
+                raw[target + 2] = pixels[source];
+                raw[target + 3] = pixels[source + 3];
+            }
+        }
+
+        using var output = new MemoryStream();
+        output.Write([0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A]);
+        var header = new byte[13];
+        WriteUInt32BigEndian(header, 0, width);
+        WriteUInt32BigEndian(header, 4, height);
+        header[8] = 8; // bit depth
+        header[9] = 6; // colour type: RGBA
+        WriteChunk(output, "IHDR", header);
+
+        using var zlib = new MemoryStream();
+        zlib.Write([0x78, 0x9C]);
+        using (var deflate = new System.IO.Compression.DeflateStream(zlib, System.IO.Compression.CompressionLevel.Optimal, true))
+            deflate.Write(raw);
+        var adler = new byte[4];
+        WriteUInt32BigEndian(adler, 0, (int)Adler32(raw));
+        zlib.Write(adler);
+        WriteChunk(output, "IDAT", zlib.ToArray());
+        WriteChunk(output, "IEND", []);
+        return output.ToArray();
+    }
+
     private static void WriteChunk(Stream stream, string type, byte[] data)
     {
         Span<byte> lenBuf = stackalloc byte[4];
