@@ -96,5 +96,5 @@ internal sealed class BlockMerger
     }
 
     private static bool IsListMarker(SearchHit hit)
-        => MarkerPatterns.IsMarker(hit.Label);
+        => MarkerPatterns.IsListMarker(hit.Label);
 }

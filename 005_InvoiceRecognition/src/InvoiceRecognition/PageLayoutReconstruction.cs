@@ -26,6 +26,13 @@ internal abstract class ElementBase
         _opacity = value;
     }
 
+    // how sure the layout reconstruction is of the element (1 = read as drawn)
+    private double _confidence = 1d;
+
+    public double GetConfidence() => _confidence;
+
+    public void SetConfidence(double value) => _confidence = value;
+
     public ElementStyle? GetStyle()
     {
         return _style;

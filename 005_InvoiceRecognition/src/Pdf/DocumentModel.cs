@@ -17,8 +17,6 @@ internal enum ElementStyle
 /// </summary>
 internal class Paragraph : ElementBase
 {
-    private double _confidence = 1d;
-
     public List<TextLine> Members { get; set; } = new();
 
     public List<TextLine> Lines { get => Members; set => Members = value; }
@@ -42,10 +40,6 @@ internal class Paragraph : ElementBase
     public double DominantSize { get; set; }
 
     public double FontSize { get; set; }
-
-    public double GetConfidence() => _confidence;
-
-    public void SetConfidence(double value) => _confidence = value;
 
     public string JoinedText() => string.Join("\n", Members.Select(line => line.JoinedText()));
 
