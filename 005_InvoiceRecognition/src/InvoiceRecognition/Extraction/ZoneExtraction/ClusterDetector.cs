@@ -103,8 +103,8 @@ internal static class ClusterDetector
                     (lines.Sum(line => candidate.OverlapWithPath(line)) > area * settings.GetRatio24()))
                     continue;
 
-                result.Add(new CaptureState { Bounds = candidate.Bounds });
-                result[^1].SetIsCluster(true);
+                result.Add(new CaptureState { Bounds2 = candidate.Bounds });
+                result[^1].SetFlagged(true);
                 result[^1].SetConfidence(0.7);
             }
         }
