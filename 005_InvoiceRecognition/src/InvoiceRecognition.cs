@@ -5,11 +5,11 @@ using System.Linq;
 
 sealed class ChapterExporter {
     private MarkdownExporter markdownExporter;
-    private readonly CrossIndustryInvoiceExporter crossIndustryInvoiceExporter;
+    private readonly LegacyTextRenderer crossIndustryInvoiceExporter;
 
     public ChapterExporter(MarkdownExporter exporter) {
         markdownExporter = exporter;
-        crossIndustryInvoiceExporter = new CrossIndustryInvoiceExporter {
+        crossIndustryInvoiceExporter = new LegacyTextRenderer {
             Options = markdownExporter.Options,
             ExcludedSymbols = markdownExporter.HiddenElements
         };
@@ -27,8 +27,8 @@ sealed class ChapterExporter {
         markdownExporter.Prepare(textData);
         crossIndustryInvoiceExporter.BuildIndex(textData);
 
-        var results = options.GetUseCandidates() &&
-                      textData.Candidates.Any(x => x.GetEndIndex().HasValue)
+        var results = options.GetEnabled() &&
+                      textData.Candidates.Any(x => x.EndIndex.HasValue)
             ? SplitByCandidates(textData, options)
             : SplitByHeadings(textData, options);
 
@@ -84,7 +84,7 @@ sealed class ChapterExporter {
 
             caiXml.AppendLine("</Pdfs>");
             File.WriteAllText(Path.Combine(outputDirectory,
-                "Factur-X_CAI.xml"), CrossIndustryInvoiceExporter.BuildDocument(invoiceLabel, caiXml.ToString()),
+                "Factur-X_CAI.xml"), LegacyTextRenderer.WrapDocument(invoiceLabel, caiXml.ToString()),
                 System.Text.Encoding.UTF8);
         } else {
             var caiCsv = new System.Text.StringBuilder();
@@ -111,27 +111,27 @@ sealed class ChapterExporter {
         var rangeStart = FindRangeStart(textData, options);
 
         var mergedRecognizedInvoices = textData.Candidates
-            .Where(x => x.GetEndIndex().HasValue && x.GetPageIndex() >= rangeStart &&
-                        x.GetPageIndex() < rangeStart + options.GetMode())
-            .DistinctBy(x => (x.GetLabel(), x.GetPageIndex(), x.GetEndIndex()))
-            .OrderBy(x => x.GetEndIndex() ?? 0)
+            .Where(x => x.EndIndex.HasValue && x.PageIndex >= rangeStart &&
+                        x.PageIndex < rangeStart + options.GetMode())
+            .DistinctBy(x => (x.Label, x.PageIndex, x.EndIndex))
+            .OrderBy(x => x.EndIndex ?? 0)
             .ToList();
 
         var list = new List<StringTriple>();
-        if (mergedRecognizedInvoices[0].GetEndIndex().Value > 0) {
-            list.Add(CreateEntry(textData, "Anlage", 0, mergedRecognizedInvoices[0].GetEndIndex().Value - 1,
+        if (mergedRecognizedInvoices[0].EndIndex.Value > 0) {
+            list.Add(CreateEntry(textData, "Anlage", 0, mergedRecognizedInvoices[0].EndIndex.Value - 1,
                 options));
         }
 
         for (var i = 0; i < mergedRecognizedInvoices.Count; i++) {
-            var num = mergedRecognizedInvoices[i].GetEndIndex().Value;
+            var num = mergedRecognizedInvoices[i].EndIndex.Value;
             var num2 = i + 1 < mergedRecognizedInvoices.Count
-                ? mergedRecognizedInvoices[i + 1].GetEndIndex().Value - 1
+                ? mergedRecognizedInvoices[i + 1].EndIndex.Value - 1
                 : textData.Annotations.Count - 1;
             if (num2 >= num) {
                 list.Add(CreateEntry(textData,
-                    !string.IsNullOrWhiteSpace(mergedRecognizedInvoices[i].GetLabel())
-                        ? mergedRecognizedInvoices[i].GetLabel()!
+                    !string.IsNullOrWhiteSpace(mergedRecognizedInvoices[i].Label)
+                        ? mergedRecognizedInvoices[i].Label!
                         : $"{StringTable.Decode(-430484955)}{(i + 1)}", num,
                     num2, options));
             }
@@ -142,9 +142,9 @@ sealed class ChapterExporter {
 
     private static int FindRangeStart(PageTextData textData,
         ProcessingOptions options) {
-        var list = textData.Candidates.Where(x => x.GetEndIndex().HasValue)
-            .GroupBy(x => x.GetPageIndex()).OrderBy(x => x.Key)
-            .Select(x => (Key: x.Key, ItemCount: x.DistinctBy(z => (z.GetLabel(), z.GetEndIndex())).Count()))
+        var list = textData.Candidates.Where(x => x.EndIndex.HasValue)
+            .GroupBy(x => x.PageIndex).OrderBy(x => x.Key)
+            .Select(x => (Key: x.Key, ItemCount: x.DistinctBy(z => (z.Label, z.EndIndex)).Count()))
             .ToList();
 
         var num = 0;
@@ -221,7 +221,7 @@ sealed class ChapterExporter {
         OutputFormat format) {
         return format != OutputFormat.CrossIndustryInvoice
             ? content.ToString().TrimEnd() + "</maps:Key></maps:MapEntry></maps:MapForTokenization></rsm:SupplyChainTradeTransaction></rsm:CrossIndustryDocument>"
-            : CrossIndustryInvoiceExporter.BuildDocument(title, content.ToString());
+            : LegacyTextRenderer.WrapDocument(title, content.ToString());
     }
 
     private static string EscapeXml(string value) {

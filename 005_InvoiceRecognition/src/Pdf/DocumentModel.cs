@@ -125,3 +125,42 @@ internal sealed class TaggedEntryGroup : ElementBase
 
     public string? Label { get; init; }
 }
+
+/// <summary>
+/// Tables that run on over page breaks: the first table of a page continues the last table of the page before
+/// when both have the same number of columns. Keyed by the table the run starts with.
+/// </summary>
+internal static class TableContinuations
+{
+    public static Dictionary<TextBlockGroup, List<TextBlockGroup>> Collect(PageTextData data)
+    {
+        var result = new Dictionary<TextBlockGroup, List<TextBlockGroup>>();
+        TextBlockGroup? head = null, last = null;
+        foreach (var node in data.Annotations)
+        {
+            var tables = node.GetElements().OfType<TextBlockGroup>().ToList();
+            if (tables.Count == 0)
+            {
+                head = last = null;
+                continue;
+            }
+
+            if (head != null && last != null && tables[0].GetColumnCount() > 0 && tables[0].GetColumnCount() == last.GetColumnCount())
+            {
+                if (!result.TryGetValue(head, out var parts)) result[head] = parts = [];
+                parts.Add(tables[0]);
+                if (tables.Count > 1) head = tables[^1];
+            }
+            else
+            {
+                head = tables[^1];
+            }
+            last = tables[^1];
+        }
+        return result;
+    }
+
+    /// <summary>The tables that continue another, which are written with the table they continue.</summary>
+    public static HashSet<TextBlockGroup> FlattenPairs(Dictionary<TextBlockGroup, List<TextBlockGroup>> continuations)
+        => continuations.Values.SelectMany(parts => parts).ToHashSet();
+}

@@ -155,8 +155,8 @@ internal sealed class LegacyTextRenderer {
     }
 
     private static string GetAlignmentAttribute(TextBlockGroup group, int column)
-        => column >= group.Pairs.Count ? string.Empty : group.Pairs[column].GetAlignment() switch {
-            ColumnAlignment.Right => " align=\"center\"",
+        => column >= group.Pairs.Count ? string.Empty : group.Pairs[column].GetFirstPart() switch {
+            ColumnAlignment.Right => " align=\"right\"",
             ColumnAlignment.Center => " align=\"center\"",
             _ => string.Empty
         };

@@ -67,7 +67,7 @@ internal sealed class DocumentLoader
         {
             PageTextData pageTextData = new ColumnAssigner(GetOptions()).ExtractPage(document);
 
-            HtmlExporter exporter = new HtmlExporter { Options = CreateFieldDescriptor(document, label) };
+            LegacyTextRenderer exporter = new LegacyTextRenderer { Options = CreateFieldDescriptor(document, label) };
             return exporter.GenerateHtml(pageTextData);
         }
     }

@@ -17,8 +17,8 @@ internal sealed class MarkdownExporter
 
     internal void Prepare(PageTextData doc)
     {
-        m_LineLookup = PdfTextLineSideChannel.BuildLookup(doc);
-        m_PreferredLines = PdfTextLineSideChannel.FlattenPairs(m_LineLookup);
+        m_LineLookup = TableContinuations.Collect(doc);
+        m_PreferredLines = TableContinuations.FlattenPairs(m_LineLookup);
         m_WordDictionary = WordDictionary.FromDocument(doc);
 
         if (Options is not null)
@@ -141,8 +141,8 @@ internal sealed class MarkdownExporter
         else
         {
             sb.Append("- **").Append(field.DisplayLabel).Append("**: ")
-              .Append(string.IsNullOrEmpty(field.GetTextValue()) ? string.Empty
-                                    : StringTable.Decode(-430504252) + field.GetTextValue())
+              .Append(string.IsNullOrEmpty(field.GetValue()) ? string.Empty
+                                    : StringTable.Decode(-430504252) + field.GetValue())
               .AppendLine();
         }
 
