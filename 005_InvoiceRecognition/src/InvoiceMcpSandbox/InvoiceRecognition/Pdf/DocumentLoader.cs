@@ -74,7 +74,7 @@ internal sealed class DocumentLoader
 
     public string ExtractPlainText(string fileName)
     {
-        return new PlainTextExporter().BuildFormText(ReadPage(fileName));
+        return new LayoutTextSerializer().BuildFormText(ReadPage(fileName));
     }
 
 
