@@ -12,6 +12,10 @@ internal sealed class LayoutNode
 
   public int PageNumber => Page;
 
+  public int ColumnIndex { get; set; }
+
+  public int LineNumber { get; set; }
+
   public double Width { get; init; }
 
   public double Height { get; init; }

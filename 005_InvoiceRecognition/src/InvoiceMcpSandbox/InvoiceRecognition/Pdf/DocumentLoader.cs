@@ -67,14 +67,14 @@ internal sealed class DocumentLoader
         {
             PageTextData pageTextData = new ColumnAssigner(GetOptions()).ExtractPage(document);
 
-            HtmlExporter exporter = new HtmlExporter { Options = CreateFieldDescriptor(document, label) };
+            LegacyTextRenderer exporter = new LegacyTextRenderer { Options = CreateFieldDescriptor(document, label) };
             return exporter.GenerateHtml(pageTextData);
         }
     }
 
     public string ExtractPlainText(string fileName)
     {
-        return new PlainTextExporter().BuildFormText(ReadPage(fileName));
+        return new LayoutTextSerializer().BuildFormText(ReadPage(fileName));
     }
 
 
