@@ -120,7 +120,7 @@ namespace MelroLia
             [1760411752] = "hiermit berechnen wir",
             [1760411770] = "wir berechnen ihnen",
             // XMLPrintHelper: print titles range, separators, resource key of the preceding-invoices label
-            [1760332175] = ":$",
+            [1760332175] = ":",
             [1760333214] = "",
             [1760340667] = "  ",
             [1760343866] = " / ",
