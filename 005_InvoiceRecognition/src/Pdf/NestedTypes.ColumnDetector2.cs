@@ -27,3 +27,92 @@ internal sealed partial class ColumnDetector2
         }
     }
 }
+
+internal sealed partial class ColumnDetector2
+{
+    private sealed partial class DelegateCache
+    {
+        internal Rect GetFragmentRect(SearchHit hit) => hit.Area;
+
+        internal IEnumerable<TextLine> GetBlockLineItems(TextBlock block) => block.Runs;
+
+        internal IEnumerable<SearchHit> GetLineFragments(TextLine line) => line.Items;
+
+        internal double GetPrimaryMeasure(SearchHit hit) => hit.Score;
+
+        internal double GetSecondaryMeasure(SearchHit hit) => hit.Score;
+
+        internal int GetFragmentColumn(SearchHit hit) => hit.PageIndex;
+
+        internal int SumTextLengthsByDouble(IGrouping<double, SearchHit> group) => group.Sum(hit => hit.Label.Length);
+
+        internal int SumTextLengthsForYGroup(IGrouping<double, SearchHit> group) => group.Sum(hit => hit.Label.Length);
+
+        internal int SumTextLengthsByInt(IGrouping<int, SearchHit> group) => group.Sum(hit => hit.Label.Length);
+
+        internal double GetGroupKeyValue(IGrouping<double, SearchHit> group) => group.Key;
+
+        internal Rect CreateRectangle(Placement placement)
+            => new(placement.GetOrigin().X, placement.GetOrigin().Y, placement.GetOrigin().Width, placement.GetOrigin().Height);
+
+        /// <summary>A filled or stroked path no larger than a few points (a dot, a checkbox tick, a glyph drawn as a path).</summary>
+        internal bool IsCompactChunk(Chunk chunk) => Math.Max(chunk.GetBounds().Width, chunk.GetBounds().Height) <= 3;
+
+        internal bool IsSingleCharacterText(SearchHit hit) => hit.Label.Length == 1;
+
+        internal double IdentityCoordinate(double value) => value;
+
+        internal double IdentityOffset(double value) => value;
+
+        internal double GetHitHeight(SearchHit hit) => hit.Area.Height;
+
+        internal Rect GetGlyphRect(Glyph glyph) => glyph.GetBounds();
+
+        internal int GetGlyphRotation(Glyph glyph) => glyph.GetOrder();
+
+        internal int CountGlyphsForIntGroup(IGrouping<int, Glyph> group) => group.Count();
+
+        internal double GetGlyphAdvance(Glyph glyph) => glyph.GetScale();
+
+        internal int CountGlyphsForDoubleGroup(IGrouping<double, Glyph> group) => group.Count();
+
+        internal char GetGlyphChar(Glyph glyph) => glyph.GetCharacter();
+
+        internal char GetGlyphCharacter(Glyph glyph) => glyph.GetCharacter();
+
+        internal bool IsGlyphNotWhiteSpace(Glyph glyph) => !char.IsWhiteSpace(glyph.GetCharacter());
+
+        internal double GetGlyphHeight(Glyph glyph) => glyph.GetBounds().Height;
+
+        internal double SortKey(double value) => value;
+
+        internal (int, List<Glyph>) CreateGroupTuple(KeyValuePair<int, List<Glyph>> entry) => (entry.Key, entry.Value);
+
+        internal bool ContainsLetterOrDigit(TextRun run) => run.GetText().Any(char.IsLetterOrDigit);
+
+        internal bool IsCellFilled(ValuePair pair) => pair.GetSecondPart() != FieldValueKind.Empty;
+
+        internal bool IsCellNumericLike(ValuePair pair) => pair.GetSecondPart() == FieldValueKind.Number;
+
+        internal List<TextBlock> GetPageBlocks(PageContent row) => row.Items;
+
+        internal List<TextLine> GetBlockLines(TextBlock block) => block.Runs;
+
+        internal List<SearchHit> GetLineHits(TextLine line) => line.Items;
+
+        internal bool HasDigit(SearchHit hit) => hit.Label.Any(char.IsDigit);
+
+        internal bool IsHeaderRow(PageContent row) => row.Items.Any(cell => cell.GetIsHeader());
+
+        /// <summary>A header cell holds words but no digits.</summary>
+        internal bool IsHeaderCell(TextBlock cell) => !cell.IsEmpty() && !cell.HasDigits();
+
+        internal Rect GetLineArea(TextLine line) => line.Bounds;
+
+        internal List<SearchHit> GetLineWordItems(TextLine line) => line.Items;
+
+        internal double GetWordLeft(SearchHit hit) => hit.Area.X;
+
+        internal Rect GetWordBounds(SearchHit hit) => hit.Area;
+    }
+}
