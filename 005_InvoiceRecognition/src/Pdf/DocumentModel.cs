@@ -41,6 +41,8 @@ internal class Paragraph : ElementBase
 
     public double FontSize { get; set; }
 
+    public string FontName { get; set; } = string.Empty;
+
     public string JoinedText() => string.Join("\n", Members.Select(line => line.JoinedText()));
 
     public string JoinText() => JoinedText();
@@ -64,8 +66,6 @@ internal class VisualElement : Paragraph
     public List<SearchHit> Spans { get; set; } = new();
 
     public string Text { get; set; } = string.Empty;
-
-    public string FontName { get; set; } = string.Empty;
 
     public double FontHeight { get; set; }
 

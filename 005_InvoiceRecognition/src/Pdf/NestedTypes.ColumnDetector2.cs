@@ -116,3 +116,26 @@ internal sealed partial class ColumnDetector2
         internal Rect GetWordBounds(SearchHit hit) => hit.Area;
     }
 }
+
+internal sealed partial class ColumnDetector2
+{
+    /// <summary>Elements of a page and the paragraph index of each while AssignClusters orders the paragraphs left to right.</summary>
+    private sealed class LeftmostFinder
+    {
+        public List<ElementBase> elements;
+        public int[] indexes;
+
+        /// <summary>The left edge of the leftmost element of paragraph <paramref name="paragraph"/>.</summary>
+        internal double FindLeftmostX(int paragraph)
+        {
+            var test = new LeftmostSearchState { Finder = this, ExpectedValue = paragraph };
+            return Enumerable.Range(0, elements.Count).Where(test.Matches).Select(index => elements[index].Bounds2.X).DefaultIfEmpty(double.MaxValue).Min();
+        }
+    }
+
+    private sealed partial class LeftmostSearchState
+    {
+        public LeftmostFinder Finder;
+        public int ExpectedValue;
+    }
+}

@@ -11,7 +11,7 @@ internal sealed partial class ColumnDetector2
 	{
 		internal bool Matches(int index)
 		{
-			return this.dje_qKYER9TNPZCSGY4PGW9C96URLL2XBXKS7LEZY4MJ3YWRBN2565ADA_ejd.indexes[index] == this.ExpectedValue;
+			return this.Finder.indexes[index] == this.ExpectedValue;
 		}
 	}
 
@@ -25,7 +25,7 @@ internal sealed partial class ColumnDetector2
 
 		internal bool HasSegmentFor(TextLine block)
 		{
-			ColumnDetector2.WidthCoverage coverage = new ColumnDetector2.WidthCoverage();
+			ColumnDetector2.ColumnSpanMatcher coverage = new ColumnDetector2.ColumnSpanMatcher();
 			coverage.block = block;
 			return this.Segments.Any(new Func<ValueTuple<double, double>, bool>(coverage.CoversMostOfWidth));
 		}

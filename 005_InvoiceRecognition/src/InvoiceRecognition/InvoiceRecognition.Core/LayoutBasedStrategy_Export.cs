@@ -10,7 +10,7 @@ internal sealed partial class ColumnDetector2
     {
         var exclusionFilter = new BlockExclusionFilter();
         exclusionFilter.ExcludedBlocks = excludedBlocks;
-        exclusionFilter.ForcedBlocks = forcedBlocks;
+        exclusionFilter.ConsumedBlocks = forcedBlocks;
         exclusionFilter.Layout = this;
         var result = page.GetSettings();
         var lines = page.GetLines();
@@ -25,7 +25,7 @@ internal sealed partial class ColumnDetector2
             .FirstOrDefault();
 
         List<TextLine> filteredLines;
-        if (exclusionFilter.ExcludedBlocks.Count == 0 && exclusionFilter.ForcedBlocks.Count == 0)
+        if (exclusionFilter.ExcludedBlocks.Count == 0 && exclusionFilter.ConsumedBlocks.Count == 0)
             filteredLines = lines;
         else
             filteredLines = lines.Where(exclusionFilter.IsIncluded).ToList();
@@ -61,8 +61,8 @@ internal sealed partial class ColumnDetector2
             columnGroups = columnResult.Item1;
             freeLines = columnResult.Item2;
         }
-        if (exclusionFilter.ExcludedBlocks.Count > 0 || exclusionFilter.ForcedBlocks.Count > 0)
-            ArrangeBlocks(tableGroups.Concat(columnGroups).ToList(), exclusionFilter.ExcludedBlocks, exclusionFilter.ForcedBlocks);
+        if (exclusionFilter.ExcludedBlocks.Count > 0 || exclusionFilter.ConsumedBlocks.Count > 0)
+            ArrangeBlocks(tableGroups.Concat(columnGroups).ToList(), exclusionFilter.ExcludedBlocks, exclusionFilter.ConsumedBlocks);
         var groups = MergeAdjacentPairs(tableGroups.Concat(columnGroups).ToList());
 
         var formFields = new List<FormField>();
@@ -84,7 +84,7 @@ internal sealed partial class ColumnDetector2
         elements.AddRange(blocks);
         elements.AddRange(formFields);
         elements.AddRange(CreateExcludedElements(exclusionFilter.ExcludedBlocks, true));
-        elements.AddRange(CreateExcludedElements(exclusionFilter.ForcedBlocks, false));
+        elements.AddRange(CreateExcludedElements(exclusionFilter.ConsumedBlocks, false));
 
         foreach (var extraLine in page.GetExtraLines())
         {

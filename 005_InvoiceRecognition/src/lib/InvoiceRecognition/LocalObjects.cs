@@ -50,8 +50,8 @@ internal sealed partial class ColumnDetector2
 
         // Non-letter characters must not dominate the header row.
         // It must contain at least 50% of letters
-        int letterCount = headerRow.Where(IsItemVisible).Sum(c => c.Text!.AlphanumericOnly().Length);
-        int totalCharCount = headerRow.Sum(c => c.Text?.Length ?? 0);
+        int letterCount = headerRow.Where(IsItemVisible).Sum(c => c.Label!.AlphanumericOnly().Length);
+        int totalCharCount = headerRow.Sum(c => c.Label?.Length ?? 0);
         return letterCount * 2 > totalCharCount;
 
     }

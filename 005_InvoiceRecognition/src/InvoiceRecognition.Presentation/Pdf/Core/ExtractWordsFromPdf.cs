@@ -8,7 +8,7 @@ internal sealed partial class ColumnDetector2
     private List<TextLine> GroupIntoColumns(List<Glyph> glyphs)
     {
         ColumnState state = new ColumnState { Layout = this };
-        List<Glyph> orderedGlyphs = glyphs.OrderBy(glyph => glyph.GetBounds().Y).ThenBy(glyph => glyph.GetBounds().Left).ToList();
+        List<Glyph> orderedGlyphs = glyphs.OrderBy(glyph => glyph.GetBounds().Y).ThenBy(glyph => glyph.GetBounds().X).ToList();
         List<GlyphGroup> rows = new List<GlyphGroup>();
 
         foreach (Glyph glyph in orderedGlyphs)

@@ -170,7 +170,7 @@ internal sealed partial class ColumnDetector2
         .OrderBy(d => state.GetColumnSlot(d))
         .ThenBy(d => d.GetLayer())
         .ThenBy(d => d.Bounds2.Y)
-        .ThenBy(d => d.Bounds2.Left)
+        .ThenBy(d => d.Bounds2.X)
         .ToList();
     elements.Clear();
     elements.AddRange(sortedItems);
@@ -203,7 +203,7 @@ internal sealed partial class ColumnDetector2
 
       #region 按照字体高度判断是否是Layout类型
 
-      if (averageFontHeight > 0 && pdfTextData.FontHeight >= averageFontHeight * options.GetRatio45())
+      if (averageFontHeight > 0 && pdfTextData.FontSize >= averageFontHeight * options.GetRatio45())
       {
         // 字体高度大于当前页平均值LayoutHeightRatio倍(Font height greater than LayoutHeightRatio times the average height of the current page)
         var layoutData = new LayoutElement
@@ -214,9 +214,9 @@ internal sealed partial class ColumnDetector2
         layoutData.SetConfidence(0.8);
         layoutData.SetStyle(pdfTextData.GetStyle());
         layoutData.SetLayer(pdfTextData.GetLayer());
-        layoutData.Text = pdfTextData.Text;
+        layoutData.Text = pdfTextData.JoinedText();
         layoutData.FontName = pdfTextData.FontName;
-        layoutData.FontHeight = pdfTextData.FontHeight;
+        layoutData.FontHeight = pdfTextData.FontSize;
         layoutData.PageNumber = 1;
 
         node.GetItems().Add(layoutData);
@@ -231,9 +231,9 @@ internal sealed partial class ColumnDetector2
         layoutData.SetConfidence(0.7);
         layoutData.SetStyle(pdfTextData.GetStyle());
         layoutData.SetLayer(pdfTextData.GetLayer());
-        layoutData.Text = pdfTextData.Text;
+        layoutData.Text = pdfTextData.JoinedText();
         layoutData.FontName = pdfTextData.FontName;
-        layoutData.FontHeight = pdfTextData.FontHeight;
+        layoutData.FontHeight = pdfTextData.FontSize;
         layoutData.PageNumber = 1;
         layoutData.SetVisible(true);
         node.GetItems().Add(layoutData);
