@@ -139,3 +139,47 @@ internal sealed partial class ColumnDetector2
         public int ExpectedValue;
     }
 }
+
+internal sealed partial class ColumnDetector2
+{
+    /// <summary>Column starts of a page and its elements ordered left to right while SplitByWeights sorts them into columns.</summary>
+    private sealed class ColumnIndexer
+    {
+        public List<double> columnStarts;
+        public List<ElementBase> elements;
+        public Dictionary<ElementBase, int> indexByElement;
+
+        internal bool IsColumnElement(ElementBase element) => element is not CaptureState;
+
+        /// <summary>The number of column starts left of the element, i.e. its column.</summary>
+        internal int CountColumnsBefore(ElementBase element) => columnStarts.Count(start => start <= element.Bounds2.X + 0.5);
+
+        /// <summary>The column of a column element; the other elements come after all columns.</summary>
+        internal int GetColumnSlot(ElementBase element)
+            => indexByElement.ContainsKey(element) ? CountColumnsBefore(element) : columnStarts.Count + 1;
+    }
+}
+
+internal sealed partial class ColumnDetector2
+{
+    /// <summary>Whitespace glyphs taller than the page's usual glyph height (leftovers of drawn boxes) are dropped.</summary>
+    private sealed class TallWhitespaceFilter
+    {
+        public double minHeight;
+
+        internal bool IsTallWhitespace(Glyph glyph) => char.IsWhiteSpace(glyph.GetCharacter()) && glyph.GetBounds().Height > minHeight;
+    }
+}
+
+internal sealed partial class ColumnDetector2
+{
+    /// <summary>A character of a number written in digit groups (1.234,56 or 1'234.56).</summary>
+    private static bool IsGroupedNumberCharacter(char character) => char.IsDigit(character) || character is '.' or ',' or '\'';
+
+    /// <summary>Glyphs of one run in reading order.</summary>
+    private static void SortGlyphRun(List<Glyph> glyphs)
+        => glyphs.Sort((first, second) => first.GetBounds().X.CompareTo(second.GetBounds().X));
+
+    /// <summary>Words of one line in reading order.</summary>
+    private static List<SearchHit> OrderFragments(List<SearchHit> hits) => hits.OrderBy(hit => hit.Area.X).ToList();
+}

@@ -206,7 +206,7 @@ internal sealed partial class ColumnDetector2
 				RowIndex = paragraph.RowIndex,
 				RowBaseline = paragraph.RowBaseline
 			};
-			holder.ApplyScale(0.85);
+			holder.SetConfidence(0.85);
 			return holder;
 		}
 	}

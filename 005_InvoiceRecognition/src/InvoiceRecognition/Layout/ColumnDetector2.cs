@@ -140,7 +140,7 @@ internal sealed partial class ColumnDetector2
 
         internal ElementBase ResolveElement(Paragraph paragraph)
         {
-            return Resolver.Resolve(paragraph);
+            return Resolver.Merge(paragraph);
         }
     }
 
@@ -164,7 +164,7 @@ internal sealed partial class ColumnDetector2
 
         internal int CompareRunOrder(TextRun run)
         {
-            return Layout.Context.GetSortKey(run.GetTag(), run.GetIsLeading());
+            return Layout.Context.Register(run.GetTag(), run.GetIsLeading());
         }
     }
 

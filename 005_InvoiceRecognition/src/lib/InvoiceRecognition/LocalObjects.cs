@@ -50,7 +50,7 @@ internal sealed partial class ColumnDetector2
 
         // Non-letter characters must not dominate the header row.
         // It must contain at least 50% of letters
-        int letterCount = headerRow.Where(IsItemVisible).Sum(c => c.Label!.AlphanumericOnly().Length);
+        int letterCount = headerRow.Where(IsItemVisible).Sum(c => c.Label.Count(char.IsLetterOrDigit));
         int totalCharCount = headerRow.Sum(c => c.Label?.Length ?? 0);
         return letterCount * 2 > totalCharCount;
 

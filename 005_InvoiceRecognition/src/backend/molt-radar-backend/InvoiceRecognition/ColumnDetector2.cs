@@ -61,7 +61,7 @@ internal sealed partial class ColumnDetector2 {
 
         var lines = new System.Collections.Generic.List<PageContent>
         {
-            TableDetector2.CombineColumns(primary.Lines.Select(flattener.ConvertLine).Concat(flattener.group.Lines.Take(flattener.group.GetLeadingSkip())).ToList())
+            TableDetector2.CombineColumns(primary.Lines.Select(flattener.ApplyColumns).Concat(flattener.group.Lines.Take(flattener.group.GetLeadingSkip())).ToList())
         };
         lines.AddRange(flattener.group.Lines.Skip(flattener.group.GetLeadingSkip()));
 

@@ -77,7 +77,7 @@ internal sealed partial class ColumnDetector2
 
       node.SetColumnCount(1);
       var sortedGlobal = state.elements
-          .OrderBy(d => d.Bounds2.Top)
+          .OrderBy(d => d.Bounds2.Y)
           .ToList();
       state.elements.Clear();
       state.elements.AddRange(sortedGlobal);
@@ -137,7 +137,7 @@ internal sealed partial class ColumnDetector2
 
     var sortedItems = state.elements
         .OrderBy(d => d.GetLayer())
-        .ThenBy(d => d.Bounds2.Top)
+        .ThenBy(d => d.Bounds2.Y)
         .ToList();
 
     state.elements.Clear();
@@ -156,7 +156,7 @@ internal sealed partial class ColumnDetector2
   {
     var state = new ColumnIndexer();
     state.columnStarts = columnStarts;
-    state.elements = elements.Where(state.IsColumnElement).OrderBy(d => d.Bounds2.Left).ToList();
+    state.elements = elements.Where(state.IsColumnElement).OrderBy(d => d.Bounds2.X).ToList();
     state.indexByElement = state
         .elements.Select((p, i) => (p, i)).ToDictionary(x => x.p, x => x.i);
 
