@@ -14,7 +14,7 @@ internal abstract class ElementBase
     {
     }
 
-    public required Rect Bounds2 { get; init; }
+    public Rect Bounds2 { get; set; }
 
     public double GetOpacity()
     {

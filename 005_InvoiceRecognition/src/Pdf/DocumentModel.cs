@@ -124,6 +124,10 @@ internal sealed class TaggedEntryGroup : ElementBase
     public required List<TaggedEntry> Items { get; init; }
 
     public string? Label { get; init; }
+
+    /// <summary>Widens the box by <paramref name="margin"/> above and below, so the lines touching its edges lie inside.</summary>
+    public void AdjustVerticalBounds(double margin)
+        => Bounds2 = new Rect(Bounds2.X, Bounds2.Y - margin, Bounds2.Width, Bounds2.Height + 2 * margin);
 }
 
 /// <summary>

@@ -7,7 +7,7 @@ internal sealed partial class OpenItemLinesDetector(TuningSettings options, Colu
 
     private static readonly string[] DescriptionHeaderLabels = { "Beschreibung", "Description", "Bezeichnung", "Bezeichnug" };
 
-    public (List<AmountMatrix> professionalLines, List<TextLine> remainingLines)
+    public (List<TaggedEntryGroup> professionalLines, List<TextLine> remainingLines)
         BuildBlocks(List<TextLine> textLines)
     {
         List<Region> lines = TextLineGrouper.GroupLines(textLines, options);
@@ -144,9 +144,9 @@ internal sealed partial class OpenItemLinesDetector(TuningSettings options, Colu
             }
         }
 
-        var professionalLine = new AmountMatrix
+        var professionalLine = new TaggedEntryGroup
         {
-            Bounds = lines.Skip(start).Take(end - start + 1).Select(line => line.GetBounds()).Aggregate(Rect.Union),
+            Bounds2 = lines.Skip(start).Take(end - start + 1).Select(line => line.GetBounds()).Aggregate(Rect.Union),
             Items = labelCells,
             Label = carryOverHeaderParts.Count > 0 ? string.Join(' ', carryOverHeaderParts) : null
         };
