@@ -183,3 +183,27 @@ internal sealed partial class ColumnDetector2
     /// <summary>Words of one line in reading order.</summary>
     private static List<SearchHit> OrderFragments(List<SearchHit> hits) => hits.OrderBy(hit => hit.Area.X).ToList();
 }
+
+internal sealed partial class ColumnDetector2
+{
+    /// <summary>Lines the checkbox search used up; the others stay free.</summary>
+    private sealed class MergeResult
+    {
+        public HashSet<TextLine> visited = new();
+
+        internal bool IsUnvisited(TextLine line) => !visited.Contains(line);
+    }
+
+    /// <summary>A drawn box of the page and the test whether a line's centre lies inside it.</summary>
+    private sealed class CenterInside
+    {
+        public Placement region;
+
+        internal bool IsCenterInside(TextLine line)
+        {
+            var box = region.GetOrigin();
+            double centerX = line.Bounds.X + line.Bounds.Width / 2, centerY = line.Bounds.Y + line.Bounds.Height / 2;
+            return centerX >= box.X && centerX <= box.X + box.Width && centerY >= box.Y && centerY <= box.Y + box.Height;
+        }
+    }
+}

@@ -29,7 +29,7 @@ internal sealed partial class ColumnDetector2
             filteredLines = lines;
         else
             filteredLines = lines.Where(exclusionFilter.IsIncluded).ToList();
-        var blockResult = new BlockBuilder(options, Context).BuildBlocks(filteredLines);
+        var blockResult = new OpenItemLinesDetector(options, Context).BuildBlocks(filteredLines);
         var blocks = blockResult.Item1;
         var remainingLines = blockResult.Item2;
 
@@ -83,8 +83,8 @@ internal sealed partial class ColumnDetector2
         elements.AddRange(groups);
         elements.AddRange(blocks);
         elements.AddRange(formFields);
-        elements.AddRange(CreateExcludedElements(exclusionFilter.ExcludedBlocks, true));
-        elements.AddRange(CreateExcludedElements(exclusionFilter.ConsumedBlocks, false));
+        elements.AddRange(CreateElements(exclusionFilter.ExcludedBlocks, true));
+        elements.AddRange(CreateElements(exclusionFilter.ConsumedBlocks, false));
 
         foreach (var extraLine in page.GetExtraLines())
         {
@@ -121,7 +121,7 @@ internal sealed partial class ColumnDetector2
             elements.AddRange(ClusterDetector.ClusterBlocks(page.GetRuns(), lines, groups.Cast<ElementBase>().ToList(), result.Width, result.Height, options));
         AssignClusters(result, elements, columnSplits);
         FragmentOversizedItems(result, elements, dominantFragmentSize);
-        FinalizeLayout(result);
+        AssignCaptureValues(result);
         return result;
     }
 }

@@ -13,7 +13,7 @@ static internal class CheckboxExtractor
         List<PdfParserLibrary.DocumentModel.Rect> boxRects = [];
         foreach (var shape in chunks)
         {
-            var rr = shape.GetQuad();
+            var rr = shape.GetBounds();
 
             // Only consider small path rectangles
             if (shape.IsCurved()) continue;
