@@ -207,3 +207,12 @@ internal sealed partial class ColumnDetector2
         }
     }
 }
+
+internal sealed partial class ColumnDetector2
+{
+    private static bool HasNearbyBlock(Rect firstRect, Rect secondRect, double padding, IReadOnlyList<Rect> bounds)
+    {
+        var context = new ExclusionContext { Bounds = bounds };
+        return HasNearbyBlock(firstRect, secondRect, padding, ref context);
+    }
+}

@@ -20,4 +20,7 @@ internal static partial class MarkerPatterns
 
         return NumberedMarkerRegex().IsMatch(text) || LetteredMarkerRegex().IsMatch(text);
     }
+
+    /// <summary>A word that reads as an amount (1.234,56), which a list marker never is.</summary>
+    internal static bool IsAmount(string text) => InvoiceRecognition.PageText.ParseAmount(text).HasValue;
 }
