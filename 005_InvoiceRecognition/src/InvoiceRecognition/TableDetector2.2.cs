@@ -41,7 +41,7 @@ internal sealed partial class TableDetector2
 
     private bool IsHitInValidColumn(SearchHit hit)
     {
-        return columns[hit.PageIndex].IsValid();
+        return columns[hit.PageIndex].HasMarker;
     }
 
     internal static double ComputeSpread(IEnumerable<double> values)

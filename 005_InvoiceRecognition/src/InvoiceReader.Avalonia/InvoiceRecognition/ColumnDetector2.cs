@@ -53,7 +53,7 @@ internal sealed partial class ColumnDetector2
 
     private bool IsItemVisible(SearchHit hit)
     {
-        return Context[hit.PageIndex].IsVisible();
+        return Context[hit.PageIndex].HasMarker;
     }
 
     private sealed class GroupFlattener

@@ -236,7 +236,7 @@ internal sealed partial class OpenItemLinesDetector(TuningSettings options, Colu
         return tokens.Where(IsInLabelColumn).Sum(token => token.Label.Length) * 2 > tokens.Sum(token => token.Label.Length);
     }
 
-    private bool IsInLabelColumn(SearchHit token) => columnList[token.PageIndex].IsLabelColumn();
+    private bool IsInLabelColumn(SearchHit token) => columnList[token.PageIndex].HasMarker;
 
     private static bool IsPeriod(char token) => token is '.' or '…';
     private static bool IsDash(char token) => token is '-' or '–' or '—';

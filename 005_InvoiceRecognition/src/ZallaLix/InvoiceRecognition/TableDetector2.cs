@@ -169,7 +169,7 @@ internal sealed partial class TableDetector2
         public Func<double, bool>? IsBelowThreshold;
         public Func<double, bool>? IsAboveThreshold;
 
-        internal bool IsBlockInGroup(SearchHit hit) { return Extractor.columns[hit.PageIndex].IsActive(); }
+        internal bool IsBlockInGroup(SearchHit hit) { return Extractor.columns[hit.PageIndex].HasMarker; }
 
         internal bool IsBelow(double value) { return value < Threshold; }
 
