@@ -25,7 +25,7 @@ internal sealed class TextRun(string text, Quad bounds, int rotation, string fon
 }
 
 /// <summary>A vector path of the page (lines, frames, filled areas).</summary>
-internal sealed class Chunk(Quad bounds, bool filled, bool stroked, double lineWidth, bool text = false)
+internal sealed class Chunk(Quad bounds, bool filled, bool stroked, double lineWidth, bool text = false, int segments = 0, bool curved = false)
 {
     public Quad GetBounds() => bounds;
 
@@ -37,6 +37,12 @@ internal sealed class Chunk(Quad bounds, bool filled, bool stroked, double lineW
 
     /// <summary>The path outlines glyphs.</summary>
     public bool IsText() => text;
+
+    /// <summary>Drawing commands of the path (lines, curves, closes; moves not counted).</summary>
+    public int GetSegmentCount() => segments;
+
+    /// <summary>The path holds a Bézier curve.</summary>
+    public bool IsCurved() => curved;
 }
 
 /// <summary>32-bit pixels (B, G, R, A), rows of <c>stride</c> bytes.</summary>

@@ -184,7 +184,9 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
         public IReadOnlyList<Chunk> GetPaths()
             => page.Paths.Where(path => !path.IsClipping && (path.IsFilled || path.IsStroked))
                 .Select(path => path.GetBoundingRectangle() is PdfRectangle rect
-                    ? new Chunk(Box(page, rect), path.IsFilled, path.IsStroked, path.LineWidth)
+                    ? new Chunk(Box(page, rect), path.IsFilled, path.IsStroked, path.LineWidth, false,
+                        path.Sum(subpath => subpath.Commands.Count(command => command is not PdfSubpath.Move)),
+                        path.Any(subpath => subpath.Commands.Any(command => command is PdfSubpath.BezierCurve)))
                     : null)
                 .Where(chunk => chunk != null)
                 .ToList();
