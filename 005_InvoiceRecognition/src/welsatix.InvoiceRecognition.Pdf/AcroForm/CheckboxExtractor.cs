@@ -85,7 +85,7 @@ static internal class CheckboxExtractor
                 if (inlineText is not null) usedLabels.Add(inlineText);
                 var field = new FormField
                 {
-                    Bounds = PdfParserLibrary.DocumentModel.Rect.Union(box, label.Bounds),
+                    Bounds2 = PdfParserLibrary.DocumentModel.Rect.Union(box, label.Bounds),
                     Name = string.Empty,
                     Kind = FieldKind.Checkbox
                 };
