@@ -45,13 +45,13 @@ internal sealed partial class ColumnDetector2 {
         };
         layout.SetPageRotation(page.Rotation());
         layout.SetContentRotation(mapper.columnIndex * 90);
-        var (glyphs, glyphGroups) = ExtractGlyphs(page, runs, mapper.columnIndex, annotations, forceRotation);
+        var (glyphs, glyphGroups) = CollectColumnGlyphs(page, runs, mapper.columnIndex, annotations, forceRotation);
         List<TextLine> lines;
         if (glyphs.Count == 0)
             lines = new List<TextLine>();
         else
             lines = GroupIntoColumns(glyphs);
-        NormalizeLines(lines);
+        MergeHeaderFragments(lines);
         List<TextLine> clusters = ClusterRects(glyphGroups);
         IReadOnlyList<Chunk> chunks;
         if (options.GetFlag07() && lines.Count > 0)
@@ -97,7 +97,7 @@ internal sealed partial class ColumnDetector2 {
         foreach ((_, List<Glyph> groupGlyphs) in groups.OrderBy(group => group.Index))
         {
             PdfParserLibrary.DocumentModel.Rect groupBounds = UnionAll(groupGlyphs.Select(glyph => glyph.GetBounds()));
-            double size = Math.Max(groupGlyphs.Max(glyph => glyph.GetSize()), 1.0);
+            double size = Math.Max(groupGlyphs.Max(glyph => glyph.GetScale()), 1.0);
             if (clusters.Count > 0 && RectDistance(bounds, groupBounds) <= size * 2)
             {
                 clusters[^1].AddRange(groupGlyphs);

@@ -216,3 +216,23 @@ internal sealed partial class ColumnDetector2
         return HasNearbyBlock(firstRect, secondRect, padding, ref context);
     }
 }
+
+internal sealed partial class ColumnDetector2
+{
+    /// <summary>Turns the page's paths and images into the detected text rotation, as ColumnRunMatcher does for the text runs.</summary>
+    private sealed class GridCellMapper
+    {
+        public IInvoicePage extent;
+        public ColumnDetector2 owner;
+        public int columnIndex;
+
+        internal Chunk MapChunk(Chunk chunk)
+            => new(RotateBox(chunk.GetBounds(), columnIndex, extent), chunk.IsFilled(), chunk.IsStroked(), chunk.GetLineWidth(),
+                chunk.IsText(), chunk.GetSegmentCount(), chunk.IsCurved());
+
+        /// <summary>Images of more than a single sample row and column (no spacer pixels).</summary>
+        internal bool IsAboveThreshold(Placement image) => image.GetRow() > 1 && image.GetColumn() > 1;
+
+        internal Placement MoveToCell(Placement image) => new(RotateBox(image.GetOrigin(), columnIndex, extent), image.GetRow(), image.GetColumn());
+    }
+}
