@@ -205,9 +205,9 @@ internal sealed partial class TableDetector2
 
     internal static bool IsSingleLineBlock(Region region)
     {
-        if (region.GetChildren().Count == 1 && region.GetChildren()[0].Characters.Count <= 6)
+        if (region.GetChildren().Count == 1 && region.GetChildren()[0].Items.Count <= 6)
         {
-            return !region.GetChildren()[0].Characters.Any(DelegateCache.Instance.ChunkContainsDigit);
+            return !region.GetChildren()[0].Items.Any(DelegateCache.Instance.ChunkContainsDigit);
         }
 
         return false;
