@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PdfParserLibrary.DocumentModel;
 
 internal sealed partial class TableDetector2
 {
+    /// <summary>A number as cells hold it: optional sign, digit groups, decimals, trailing minus or percent.</summary>
+    [GeneratedRegex(@"^[-+−]?\d+(?:[.,' ]\d{3})*(?:[.,]\d+)?[-%]?$")]
+    private static partial Regex NumberPattern();
+
     private sealed partial class DelegateCache
     {
         public static Func<TextBlock, bool> IsCellHidden;

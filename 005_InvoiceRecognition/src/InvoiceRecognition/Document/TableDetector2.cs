@@ -17,7 +17,7 @@ sealed partial class TableDetector2
             bool singleCell = majorityTagged && IsSingleLineBlock(region)
                 && region.GetSortedDescendants().Select(columns.FindColumn).Distinct().Count() > 1;
             var cells = new List<TextBlock>();
-            for (var test = new ColumnMembershipTest { Parent = columns, Index = 0 }; test.Index < columns.Positions.Count - 1; test.Index++)
+            for (var test = new ColumnMembershipTest { Assignment = columns, Index = 0 }; test.Index < columns.Positions.Count - 1; test.Index++)
             {
                 List<SearchHit> hits = singleCell
                     ? test.Index == 0 ? region.GetSortedDescendants() : new List<SearchHit>()
@@ -74,9 +74,9 @@ sealed partial class TableDetector2
         var context = new ClusterContext { owner = this, threshold = tolerance };
         var aligned = new bool[candidates.Count];
         var marked = new bool[candidates.Count];
-        for (var selector = new ColumnCellSelector { Parent = context, ColumnIndex = 0 }; selector.ColumnIndex < candidates.Count; selector.ColumnIndex++)
+        for (var selector = new ColumnCellSelector { Context = context, ColumnIndex = 0 }; selector.ColumnIndex < candidates.Count; selector.ColumnIndex++)
         {
-            var edgeTest = new EdgeTest { Scale = selector };
+            var edgeTest = new EdgeAlignmentTest { Scale = selector };
             var cells = rows
                 .Select(selector.GetCell).Where(context.PassesSumThreshold).ToList();
             if (cells.Count < 5) continue;

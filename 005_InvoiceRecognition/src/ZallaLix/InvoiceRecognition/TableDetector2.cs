@@ -147,7 +147,7 @@ internal sealed partial class TableDetector2
         public double Edge;
         public TableDetector2.ColumnCellSelector Scale;
 
-        internal bool IsNearEdge(TextBlock cell) { return Math.Abs(cell.Bounds.Right - Edge) <= Scale.Parent.Threshold * 2d; }
+        internal bool IsNearEdge(TextBlock cell) { return Math.Abs(cell.Bounds.Right - Edge) <= Scale.Context.threshold * 2d; }
     }
 
     private sealed class ColumnBoundaries
@@ -178,7 +178,7 @@ internal sealed partial class TableDetector2
         internal List<Region> GroupColumns(bool isLeftSide)
         {
             TableDetector2.ColumnSplitPredicate split = new TableDetector2.ColumnSplitPredicate();
-            split.Parent = this;
+            split.Grouper = this;
             split.IsLeftSide = isLeftSide;
             List<Region> list = new List<Region>();
             foreach (Region item in Lines)

@@ -93,7 +93,7 @@ internal sealed partial class TableDetector2
                 .Where(DelegateCache.Instance.IsWordPresent).ToList();
             if (invoiceColumns.Count * 3 >= group.Lines.Count)
             {
-                var valueKind = group.Pairs[i].GetValueKind();
+                var valueKind = group.Pairs[i].GetSecondPart();
                 if (valueKind == FieldValueKind.Number
                     || valueKind == FieldValueKind.Date
                     || invoiceColumns.Count(DelegateCache.Instance.IsTextWord) * 2 >= invoiceColumns.Count)
