@@ -32,12 +32,12 @@ internal sealed partial class TableDetector
             return (new List<TextBlockGroup>(), lines);
         }
         var cells = new List<TextBlockGroup>();
-        tracker.Seen = new HashSet<TextLine>();
+        tracker.UsedLines = new HashSet<TextLine>();
         foreach (var group in GroupConnected(GroupLinked(baselines, columns)))
         {
             var horizontal = group.Item1;
             var vertical = group.Item2;
-            var cell = DetectTable(horizontal, vertical, lines, tracker.Seen, scale * factor);
+            var cell = DetectTable(horizontal, vertical, lines, tracker.UsedLines, scale * factor);
             if (cell is not null)
             {
                 cells.Add(cell);

@@ -36,7 +36,7 @@ internal sealed partial class TableDetector2
             .Select(DelegateCache.Instance.SumBlockEntries)
             .DefaultIfEmpty(0)
             .OrderBy(DelegateCache.Instance.PassThroughCount)
-            .ElementAt(Math.Max(0, buffer.Rows.Count(checker.HasCellAt) / 2));
+            .ElementAt(Math.Max(0, buffer.Rows.Count(checker.IsNotEmptyAt) / 2));
     }
 
     private bool IsHitInValidColumn(SearchHit hit)
@@ -86,7 +86,7 @@ internal sealed partial class TableDetector2
 
         internal bool Allows(TextLine line)
         {
-            return !hasMatcher || !centerChecker.IsWithinRange(line);
+            return !hasMatcher || !centerChecker.HasCenterInRange(line);
         }
     }
 

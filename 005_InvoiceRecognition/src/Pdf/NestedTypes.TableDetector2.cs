@@ -31,7 +31,7 @@ internal sealed partial class TableDetector2
 
         internal bool HasMixedContent(string text) => text.Any(char.IsLetter) && text.Any(char.IsDigit);
 
-        internal bool IsValidCell(TextBlock? block) => block is not null;
+        internal bool IsValidCell(TextBlock block) => !block.IsEmpty();
 
         internal int SumBlockEntries(TextBlock block) => block.Runs.Sum(line => line.Items.Count);
 

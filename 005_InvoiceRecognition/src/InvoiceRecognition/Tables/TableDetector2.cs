@@ -133,7 +133,7 @@ internal sealed partial class TableDetector2
         {
             var context = new CenterContext();
             context.Position = line.Bounds.X + line.Bounds.Width / 2d;
-            return Ranges.Any(context.Contains);
+            return Ranges.Any(context.IsInRange);
         }
     }
 
