@@ -104,6 +104,8 @@ internal sealed partial class TableDetector2
 
         internal bool PassFlag(bool flag) => flag;
 
+        internal Rect GetLineBounds(PageContent row) => row.Bounds;
+
         internal bool IsWordNonEmpty(TextBlock block) => !block.IsEmpty();
 
         internal bool IsWordPresent(TextBlock block) => !block.IsEmpty();

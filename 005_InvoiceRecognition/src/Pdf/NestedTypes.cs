@@ -18,3 +18,16 @@ internal sealed partial class TableDetector
         public List<TSeg> Items;
     }
 }
+
+internal sealed partial class TableDetector
+{
+    private sealed partial class DelegateCache
+    {
+        internal double GetBlockLeft(SearchHit hit) => hit.Area.X;
+
+        internal PdfParserLibrary.DocumentModel.Rect GetLineBounds(TextLine line) => line.Bounds;
+
+        /// <summary>The x position of a vertical rule (its centre line).</summary>
+        internal double ColumnCenter(Column column) => column.X;
+    }
+}
