@@ -136,8 +136,8 @@ internal sealed partial class TableDetector2
         foreach (var page in pages)
         {
             var filter = new ExclusionFilter();
-            filter.RangeChecker = rangeChecker;
-            var matchingLines = page.GetChildren().Where(filter.RangeChecker.IsWithinRanges).ToList();
+            filter.centerChecker = rangeChecker;
+            var matchingLines = page.GetChildren().Where(filter.centerChecker.HasCenterInRange).ToList();
             filter.hasMatcher = matchingLines.Count == 1
                                 && matchingLines[0].Items.Count >= options.GetRatio55()
                                 && !(matchingLines[0].Items.Count(DelegateCache.Instance.IsSelectedHit) * 3
