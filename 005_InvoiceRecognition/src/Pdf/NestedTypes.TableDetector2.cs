@@ -112,7 +112,8 @@ internal sealed partial class TableDetector2
 
         internal bool IsTextWord(TextBlock block) => block.MatchesWordPattern();
 
-        internal bool IsSelectedHit(TextBlock block) => !block.IsEmpty();
+        /// <summary>A word holding a digit; a header line has few of them.</summary>
+        internal bool IsSelectedHit(SearchHit hit) => hit.Label.Any(char.IsDigit);
 
         internal double GetWordRight(TextBlock block) => block.Bounds.Right;
 
