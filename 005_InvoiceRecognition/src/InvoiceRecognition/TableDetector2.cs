@@ -64,7 +64,7 @@ internal sealed partial class TableDetector2
             return false;
         }
 
-        var countedSize = hits.Where(IsCountedHit).Sum(GetCountedSize);
+        var countedSize = hits.Where(IsHitInValidColumn).Sum(GetCountedSize);
         var totalSize = hits.Sum(GetHitSize);
         return countedSize * 2 > totalSize;
     }

@@ -10,6 +10,18 @@ internal sealed partial class TableDetector2
     [GeneratedRegex(@"^[-+−]?\d+(?:[.,' ]\d{3})*(?:[.,]\d+)?[-%]?$")]
     private static partial Regex NumberPattern();
 
+    /// <summary>A hit weighs by its characters.</summary>
+    private static int GetHitSize(SearchHit hit) => hit.Label.Length;
+
+    private static int GetCountedSize(SearchHit hit) => hit.Label.Length;
+
+    /// <summary>How far the values lie apart: largest minus smallest.</summary>
+    private static double Spread(IEnumerable<double> values)
+    {
+        var list = values.ToList();
+        return list.Count == 0 ? 0 : list.Max() - list.Min();
+    }
+
     private sealed partial class DelegateCache
     {
         public static Func<TextBlock, bool> IsCellHidden;
