@@ -41,6 +41,8 @@ internal class Paragraph : ElementBase
 
     public double FontSize { get; set; }
 
+    public string FontName { get; set; } = string.Empty;
+
     public string JoinedText() => string.Join("\n", Members.Select(line => line.JoinedText()));
 
     public string JoinText() => JoinedText();
@@ -64,8 +66,6 @@ internal class VisualElement : Paragraph
     public List<SearchHit> Spans { get; set; } = new();
 
     public string Text { get; set; } = string.Empty;
-
-    public string FontName { get; set; } = string.Empty;
 
     public double FontHeight { get; set; }
 
@@ -124,6 +124,10 @@ internal sealed class TaggedEntryGroup : ElementBase
     public required List<TaggedEntry> Items { get; init; }
 
     public string? Label { get; init; }
+
+    /// <summary>Widens the box by <paramref name="margin"/> above and below, so the lines touching its edges lie inside.</summary>
+    public void AdjustVerticalBounds(double margin)
+        => Bounds2 = new Rect(Bounds2.X, Bounds2.Y - margin, Bounds2.Width, Bounds2.Height + 2 * margin);
 }
 
 /// <summary>

@@ -7,7 +7,7 @@ internal sealed partial class OpenItemLinesDetector(TuningSettings options, Colu
 
     private static readonly string[] DescriptionHeaderLabels = { "Beschreibung", "Description", "Bezeichnung", "Bezeichnug" };
 
-    public (List<AmountMatrix> professionalLines, List<TextLine> remainingLines)
+    public (List<TaggedEntryGroup> professionalLines, List<TextLine> remainingLines)
         BuildBlocks(List<TextLine> textLines)
     {
         List<Region> lines = TextLineGrouper.GroupLines(textLines, options);
@@ -144,9 +144,9 @@ internal sealed partial class OpenItemLinesDetector(TuningSettings options, Colu
             }
         }
 
-        var professionalLine = new AmountMatrix
+        var professionalLine = new TaggedEntryGroup
         {
-            Bounds = lines.Skip(start).Take(end - start + 1).Select(line => line.GetBounds()).Aggregate(Rect.Union),
+            Bounds2 = lines.Skip(start).Take(end - start + 1).Select(line => line.GetBounds()).Aggregate(Rect.Union),
             Items = labelCells,
             Label = carryOverHeaderParts.Count > 0 ? string.Join(' ', carryOverHeaderParts) : null
         };
@@ -236,7 +236,7 @@ internal sealed partial class OpenItemLinesDetector(TuningSettings options, Colu
         return tokens.Where(IsInLabelColumn).Sum(token => token.Label.Length) * 2 > tokens.Sum(token => token.Label.Length);
     }
 
-    private bool IsInLabelColumn(SearchHit token) => columnList[token.PageIndex].IsLabelColumn();
+    private bool IsInLabelColumn(SearchHit token) => columnList[token.PageIndex].HasMarker;
 
     private static bool IsPeriod(char token) => token is '.' or '…';
     private static bool IsDash(char token) => token is '-' or '–' or '—';

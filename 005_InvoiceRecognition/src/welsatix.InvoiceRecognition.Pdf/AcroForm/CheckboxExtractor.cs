@@ -13,7 +13,7 @@ static internal class CheckboxExtractor
         List<PdfParserLibrary.DocumentModel.Rect> boxRects = [];
         foreach (var shape in chunks)
         {
-            var rr = shape.GetQuad();
+            var rr = shape.GetBounds();
 
             // Only consider small path rectangles
             if (shape.IsCurved()) continue;
@@ -85,7 +85,7 @@ static internal class CheckboxExtractor
                 if (inlineText is not null) usedLabels.Add(inlineText);
                 var field = new FormField
                 {
-                    Bounds = PdfParserLibrary.DocumentModel.Rect.Union(box, label.Bounds),
+                    Bounds2 = PdfParserLibrary.DocumentModel.Rect.Union(box, label.Bounds),
                     Name = string.Empty,
                     Kind = FieldKind.Checkbox
                 };
