@@ -61,4 +61,12 @@ internal sealed partial class TableDetector2
             ? 1
             : 0;
     }
+
+    private static int MaxCellLength(int column, List<PageContent> rows)
+    {
+        return rows.Where(r => column < r.Items.Count)
+            .Select(r => r.Items[column].JoinText().Trim().Length)
+            .DefaultIfEmpty(0)
+            .Max();
+    }
 }

@@ -61,6 +61,9 @@ sealed class TextBlock
 
 	public bool HasDigits() => JoinText().Any(char.IsDigit);
 
+	/// <summary>The cell reads as an amount.</summary>
+	public bool IsNumber() => InvoiceRecognition.PageText.ParseAmount(JoinText()).HasValue;
+
 	/// <summary>The cell reads as a word (two letters or more).</summary>
 	public bool MatchesWordPattern() => System.Text.RegularExpressions.Regex.IsMatch(JoinText(), StringTable.Decode(-430503935));
 }

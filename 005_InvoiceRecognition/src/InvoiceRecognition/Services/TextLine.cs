@@ -14,6 +14,8 @@ internal sealed class TextLine
     /// <summary>
     /// Gets the text contained by the <see cref="Items"/>.
     /// </summary>
+    public string Text => JoinedText();
+
     public string JoinedText()
     {
         return string.Join(" ", Items.Select(q => q.Label));

@@ -34,6 +34,16 @@ internal sealed class Region
     public double Height => Bounds.Height;
 
     /// <summary>
+    /// The lines (cells) of the region.
+    /// </summary>
+    public List<TextLine> Items => Children;
+
+    /// <summary>
+    /// The text of all lines, joined by blanks.
+    /// </summary>
+    public string Text => string.Join(" ", Children.Select(line => line.Text));
+
+    /// <summary>
     /// All hits of all lines, ordered by their horizontal position.
     /// </summary>
     public List<SearchHit> GetSortedDescendants()

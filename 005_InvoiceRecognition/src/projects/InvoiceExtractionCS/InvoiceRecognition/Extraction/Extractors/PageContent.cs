@@ -33,4 +33,14 @@ internal sealed class PageContent
             items = value;
         }
     }
+
+    /// <summary>
+    /// True when the first cell of the row holds text.
+    /// </summary>
+    public bool StartsWithWord() => items.Count > 0 && !items[0].IsEmpty();
+
+    /// <summary>
+    /// The last cell of the row.
+    /// </summary>
+    public TextBlock LastCell() => items[items.Count - 1];
 }
