@@ -245,7 +245,7 @@ internal sealed partial class TableDetector
         context.Breaks.Add(extents[^1].End + 1d);
 
         if (headerRows == 0 && context.Characters.Count >= 3
-            && TableDetector2.IsHeaderMatch(context.Characters, context.BuildTableRegions(1)))
+            && TableDetector2.HasTextHeader(context.Characters, context.BuildTableRegions(1)))
         {
             headerRows = 1;
         }

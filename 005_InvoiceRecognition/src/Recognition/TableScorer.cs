@@ -69,4 +69,18 @@ internal sealed partial class TableDetector2
             .DefaultIfEmpty(0)
             .Max();
     }
+
+    /// <summary>
+    /// Counts the leading label columns (text filled in most body rows) that head each row; one data column stays.
+    /// </summary>
+    internal static int CountDataColumns(List<PageContent> lines, List<ValuePair> columnKinds, int headerRows)
+    {
+        var rows = lines.Skip(headerRows).ToList();
+        var count = 0;
+        while (count < columnKinds.Count - 1
+               && columnKinds[count].GetSecondPart() == FieldValueKind.Text
+               && rows.Count(r => count < r.Items.Count && !r.Items[count].IsEmpty()) * 2 >= rows.Count)
+            count++;
+        return count;
+    }
 }
