@@ -14,7 +14,7 @@ internal sealed partial class TableDetector2
             .ElementAt(pages.Count / 2), 1d);
 
         List<ValueTuple<double, double>> result =
-        MergeOverlapping(pages.SelectMany(X => X._rectChars).Select(x => x._rect), verticalDistanceAsSeperator * options.GetRatio51());
+        MergeOverlapping(pages.SelectMany(X => X.GetSortedDescendants()).Select(x => x.Area), verticalDistanceAsSeperator * options.GetRatio51());
         if (result.Count < 4)
         {
             return new ValueTuple<List<Region>, List<Region>>(null, null);
@@ -44,9 +44,9 @@ internal sealed partial class TableDetector2
             {
               continue;  
             }
-            if (charLines.Count(X => X.bottom > 842 - splitPosition) * 2 <= charLines.Count)
+            if (charLines.Count(X => X.Area.Bottom > 842 - splitPosition) * 2 <= charLines.Count)
             {
-                List<double> yValues = charLines.Select(x => x.Top).ToList();
+                List<double> yValues = charLines.Select(x => x.Area.Y).ToList();
                 if (yValues.Select(y => y).All(x => x > splitPosition))
                 {
                     upperTable++;
@@ -98,11 +98,11 @@ internal sealed partial class TableDetector2
     private static List<ValueTuple<double, double>> ExpandIntervalsToWords(List<ValueTuple<double, double>> intervals, List<Region> pages)
     {
         // this method finds and merges adjacent consequetive linesto a found Yline 
-        List<SearchHit> list = pages.SelectMany(X => X._rectChars).ToList();
+        List<SearchHit> list = pages.SelectMany(X => X.GetSortedDescendants()).ToList();
         List<ValueTuple<double, double>> result = new List<ValueTuple<double, double>>();
         for (int index = 0; index < intervals.Count; index++)
         {
-            List<SearchHit> boundedToYlines = list.Where(X => X.bottom > intervals[index].Item1 && X.Top < intervals[index].Item2).ToList();
+            List<SearchHit> boundedToYlines = list.Where(X => X.Area.Bottom > intervals[index].Item1 && X.Area.Y < intervals[index].Item2).ToList();
             bool allMarked = boundedToYlines.Count > 0 && boundedToYlines.All(X => X._lambda == 1);
             if (allMarked && index + 1 < intervals.Count)
             {
@@ -129,7 +129,7 @@ internal sealed partial class TableDetector2
             .Skip(fieldNameStartIndex)
             .Select(x => x.Items.FirstOrDefault())
             .Where(x => x != null)
-            .Select(x => x.text).ToList();
+            .Select(x => x.JoinText()).ToList();
 
         if (fieldNameChars.Count >= 2)
         {
@@ -155,7 +155,7 @@ internal sealed partial class TableDetector2
             .ToList();
         if (words.Count > 0)
         {
-            string candidate = string.Join(' ', words.Select(z => z.text));
+            string candidate = string.Join(' ', words.Select(z => z.JoinText()));
             return candidate.TrimEnd().EndsWith(':');
         }
 
