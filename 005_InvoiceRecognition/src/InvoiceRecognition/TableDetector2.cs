@@ -77,6 +77,8 @@ internal sealed partial class TableDetector2
     /// <param name="threshold">Base tolerance, scaled by the configured ratio.</param>
     /// <param name="positions">Column boundaries; column i spans positions[i] to positions[i + 1].</param>
     /// <returns>One entry per column, from left to right.</returns>
+    private static bool IsFilledCell(TextBlock cell) => !cell.IsEmpty();
+
     private List<ValuePair> SplitIntoSections(List<PageContent> rows, int skipCount, double threshold, List<double> positions)
     {
         double tolerance = threshold * options.GetRatio53();

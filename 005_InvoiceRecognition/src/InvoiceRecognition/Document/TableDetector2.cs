@@ -55,7 +55,7 @@ sealed partial class TableDetector2
     {
         leadingCount = CountLeadingLines(rows);
         if (leadingCount == 0 && requestedCount == 0 && rows.Count >= 3
-            && HasAlignedSections(rows, SplitIntoSections(rows, 1, tolerance, positions)))
+            && HasTextHeader(rows, SplitIntoSections(rows, 1, tolerance, positions)))
             leadingCount = 1;
         int headerCount = Math.Min(Math.Max(leadingCount, requestedCount), rows.Count - 1);
         if (headerCount > 1)

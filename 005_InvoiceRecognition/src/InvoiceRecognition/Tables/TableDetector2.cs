@@ -95,7 +95,7 @@ internal sealed partial class TableDetector2
 
         internal bool IsSparse(int index)
         {
-            var test = new FilledCellTest();
+            var test = new NonEmptyCellTest();
             test.Index = index;
             return Rows.Count(test.IsFilled) <= Rows.Count * Owner.options.GetSparseRatio();
         }
