@@ -238,7 +238,7 @@ internal sealed partial class TableDetector
         public LimitChecker() { }
         internal bool WithinLimits(double value)
         {
-            return Limits.IsNear(value, Threshold);
+            return Limits.IsWithinTolerance(value, Threshold);
         }
     }
     private sealed class UsageTracker

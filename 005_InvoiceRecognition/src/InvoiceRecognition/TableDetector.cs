@@ -128,7 +128,7 @@ internal sealed partial class TableDetector
         {
             if (state.Items.Count > 0 && state.LeftSelector(item) - clusterStart > state.Tolerance)
             {
-                FlushCluster<TSeg>(ref state);
+                MergeIntervals<TSeg>(ref state);
             }
 
             if (state.Items.Count == 0)
@@ -139,7 +139,7 @@ internal sealed partial class TableDetector
             state.Items.Add(item);
         }
 
-        FlushCluster<TSeg>(ref state);
+        MergeIntervals<TSeg>(ref state);
         return state.Candidates;
     }
 

@@ -22,6 +22,8 @@ internal sealed partial class TableDetector
         public int ColumnCount;
         public Func<TextBlock, bool> HiddenFilter;
 
+        internal bool IsWithinTolerance(double reference, double value) => Math.Abs(reference - value) <= Tolerance;
+
         internal bool HasBoxAndSegmentAt(double centerX, double centerY)
         {
             var context = new RegionMatchContext();
@@ -35,7 +37,7 @@ internal sealed partial class TableDetector
         {
             var tester = new ValueTester();
             tester.options = this;
-            tester.CenterX = centerX;
+            tester.reference = centerX;
             return XPositions.Count(tester.Matches) < 2;
         }
 
