@@ -24,6 +24,9 @@ internal sealed partial class TableDetector
 
         internal bool IsWithinTolerance(double reference, double value) => Math.Abs(reference - value) <= Tolerance;
 
+        private static bool IsInside(Rect frame, double x, double y)
+            => x >= frame.X && x <= frame.Right && y >= frame.Y && y <= frame.Bottom;
+
         internal bool HasBoxAndSegmentAt(double centerX, double centerY)
         {
             var context = new RegionMatchContext();
@@ -61,7 +64,7 @@ internal sealed partial class TableDetector
         internal bool HasNearbyPoint(double center, double lower, double upper)
         {
             var filter = new LineBandFilter();
-            filter.Parent = this;
+            filter.context = this;
             filter.center = center;
             filter.upper = upper;
             filter.lower = lower;
@@ -138,5 +141,7 @@ internal sealed partial class TableDetector
     private sealed partial class LoopState
     {
         public int Index;
+
+        internal TextBlock GetItem(PageContent row) => row.Items[Index];
     }
 }
