@@ -114,6 +114,33 @@ internal sealed partial class TableDetector
 
     private sealed record Column(double X, double Y, double Z);
 
+    /// <summary>Tests whether a line of the grid crosses the point (CenterX, CenterY).</summary>
+    private sealed class RegionMatchContext
+    {
+        public DetectionContext Parent;
+        public double CenterX;
+        public double CenterY;
+
+        internal bool ContainsPoint(Baseline line)
+            => Math.Abs(line.X - CenterY) <= Parent.Tolerance
+               && CenterX >= line.Y - Parent.Tolerance && CenterX <= line.Z + Parent.Tolerance;
+
+        internal bool ContainsSegment(Column column)
+            => Math.Abs(column.X - CenterX) <= Parent.Tolerance
+               && CenterY >= column.Y - Parent.Tolerance && CenterY <= column.Z + Parent.Tolerance;
+    }
+
+    /// <summary>Selects the lines of one linked group: boxes first, then points, in the selector's indices.</summary>
+    private sealed class IndexMatchPredicates
+    {
+        public CellSelector Parent;
+        public int ExpectedValue;
+
+        internal bool MatchesAt(Baseline line, int index) => Parent.Indices[index] == ExpectedValue;
+
+        internal bool MatchesAtOffset(Column column, int index) => Parent.Indices[Parent.Boxes.Count + index] == ExpectedValue;
+    }
+
     private sealed class CellSelector
     {
         public double Tolerance;

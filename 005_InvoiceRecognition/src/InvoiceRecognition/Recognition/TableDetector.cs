@@ -86,7 +86,7 @@ internal sealed partial class TableDetector
             groupCount++;
         }
         return Enumerable.Range(0, groupCount)
-            .Select(selector.GetGroup)
+            .Select(selector.SelectGroup)
             .Where(DelegateCache.Instance.HasEnoughBoth)
             .ToList();
     }
