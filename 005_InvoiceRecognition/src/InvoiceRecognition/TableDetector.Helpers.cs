@@ -98,7 +98,7 @@ internal sealed partial class TableDetector
         }
         internal bool AllCellsMatch(PageContent content)
         {
-            return System.Linq.Enumerable.All<TextBlock>(content.Items, dje_zK6ERSH62LRTV8PLQ7K8WQ_ejd ?? (dje_zK6ERSH62LRTV8PLQ7K8WQ_ejd = new System.Func<TextBlock, bool>(Instance.IsSingleLeaf)));
+            return System.Linq.Enumerable.All<TextBlock>(content.Items, DelegateCache.CountedLeafTest ?? (DelegateCache.CountedLeafTest = new System.Func<TextBlock, bool>(Instance.IsSingleLeaf)));
         }
         internal bool IsSingleLeaf(TextBlock block)
         {
@@ -249,5 +249,10 @@ internal sealed partial class TableDetector
         {
             return !UsedLines.Contains(line);
         }
+    }
+
+    private static class RectMerger
+    {
+        public static Func<Rect, Rect, Rect> MergeRectangles;
     }
 }

@@ -29,7 +29,7 @@ internal sealed partial class TableDetector
             while (pending.Count > 0) {
                 int current = pending.Dequeue();
                 for (int other = 0; other < context.ColumnGroups.Count; other++) {
-                    if (context.indexes[other] == -1 && context.AreConnected(context.ColumnGroups[current], context.ColumnGroups[other])) {
+                    if (context.indexes[other] == -1 && context.CanMerge(context.ColumnGroups[current], context.ColumnGroups[other])) {
                         context.indexes[other] = clusterCount;
                         pending.Enqueue(other);
                     }
