@@ -47,6 +47,24 @@ internal sealed partial class TableDetector
         }
     }
 
+    /// <summary>Tests a position against the anchors of one column group.</summary>
+    private sealed class AnchorMatchContext
+    {
+        public ClusterContext Parent;
+        public (List<Baseline>, List<Column>, double, double, List<double>) LineData;
+
+        internal bool IsNearAnchor(double value) => LineData.Item5.Any(anchor => Math.Abs(anchor - value) <= Parent.tolerance);
+    }
+
+    /// <summary>Selects the column groups that fell into one cluster.</summary>
+    private sealed class IndexMatchContext
+    {
+        public ClusterContext Config;
+        public int Value;
+
+        internal bool MatchesAt((List<Baseline>, List<Column>, double, double, List<double>) group, int index) => Config.indexes[index] == Value;
+    }
+
     [Serializable]
     private sealed partial class DelegateCache
     {
