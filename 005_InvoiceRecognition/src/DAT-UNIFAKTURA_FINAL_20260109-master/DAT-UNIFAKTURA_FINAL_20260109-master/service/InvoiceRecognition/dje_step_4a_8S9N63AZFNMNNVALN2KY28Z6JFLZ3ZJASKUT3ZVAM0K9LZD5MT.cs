@@ -139,7 +139,16 @@ internal sealed partial class TableDetector
     }
 
     private bool IsOnColumnPage(SearchHit hit)
-        => lineTable[hit.PageIndex].HasColumns();
+        => _columns[hit.PageIndex].HasMarker;
+
+    /// <summary>Finds the line whose last hit sits on the anchor's bottom edge.</summary>
+    private sealed class BottomAlignmentCheck
+    {
+        public SearchHit Anchor;
+        public double Tolerance;
+
+        internal bool IsBottomAligned(List<SearchHit> line) => Math.Abs(line[^1].Area.Bottom - Anchor.Area.Bottom) <= Tolerance;
+    }
 
     private sealed class LineBandFilter
     {
