@@ -223,7 +223,7 @@ internal sealed partial class TableDetector
         // Horizontal extent of each column
         context.ColumnCount = context.Characters[0].Items.Count;
         var extents = new (double Start, double End)[context.ColumnCount];
-        var cursor = new IndexCursor();
+        var cursor = new LoopState();
         for (cursor.Index = 0; cursor.Index < context.ColumnCount; cursor.Index++)
         {
             var cells = context.Characters
@@ -262,5 +262,19 @@ internal sealed partial class TableDetector
         table.SetTrailingSkip(0);
         table.SetConfidence(0.9);
         return table;
+    }
+
+    /// <summary>Counts the gaps wider than minGap between neighbouring hits of the lines.</summary>
+    private static int CountGaps(List<TextLine> lines, double minGap)
+    {
+        var count = 0;
+        foreach (var line in lines)
+        {
+            var hits = line.Items.OrderBy(hit => hit.Area.X).ToList();
+            for (var i = 1; i < hits.Count; i++)
+                if (hits[i].Area.X - hits[i - 1].Area.Right > minGap)
+                    count++;
+        }
+        return count;
     }
 }
