@@ -22,6 +22,11 @@ internal sealed partial class TableDetector
         public int ColumnCount;
         public Func<TextBlock, bool> HiddenFilter;
 
+        internal bool IsWithinTolerance(double reference, double value) => Math.Abs(reference - value) <= Tolerance;
+
+        private static bool IsInside(Rect frame, double x, double y)
+            => x >= frame.X && x <= frame.Right && y >= frame.Y && y <= frame.Bottom;
+
         internal bool HasBoxAndSegmentAt(double centerX, double centerY)
         {
             var context = new RegionMatchContext();
@@ -35,7 +40,7 @@ internal sealed partial class TableDetector
         {
             var tester = new ValueTester();
             tester.options = this;
-            tester.CenterX = centerX;
+            tester.reference = centerX;
             return XPositions.Count(tester.Matches) < 2;
         }
 
@@ -59,7 +64,7 @@ internal sealed partial class TableDetector
         internal bool HasNearbyPoint(double center, double lower, double upper)
         {
             var filter = new LineBandFilter();
-            filter.Parent = this;
+            filter.context = this;
             filter.center = center;
             filter.upper = upper;
             filter.lower = lower;
@@ -109,6 +114,33 @@ internal sealed partial class TableDetector
 
     private sealed record Column(double X, double Y, double Z);
 
+    /// <summary>Tests whether a line of the grid crosses the point (CenterX, CenterY).</summary>
+    private sealed class RegionMatchContext
+    {
+        public DetectionContext Parent;
+        public double CenterX;
+        public double CenterY;
+
+        internal bool ContainsPoint(Baseline line)
+            => Math.Abs(line.X - CenterY) <= Parent.Tolerance
+               && CenterX >= line.Y - Parent.Tolerance && CenterX <= line.Z + Parent.Tolerance;
+
+        internal bool ContainsSegment(Column column)
+            => Math.Abs(column.X - CenterX) <= Parent.Tolerance
+               && CenterY >= column.Y - Parent.Tolerance && CenterY <= column.Z + Parent.Tolerance;
+    }
+
+    /// <summary>Selects the lines of one linked group: boxes first, then points, in the selector's indices.</summary>
+    private sealed class IndexMatchPredicates
+    {
+        public CellSelector Parent;
+        public int ExpectedValue;
+
+        internal bool MatchesAt(Baseline line, int index) => Parent.Indices[index] == ExpectedValue;
+
+        internal bool MatchesAtOffset(Column column, int index) => Parent.Indices[Parent.Boxes.Count + index] == ExpectedValue;
+    }
+
     private sealed class CellSelector
     {
         public double Tolerance;
@@ -136,5 +168,7 @@ internal sealed partial class TableDetector
     private sealed partial class LoopState
     {
         public int Index;
+
+        internal TextBlock GetItem(PageContent row) => row.Items[Index];
     }
 }
