@@ -10,6 +10,7 @@ namespace Decryption
     {
         public static string DecryptFromByteArray(byte[] cipher, string passphrase)
         {
+            if (cipher.Length == 0) return string.Empty;
             using var aes = Aes.Create();
             aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(passphrase));
             byte[] plain = aes.DecryptCbc(cipher.AsSpan(16), cipher.AsSpan(0, 16));

@@ -124,10 +124,10 @@ namespace ZXP.RebexZip
     /// </summary>
     public static class Secrets
     {
-        /// <summary>Licence key ciphertext (hex) – placeholder: decrypts to "LICENSE_KEY_PLACEHOLDER" (FileDataProvider decrypts it before PDFs are read).</summary>
-        public const string s00003 = "00000000000000000000000000000000F0B9D2C687AECEB954D9D0E84FEA40650375CBB2E1837D14E7A1A6D9ED26CCFA";
-        /// <summary>Passphrase of the licence key – placeholder.</summary>
-        public const string s00004 = "PASSPHRASE_PLACEHOLDER";
+        /// <summary>Licence key ciphertext (hex) of the PDF library: none ships (the stand-in library needs no key).</summary>
+        public const string s00003 = "";
+        /// <summary>Passphrase of the licence key: none.</summary>
+        public const string s00004 = "";
         /// <summary>Message left when a PDF holds no XML attachment: none.</summary>
         public const string s00008 = "";
         public const string s00012 = ".pdf";
