@@ -113,11 +113,6 @@ internal sealed class SignatureBlock : LabeledList
 {
 }
 
-/// <summary>A page area taken over as it stands (image or drawing).</summary>
-internal sealed class ExtractedPageComponent : ElementBase
-{
-}
-
 /// <summary>A list block of the page: its tagged entries (item lines with their positions), with an optional label.</summary>
 internal sealed class TaggedEntryGroup : ElementBase
 {

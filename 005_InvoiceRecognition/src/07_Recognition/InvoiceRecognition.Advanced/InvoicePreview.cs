@@ -114,9 +114,9 @@ internal sealed class AnnotationRenderer
     {
         return r switch
         {
-            TextRun => (220, 40, 40),
+            Heading => (220, 40, 40),
             TextBlockGroup => (30, 160, 80),
-            TextLine => (0, 170, 170),
+            LabeledList => (0, 170, 170),
             TextBlock2 => (150, 100, 50),
             CaptureState s when s.IsFlagged() => (200, 90, 0),
             CaptureState s when s.IsLocked() => (240, 200, 150),

@@ -17,7 +17,7 @@ internal sealed partial class ColumnAssigner
     public PageTextData ExtractPage(IInvoiceDocument document)
     {
         var result = new PageTextData();
-        result.SetSourceName(document.SourceName);
+        result.SetTitle(document.SourceName);
         result.SetAuthor(document.Info().GetAuthor());
         result.SetSubject(document.Info().GetSubject());
         result.SetKeywords(document.Info().GetKeywords());
@@ -25,7 +25,7 @@ internal sealed partial class ColumnAssigner
 
         foreach (NamedIndex bookmark in document.Bookmarks())
         {
-            result.Outline.Add(new Candidate(bookmark.GetName(), bookmark.GetIndex(), bookmark.GetLimit()));
+            result.Candidates.Add(new Candidate(bookmark.GetName(), bookmark.GetIndex(), bookmark.GetLimit()));
         }
 
         var profiles = new Dictionary<string, CaesarDecoder.FontShift>();
@@ -86,10 +86,10 @@ internal sealed partial class ColumnAssigner
                 }
                 else
                 {
-                    IReadOnlyList<TextRun> runs = region.GetIncludeHidden()
+                    IReadOnlyList<TextRun> runs = region.IncludeHidden
                         ? (pageIndex < pageRuns.Count ? pageRuns[pageIndex] : null)
                         : Array.Empty<TextRun>();
-                    layout = detector.BuildLayout(page, runs, region.GetTokens(), !region.GetIncludeHidden(), region.GetIndex());
+                    layout = detector.BuildLayout(page, runs, region.Tokens, !region.IncludeHidden, region.Index);
                 }
 
                 layouts.Add(layout);
@@ -103,9 +103,9 @@ internal sealed partial class ColumnAssigner
         IReadOnlyList<FormField2> formFields = options.GetFlag02()
             ? document.GetFormFields()
             : Array.Empty<FormField2>();
-        HashSet<int> formPages = formFields.Select(GetElementIndex).ToHashSet();
+        HashSet<int> formPages = formFields.Select(DelegateCache.Instance.GetElementSequence).ToHashSet();
 
-        (HashSet<TextLine>[] headerLines, HashSet<TextLine>[] footerLines) = FindRepeatedLines(layouts);
+        (HashSet<TextLine>[] headerLines, HashSet<TextLine>[] footerLines) = ResolveSharedSides(layouts);
 
         for (int layoutIndex = 0; layoutIndex < layouts.Count; layoutIndex++)
         {
@@ -119,7 +119,7 @@ internal sealed partial class ColumnAssigner
                 recognizedPages.Contains(layoutIndex) || formPages.Contains(layoutIndex));
 
             if (regionsByPage.TryGetValue(layoutIndex, out List<(Rect, double)> weightedBounds))
-                ApplyRecognizedRegions(node, weightedBounds);
+                MarkCoveredElements(node, weightedBounds);
 
             result.Annotations.Add(node);
         }
@@ -128,7 +128,7 @@ internal sealed partial class ColumnAssigner
             RepairSplitWords(result, document, recognizedPages, profiles);
 
         AssignColumns(result);
-        NormalizeRows(result);
+        RemovePseudoDuplicatedLines(result);
         MergeRowFields(result);
 
         if (options.GetFlag02())
@@ -245,5 +245,19 @@ internal sealed partial class ColumnAssigner
             : recognized;
 
         return new RegionResult(tokens, rotation, weightedBounds, supplement);
+    }
+
+    private static bool IsVisibleCharacter(Annotation character) => !char.IsWhiteSpace(character.GetCharacter()) && !char.IsControl(character.GetCharacter());
+
+    private static (double, double) GetCharacterCenter(Annotation character)
+        => (character.GetBounds().X + character.GetBounds().Width / 2, character.GetBounds().Y + character.GetBounds().Height / 2);
+
+    /// <summary>Box of a recognised text line in page points.</summary>
+    private sealed class CellBounds
+    {
+        public double Left, Top, Width, Height;
+
+        internal bool ContainsPoint((double X, double Y) point)
+            => point.X >= Left && point.X <= Left + Width && point.Y >= Top && point.Y <= Top + Height;
     }
 }

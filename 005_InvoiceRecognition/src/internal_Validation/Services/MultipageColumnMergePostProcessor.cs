@@ -15,24 +15,26 @@ internal sealed partial class ColumnAssigner
 				foreach (var item in pageGroup.OrderBy(DelegateCache.Instance.GetElementTop).ThenBy(DelegateCache.Instance.GetElementLeft))
 				{
 					var matcher = new FieldMatcher();
-					field = new FormField();
+					field = new FormField
+					{
+						Name = item.Name,
+						Kind = item.GetAnnotationKind() switch
+						{
+							AnnotationKind.Text => FieldKind.Text,
+							AnnotationKind.Checkbox => FieldKind.Checkbox,
+							AnnotationKind.RadioButton => FieldKind.RadioButton,
+							AnnotationKind.ComboBox => FieldKind.ComboBox,
+							AnnotationKind.ListBox => FieldKind.ListBox,
+							AnnotationKind.PushButton => FieldKind.PushButton,
+							AnnotationKind.Signature => FieldKind.Signature,
+							_ => FieldKind.Unknown
+						}
+					};
 					field.Bounds2 = new PdfParserLibrary.DocumentModel.Rect(
 						item.GetQuad().GetX(),
 						item.GetQuad().GetY(),
 						item.GetQuad().GetWidth(),
 						item.GetQuad().GetHeight());
-					field.Name = item.Name;
-					field.Kind = item.GetAnnotationKind() switch
-					{
-						AnnotationKind.Text => FieldKind.Text,
-						AnnotationKind.Checkbox => FieldKind.Checkbox,
-						AnnotationKind.RadioButton => FieldKind.RadioButton,
-						AnnotationKind.ComboBox => FieldKind.ComboBox,
-						AnnotationKind.ListBox => FieldKind.ListBox,
-						AnnotationKind.PushButton => FieldKind.PushButton,
-						AnnotationKind.Signature => FieldKind.Signature,
-						_ => FieldKind.Unknown
-					};
 					field.SetValue(item.GetValue());
 					field.SetCaption(item.GetCaption());
 					matcher.reference = field;

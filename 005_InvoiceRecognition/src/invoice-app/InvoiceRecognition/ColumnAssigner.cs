@@ -49,16 +49,9 @@ internal sealed partial class ColumnAssigner
 
 	private static IEnumerable<TextLine> EnumerateLines(ElementBase element)
 	{
-		foreach (TextLine item in element.Lines)
+		foreach (TextLine item in new LineIterator(-2) { root = element })
 		{
 			yield return item;
-		}
-		foreach (ElementBase child in element.Children)
-		{
-			foreach (TextLine item2 in child.Lines)
-			{
-				yield return item2;
-			}
 		}
 	}
 
@@ -124,9 +117,9 @@ internal sealed partial class ColumnAssigner
 		{
 			return;
 		}
-		HashSet<int> candidateIds = new HashSet<int>(from descriptor in document.Destinations.GetDescriptors()
+		HashSet<int> candidateIds = new HashSet<int>(from descriptor in document.Destinations.AsReadOnly()
 			where replacements.ContainsKey(descriptor.Name)
-			select descriptor.ObjectNumber);
+			select descriptor.Index);
 		if (candidateIds.Count == 0)
 		{
 			return;
@@ -139,7 +132,7 @@ internal sealed partial class ColumnAssigner
 				continue;
 			}
 			List<(TextLine, int)> list = new List<(TextLine, int)>();
-			foreach (TextLine line in GetPageLines(node))
+			foreach (TextLine line in EnumerateLines(node))
 			{
 				for (int j = 0; j < line.Items.Count; j++)
 				{

@@ -58,6 +58,12 @@ internal sealed class SensorReading : IEquatable<SensorReading>
         weight = value;
     }
 
+    /// <summary>Words of the read text.</summary>
+    public int WordCount => label.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length;
+
+    /// <summary>Confidence weighted by the length of the read text.</summary>
+    public double LeftMargin => weight * label.Length;
+
     public override string ToString()
     {
         var builder = new StringBuilder(StringTable.Decode(-430482518));

@@ -8,9 +8,9 @@ internal sealed partial class ColumnAssigner
 {
     private void RemovePseudoDuplicatedLines(PageTextData container)
     {
-        var Candidates = container.Components
-            .Where(C => !string.IsNullOrWhiteSpace(C.Text) && C.AreaRatio > 0)
-            .DistinctBy(C => (NormalizePseudoDuplicateText(C.Text), C.GetPageIndex(), C.GetEndIndex()))
+        var Candidates = container.Candidates
+            .Where(C => !string.IsNullOrWhiteSpace(C.Label) && C.EndIndex < container.Annotations.Count)
+            .DistinctBy(C => (NormalizePseudoDuplicateText(C.Label), C.PageIndex, C.EndIndex))
             .ToList();
         if (Candidates.Count == 0)
         {
@@ -18,23 +18,23 @@ internal sealed partial class ColumnAssigner
         }
 
         var RepresentativeRows = Candidates
-            .GroupBy(C => C.GetPageIndex())
+            .GroupBy(C => C.PageIndex)
             .OrderBy(G => G.Key)
-            .Select(G => (PageIndex: G.Key, DistinctCount: G.Select(C => C.GetEndIndex()).Distinct().Count()))
+            .Select(G => (PageIndex: G.Key, DistinctCount: G.Select(C => C.EndIndex).Distinct().Count()))
             .ToList();
         var minimumLength = RepresentativeRows
             .FirstOrDefault(R => R.DistinctCount >= 3, RepresentativeRows.MaxBy(R => R.DistinctCount)).PageIndex;
-        var Representatives = new Dictionary<ExtractedPageComponent, int>();
-        foreach (var Candidate in Candidates.Where(C => C.GetPageIndex() >= minimumLength))
+        var Representatives = new Dictionary<FormattedBlock, int>();
+        foreach (var Candidate in Candidates.Where(C => C.PageIndex >= minimumLength))
         {
-            var Component = container.Annotations[Candidate.GetEndIndex().Value].GetElements().OfType<ExtractedPageComponent>()
-                .FirstOrDefault(C => ReferenceEquals(C, Candidate.Element));
+            var Component = container.Annotations[Candidate.EndIndex.Value].GetElements().OfType<FormattedBlock>()
+                .FirstOrDefault(C => NormalizePseudoDuplicateText(C.JoinedText()) == NormalizePseudoDuplicateText(Candidate.Label));
             if (Component == null)
             {
                 continue;
             }
 
-            var Level = Math.Clamp(Candidate.GetPageIndex() - minimumLength + 2, 1, 6);
+            var Level = Math.Clamp(Candidate.PageIndex - minimumLength + 2, 1, 6);
             Representatives[Component] = Representatives.TryGetValue(Component, out var Existing) ? Math.Min(Existing, Level) : Level;
         }
 
@@ -47,18 +47,18 @@ internal sealed partial class ColumnAssigner
         {
             for (var i = 0; i < Block.GetElements().Count; i++)
             {
-                if (Block.GetElements()[i] is ExtractedPageComponent Component &&
+                if (Block.GetElements()[i] is FormattedBlock Component &&
                     Representatives.TryGetValue(Component, out var HierarchyLevel) &&
                     HierarchyLevel != Component.PageNumber)
                 {
                     var Elements = Block.GetElements();
-                    var Copy = new ExtractedPageComponent { Bounds2 = Component.Bounds2 };
+                    var Copy = new FormattedBlock { Bounds2 = Component.Bounds2 };
                     Copy.SetOpacity(Component.GetOpacity());
                     Copy.SetStyle(Component.GetStyle());
                     Copy.SetLayer(Component.GetLayer());
-                    Copy.Content = Component.Content;
-                    Copy.Kind = Component.Kind;
-                    Copy.Properties = Component.Properties;
+                    Copy.Runs = Component.Runs;
+                    Copy.Spans = Component.Spans;
+                    Copy.FontSize = Component.FontSize;
                     Copy.PageNumber = HierarchyLevel;
                     Copy.SetVisible(Component.GetVisible());
                     Elements[i] = Copy;
@@ -151,12 +151,12 @@ internal sealed partial class ColumnAssigner
 
     private bool? GetPreferredPosition(Rect ComponentRect, LayoutNode Area)
     {
-        if (ComponentRect.Bottom <= Area.Y * options.GetRatio47())
+        if (ComponentRect.Bottom <= Area.Height * options.GetRatio47())
         {
             return true;
         }
 
-        if (ComponentRect.Y >= Area.Y * (1d - options.GetRatio47()))
+        if (ComponentRect.Y >= Area.Height * (1d - options.GetRatio47()))
         {
             return false;
         }
