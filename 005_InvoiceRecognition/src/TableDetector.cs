@@ -258,7 +258,7 @@ internal sealed partial class TableDetector
             Pairs = pairs
         };
         table.SetLeadingSkip(headerRows);
-        table.SetColumnCount(TableDetector2.CountDataColumns(context.Characters, pairs, headerRows));
+        table.SetColumnCount(TableDetector2.ScoreLeadingNumberColumn(context.Characters, pairs, headerRows));
         table.SetTrailingSkip(0);
         table.SetConfidence(0.9);
         return table;

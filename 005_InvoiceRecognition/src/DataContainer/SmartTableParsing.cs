@@ -66,7 +66,7 @@ internal sealed partial class TableDetector2
             medianValue,
             boundaries.Positions);
 
-        var (numericFlags, overlapFlags) = FlagColumns(
+        var (numericFlags, overlapFlags) = FindAlignedColumns(
             lines,
             columns,
             medianValue);
@@ -77,7 +77,7 @@ internal sealed partial class TableDetector2
 
         // 检查是否有重叠标记
         if (boundaries.IsBoundary.Any(DelegateCache.Instance.PassFlag) &&
-            ShouldSplitTable(lines, columns, numericFlags, boundaries.IsBoundary, hasColumns))
+            IsDominatedByExcludedColumns(lines, columns, numericFlags, boundaries.IsBoundary, hasColumns))
         {
             retryWithSplit = true;
             splitRanges = Enumerable.Range(0, columns.Count)
@@ -89,7 +89,7 @@ internal sealed partial class TableDetector2
 
         if (!columns.Any(DelegateCache.Instance.IsNumberOrDate))
         {
-            if (IsLayoutRejected(regions, boundaries.Positions))
+            if (AreSplitsMostlyCrossed(regions, boundaries.Positions))
             {
                 return null;
             }
@@ -100,18 +100,18 @@ internal sealed partial class TableDetector2
                 return null;
             }
             else if (numericCount == 1 &&
-                     IsSingleNumericColumnAmbiguous(lines, columns, numericFlags))
+                     AreAllowedColumnsSparse(lines, columns, numericFlags))
             {
                 return null;
             }
         }
 
-        if (HasConflictingRows(lines, columns, footerIndex))
+        if (IsNumberedTwoColumnList(lines, columns, footerIndex))
         {
             return null;
         }
 
-        if (!PassesRowCheck(lines, columns, startIndex, footerIndex))
+        if (!HasEnoughTypedColumns(lines, columns, startIndex, footerIndex))
         {
             return null;
         }
@@ -124,7 +124,7 @@ internal sealed partial class TableDetector2
             Pairs = columns
         };
         result.SetLeadingSkip(startIndex);
-        result.SetColumnCount(CountDataColumns(lines, columns, startIndex));
+        result.SetColumnCount(ScoreLeadingNumberColumn(lines, columns, startIndex));
         result.SetTrailingSkip(0);
         result.SetConfidence(0.7);
 

@@ -13,7 +13,7 @@ internal sealed partial class TableDetector2
         {
             for (int c = 0; c < candidates.Count; c++)
             {
-                int weight = row.Items[c].Runs.Sum(LineWeight);
+                int weight = row.Items[c].Runs.Sum(DelegateCache.Instance.CountBlockItems);
                 total += weight;
                 if (isExcluded[c])
                 {
@@ -44,7 +44,7 @@ internal sealed partial class TableDetector2
                 ? StringTable.Decode(-430485511)
                 : dominated ? StringTable.Decode(-430485527) : StringTable.Decode(-430485544))
             + StringTable.Decode(-430500446)
-            + string.Join(StringTable.Decode(-430500446), rows.Take(2).SelectMany(GetLineWords).Select(GetBlockText).Take(4)));
+            + string.Join(StringTable.Decode(-430500446), rows.Take(2).SelectMany(GetLineWords).Select(DelegateCache.Instance.GetBlockText).Take(4)));
 
         return dominated && !suppressed;
     }
@@ -57,7 +57,7 @@ internal sealed partial class TableDetector2
         {
             for (int i = 1; i < positions.Count - 1; i++)
             {
-                var split = new SplitTest { SplitX = positions[i] };
+                var split = new SplitPositionTest { SplitX = positions[i] };
                 if (page.GetSortedDescendants().Any(split.IsLeftOfSplit) && page.GetSortedDescendants().Any(split.IsRightOfSplit))
                 {
                     separating++;
@@ -84,14 +84,14 @@ internal sealed partial class TableDetector2
             return false;
         }
 
-        List<TextBlock> firstWords = rows.Select(GetFirstWord).Where(IsNonBlankWord).ToList();
-        List<int> secondCounts = rows.Select(GetSecondWord).Where(HasWord).Select(SumBlockCountsOfWord).OrderBy(SortKey).ToList();
+        List<TextBlock> firstWords = rows.Select(DelegateCache.Instance.FirstCell).Where(DelegateCache.Instance.IsNotEmpty).ToList();
+        List<int> secondCounts = rows.Select(GetSecondWord).Where(DelegateCache.Instance.IsNotEmpty).Select(DelegateCache.Instance.SumBlockCounts).OrderBy(DelegateCache.Instance.IdentityKey).ToList();
 
         if (firstWords.Count == 0 || secondCounts.Count == 0 || secondCounts[secondCounts.Count / 2] < options.GetRatio55())
         {
             return false;
         }
-        if (firstWords.All(MatchesWordPattern))
+        if (firstWords.All(DelegateCache.Instance.IsTextWord))
         {
             return true;
         }
@@ -107,12 +107,12 @@ internal sealed partial class TableDetector2
 
     private static bool HasEnoughTypedColumns(List<PageContent> rows, List<ValuePair> candidates, int columnIndex, int markerCount)
     {
-        int typed = candidates.Count(HasKind);
+        int typed = candidates.Count(DelegateCache.Instance.HasSecondPart);
         if (markerCount <= 0 || typed < 2)
         {
             if (typed < 3)
             {
-                if (!candidates.Any(IsNumericKind))
+                if (!candidates.Any(DelegateCache.Instance.IsNumericLike))
                 {
                     return candidates.Count == 2 && IsColumnar(rows, columnIndex);
                 }
@@ -123,4 +123,17 @@ internal sealed partial class TableDetector2
 
     [GeneratedRegex(@"^\(?(€|\$|£|¥)?\s?([+\-–—−]\s?)?\d{1,3}([.,\s]\d{3})*([.,]\d+)?\)?\s*(€|\$|£|%)?$")]
     private static partial Regex MoneyRegex();
+
+    private static char KindInitial(ValuePair pair) => pair.GetSecondPart().ToString()[0];
+
+    private static char BoolToDigit(bool value) => value ? '1' : '0';
+
+    private static char FlagToDigit(bool flag) => flag ? '1' : '0';
+
+    private static List<TextBlock> GetLineWords(PageContent row) => row.Items;
+
+    private static TextBlock GetSecondWord(PageContent row) => row.Items[1];
+
+    /// <summary>A list number or bullet: "1", "2.", "3)", "*".</summary>
+    private static bool MatchesListMarker(TextBlock block) => NumberingRegex().IsMatch(block.JoinText().Trim());
 }

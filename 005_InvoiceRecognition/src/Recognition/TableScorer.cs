@@ -54,10 +54,10 @@ internal sealed partial class TableDetector2
             return numericCount * 5 >= column.Count * 4 && firstLength is >= 1 and <= 3 && secondLength >= Math.Max(2, firstLength + 1) ?
                 1 : 0;
         }
-        var baseline = columnKinds.Skip(1).Where(c => c.IsBlankSpan()).ToList();
+        var baseline = columnKinds.Skip(1).Where(DelegateCache.Instance.HasSecondPart).ToList();
         return baseline.Count > 0 &&
-               baseline.All(c => c.IsEmptySpan()) &&
-               baseline.Any(c => c.IsUnboundedSpan())
+               baseline.All(DelegateCache.Instance.IsNumericLike) &&
+               baseline.Any(DelegateCache.Instance.IsNumberOrDate)
             ? 1
             : 0;
     }
@@ -68,19 +68,5 @@ internal sealed partial class TableDetector2
             .Select(r => r.Items[column].JoinText().Trim().Length)
             .DefaultIfEmpty(0)
             .Max();
-    }
-
-    /// <summary>
-    /// Counts the leading label columns (text filled in most body rows) that head each row; one data column stays.
-    /// </summary>
-    internal static int CountDataColumns(List<PageContent> lines, List<ValuePair> columnKinds, int headerRows)
-    {
-        var rows = lines.Skip(headerRows).ToList();
-        var count = 0;
-        while (count < columnKinds.Count - 1
-               && columnKinds[count].GetSecondPart() == FieldValueKind.Text
-               && rows.Count(r => count < r.Items.Count && !r.Items[count].IsEmpty()) * 2 >= rows.Count)
-            count++;
-        return count;
     }
 }

@@ -65,8 +65,9 @@ internal sealed partial class TableDetector2
             return new ValueTuple<List<Region>, List<Region>>(null, null);
         }
 
-        List<Region> upperRegions = GroupColumns(true);
-        List<Region> lowerRegions = GroupColumns(false);
+        var grouper = new ColumnGrouper { Extractor = this, Threshold = splitPosition, Lines = pages };
+        List<Region> upperRegions = grouper.GroupColumns(true);
+        List<Region> lowerRegions = grouper.GroupColumns(false);
         if (upperRegions.Count < options.GetMinTableLineCount() || lowerRegions.Count < options.GetMinTableLineCount())
         {
             return new ValueTuple<List<Region>, List<Region>>(null, null);
@@ -103,7 +104,7 @@ internal sealed partial class TableDetector2
         for (int index = 0; index < intervals.Count; index++)
         {
             List<SearchHit> boundedToYlines = list.Where(X => X.Area.Bottom > intervals[index].Item1 && X.Area.Y < intervals[index].Item2).ToList();
-            bool allMarked = boundedToYlines.Count > 0 && boundedToYlines.All(X => X._lambda == 1);
+            bool allMarked = boundedToYlines.Count > 0 && boundedToYlines.All(DelegateCache.Instance.IsCurrencySign);
             if (allMarked && index + 1 < intervals.Count)
             {
                 intervals[index + 1] = new ValueTuple<double, double>(intervals[index].Item1, intervals[index + 1].Item2);
@@ -150,8 +151,7 @@ internal sealed partial class TableDetector2
 
     internal static bool IsHeadingLine(PageContent line)
     {
-        var words = line.Items.Where(
-            X => X._kind is Kind.Table)
+        var words = line.Items.Where(DelegateCache.Instance.IsNotEmpty2)
             .ToList();
         if (words.Count > 0)
         {
