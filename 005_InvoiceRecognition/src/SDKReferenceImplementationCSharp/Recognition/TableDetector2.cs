@@ -114,15 +114,6 @@ internal sealed partial class TableDetector2
     }
 
 
-    /// <summary>
-    /// Splits the lines at the first vertical gap wider than the line height allows; (null, null) when there is none.
-    /// </summary>
-    internal (List<Region>, List<Region>) SplitByGap(List<Region> lines)
-    {
-        var groups = GroupByVerticalGap(lines);
-        return groups.Count < 2 ? (null, null) : (groups[0], groups.Skip(1).SelectMany(g => g).ToList());
-    }
-
     private List<List<Region>> GroupByVerticalGap(List<Region> lines)
     {
         var  lineGroups = new List<List<Region>>();

@@ -36,7 +36,7 @@ internal sealed partial class TableDetector2
         public System.Func<System.Collections.Generic.List<Region>, bool> CanSplit;
         internal void SplitRecursive(System.Collections.Generic.List<Region> regions, int count, System.Collections.Generic.List<Region> bestRun)
         {
-            var (left, right) = Owner.SplitByGap(regions);
+            var (left, right) = Owner.splitDocumentInTables(regions);
             if (left != null && right != null) {
                 SplitRecursive(left, 0, null);
                 SplitRecursive(right, 0, null);

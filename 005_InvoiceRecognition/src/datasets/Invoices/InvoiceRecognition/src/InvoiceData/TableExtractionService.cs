@@ -36,6 +36,7 @@ internal sealed partial class TableDetector2
         {
             return new ValueTuple<List<Region>, List<Region>>(null, null);
         }
+        var grouper = new ColumnGrouper { Extractor = this, Threshold = splitPosition, Lines = pages };
         int upperTable = 0, lowerTable = 0;
         foreach (Region word in pages)
         {
@@ -44,16 +45,16 @@ internal sealed partial class TableDetector2
             {
               continue;  
             }
-            if (charLines.Count(X => X.Area.Bottom > 842 - splitPosition) * 2 <= charLines.Count)
+            if (charLines.Count(grouper.IsBlockInGroup) * 2 <= charLines.Count)
             {
-                List<double> yValues = charLines.Select(x => x.Area.Y).ToList();
-                if (yValues.Select(y => y).All(x => x > splitPosition))
+                List<double> yValues = charLines.Select(DelegateCache.Instance.SelectCenterX).ToList();
+                if (yValues.Select(y => y).All(grouper.IsAbove))
                 {
                     upperTable++;
                 }
                 else
                 {
-                    if (yValues.All(X => X < splitPosition))
+                    if (yValues.All(grouper.IsBelow))
                     {
                         lowerTable++;
                     }
@@ -65,7 +66,6 @@ internal sealed partial class TableDetector2
             return new ValueTuple<List<Region>, List<Region>>(null, null);
         }
 
-        var grouper = new ColumnGrouper { Extractor = this, Threshold = splitPosition, Lines = pages };
         List<Region> upperRegions = grouper.GroupColumns(true);
         List<Region> lowerRegions = grouper.GroupColumns(false);
         if (upperRegions.Count < options.GetMinTableLineCount() || lowerRegions.Count < options.GetMinTableLineCount())
@@ -78,7 +78,7 @@ internal sealed partial class TableDetector2
     private static List<ValueTuple<double, double>> MergeOverlapping(IEnumerable<Rect> textLines, double lineSeparatorSize)
     {
         // this method finds and merges YLines and, return coordinates for the found lines
-        List<ValueTuple<double, double>> YLines = textLines.Select(x => (x.Bottom, x.Y)).OrderBy(x => x.Bottom).ToList();
+        List<ValueTuple<double, double>> YLines = textLines.Select(DelegateCache.Instance.ToSpan).OrderBy(DelegateCache.Instance.SelectSpanStart).ToList();
         List<ValueTuple<double, double>> result = new List<ValueTuple<double, double>>();
         foreach (var YLine in YLines)
         {
@@ -103,7 +103,8 @@ internal sealed partial class TableDetector2
         List<ValueTuple<double, double>> result = new List<ValueTuple<double, double>>();
         for (int index = 0; index < intervals.Count; index++)
         {
-            List<SearchHit> boundedToYlines = list.Where(X => X.Area.Bottom > intervals[index].Item1 && X.Area.Y < intervals[index].Item2).ToList();
+            var matcher = new ColumnRangeMatcher { Ranges = intervals, RangeIndex = index };
+            List<SearchHit> boundedToYlines = list.Where(matcher.IsCenterInRange).ToList();
             bool allMarked = boundedToYlines.Count > 0 && boundedToYlines.All(DelegateCache.Instance.IsCurrencySign);
             if (allMarked && index + 1 < intervals.Count)
             {
