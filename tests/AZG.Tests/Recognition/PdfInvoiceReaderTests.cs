@@ -35,7 +35,7 @@ public class PdfInvoiceReaderTests
         Assert.Equal(1190m, invoice.Gross);
     }
 
-    private static void DrawInvoice(string file)
+    internal static void DrawInvoice(string file)
     {
         if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new SansResolver();
         using var document = new PdfSharp.Pdf.PdfDocument();
