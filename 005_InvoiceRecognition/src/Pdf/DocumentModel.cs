@@ -39,7 +39,15 @@ internal class Paragraph : ElementBase
     /// <summary>Size most of its text has.</summary>
     public double DominantSize { get; set; }
 
-    public double FontSize { get; set; }
+    private double? _fontSize;
+
+    /// <summary>Size most of its text has (the words' sizes weighted by their length), unless set.</summary>
+    public double FontSize
+    {
+        get => _fontSize ?? Members.SelectMany(line => line.Items).GroupBy(hit => hit.Score)
+            .MaxBy(group => group.Sum(hit => hit.Label.Length))?.Key ?? 0;
+        set => _fontSize = value;
+    }
 
     public string FontName { get; set; } = string.Empty;
 
@@ -67,7 +75,7 @@ internal class VisualElement : Paragraph
 
     public string Text { get; set; } = string.Empty;
 
-    public double FontHeight { get; set; }
+    public double FontHeight { get => FontSize; set => FontSize = value; }
 
     public bool GetVisible() => _visible;
 
@@ -75,14 +83,6 @@ internal class VisualElement : Paragraph
 }
 
 internal sealed class Heading : VisualElement
-{
-}
-
-internal sealed class FormattedBlock : VisualElement
-{
-}
-
-internal sealed class LayoutElement : VisualElement
 {
 }
 

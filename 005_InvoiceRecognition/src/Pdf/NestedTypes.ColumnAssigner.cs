@@ -40,13 +40,13 @@ internal sealed partial class ColumnAssigner
 
         internal List<ElementBase> GetChildBlocks(LayoutNode node) => node.GetChildren();
 
-        internal double GetSampleValue(FormattedBlock block) => block.FontSize;
+        internal double GetSampleValue(Heading block) => block.FontSize;
 
         internal double GetSortValue(double value) => value;
 
-        internal (int, bool) GetGroupKeyPair(IGrouping<(int, bool), FormattedBlock> group) => group.Key;
+        internal (int, bool) GetGroupKeyPair(IGrouping<(int, bool), Heading> group) => group.Key;
 
-        internal int GetGroupSampleCount(IGrouping<(int, bool), FormattedBlock> group) => group.Count();
+        internal int GetGroupSampleCount(IGrouping<(int, bool), Heading> group) => group.Count();
 
         internal int GetFirstKeyPart((int, bool) key) => key.Item1;
 
@@ -66,7 +66,7 @@ internal sealed partial class ColumnAssigner
         public Dictionary<double, int> RankByValue;
         public Dictionary<(int, bool), int> CountByKey;
 
-        internal (int, bool) GetSampleKey(FormattedBlock block) => (RankByValue[block.FontSize], block.GetVisible());
+        internal (int, bool) GetSampleKey(Heading block) => (RankByValue[block.FontSize], block.GetVisible());
 
         /// <summary>A size and emphasis that few blocks share marks a heading level.</summary>
         internal bool IsSignificantKey((int, bool) key)

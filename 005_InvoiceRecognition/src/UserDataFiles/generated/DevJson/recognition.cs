@@ -7,9 +7,9 @@ internal sealed partial class ColumnAssigner {
     private void AssignColumns(PageTextData page) {
         ClusterState state = new ClusterState();
         state.Owner = this;
-        List<FormattedBlock> blocks = page.Annotations
+        List<Heading> blocks = page.Annotations
             .SelectMany(DelegateCache.Instance.GetChildBlocks)
-            .OfType<FormattedBlock>()
+            .OfType<Heading>()
             .ToList();
         if (blocks.Count == 0) {
             return;
@@ -49,7 +49,7 @@ internal sealed partial class ColumnAssigner {
         }
         foreach (LayoutNode node in page.Annotations) {
             for (int i = 0; i < node.GetChildren().Count; i++) {
-                FormattedBlock block = (object)node.GetChildren()[i] as FormattedBlock;
+                Heading block = (object)node.GetChildren()[i] as Heading;
                 if (block == null) {
                     continue;
                 }
@@ -59,7 +59,7 @@ internal sealed partial class ColumnAssigner {
                 }
                 List<ElementBase> children = node.GetChildren();
                 int position = i;
-                FormattedBlock replacement = new FormattedBlock { Bounds2 = block.Bounds2 };
+                Heading replacement = new Heading { Bounds2 = block.Bounds2 };
                 replacement.SetOpacity(block.GetOpacity());
                 replacement.SetStyle(block.GetStyle());
                 replacement.SetLayer(block.GetLayer());

@@ -24,10 +24,10 @@ internal sealed partial class ColumnAssigner
             .ToList();
         var minimumLength = RepresentativeRows
             .FirstOrDefault(R => R.DistinctCount >= 3, RepresentativeRows.MaxBy(R => R.DistinctCount)).PageIndex;
-        var Representatives = new Dictionary<FormattedBlock, int>();
+        var Representatives = new Dictionary<Heading, int>();
         foreach (var Candidate in Candidates.Where(C => C.PageIndex >= minimumLength))
         {
-            var Component = container.Annotations[Candidate.EndIndex.Value].GetElements().OfType<FormattedBlock>()
+            var Component = container.Annotations[Candidate.EndIndex.Value].GetElements().OfType<Heading>()
                 .FirstOrDefault(C => NormalizePseudoDuplicateText(C.JoinedText()) == NormalizePseudoDuplicateText(Candidate.Label));
             if (Component == null)
             {
@@ -47,12 +47,12 @@ internal sealed partial class ColumnAssigner
         {
             for (var i = 0; i < Block.GetElements().Count; i++)
             {
-                if (Block.GetElements()[i] is FormattedBlock Component &&
+                if (Block.GetElements()[i] is Heading Component &&
                     Representatives.TryGetValue(Component, out var HierarchyLevel) &&
                     HierarchyLevel != Component.PageNumber)
                 {
                     var Elements = Block.GetElements();
-                    var Copy = new FormattedBlock { Bounds2 = Component.Bounds2 };
+                    var Copy = new Heading { Bounds2 = Component.Bounds2 };
                     Copy.SetOpacity(Component.GetOpacity());
                     Copy.SetStyle(Component.GetStyle());
                     Copy.SetLayer(Component.GetLayer());

@@ -206,9 +206,10 @@ internal sealed partial class ColumnDetector2
       if (averageFontHeight > 0 && pdfTextData.FontSize >= averageFontHeight * options.GetRatio45())
       {
         // 字体高度大于当前页平均值LayoutHeightRatio倍(Font height greater than LayoutHeightRatio times the average height of the current page)
-        var layoutData = new LayoutElement
+        var layoutData = new Heading
         {
-          Bounds2 = pdfTextData.Bounds2
+          Bounds2 = pdfTextData.Bounds2,
+          Members = pdfTextData.Members
         };
         // Layout置信度更高(Layout confidence is higher)
         layoutData.SetConfidence(0.8);
@@ -224,9 +225,10 @@ internal sealed partial class ColumnDetector2
       else if (IsParagraphLine(pdfTextData, averageFontHeight))
       {
         // 当前值异常(与历史值比较)(Current value is abnormal (compared with historical values))
-        var layoutData = new LayoutElement
+        var layoutData = new Heading
         {
-          Bounds2 = pdfTextData.Bounds2
+          Bounds2 = pdfTextData.Bounds2,
+          Members = pdfTextData.Members
         };
         layoutData.SetConfidence(0.7);
         layoutData.SetStyle(pdfTextData.GetStyle());
