@@ -1,0 +1,64 @@
+using System.Net;
+using System.Net.Sockets;
+using MailSink;
+using MelroLia;
+using PdfSharp.Drawing;
+using Xunit;
+
+namespace AZG.Tests.AZGProcessor;
+
+/// <summary>Issues 15 and 21: AZGProcessor from its entry point (StartupRunner.Main) on a data root of its own.</summary>
+[Collection("Service")]
+public class ProcessorStartTests
+{
+    private static string NewRoot()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "azg-processor-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(root);
+        return root;
+    }
+
+    [Fact]
+    public void AOnePassRunsInTheDemoAndStopsOnceItHasRunOut()
+    {
+        string root = NewRoot();
+        Assert.Equal(0, StartupRunner.Main(["-profile", root, "-once"]));
+
+        // the first use recorded by that start, moved 31 days back: the demo is over, nothing is processed
+        string firstUse = Path.Combine(root, "FirstUse.dat");
+        string[] entry = File.ReadAllText(firstUse).Trim().Split('=');
+        File.WriteAllText(firstUse, entry[0] + "=" + DateTime.Parse(entry[1]).AddDays(-31).ToString("yyyy-MM-dd"));
+        Assert.Equal(2, StartupRunner.Main(["-profile", root, "-once"]));
+    }
+
+    [Fact]
+    public void TheSelfTestPassesThroughTheRealClasses()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var sink = new GraphSink(Path.Combine(NewRoot(), "sink"), port);
+        Environment.SetEnvironmentVariable(GraphAuthHelper.GraphEndpointEnvironmentVariable, $"http://127.0.0.1:{port}/v1.0");
+
+        Assert.Equal(0, StartupRunner.Main(["-core"]));
+    }
+
+    [Fact]
+    public void VerifyPdfAPassesAPdfAndFailsAFileThatIsNone()
+    {
+        string root = NewRoot();
+        string pdf = Path.Combine(root, "Rechnung.pdf");
+        using (var document = new PdfSharp.Pdf.PdfDocument())
+        {
+            using (var g = XGraphics.FromPdfPage(document.AddPage()))
+                g.DrawRectangle(XBrushes.Black, 72, 100, 120, 60);
+            document.Save(pdf);
+        }
+        string text = Path.Combine(root, "Notiz.pdf");
+        File.WriteAllText(text, "keine PDF-Datei");
+
+        Assert.Equal(0, StartupRunner.Main(["-verifypdfa", pdf]));
+        Assert.Equal(1, StartupRunner.Main(["-verifypdfa", pdf, text]));
+    }
+}
