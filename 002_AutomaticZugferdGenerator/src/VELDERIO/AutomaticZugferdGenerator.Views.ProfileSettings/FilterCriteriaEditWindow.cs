@@ -149,11 +149,11 @@ namespace AutomaticZugferdGenerator.Views {
         private static List<(FilterOperator op, string name)> GetOperatorsForCategory(PropertyCategory category) {
             return category switch {
                 PropertyCategory.Text => new() {
-                    (FilterOperator.Is, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.Is)),
+                    (FilterOperator.IsEqualTo, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.IsEqualTo)),
                     (FilterOperator.IsNot, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.IsNot)),
                     (FilterOperator.Contains, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.Contains)),
                     (FilterOperator.DoesNotContain, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.DoesNotContain)),
-                    (FilterOperator.BeginsWith, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.BeginsWith)),
+                    (FilterOperator.StartsWith, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.StartsWith)),
                     (FilterOperator.EndsWith, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.EndsWith)),
                     (FilterOperator.IsEmpty, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.IsEmpty)),
                     (FilterOperator.IsNotEmpty, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.IsNotEmpty))
@@ -166,17 +166,17 @@ namespace AutomaticZugferdGenerator.Views {
                 PropertyCategory.Number => new() {
                     (FilterOperator.LessThan, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.LessThan)),
                     (FilterOperator.GreaterThan, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.GreaterThan)),
-                    (FilterOperator.EqualTo, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.EqualTo)),
-                    (FilterOperator.NotEqualTo, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.NotEqualTo)),
+                    (FilterOperator.Equals, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.Equals)),
+                    (FilterOperator.NotEquals, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.NotEquals)),
                     (FilterOperator.Between, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.Between))
                 },
                 PropertyCategory.Date => new() {
                     (FilterOperator.Equals, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.Equals)),
-                    (FilterOperator.After, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.After)),
+                    (FilterOperator.NewerThan, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.NewerThan)),
                     (FilterOperator.DateBetween, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.DateBetween))
                 },
                 PropertyCategory.Type => new() {
-                    (FilterOperator.TypeIs, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.TypeIs))
+                    (FilterOperator.Is, FilterCriteriaDisplayHelper.GetOperatorName(FilterOperator.Is))
                 },
                 _ => new()
             };
@@ -260,7 +260,7 @@ namespace AutomaticZugferdGenerator.Views {
         }
         private static ComboBox CreateSizeUnitCombo() {
             var combo = new ComboBox { Width = 80 };
-            combo.Items.Add(new ComboBoxItem { Content = "Bytes", Tag = FileSizeValue.Units.Bytes });
+            combo.Items.Add(new ComboBoxItem { Content = "Bytes", Tag = FileSizeValue.Units.B });
             combo.Items.Add(new ComboBoxItem { Content = "KB", Tag = FileSizeValue.Units.KB });
             combo.Items.Add(new ComboBoxItem { Content = "MB", Tag = FileSizeValue.Units.MB });
             return combo;
@@ -406,7 +406,7 @@ namespace AutomaticZugferdGenerator.Views {
                 case PropertyCategory.Size:
                     criteria.SizeSettings = new FileSizeFilter {
                         Operator = op switch {
-                            FilterOperator.LessThan => FileSizeFilter.ComparisonOperators.LessThan,
+                            FilterOperator.LessThan => FileSizeFilter.ComparisonOperators.LowerThan,
                             FilterOperator.GreaterThan => FileSizeFilter.ComparisonOperators.GreaterThan,
                             _ => FileSizeFilter.ComparisonOperators.Between
                         },
@@ -429,7 +429,7 @@ namespace AutomaticZugferdGenerator.Views {
                 case PropertyCategory.Date:
                     criteria.DateSettings = new DateFilter {
                         Operator = op == FilterOperator.Equals ? DateFilter.ComparisonOperators.EqualTo
-                            : op == FilterOperator.After ? DateFilter.ComparisonOperators.BeforeOrAfter : DateFilter.ComparisonOperators.Between
+                            : op == FilterOperator.NewerThan ? DateFilter.ComparisonOperators.BeforeOrAfter : DateFilter.ComparisonOperators.Between
                     };
                     if (op == FilterOperator.DateBetween) {
                         criteria.DateSettings.DateFrom = _dateFrom?.SelectedDate?.DateTime ?? new DateTime(DateTime.Today.Year, 1, 1);
@@ -475,7 +475,7 @@ namespace AutomaticZugferdGenerator.Views {
                 Operator = op,
                 TextValue = textValue,
                 EvaluateLeadingAndTrailingSpaces = SpacesCheck!.IsChecked == true,
-                Connector = _existing?.Connector ?? FilterLogicConnector.AND,
+                Connector = _existing?.Connector ?? FilterLogicConnector.And,
                 Active = _existing?.Active ?? true
             };
             var preview = new FilterSplitPreviewWindow();

@@ -176,7 +176,7 @@ namespace AutomaticZugferdGenerator.Views.ProfileSettings
                 return;
             }
 
-            bool isDark = Application.Current?.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark;
+            bool isDark = Avalonia.Application.Current?.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark;
             bool isGroupA = (row.GroupIndex & 1) == 0;
             e.Row.Background = isGroupA
                 ? (isDark ? GroupADark : GroupALight)

@@ -141,6 +141,8 @@ namespace MelroLia
         /// <returns>True if the propertyValue matches the filter; otherwise false</returns>
         public bool IsMatch(string filterText, string propertyValue, FilterOperator filterOperator, bool evaluateLeadingAndTrailingSpaces)
         {
+            if (filterOperator is FilterOperator.IsEmpty or FilterOperator.IsNotEmpty)
+                return string.IsNullOrEmpty(propertyValue) == (filterOperator == FilterOperator.IsEmpty);
             if (filterText == null)
                 filterText = string.Empty;
 

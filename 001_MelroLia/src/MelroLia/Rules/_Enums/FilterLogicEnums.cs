@@ -27,6 +27,13 @@ namespace MelroLia
         NotInList,
         NotInRange,
         NotInDateRange,
+        // Named by the GUI's filter editor and its operator names (FilterCriteriaEditWindow, FilterCriteriaDisplayHelper).
+        IsEmpty,
+        IsNotEmpty,
+        MatchesRegex,
+        FuzzyMatches,
+        GraterEqualThen,
+        LessEqualThen,
     }
 
     /// <summary>

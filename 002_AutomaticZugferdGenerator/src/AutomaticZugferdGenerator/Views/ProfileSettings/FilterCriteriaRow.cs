@@ -58,7 +58,7 @@ public sealed class FilterCriteriaRow
         {
             if (_connectorIndex == value) return;
             _connectorIndex = value;
-            if (Source is not null) Source.Connector = value == 1 ? FilterLogicConnector.Group : FilterLogicConnector.And;
+            if (Source is not null) Source.Connector = value == 1 ? FilterLogicConnector.Or : FilterLogicConnector.And;
             OnConnectorChanged?.Invoke();
         }
     }
@@ -158,7 +158,7 @@ public static class FilterPreviewHelper
     // theme-dependent brush per row.
     public static List<FilterPreviewRow> ToDisplayRows(List<FilterPreviewResult> results)
     {
-        bool isDark = Application.Current?.ActualThemeVariant == ThemeVariant.Dark;
+        bool isDark = Avalonia.Application.Current?.ActualThemeVariant == ThemeVariant.Dark;
         var green = isDark ? GreenDark : GreenLight;
         var red = isDark ? RedDark : RedLight;
         var gray = isDark ? GrayDark : GrayLight;

@@ -52,14 +52,14 @@ public static class FilterCriteriaDisplayHelper
 
     public static string GetOperatorName(FilterOperator op) => op switch
     {
-        FilterOperator.Equal        => UIStrings.Get("ProfileSettings.Op.Equal"),
-        FilterOperator.Unequal      => UIStrings.Get("ProfileSettings.Op.Unequal"),
+        FilterOperator.IsEqualTo      => UIStrings.Get("ProfileSettings.Op.Equal"),
+        FilterOperator.DoesNotEqual    => UIStrings.Get("ProfileSettings.Op.Unequal"),
         FilterOperator.Contains     => UIStrings.Get("ProfileSettings.Op.Contains"),
-        FilterOperator.NotContains  => UIStrings.Get("ProfileSettings.Op.NotContains"),
+        FilterOperator.DoesNotContain => UIStrings.Get("ProfileSettings.Op.NotContains"),
         FilterOperator.IsEmpty      => UIStrings.Get("ProfileSettings.Op.IsEmpty"),
         FilterOperator.IsNotEmpty   => UIStrings.Get("ProfileSettings.Op.IsNotEmpty"),
-        FilterOperator.GraterThen   => UIStrings.Get("ProfileSettings.Op.GraterThen"),
-        FilterOperator.LessThen     => UIStrings.Get("ProfileSettings.Op.LessThen"),
+        FilterOperator.GreaterThan  => UIStrings.Get("ProfileSettings.Op.GraterThen"),
+        FilterOperator.LessThan    => UIStrings.Get("ProfileSettings.Op.LessThen"),
         FilterOperator.StartsWith   => UIStrings.Get("ProfileSettings.Op.StartsWith"),
         FilterOperator.EndsWith     => UIStrings.Get("ProfileSettings.Op.EndsWith"),
         FilterOperator.MatchesRegex => UIStrings.Get("ProfileSettings.Op.MatchesRegex"),
@@ -128,7 +128,7 @@ public static class FilterCriteriaDisplayHelper
             ValueDisplay = GetValueDisplay(c),
             GroupIndex = index < groupIndices.Count ? groupIndices[index] : 0,
             IsFirstRow = index == 0,
-            ConnectorIndex = c.Connector == FilterLogicConnector.AND ? 1 : 0,
+            ConnectorIndex = c.Connector == FilterLogicConnector.Or ? 1 : 0,
         }).ToList();
     }
 
