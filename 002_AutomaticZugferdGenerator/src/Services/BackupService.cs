@@ -80,7 +80,7 @@ public sealed class BackupService
                     state.LastAutoBackupUtc, state.LastProfileChangeUtc))
                 return;
 
-            BackupManager.CreateBackup(AppData.Root, opt, auto: true, out _);
+            BackupManager.CreateBackup(AppData.Root, opt, updateStamp: true, out _);
         }
         catch (Exception ex)
         {
@@ -108,7 +108,7 @@ public sealed class BackupService
                     state.LastAutoBackupUtc, state.LastProfileChangeUtc))
                 return;
 
-            BackupManager.CreateBackup(AppData.Root, opt, auto: true, out _);
+            BackupManager.CreateBackup(AppData.Root, opt, updateStamp: true, out _);
         }
         catch (Exception ex)
         {
@@ -117,7 +117,7 @@ public sealed class BackupService
     }
 
     public bool CreateBackupNow(out string result) =>
-        BackupManager.CreateBackup(AppData.Root, AppData.Options.Backup, auto: true, out result);
+        BackupManager.CreateBackup(AppData.Root, AppData.Options.Backup, updateStamp: true, out result);
 
     public bool Restore(string zipPath, out string error)
     {

@@ -10,6 +10,8 @@ public sealed class ProfileTask
 {
     public TaskType Type { get; set; } = TaskType.Rename;
     public bool Active { get; set; } = true;
+    /// <summary>Tells tasks apart in the GUI's page cache; not saved.</summary>
+    [JsonIgnore] public Guid Id { get; } = Guid.NewGuid();
 
     // ─── File tasks (rename, move, copy) ────────────────────────────────
     /// <summary>Target folder (placeholders allowed); empty keeps the file's folder.</summary>

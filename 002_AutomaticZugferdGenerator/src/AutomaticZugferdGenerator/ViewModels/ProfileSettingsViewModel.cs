@@ -380,7 +380,7 @@ public partial class ProfileSettingsViewModel : ViewModelBase
 						if (check.HasExpected)
 						{
 							withSoll++;
-							if (check.Outcome == Outcome.Unchanged)
+							if (check.Outcome == Outcome.GueltigRichtig)
 							{
 								unchanged++;
 							}

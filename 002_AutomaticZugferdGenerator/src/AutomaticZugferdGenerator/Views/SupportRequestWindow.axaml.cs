@@ -166,7 +166,7 @@ public partial class SupportRequestWindow : Window
     }
 
     private void OnAgreementOpenClick(object? sender, RoutedEventArgs e)
-        => AppData.OpenUrl(MainWindowViewModel.AgreementUrl);
+        => AppData.OpenUrl(AppInfo.AgreementUrl);
 
     /// <summary>Gemeinsamer Beginn der Aktionen: Anfrage bauen, Fall-ID vergeben.</summary>
     private SupportRequest Prepare()

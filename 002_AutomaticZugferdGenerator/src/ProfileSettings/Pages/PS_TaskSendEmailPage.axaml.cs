@@ -167,7 +167,7 @@ public partial class PS_TaskSendEmailPage : UserControl
 
         if (resolution.Origin != RecipientOrigin.Invoice && resolution.Row is { } row)
         {
-            preview += Environment.NewLine + UIStrings.Format("matchedRow", row.Line, row.Row);
+            preview += Environment.NewLine + UIStrings.Format("matchedRow", row.Path, row.Key);
         }
 
         CsvPreviewBox.Text = preview;

@@ -404,13 +404,13 @@ public partial class PS_DatenextrahierungPage : UserControl
 
         return s.Kind switch
         {
-            RuleSourceKind.Region => UIStrings.Format("ExtractionPage.Source.Region", s.Page),
+            RuleSourceKind.Rectangle => UIStrings.Format("ExtractionPage.Source.Region", s.Page),
 
-            RuleSourceKind.Anchor => s.Labels.Count != 0
+            RuleSourceKind.Label => s.Labels.Count != 0
                 ? UIStrings.Format("ExtractionPage.Source.Anchor", anchor, AnchorWhere(s.Where))
                 : UIStrings.Format("ExtractionPage.Source.AnchorNoLabel", AnchorWhere(s.Where)),
 
-            RuleSourceKind.Derived => s.Where == "Seite"
+            RuleSourceKind.Auto => s.Where == "Seite"
                 ? UIStrings.Get("ExtractionPage.Source.DerivedPage")
                 : s.Labels.Count > 0
                     ? UIStrings.Format("ExtractionPage.Source.DerivedOrFallback", anchor)
@@ -422,7 +422,7 @@ public partial class PS_DatenextrahierungPage : UserControl
                 ? UIStrings.Format("ExtractionPage.Source.Pattern", anchor)
                 : UIStrings.Get("ExtractionPage.Source.PatternNoLabel"),
 
-            RuleSourceKind.Label => UIStrings.Format("ExtractionPage.Source.Label", anchor),
+            RuleSourceKind.Buyer => UIStrings.Format("ExtractionPage.Source.Label", anchor),
 
             RuleSourceKind.Profile => UIStrings.Get("ExtractionPage.Source.Profile"),
 

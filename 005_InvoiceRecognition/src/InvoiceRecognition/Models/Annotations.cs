@@ -10,5 +10,9 @@ namespace InvoiceRecognition
 		PreviousPayments,
 		Type,
 		Auto,
+		// Described by the GUI's extraction page (PS_DatenextrahierungPage.DescribeSource).
+		Fixed,
+		Pattern,
+		Profile,
 	}
 }

@@ -34,13 +34,13 @@ public partial class SampleFile : ObservableObject
         Result is null ? UIStrings.Get("res_NXR8xOY6Sp8d1rWvfxAstLWB") : Result.Rejected ? UIStrings.Format("res_wdgqeMMFTH9oSshHW5Wm26aH", Result.RejectionReasons.First()) : UIStrings.Format("res_DP9RxGkN1h8GpiiWAo7jCjee", Result.Model.Lines.Count, Result.Model.Gross.ToString("0.00"));
 
     /// <summary>The check against the regression list, in words — empty when the file is not on the list yet.</summary>
-    public string Mark => Check is null ? string.Empty : !Confirmed ? (!Check.HasExpected ? UIStrings.Get("res_kQ4nVb7TzR2mW8xLpH3sJd5Y") : UIStrings.Format("res_3pVLKaNxWOXRG1puJgH81Vrs", RegressionCheck.OutcomeText(Check.Outcome).Replace(" — ", string.Empty))) : UIStrings.Get(Check.Outcome == Outcome.Converts ? "res_cPZ66z7ONImjT1T9XNUFIGBm" : "res_Ab1DDEGsJzWirXNyLhKzO5Mf");
+    public string Mark => Check is null ? string.Empty : !Confirmed ? (!Check.HasExpected ? UIStrings.Get("res_kQ4nVb7TzR2mW8xLpH3sJd5Y") : UIStrings.Format("res_3pVLKaNxWOXRG1puJgH81Vrs", RegressionCheck.OutcomeText(Check.Outcome).Replace(" — ", string.Empty))) : UIStrings.Get(Check.Outcome == Outcome.GueltigRichtig ? "res_cPZ66z7ONImjT1T9XNUFIGBm" : "res_Ab1DDEGsJzWirXNyLhKzO5Mf");
 
     /// <summary>Whether the last run failed on the file or rejected it.</summary>
     public bool StatusIsError => Error is not null || (Result?.Rejected ?? false);
 
     /// <summary>Whether the check expects the file to convert.</summary>
-    public bool MarkIsOk => Check?.Outcome is Outcome.Converts;
+    public bool MarkIsOk => Check?.Outcome is Outcome.GueltigRichtig;
 
     /// <summary>Whether the check holds an expectation other than a conversion.</summary>
     public bool MarkIsError => !MarkIsOk && Check is { HasExpected: true };

@@ -574,7 +574,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var transition = _malfunctionTracker.Update(result.AnyStillstand && !waitingForLicense, now, thresholdMinutes);
         switch (transition)
         {
-            case MalfunctionAlarmTracker.Transition.Raised:
+            case MalfunctionAlarmTracker.Transition.Notify:
                 _malfunctionSinceUtc = result.ReportSinceUtc;
                 HasMalfunction = true;
                 MalfunctionHintText = UIStrings.Format(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_JP9MAPCA2_ZZA_JQ3, result.ReportSinceUtc.ToLocalTime().ToString(Dje.zLLAJEMRS9T_59YNTQT_7TGK_3NX3YEAYHTS58DZ7D4_JP9MAPCA2_ZZA_JMK));
@@ -584,7 +584,7 @@ public partial class MainWindowViewModel : ViewModelBase
                     _ = Task.Run(() => MalfunctionNotifier.Report(AppData.Root, AppData.Options, message, out _));
                 }
                 break;
-            case MalfunctionAlarmTracker.Transition.Cleared:
+            case MalfunctionAlarmTracker.Transition.Recovered:
                 HasMalfunction = false;
                 MalfunctionHintText = string.Empty;
                 break;
@@ -733,8 +733,8 @@ public partial class MainWindowViewModel : ViewModelBase
             if (manager.IsPurchased)
             {
                 var expiryHint = LicenseDisplay.GetExpiryHint(
-                    isPurchased: true,
-                    isLifetime: manager.IsLifetime,
+                    purchasedLicense: true,
+                    lifetime: manager.IsLifetime,
                     shownExpiration: LicenseDisplay.GetShownExpiration(manager.MaxDate),
                     today: DateTime.Today);
 

@@ -96,7 +96,7 @@ public partial class DraftSendWindow : Window
             string error = string.Empty;
             var sw = System.Diagnostics.Stopwatch.StartNew();
             bool sentOk = await Task.Run(() =>
-                EmailDrafts.Send(AppData.Root, row.Info, settings, ref error));
+                EmailDrafts.Send(AppData.Root, row.Info, settings, out error));
 
             if (sentOk)
             {

@@ -58,7 +58,7 @@ public partial class PS_StammdatenPage : UserControl
             if (found is not null) _vm.TakeSeller(found.Value.Seller);
             ExtractText.Text = found is null
                 ? UIStrings.Get("PS_Stamm_Extract_None")
-                : UIStrings.Format("PS_Stamm_Extract_From", found.Value.File);
+                : UIStrings.Format("PS_Stamm_Extract_From", found.Value.Sample);
         }
         catch (Exception ex)
         {

@@ -307,7 +307,7 @@ public partial class RulesEditorViewModel : ObservableObject
     /// <summary>Files that failed to process or whose result was rejected.</summary>
     private int ProblemCount =>
         Files.Count(f => f.Error != null || f.Result?.Rejected == true);
-    private int InvalidCount => Files.Count(f => f.Result?.Validation.IsBad == true);
+    private int InvalidCount => Files.Count(f => f.Result?.Validation.IsInvalid == true);
 
     private void UpdateStatus()
     {
