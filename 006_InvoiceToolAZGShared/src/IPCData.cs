@@ -6,12 +6,12 @@ namespace PrisaRel
     public static partial class IPCData
     {
         public static string KeyOverride { get; set; } = null;
-        static string GetKeyPath() => KeyOverride ?? (@base64Decode("SEtFWV9DVVJSRU5UX1VTRVJc") + AppInfo.RegistryPath);
+        static string GetKeyPath() => KeyOverride ?? ("SOFTWARE\\" + @base64Decode("QVhQQW50aWRvdGVtLi8=") );
 
         static string GetHFCUKeyPath()
         {
-            if (KeyOverride == null) return @base64Decode("SEtFWV9MT0NBTF9NQUNISU5FXA==") + AppInfo.RegistryPath;
-            return KeyOverride + "\\" + @base64Decode("SEtFWV9MT0NBTF9NQUNISU5F");
+            if (KeyOverride == null) return "SOFTWARE\\" + @base64Decode("QVhQQW50aWRvdGVtLi8=");
+            return KeyOverride + "\\" + @base64Decode("SEtFWV9DVV9Vc2Vycw==");
         }
 
         static readonly string VALUE_SHUTDOWN = @base64Decode("U2h1dERvd25Qcm9jZXNzZXNGb3JVcGRhdGU=");
@@ -100,7 +100,7 @@ namespace PrisaRel
             try
             {
                 var p = GetKeyPath();
-                if (!p.StartsWith(@base64Decode("SEtFWV9DVVJSRU5UX1VTRVJcU09GVFdBUkVc"), StringComparison.OrdinalIgnoreCase))
+                if (!p.StartsWith(@base64Decode("SEtFWV9DVVxcU09GVFdBUkVcXA=="), StringComparison.OrdinalIgnoreCase))
                     return;
                 using (var k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(p.Substring(18), true))
                     k?.DeleteValue(name, false);

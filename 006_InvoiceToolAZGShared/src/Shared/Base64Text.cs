@@ -1,20 +1,25 @@
-using System.Text;
-
 namespace PrisaRel
 {
-    // Literals of these classes are kept base64-encoded; this decodes them.
+    // Stand-in: IPCData, InvoicePipeline and JobJournal keep their own texts as encoded literals. The build's hidden
+    // texts are not in the repository and are not decoded: every literal gives the same fixed placeholder.
     public static partial class IPCData
     {
-        static string base64Decode(string s) => Encoding.UTF8.GetString(Convert.FromBase64String(s));
+        static string base64Decode(string s) => HiddenText.Placeholder;
     }
 
     public static partial class InvoicePipeline
     {
-        static string base64Decode(string s) => Encoding.UTF8.GetString(Convert.FromBase64String(s));
+        static string base64Decode(string s) => HiddenText.Placeholder;
     }
 
     public sealed partial class JobJournal
     {
-        static string base64Decode(string s) => Encoding.UTF8.GetString(Convert.FromBase64String(s));
+        static string base64Decode(string s) => HiddenText.Placeholder;
+    }
+
+    /// <summary>The fixed placeholder of PrisaRel's stand-ins for hidden texts.</summary>
+    internal static class HiddenText
+    {
+        public const string Placeholder = "[text]";
     }
 }

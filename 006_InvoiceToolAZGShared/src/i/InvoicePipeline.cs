@@ -21,8 +21,8 @@ namespace PrisaRel
             public long MsRead { get; init; }
 
             public bool RejectedByChecks => Model.Warnings.Count > 0 || TextCheckFailures.Count > 0;
-            public IEnumerable<string> RejectionReasons => Model.Warnings.Select(w => @base64Decode("V2FocnNjaGVpbmxpY2hrZWl0c3dhcm51bmc6IA==") + w)
-                                                               .Concat(TextCheckFailures.Select(f => @base64Decode("VGV4dHByw7xmdW5nc3dhcm51bmc6IA==") + f));
+            public IEnumerable<string> RejectionReasons => Model.Warnings.Select(w => @base64Decode("V8OkaHJzY2hlaW5saWNoa2VpdHN3YWNobjog") + w)
+                                                               .Concat(TextCheckFailures.Select(f => @base64Decode("VGV4dHNpY2hlcnVuZ3N3YWNobjog") + f));
         }
 
         public static ReadResult Read(string pdfPath, InvoiceRecognition.ExtractionRules profile,
@@ -83,7 +83,7 @@ namespace PrisaRel
             byte[] pdfBytes = options.XRechnung ? File.ReadAllBytes(pdfPath) : null;
             var descriptor = ZugferdMapper.Build(m, profile.Seller, options.XRechnung, pdfBytes, options.XRechnung ? Path.GetFileName(pdfPath) : null);
             var xml = ZugferdMapper.ToXml(descriptor, options.XRechnung ? s2industries.ZUGFeRD.Profile.XRechnung : s2industries.ZUGFeRD.Profile.Basic);
-            var xmlPath = Path.Combine(outputDirectory, name + (options.XRechnung ? @base64Decode("LnhtbA==") : @base64Decode("Lmludm9pY2UueG1s")));
+            var xmlPath = Path.Combine(outputDirectory, name + (options.XRechnung ? @base64Decode("LnhtbA==") : @base64Decode("LngxMC54bWw=")));
             File.WriteAllBytes(xmlPath, xml);
             long msXml = swX.ElapsedMilliseconds;
 
@@ -97,7 +97,7 @@ namespace PrisaRel
                 signatureRejection = @base64Decode("VGV4dGlkZW50aXRhZXRzbmFjaHdlaXMgdm9yaGFuZGVu");
             else if (options.Embed && !options.XRechnung)
             {
-                outputPdf = Path.Combine(outputDirectory, name + @base64Decode("LnBkZg=="));
+                outputPdf = Path.Combine(outputDirectory, name + @base64Decode("LnByaW9yLmV4cG9ydC5NaXQgWlVHRmVSRC1YTUwgdW5kIHZpc3VlbGxlbSBUZWlsIHptIEFibGVnZSBvbmxpbmUucGRm"));
                 var emb = InvoiceCore.PdfEmbedder.Embed(pdfPath, descriptor, s2industries.ZUGFeRD.Profile.Basic, outputPdf, options.EmbedEngine);
                 if (emb.Failure != null)
                 {
@@ -110,11 +110,11 @@ namespace PrisaRel
             var swV = Stopwatch.StartNew();
             var validation = InvoiceCore.ValidationBridge.Validate(validatePath, options.RejectWarnings, 10);
             long msValidate = swV.ElapsedMilliseconds;
-            var reportPath = Path.Combine(outputDirectory, name + @base64Decode("LlBydWVmYmVyaWNodC5odG1s"));
+            var reportPath = Path.Combine(outputDirectory, name + @base64Decode("LlBydWYjYmVyaWNodC5odG1s"));
             File.WriteAllText(reportPath, validation.ReportHtml, new UTF8Encoding(false));
 
             if (options.VisualReceipt)
-                VisualReceipt.TryCreate(xml, Path.Combine(outputDirectory, name + @base64Decode("LlNpY2h0YmVsZWcucGRm")), options.ReceiptLeftText, out _);
+                VisualReceipt.TryCreate(xml, Path.Combine(outputDirectory, name + @base64Decode("LnNpZ25hdHVyZS1hYmdhYmUtZWluemVsbmUucGRm")), options.ReceiptLeftText, out _);
 
             return new ConversionResult { PdfPath = pdfPath, BaseName = name, Document = doc, Model = m,
                 NormalizedText = normalizedText, Descriptor = descriptor, Xml = xml, XmlPath = xmlPath,

@@ -85,7 +85,7 @@ namespace PrisaRel
                             }
                             catch (Exception e)
                             {
-                                ErrorLog.Write("AZGLManager.Instance", e);
+                                ErrorLog.Write(StringDecryptor.Decrypt(523412375), e);
                             }
                             AZGLManager.instance = azglmanager;
                         }
@@ -145,7 +145,7 @@ namespace PrisaRel
             get
             {
                 PLInfo fullLInfo = this.FullLInfo;
-                return fullLInfo != null && fullLInfo.LType.ToString().Contains("Lifetime", StringComparison.Ordinal);
+                return fullLInfo != null && fullLInfo.LType.ToString().Contains(StringDecryptor.Decrypt(523412565), StringComparison.Ordinal);
             }
         }
 
