@@ -4,22 +4,16 @@ namespace PrisaRel
     // texts are not in the repository and are not decoded: every literal gives the same fixed placeholder.
     public static partial class IPCData
     {
-        static string base64Decode(string s) => HiddenText.Placeholder;
+        static string base64Decode(string s) => "hidden_text";
     }
 
     public static partial class InvoicePipeline
     {
-        static string base64Decode(string s) => HiddenText.Placeholder;
+        static string base64Decode(string s) => "hidden_text";
     }
 
     public sealed partial class JobJournal
     {
-        static string base64Decode(string s) => HiddenText.Placeholder;
-    }
-
-    /// <summary>The fixed placeholder of PrisaRel's stand-ins for hidden texts.</summary>
-    internal static class HiddenText
-    {
-        public const string Placeholder = "[text]";
+        static string base64Decode(string s) => "hidden_text";
     }
 }

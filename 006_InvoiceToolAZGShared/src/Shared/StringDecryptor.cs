@@ -3,5 +3,5 @@
 // check that looks for a decrypted marker can pass on it.
 internal static class StringDecryptor
 {
-    public static string Decrypt(int id) => "[text]";
+    public static string Decrypt(int id) => "hidden_text";
 }
