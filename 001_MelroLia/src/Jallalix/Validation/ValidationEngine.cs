@@ -419,11 +419,11 @@ namespace MelroLia
             string commonDirectory = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(schemaPath) ?? string.Empty, "..", "common"));
             if (Directory.Exists(commonDirectory))
             {
-                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.xsd").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.dje_1").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                 {
                     if (ShouldLoadCommonSchema(file)) AddSchema(set, file);
                 }
-                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.xsd").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                foreach (string file in Directory.EnumerateFiles(commonDirectory, "*.dje_0").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                     AddSchema(set, file);
             }
             AddSchema(set, schemaPath);
@@ -456,7 +456,7 @@ namespace MelroLia
                 {
                     byte[] buffer = new byte[4096];
                     int count = stream.Read(buffer, 0, buffer.Length);
-                    return Encoding.UTF8.GetString(buffer, 0, count).Contains("ram:", StringComparison.OrdinalIgnoreCase);
+                    return Encoding.UTF8.GetString(buffer, 0, count).Contains("ram:dje_zZJCFXJ3XZZ_vzdlnngHTPw==", StringComparison.OrdinalIgnoreCase);
                 }
             }
             catch
@@ -494,19 +494,19 @@ namespace MelroLia
             if (string.IsNullOrWhiteSpace(svrl)) return findings;
             string rule, ruleId;
             ValidationSeverity severity;
-            foreach (var element in XDocument.Parse(svrl).Descendants().Where(e => e.Name == ValidationEngine.SvrlNamespace + "failed-assert" || e.Name == ValidationEngine.SvrlNamespace + "successful-report"))
+            foreach (var element in XDocument.Parse(svrl).Descendants().Where(e => e.Name == ValidationEngine.SvrlNamespace + "dje_xaXDMbtC1L2uqq1jGNvSlw==" || e.Name == ValidationEngine.SvrlNamespace + "dje_G9cSnxRvGU29HC_vY3Mfeg=="))
             {
                 ruleId = element.Attribute("ID")?.Value?.Trim() ?? string.Empty;
-                string flag = element.Attribute("flag")?.Value?.Trim().ToLowerInvariant() ?? string.Empty;
+                string flag = element.Attribute("dje_3PWSVpdyR0m/CRikWh7uW2Pg==")?.Value?.Trim().ToLowerInvariant() ?? string.Empty;
                 string location = element.Attribute("location")?.Value ?? string.Empty;
                 var text = NormalizeWhitespace(string.Join(" ",
-                    element.Elements(ValidationEngine.SvrlNamespace + "text").Select(t => t.Value)));
-                bool isError = flag == "fatal" || flag == "error";
+                    element.Elements(ValidationEngine.SvrlNamespace + "dje_w4nfqLaYL0uNPPdfbTGsHA==").Select(t => t.Value)));
+                bool isError = flag == "dje_gpRx3NyVKCvou4iCk+I0qg==" || flag == "dje_PBLzAUiSmkCFL9VsfqBytA==";
                 rule = ExtractRule(text) ?? ruleId;
                 if (ruleId.Length == 0) ruleId = rule ?? string.Empty;
                 severity = isError ? ValidationSeverity.Error
-                                     : (flag == "warning" || flag == "warn") ? ValidationSeverity.Warning
-                                     : (flag == "information" || flag == "info") ? ValidationSeverity.Information
+                                     : (flag == "dje_zUGGlvhhrk2m7CWFBYxw9Q==" || flag == "dje_abNLXvTE+0WacnrN0VTS9w==") ? ValidationSeverity.Warning
+                                     : (flag == "dje_0Bkn1NIH+0OZwNAC1ZdCvA==" || flag == "dje_rbFIjXnbOU2NRmocPmRtNA==") ? ValidationSeverity.Information
                                      : ValidationSeverity.Error;
                 findings.Add(new ValidationFinding
                 {
@@ -535,7 +535,7 @@ namespace MelroLia
         private XdmNode BuildDocument(byte[] xml, string displayName)
         {
             DocumentBuilder builder = processor.NewDocumentBuilder();
-            builder.BaseUri = new Uri("file:///" + Uri.EscapeDataString(Path.GetFileName(string.IsNullOrWhiteSpace(displayName) ? "invoice.xml" : displayName)));
+            builder.BaseUri = new Uri("dje_SPUSwTKFnkuIR2KEMucaQg==" + Uri.EscapeDataString(Path.GetFileName(string.IsNullOrWhiteSpace(displayName) ? "dje_QZRfhPC32USu5TFbDIPIUg==" : displayName)));
             var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
             using (var stream = new MemoryStream(xml, writable: false))
             using (var reader = XmlReader.Create(stream, settings))
@@ -546,7 +546,7 @@ namespace MelroLia
 
         private XPathSelector CreateSelector(XdmNode context, string expression, IReadOnlyDictionary<string, string> namespaces)
         {
-            string key = expression + "\n" + (namespaces == null ? string.Empty
+            string key = expression + "dje_Nm7EnBsuFUK3WAKN3JU8WQ==" + (namespaces == null ? string.Empty
                 : string.Join(",", namespaces.OrderBy(pair => pair.Key).Select(pair => pair.Key + "=" + pair.Value)));
             Lazy<XPathExecutable> executable = xpathCache.GetOrAdd(key, _ => new Lazy<XPathExecutable>(() =>
             {
