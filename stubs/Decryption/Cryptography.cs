@@ -1,21 +1,12 @@
-// Stand-in for Decryption.Cryptography of the in-house licence library (not in the repository, not served):
-// the two calls the callers make, on System.Security.Cryptography. Cipher layout of this stand-in:
-// 16-byte IV followed by AES-256-CBC (PKCS7) data, key = SHA-256 of the passphrase (UTF-8).
-using System.Security.Cryptography;
-using System.Text;
-
+// Stand-in for Decryption.Cryptography of the in-house licence library (not in the repository, not served): the two
+// calls the callers make. DecryptFromByteArray is a stand-in: the build's hidden texts (licence-key prefixes, the PDF
+// library key) are not in the repository and are not decrypted; every cipher gives the same fixed, non-empty
+// placeholder, which no licence check accepts (the PDF engine stand-in checks no key).
 namespace Decryption
 {
     public static class Cryptography
     {
-        public static string DecryptFromByteArray(byte[] cipher, string passphrase)
-        {
-            if (cipher.Length == 0) return string.Empty;
-            using var aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(passphrase));
-            byte[] plain = aes.DecryptCbc(cipher.AsSpan(16), cipher.AsSpan(0, 16));
-            return Encoding.UTF8.GetString(plain);
-        }
+        public static string DecryptFromByteArray(byte[] cipher, string passphrase) => "hidden_text";
 
         public static byte[] GetBytesFromHexString(string hex) => Convert.FromHexString(hex);
     }
