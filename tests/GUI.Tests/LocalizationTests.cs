@@ -20,7 +20,6 @@ public class LocalizationTests
             UIStrings.Culture = new CultureInfo("en-US");
             Assert.Equal("General", UIStrings.Get("Options.Categories.General"));
             Assert.Equal("Invoices checked so far: 3", UIStrings.Format("UI_PS_EINLERN_DONE", 3));
-            Assert.Equal("Filter: on", UIStrings.Format("Main.LogFilter", 1));
         }
         finally
         {

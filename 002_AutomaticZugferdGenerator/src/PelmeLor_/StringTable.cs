@@ -1,95 +1,12 @@
 namespace PelmeLor_
 {
     /// <summary>
-    /// String table of the rules editor and the registration (obfuscated build):
-    /// the keys of the texts (German and English in UIStrings) and the fixed strings,
-    /// written anew from the code that reads them.
+    /// Stand-in for the string table of the rules editor and the registration (obfuscated build), asked by number.
+    /// The build's hidden texts are not in the repository and are not decoded: every id gives the same fixed
+    /// placeholder.
     /// </summary>
     public static class dje_zLLAJE49MRS9T59YNTQT7TGK3NX3Y4H423A_ejd
     {
-        private static readonly System.Collections.Generic.Dictionary<int, string> Table = new()
-        {
-            [308839886] = "RuleEditor.Title",
-            [308839561] = "RuleEditor.DrawHint",
-            [308865149] = "–",
-            [308839750] = "100 %",
-            [308839762] = "RuleEditor.Confirm",
-            [308839611] = "#C0392B",
-            [308839917] = "RuleEditor.Loading",
-            [308870486] = "*.pdf",
-            [308839934] = "RuleEditor.NoPdfs",
-            [308839901] = "RulesEditor",
-            [308839727] = "yyyyMMdd-HHmmss",
-            [308839733] = "RuleEditor.RulesFromFile",
-            [308839707] = "RuleEditor.LoadedLog",
-            [308839849] = "RuleEditor.RulesDerived",
-            [308839779] = "RuleEditor.LoadFailed",
-            [308839870] = "RuleEditor.Deriving",
-            [308839808] = "RuleEditor.SamplesInconsistent",
-            [308839752] = "RuleEditor.Processing",
-            [308839579] = "RuleEditor.Status",
-            [308839663] = "RuleEditor.Unsaved",
-            [308839664] = "RuleEditor.Saved",
-            [308839631] = "RuleEditor.ConfirmRejected",
-            [308839466] = "RuleEditor.Confirmed",
-            [308839451] = "RuleEditor.ConfirmedCount",
-            [308839485] = "RuleEditor.ConfirmCount",
-            [308839540] = "IconConfirmed",
-            [308839522] = "IconNotConfirmed",
-            [308839513] = "#2F7D5B",
-            [308839511] = "RuleEditor.Withdrawn",
-            [308865029] = "0.00",
-            [308855965] = "de-DE",
-            [308865434] = "Line:",
-            [308869650] = "RuleEditor.LinesGroup",
-            [308869734] = "RuleEditor.LinesSum",
-            [308869711] = "RuleEditor.LinesSource",
-            [308840378] = "RuleEditor.RegionNotFound",
-            [308840321] = "Seite ",
-            [308840350] = "RuleEditor.NotFound",
-            [308866950] = "LineNameHeader",
-            [308840403] = "RuleEditor.HeaderFound",
-            [308840393] = "RuleEditor.HeaderPartial",
-            [308840420] = "RuleEditor.HeaderMissing",
-            [308840248] = "RuleEditor.ColumnAuto",
-            [308840221] = "RuleEditor.Check.Rejected",
-            [308840201] = "RuleEditor.Check.Accepted",
-            [308840291] = "RuleEditor.Check.Warnings",
-            [308840284] = "RuleEditor.Check.None",
-            [308840311] = "RuleEditor.Check.Count",
-            [308840101] = "  • ",
-            [308840116] = "RuleEditor.Check.TextCheck",
-            [308840088] = "RuleEditor.Check.TextFailures",
-            [308860524] = ", ",
-            [308840174] = "RuleEditor.Check.Validation",
-            [308839979] = "RuleEditor.Check.Confirmed",
-            [308840134] = "RuleEditor.Check.Expected",
-            [308840178] = "RuleEditor.Check.NoExpected",
-            [308839986] = "RuleEditor.Check.Outcome",
-            [308839943] = " — ",
-            [308839952] = "RuleEditor.Check.SollValidation",
-            [308840059] = "RuleEditor.Check.FieldDiff",
-            [308840002] = "RuleEditor.Check.Totals",
-            [308840022] = "RuleEditor.Check.Timing",
-            [308838842] = "RuleEditor.Check.Xml",
-            [308838795] = "RuleEditor.Check.Infos",
-            [308863940] = " – ",
-            [308838814] = "RuleEditor.RegionEmpty",
-            [308838884] = "RuleEditor.Page",
-            [308838903] = "RuleEditor.RenderFailed",
-            [308856539] = "0",
-            [308865054] = " %",
-            [308869964] = "Registration_Next",
-            [308869983] = "AutomaticZugferdGenerator.lic",
-            [308869793] = ".tmp",
-            [308869820] = "Registration: the licence file could not be written",
-            [308869788] = "https://www.example-vendor.example/lizenz/",
-            [308869824] = ".lic",
-            [308869844] = "Registration_Success",
-            [308869681] = "common.close",
-        };
-
-        public static string dje_zB3AFXAQL_ejd(int id)
-            => Table.TryGetValue(id, out var s) ? s : throw new System.ArgumentOutOfRangeException(nameof(id), id, null);
+        public static string dje_zB3AFXAQL_ejd(int id) => "hidden_text";
     }
 }

@@ -220,7 +220,7 @@ namespace AutomaticZugferdGenerator.Views {
 
         private void BuildTextValuePanel() {
             _textBox = new TextBox {
-                Watermark = UIStrings.Get("FilterEdit.TextWatermark"),
+                Watermark = UIStrings.Get("dje_zB3AFXAQL_ejd"),
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 VerticalAlignment = VerticalAlignment.Stretch,
                 AcceptsReturn = true,
@@ -244,7 +244,7 @@ namespace AutomaticZugferdGenerator.Views {
             row1.Children.Add(_sizeUnit1);
             ValuePanel!.Children.Add(row1);
             _sizeRow2 = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8, Margin = new Thickness(0, 6, 0, 0) };
-            _sizeRow2.Children.Add(new TextBlock { Text = UIStrings.Get("FilterEdit.And"), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 4, 0) });
+            _sizeRow2.Children.Add(new TextBlock { Text = UIStrings.Get("dje_zB3AFXAQL_ejd"), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 4, 0) });
             _sizeValue2 = new NumericUpDown {
                 Minimum = 0,
                 Maximum = 999999,
@@ -260,9 +260,9 @@ namespace AutomaticZugferdGenerator.Views {
         }
         private static ComboBox CreateSizeUnitCombo() {
             var combo = new ComboBox { Width = 80 };
-            combo.Items.Add(new ComboBoxItem { Content = "Bytes", Tag = FileSizeValue.Units.Bytes });
-            combo.Items.Add(new ComboBoxItem { Content = "KB", Tag = FileSizeValue.Units.KB });
-            combo.Items.Add(new ComboBoxItem { Content = "MB", Tag = FileSizeValue.Units.MB });
+            combo.Items.Add(new ComboBoxItem { Content = "dje_zB3AFXAQL_ejd", Tag = FileSizeValue.Units.Bytes });
+            combo.Items.Add(new ComboBoxItem { Content = "dje_zB3AFXAQL_ejd", Tag = FileSizeValue.Units.KB });
+            combo.Items.Add(new ComboBoxItem { Content = "dje_zB3AFXAQL_ejd", Tag = FileSizeValue.Units.MB });
             return combo;
         }
         private void BuildNumberValuePanel() {
@@ -281,7 +281,7 @@ namespace AutomaticZugferdGenerator.Views {
                 Margin = new Thickness(0, 6, 0, 0)
             };
             _numberRow2.Children.Add(new TextBlock {
-                Text = UIStrings.Get("FilterEdit.And"),
+                Text = UIStrings.Get("dje_zB3AFXAQL_ejd"),
                 VerticalAlignment = VerticalAlignment.Center,
                 Margin = new Thickness(0, 0, 4, 0)
             });
@@ -315,7 +315,7 @@ namespace AutomaticZugferdGenerator.Views {
             _dateBetweenPanel = new StackPanel { Orientation = Orientation.Vertical, Spacing = 6 };
             _dateFrom = new DatePicker { SelectedDate = new DateTimeOffset(new DateTime(DateTime.Today.Year, 1, 1)), HorizontalAlignment = HorizontalAlignment.Left };
             _dateBetweenPanel.Children.Add(_dateFrom);
-            _dateBetweenPanel.Children.Add(new TextBlock { Text = UIStrings.Get("FilterEdit.To"), HorizontalAlignment = HorizontalAlignment.Left });
+            _dateBetweenPanel.Children.Add(new TextBlock { Text = UIStrings.Get("dje_zB3AFXAQL_ejd"), HorizontalAlignment = HorizontalAlignment.Left });
             _dateTo = new DatePicker { SelectedDate = new DateTimeOffset(new DateTime(DateTime.Today.Year, 12, 31)), HorizontalAlignment = HorizontalAlignment.Left };
             _dateBetweenPanel.Children.Add(_dateTo);
             ValuePanel.Children.Add(_dateBetweenPanel);
@@ -332,7 +332,7 @@ namespace AutomaticZugferdGenerator.Views {
             };
             ValuePanel!.Children.Add(_typeValue);
             ValuePanel.Children.Add(new TextBlock {
-                Text = UIStrings.Get("FilterEdit.TypeHint"),
+                Text = UIStrings.Get("dje_zB3AFXAQL_ejd"),
                 Opacity = 0.7,
                 FontSize = 11,
                 TextWrapping = TextWrapping.Wrap,
@@ -376,11 +376,11 @@ namespace AutomaticZugferdGenerator.Views {
                 flyout.Items.Add(menuItem);
             }
             var menu = new MenuFlyout { Placement = PlacementMode.BottomEdgeAlignedLeft };
-            AddPlaceholder(menu, UIStrings.Get("FilterEdit.Placeholder.And"), " AND_KEY_" + UIStrings.Get("FilterEdit.Placeholder.AndToken") + " ");
-            AddPlaceholder(menu, UIStrings.Get("FilterEdit.Placeholder.Or"), " OR_KEY_" + UIStrings.Get("FilterEdit.Placeholder.OrToken") + " ");
+            AddPlaceholder(menu, UIStrings.Get("dje_zB3AFXAQL_ejd"), "dje_zB3AFXAQL_ejd" + UIStrings.Get("dje_zB3AFXAQL_ejd") + "dje_zB3AFXAQL_ejd");
+            AddPlaceholder(menu, UIStrings.Get("dje_zB3AFXAQL_ejd"), "dje_zB3AFXAQL_ejd" + UIStrings.Get("dje_zB3AFXAQL_ejd") + "dje_zB3AFXAQL_ejd");
             menu.Items.Add(new Separator());
-            AddPlaceholder(menu, UIStrings.Get("FilterEdit.Placeholder.FuzzyList"), "{{Suchbegriff}}", -12);
-            AddPlaceholder(menu, UIStrings.Get("FilterEdit.Placeholder.Fuzzy"), "{{ }}", -3);
+            AddPlaceholder(menu, UIStrings.Get("dje_zB3AFXAQL_ejd"), "dje_zB3AFXAQL_ejd", -12);
+            AddPlaceholder(menu, UIStrings.Get("dje_zB3AFXAQL_ejd"), "dje_zB3AFXAQL_ejd", -3);
             menu.ShowAt(anchor);
         }
         private async void OnOkClick(object? sender, RoutedEventArgs e) {
@@ -448,9 +448,9 @@ namespace AutomaticZugferdGenerator.Views {
                 && FilterValueReading.NeedsMixedSeparatorConfirmation(criteria.TextValue, _existing?.TextValue)
                 && !await MessageDialog.ShowConfirmAsync(
                     this,
-                    UIStrings.Get("FilterEdit.MixedTitle"),
-                    string.Format(UIStrings.Get("FilterEdit.MixedConfirm"), FilterCriteriaDisplayHelper.DescribeTextReading(criteria.TextValue)),
-                    UIStrings.Get("FilterEdit.MixedConfirmButton"))) {
+                    UIStrings.Get("dje_zB3AFXAQL_ejd"),
+                    string.Format(UIStrings.Get("dje_zB3AFXAQL_ejd"), FilterCriteriaDisplayHelper.DescribeTextReading(criteria.TextValue)),
+                    UIStrings.Get("dje_zB3AFXAQL_ejd"))) {
                 return;
             }
             { _resultKind = ResultKind.Single; _resultCriteria.Clear(); _resultCriteria.Add(criteria); Close(true); }
@@ -503,7 +503,7 @@ namespace AutomaticZugferdGenerator.Views {
             var show = _textBox != null && FilterTextMatcher.ContainsMixedAndOr(text);
             MixedSeparatorHint.IsVisible = show;
             MixedSeparatorHint.Text = show
-                ? string.Format(UIStrings.Get("FilterEdit.MixedHint"),
+                ? string.Format(UIStrings.Get("dje_zB3AFXAQL_ejd"),
                     FilterCriteriaDisplayHelper.DescribeTextReading(text))
                 : string.Empty;
         }
