@@ -13,7 +13,8 @@ public static class AppData
     public const string cAppName = "Automatic X-Invoice Processor";
     public const int cVersion = 2;
     private static readonly string appNamePlusVersion = $"{cAppName}{cVersion}";
-    public static readonly Guid ApplicationGuid = new Guid("{4C6E2B1A-7D35-4E8F-A1C9-2B7D5E3F8A60}");
+    // the build's value is hidden behind an obfuscator id ("{1760336720}", not a Guid) and is not decoded: placeholder
+    public static readonly Guid ApplicationGuid = Guid.Empty;
     public static string AppNamePlusVersion => appNamePlusVersion;
     public static readonly string RegistryKeyName = ComputeRegistryKeyName();
     public static readonly string SystemRegistryKeyName = GetSystemRegistryKeyName();

@@ -1,21 +1,20 @@
-// Texts and names of ResultPreviewBuilder.
+// Texts and names of ResultPreviewBuilder, read under mangled names. Stand-ins: the build's hidden texts are not in the
+// repository and are not decoded; each member gives the fixed placeholder "hidden_text", except LLS0OO, which
+// ResultPreviewBuilder hands to Guid.ToString as a format and whose placeholder is therefore "D".
 namespace DEIC0.RandomData
 {
     internal static class EZ_6MU0E
     {
-        /// <summary>Work subfolder of a preview run.</summary>
-        public static string _2JVIDQ() => "Vorschau";
-        public static string _3IJGJV() => "Ziel ist die Datei selbst – nichts zu kopieren.";
-        /// <summary>Ending of a recipient error that came from the CSV list.</summary>
-        public static string _2TVS4RA() => " (CSV-Empfängerliste)";
-        public static string _YHC10I() => "Dieser Aufgabentyp wird in der Vorschau nicht dargestellt.";
+        public static string _2JVIDQ() => "hidden_text";
+        public static string _3IJGJV() => "hidden_text";
+        public static string _2TVS4RA() => "hidden_text";
+        public static string _YHC10I() => "hidden_text";
     }
 
     internal static class EZ_KUILP
     {
-        /// <summary>Guid format of the preview's work folder.</summary>
-        public static string LLS0OO() => "N";
-        public static string SIF9NM() => "Kein Empfänger angegeben.";
+        public static string LLS0OO() => "D";
+        public static string SIF9NM() => "hidden_text";
     }
 }
 
@@ -23,22 +22,18 @@ namespace DEIC0.AxpPayload
 {
     internal static class EZ_Q3NMB
     {
-        /// <summary>Output extension for XRechnung.</summary>
-        public static string FTK18T() => ".xml";
-        /// <summary>Extension of the visual receipt attachment.</summary>
-        public static string USXH0M() => ".tif";
+        public static string FTK18T() => "hidden_text";
+        public static string USXH0M() => "hidden_text";
     }
 
     internal static class EZ_2L9QF
     {
-        /// <summary>Output extension for ZUGFeRD.</summary>
-        public static string G02AOF() => ".pdf";
-        public static string PWKCDC() => "Ungültige Kopie-Adresse: ";
+        public static string G02AOF() => "hidden_text";
+        public static string PWKCDC() => "hidden_text";
     }
 
     internal static class EZ_5D7I8
     {
-        /// <summary>Start of an invalid-recipient error; the recipient's source and "): address" follow.</summary>
-        public static string AGSLI1() => "Ungültige Empfängeradresse (Empfänger";
+        public static string AGSLI1() => "hidden_text";
     }
 }

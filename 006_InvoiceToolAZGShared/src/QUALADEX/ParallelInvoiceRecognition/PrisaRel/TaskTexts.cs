@@ -29,22 +29,11 @@ internal static class LangCs
     public const string TaskSourceMissing = "Datei nicht gefunden: ";
 }
 
-/// <summary>Numbered texts of <see cref="TaskRunner"/>.</summary>
+/// <summary>Numbered texts of <see cref="TaskRunner"/>. Stand-in: the build's hidden texts are not in the repository
+/// and are not decoded; every id gives the same fixed placeholder.</summary>
 internal static class Loc
 {
-    static readonly Dictionary<int, string> Table = new()
-    {
-        [0x1F40EA0B] = "Aufgabentyp wird hier nicht ausgeführt.",
-        [0x1F40EA1B] = "Entwurf",
-        [0x208B9B49] = "yyyy-MM-dd",
-        [0x208BA046] = "HH-mm-ss",
-        [0x208BEBCF] = "; ",
-        [0x208BFEAF] = "übersprungen, weil eine vorherige Aufgabe die Kette beendet hat",
-        [0x208BFFAA] = "übersprungen, weil eine vorherige Aufgabe fehlgeschlagen ist",
-        [0x20988785] = " – ",
-    };
-
-    public static string Tr(int id) => Table.TryGetValue(id, out var text) ? text : string.Empty;
+    public static string Tr(int id) => "hidden_text";
 }
 
 /// <summary>Joiners of a task's log line (see <see cref="TaskResult.ToString"/>).</summary>
