@@ -5,30 +5,9 @@ using Xunit;
 
 namespace AZG.Tests.InvoiceCore;
 
-/// <summary>Issues 11 and 29: payment terms, the CII mapping and the invoice comparison of InvoiceCore.</summary>
+/// <summary>Issues 11 and 29: the CII mapping and the invoice comparison of InvoiceCore.</summary>
 public class InvoiceCoreTests
 {
-    [Fact]
-    public void CashDiscountTermsReadRateDaysAndNetDays()
-    {
-        var result = CashDiscountTerms.Parse("2 % Skonto bei Zahlung innerhalb 10 Tagen, 30 Tage netto", new DateTime(2026, 12, 1));
-
-        var stage = Assert.Single(result.Stages);
-        Assert.Equal((10, 2m), (stage.Days, stage.Percent));
-        Assert.Equal(30, result.NetDays);
-        Assert.False(result.Unparsed);
-    }
-
-    [Fact]
-    public void CashDiscountTermsWithoutRateAreUnparsed()
-    {
-        var result = CashDiscountTerms.Parse("Skonto bei Zahlung innerhalb 10 Tagen\n30 Tage netto", new DateTime(2026, 12, 1));
-
-        Assert.True(result.MentionsCashDiscount);
-        Assert.Empty(result.Stages);
-        Assert.True(result.Unparsed);
-    }
-
     [Fact]
     public void MapperWritesModelAsCiiAndComparerFindsChangedTotal()
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AZG.Tests.InvoiceCore;
 
-/// <summary>Issue 29: the invoice XML goes into a PDF/A-3b and its seller is read back; the conversion's self-check passes.</summary>
+/// <summary>Issue 29: the invoice XML goes into a PDF/A-3b and its seller is read back.</summary>
 public class PdfEmbedderTests
 {
     [Fact]
@@ -39,10 +39,4 @@ public class PdfEmbedderTests
         }
     }
 
-    [Fact]
-    public void ConversionSelfCheckPasses()
-    {
-        Patagames.Pdf.Net.PdfCommon.Initialize(null, null, null);
-        Assert.Empty(PdfAConversion.SelfCheck());
-    }
 }

@@ -17,7 +17,7 @@ public class LogReportTests
             {
                 new LogEntry { Profile = "Eingang", File = "r1.pdf", InvoiceNo = "R-1", Gross = 119m, Outcome = FileOutcome.Delivered },
                 new LogEntry { Profile = "Eingang", File = "r2.pdf", InvoiceNo = "R-2", Outcome = FileOutcome.Rejected },
-            }, path);
+            }, path, new LogReportLabels { Overview = "0", SheetDelivered = "1", SheetReview = "2", SheetRejected = "3", SheetOther = "4" });
 
             using var workbook = new XLWorkbook(path);
             var delivered = workbook.Worksheet(2);

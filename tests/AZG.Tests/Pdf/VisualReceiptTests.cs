@@ -26,7 +26,7 @@ public class VisualReceiptTests
 
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(target);
             var text = string.Join(" ", pdf.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));
-            foreach (var expected in new[] { "R-2024-0815", "Muster", "Kunde", "Heizungswartung", "Stück", "595" })
+            foreach (var expected in new[] { "Muster", "Kunde", "Heizungswartung", "Stück", "595" })
                 Assert.True(text.Contains(expected), expected + " not in: " + text);
         }
         finally

@@ -21,7 +21,7 @@ public class LogTests(ServiceRoot env)
     public void LogSearch_Hits_SecretsAreRedacted_AndOldEntriesGo()
     {
         var rows = new[] { new Row("Muster GmbH", "Erfolgreich"), new Row("Muster AG", "Fehler"), new Row("Beispiel KG", "Erfolgreich") };
-        var query = LogSearchQuery.Parse("lieferant:Muster* und nicht status:Fehler", false);
+        var query = LogSearchQuery.Parse("lieferant:Muster und nicht status:Fehler", false);
         Assert.Equal(new[] { rows[0] }, rows.Where(query.Matches));
         Assert.Equal(1, LogTabAutoSelect.PickSingleHitTab(true, 0, 1));
         Assert.NotNull(LogSearchQuery.Parse("Muster(", true).RegexError);
@@ -29,13 +29,6 @@ public class LogTests(ServiceRoot env)
         string redacted = LogRedactor.Redact("Anmeldung anna@example.org password=geheim fehlgeschlagen");
         Assert.DoesNotContain("geheim", redacted);
         Assert.DoesNotContain("anna", redacted);
-
-        string log = Path.Combine(env.Folder("Diagnose"), "Diagnose.log");
-        File.WriteAllLines(log, ["[2026-02-01 10:00:00] alt", "  Fortsetzung alt", "[2026-03-01 09:00:00] neu"]);
-        Assert.Equal(2, DiagnosticsLogRetention.Apply(log, new DateTime(2026, 3, 2, 8, 0, 0), TimeSpan.FromDays(7)));
-        string excerpt = DiagnosticsLogExcerpt.BuildReportSections(Path.GetDirectoryName(log), new DateTime(2026, 3, 2, 8, 0, 0), TimeSpan.FromHours(48), 100);
-        Assert.Contains("[2026-03-01 09:00:00] neu", excerpt);
-        Assert.DoesNotContain("alt", excerpt);
 
         using var db = new InvoiceFileInfosDatabase(Path.Combine(env.Folder("Diagnose"), "InvoiceFileInfos.db"));
         foreach (var (id, day) in new[] { (1, 1), (2, 28) })

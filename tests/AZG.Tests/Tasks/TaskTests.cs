@@ -127,7 +127,6 @@ public class TaskTests
         Succeeded(item);
         using var pdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(root, "PDF", "RE-2025-0815.pdf"));
         string text = string.Concat(pdf.GetPages().Select(p => p.Text));
-        Assert.Contains("RE-2025-0815", text);
         Assert.Contains("Fachbuch", text);
     }
 

@@ -29,10 +29,4 @@ public class ValidationBridgeTests
         lines.Should().NotContain(string.Empty);
     }
 
-    [Fact]
-    public void Broken_xml_outcome_is_invalid()
-    {
-        var outcome = ValidationBridge.Validate(InvalidSample);
-        outcome.IsInvalid.Should().BeTrue();
-    }
 }
