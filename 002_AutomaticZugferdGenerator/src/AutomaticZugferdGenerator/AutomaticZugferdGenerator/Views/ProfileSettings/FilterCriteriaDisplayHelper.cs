@@ -54,6 +54,8 @@ public static class FilterCriteriaDisplayHelper
     {
         FilterOperator.IsEqualTo      => UIStrings.Get("ProfileSettings.Op.Equal"),
         FilterOperator.DoesNotEqual    => UIStrings.Get("ProfileSettings.Op.Unequal"),
+        FilterOperator.Equals or FilterOperator.Is => UIStrings.Get("ProfileSettings.Op.Equal"),
+        FilterOperator.NotEquals or FilterOperator.IsNot => UIStrings.Get("ProfileSettings.Op.Unequal"),
         FilterOperator.Contains     => UIStrings.Get("ProfileSettings.Op.Contains"),
         FilterOperator.DoesNotContain => UIStrings.Get("ProfileSettings.Op.NotContains"),
         FilterOperator.IsEmpty      => UIStrings.Get("ProfileSettings.Op.IsEmpty"),
