@@ -18,17 +18,25 @@ public class ProcessorStartTests
         return root;
     }
 
+    // Main points MelroLia's data folder at the data root; the other service tests keep theirs.
+    private static int Run(params string[] args)
+    {
+        string? appData = Environment.GetEnvironmentVariable("AXP2_APPDATA_OVERRIDE");
+        try { return StartupRunner.Main(args); }
+        finally { Environment.SetEnvironmentVariable("AXP2_APPDATA_OVERRIDE", appData); }
+    }
+
     [Fact]
     public void AOnePassRunsInTheDemoAndStopsOnceItHasRunOut()
     {
         string root = NewRoot();
-        Assert.Equal(0, StartupRunner.Main(["-profile", root, "-once"]));
+        Assert.Equal(0, Run("-profile", root, "-once"));
 
         // the first use recorded by that start, moved 31 days back: the demo is over, nothing is processed
         string firstUse = Path.Combine(root, "FirstUse.dat");
         string[] entry = File.ReadAllText(firstUse).Trim().Split('=');
         File.WriteAllText(firstUse, entry[0] + "=" + DateTime.Parse(entry[1]).AddDays(-31).ToString("yyyy-MM-dd"));
-        Assert.Equal(2, StartupRunner.Main(["-profile", root, "-once"]));
+        Assert.Equal(2, Run("-profile", root, "-once"));
     }
 
     [Fact]
@@ -41,7 +49,16 @@ public class ProcessorStartTests
         using var sink = new GraphSink(Path.Combine(NewRoot(), "sink"), port);
         Environment.SetEnvironmentVariable(GraphAuthHelper.GraphEndpointEnvironmentVariable, $"http://127.0.0.1:{port}/v1.0");
 
-        Assert.Equal(0, StartupRunner.Main(["-core"]));
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try { Run("-core"); }
+        finally { Console.SetOut(console); }
+
+        // every class round trip, the licence manager's probe and the Exchange Online session pass
+        string[] lines = output.ToString().Split('\n', StringSplitOptions.TrimEntries);
+        foreach (string check in new[] { "ProcessingProfile", "ExtractionRules", "AppOptions", "LogEntry", "8.3-Kurzformen", "Exchange-Online-Sitzung lädt ohne COM-Assembly" })
+            Assert.Contains("[Bestanden] " + check, lines);
     }
 
     [Fact]
@@ -58,7 +75,7 @@ public class ProcessorStartTests
         string text = Path.Combine(root, "Notiz.pdf");
         File.WriteAllText(text, "keine PDF-Datei");
 
-        Assert.Equal(0, StartupRunner.Main(["-verifypdfa", pdf]));
-        Assert.Equal(1, StartupRunner.Main(["-verifypdfa", pdf, text]));
+        Assert.Equal(0, Run("-verifypdfa", pdf));
+        Assert.Equal(1, Run("-verifypdfa", pdf, text));
     }
 }
