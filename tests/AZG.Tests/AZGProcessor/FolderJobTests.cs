@@ -1,0 +1,49 @@
+using InvoiceCore;
+using InvoiceRecognition;
+using PrisaRel;
+using Xunit;
+
+namespace AZG.Tests.AZGProcessor;
+
+/// <summary>Issue 20: a profile's monitored folder through ProcessorService.RunOnce on a data root of its own. (The e-invoice
+/// files and their validation stop at hidden-text placeholders: InvoicePipeline's file suffixes, ValidationEngine's literals.)</summary>
+[Collection("Service")]
+public class FolderJobTests
+{
+    [Fact]
+    public void InvoicesInTheInputFolderBecomeEInvoices()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "azg-folderjob-" + Guid.NewGuid().ToString("N"));
+        string samples = Directory.CreateDirectory(Path.Combine(root, "Muster")).FullName;
+        string input = Directory.CreateDirectory(Path.Combine(root, "Eingang")).FullName;
+        string output = Path.Combine(root, "Ausgang");
+        var rules = new ExtractionRules { Seller = new SellerConfig { Name = "Muster GmbH", Street = "Lindenweg 1", Postcode = "20095", City = "Hamburg", VatId = "DE123456789", Iban = "DE02120300000000202051" } };
+        rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnummer"] };
+        rules.Fields["InvoiceDate"] = new LabelRule { Labels = ["Rechnungsdatum"] };
+        rules.Totals.Net = ["Nettobetrag"];
+        rules.Totals.VatLabels = ["MwSt"];
+        rules.Totals.Gross = ["Rechnungsbetrag"];
+        rules.Buyer.SectionLabels = ["Rechnungsempfänger"];
+        rules.Save(ExtractionRules.PathIn(samples));
+        var store = new ProfileStore(root);
+        store.Save(new ProcessingProfile { Name = "Muster", SampleFolder = samples, InputFolder = input, OutputFolder = output, TrainingCount = 0 });
+        string pdf = Path.Combine(input, "rechnung.pdf");
+        Recognition.PdfInvoiceReaderTests.DrawInvoice(pdf);
+        File.SetLastWriteTimeUtc(pdf, DateTime.UtcNow.AddMinutes(-1));
+        File.WriteAllText(Path.Combine(input, "notiz.pdf"), "keine Rechnung");
+        File.SetLastWriteTimeUtc(Path.Combine(input, "notiz.pdf"), DateTime.UtcNow.AddMinutes(-1));
+
+        var log = new ProcessingLog(root);
+        var entries = new List<LogEntry>();
+        log.EntryAdded += entries.Add;
+        Assert.Equal(2, new ProcessorService(store, log, Path.Combine(root, "Work")).RunOnce());
+
+        // the invoice is read through PdfAnalyzer with the seller's rules; the file that is no PDF fails with the reader's reason
+        LogEntry invoice = entries.Single(e => e.File == "rechnung.pdf");
+        Assert.Equal(("RE-2024-0815", 1190m), (invoice.InvoiceNo, invoice.Gross));
+        LogEntry note = entries.Single(e => e.File == "notiz.pdf");
+        Assert.Equal(FileOutcome.Error, note.Outcome);
+        Assert.Equal(Path.Combine(input, "Errors", "notiz.pdf"), note.MovedTo);
+        Assert.Empty(Directory.GetFiles(input));
+    }
+}
