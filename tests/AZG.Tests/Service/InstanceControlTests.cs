@@ -37,6 +37,42 @@ public class InstanceControlTests(ServiceRoot env)
         Assert.Equal(ProcessorWatchdog.Trigger.HeartbeatTimeout, ProcessorWatchdog.Evaluate(1, true, DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow, DateTime.UtcNow, 120, 600, out int elapsed));
         Assert.InRange(elapsed, 299, 301);
     }
+
+    [Fact]
+    public void ProcessingWindow_OpensOnItsWeekdaysFromNineToFive()
+    {
+        var window = new OptionsProcessing { LimitProcessingWindow = true, ProcessWeekdays = { DayOfWeek.Monday, DayOfWeek.Friday } };
+        DateTime monday = new DateTime(2026, 3, 2);
+        Assert.Equal(new[] { true, true, false, false, false },
+            new[] { monday.AddHours(9), monday.AddDays(4).AddHours(16.9), monday.AddHours(17), monday.AddHours(8.9), monday.AddDays(1).AddHours(10) }
+                .Select(now => ProcessingWindow.IsWithinProcessingWindow(window, now)));
+        window.LimitProcessingWindow = false;
+        Assert.True(ProcessingWindow.IsWithinProcessingWindow(window, monday.AddDays(5).AddHours(23)));
+    }
+
+    [Fact]
+    public void ProcessorService_IsFoundByItsProgramPath_AndOneBesideItUnderAnotherNameIsFlagged()
+    {
+        const string exe = "/opt/azg/AZGProcessor";
+        var services = new[] { ("AXPProcessor", "\"/opt/azg/AXPProcessor\" -service", 2), ("AZGProcessor", exe + " -service", 3), ("Fremd", "/opt/other/AZGProcessor", 2) };
+
+        Assert.Equal(new[] { ("AXPProcessor", ProcessorServiceConfigState.WrongExecutable), ("AZGProcessor", ProcessorServiceConfigState.Ok) },
+            ProcessorServiceLocator.MatchAllForInstallation(services, exe).Select(s => (s.ServiceName, s.ConfigState)));
+        ProcessorServiceInfo found = ProcessorServiceLocator.MatchIncludingMisconfigured(services, exe);
+        Assert.Equal(("AZGProcessor", ProcessorServiceStartMode.Manual), (found.ServiceName, found.StartMode));
+        Assert.Equal(ProcessorServiceConfigState.WrongExecutable, ProcessorServiceLocator.MatchIncludingMisconfigured(services[..1], exe).ConfigState);
+        Assert.Null(ProcessorServiceLocator.Match(services[2..], exe));
+    }
+
+    [Fact]
+    public void Shutdown_IsSignalledToTheRegisteredModules()
+    {
+        var notified = new List<object?>();
+        ShutdownWatcher.Instance.OnShuttingDown += (sender, _) => notified.Add(sender);
+        ShutdownWatcher.Instance.SignalShutDownToCurrentProcess();
+        Assert.True(ShutdownWatcher.Instance.IsShuttingDown);
+        Assert.Same(ShutdownWatcher.Instance, Assert.Single(notified));
+    }
 }
 
 public class UpdateCheckTests

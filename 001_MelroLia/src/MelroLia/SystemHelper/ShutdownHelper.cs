@@ -8,6 +8,7 @@ namespace MelroLia
         public ShutdownWatcher()
         {
             // Erst durch Instanzierung der Klasse wird der Eventhandler auch angemeldet
+            if (!OperatingSystem.IsWindows()) return; // SystemEvents (session end) exist only on Windows
             SystemEvents.SessionEnding += SystemEvents_SessionEnding;
             SystemEvents.SessionEnded += SystemEvents_SessionEnded;
         }
@@ -19,6 +20,7 @@ namespace MelroLia
         ~ShutdownWatcher()
         {
             // Nicht vergessen, den Eventhandler ordentlich abzumelden, sonst gibt es Speicherlöcher
+            if (!OperatingSystem.IsWindows()) return;
             SystemEvents.SessionEnding -= SystemEvents_SessionEnding;
             SystemEvents.SessionEnded -= SystemEvents_SessionEnded;
         }
