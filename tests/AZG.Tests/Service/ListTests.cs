@@ -38,4 +38,22 @@ public class ListTests(ServiceRoot env)
             sources.Select(s => $"{s.ProfileName}: {s.TaskLabel} {s.Value}"));
         Assert.Equal(2, PlaceholderImport.Filter(sources, "lieferanten archiv").Count);
     }
+
+    [Fact]
+    public void DriveTable_ResolvesMappedPaths_InTheErrorReportToo_AndATableThatCannotBeSavedIsLogged()
+    {
+        string table = Path.Combine(env.AppData, "DriveMappings.json");
+        File.WriteAllText(table, """{"Mappings":{"i":"\\\\srv\\rechnungen\\"}}""");
+        DriveMappingResolver.Instance.Initialize(isInteractive: false);
+
+        Assert.Equal(@"\\srv\rechnungen\Archiv\RE-4711.pdf", DriveMappingResolver.Instance.Resolve(@"i:\Archiv\RE-4711.pdf"));
+        Assert.True(AppData.IsNetworkPath(@"I:\Archiv"));
+        Assert.Contains(@"I: = \\srv\rechnungen", File.ReadAllText(ErrorLog.WriteErrorReport(null, null, env.Folder("Reports"))));
+
+        File.Delete(table);
+        Directory.CreateDirectory(table);
+        DriveMappingResolver.Instance.RefreshFromSystemAndPersist();
+        Directory.Delete(table);
+        Assert.Contains(ErrorLog.Instance.Items, item => item.ExceptionMessage.StartsWith("Failed to atomically save DriveMappings.json: "));
+    }
 }
