@@ -10,12 +10,11 @@ namespace AZG.Tests.AZGProcessor;
 [Collection("Service")]
 public class FolderJobTests
 {
-    [Fact]
-    public void InvoicesInTheInputFolderBecomeEInvoices()
+    private static ProfileStore NewProfile(out string root, out string input)
     {
-        string root = Path.Combine(Path.GetTempPath(), "azg-folderjob-" + Guid.NewGuid().ToString("N"));
+        root = Path.Combine(Path.GetTempPath(), "azg-folderjob-" + Guid.NewGuid().ToString("N"));
         string samples = Directory.CreateDirectory(Path.Combine(root, "Muster")).FullName;
-        string input = Directory.CreateDirectory(Path.Combine(root, "Eingang")).FullName;
+        input = Directory.CreateDirectory(Path.Combine(root, "Eingang")).FullName;
         string output = Path.Combine(root, "Ausgang");
         var rules = new ExtractionRules { Seller = new SellerConfig { Name = "Muster GmbH", Street = "Lindenweg 1", Postcode = "20095", City = "Hamburg", VatId = "DE123456789", Iban = "DE02120300000000202051" } };
         rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnummer"] };
@@ -27,6 +26,13 @@ public class FolderJobTests
         rules.Save(ExtractionRules.PathIn(samples));
         var store = new ProfileStore(root);
         store.Save(new ProcessingProfile { Name = "Muster", SampleFolder = samples, InputFolder = input, OutputFolder = output, TrainingCount = 0 });
+        return store;
+    }
+
+    [Fact]
+    public void InvoicesInTheInputFolderBecomeEInvoices()
+    {
+        ProfileStore store = NewProfile(out string root, out string input);
         string pdf = Path.Combine(input, "rechnung.pdf");
         Recognition.PdfInvoiceReaderTests.DrawInvoice(pdf);
         File.SetLastWriteTimeUtc(pdf, DateTime.UtcNow.AddMinutes(-1));
@@ -45,5 +51,40 @@ public class FolderJobTests
         Assert.Equal(FileOutcome.Error, note.Outcome);
         Assert.Equal(Path.Combine(input, "Errors", "notiz.pdf"), note.MovedTo);
         Assert.Empty(Directory.GetFiles(input));
+    }
+
+    [Fact]
+    public void TheLoopWaitsForALicenceAndProcessesWithinTheDemo()
+    {
+        ProfileStore store = NewProfile(out string root, out string input);
+        string pdf = Path.Combine(input, "rechnung.pdf");
+        Recognition.PdfInvoiceReaderTests.DrawInvoice(pdf);
+        File.SetLastWriteTimeUtc(pdf, DateTime.UtcNow.AddMinutes(-1));
+        var service = new ProcessorService(store, new ProcessingLog(root), Path.Combine(root, "Work"));
+        service.LicenseCheck = () =>
+        {
+            var manager = new AZGLManager();
+            manager.ReadLicenseFiles(root, false);
+            return manager.IsValidOrInDemoPeriod(DateTime.Now);
+        };
+        bool RunLoop(Func<bool> until)
+        {
+            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+            Task loop = service.RunLoopAsync(TimeSpan.FromSeconds(1), cts.Token);
+            bool reached = SpinWait.SpinUntil(until, TimeSpan.FromSeconds(25));
+            cts.Cancel();
+            loop.Wait();
+            return reached;
+        }
+
+        // the demo ran out 31 days ago: the service waits for a licence and leaves the invoice where it is
+        File.WriteAllText(Path.Combine(root, "FirstUse.dat"), "Automatic ZUGFeRD Generator 1=" + DateTime.Now.AddDays(-31).ToString("yyyy-MM-dd"));
+        Assert.True(RunLoop(() => ProcessorService.IsWaitingForLicense(root)));
+        Assert.True(File.Exists(pdf));
+
+        // within the demo the next pass takes it
+        File.Delete(Path.Combine(root, "FirstUse.dat"));
+        Assert.True(RunLoop(() => !File.Exists(pdf)));
+        Assert.False(service.WaitingForLicense);
     }
 }
