@@ -1,5 +1,7 @@
 using InvoiceCore;
 using InvoiceRecognition;
+using MailSink;
+using MimeKit;
 using PrisaRel;
 using Xunit;
 
@@ -39,6 +41,11 @@ public class FolderJobTests
         File.WriteAllText(Path.Combine(input, "notiz.pdf"), "keine Rechnung");
         File.SetLastWriteTimeUtc(Path.Combine(input, "notiz.pdf"), DateTime.UtcNow.AddMinutes(-1));
 
+        using var sink = new SmtpSink(Path.Combine(root, "sink"));
+        var options = new AppOptions { NotifyOnErrors = true, RecipientsOnErrors = "it@example.org" };
+        options.Mail = new MailSettings { Host = "127.0.0.1", Port = sink.Port, Encryption = MailEncryption.None, SenderEmailAddress = "azg@example.org" };
+        options.Save(root);
+
         var log = new ProcessingLog(root);
         var entries = new List<LogEntry>();
         log.EntryAdded += entries.Add;
@@ -51,6 +58,11 @@ public class FolderJobTests
         Assert.Equal(FileOutcome.Error, note.Outcome);
         Assert.Equal(Path.Combine(input, "Errors", "notiz.pdf"), note.MovedTo);
         Assert.Empty(Directory.GetFiles(input));
+
+        // the error is reported to its recipients
+        MimeMessage mail = MimeMessage.Load(Directory.GetFiles(Path.Combine(root, "sink")).Single());
+        Assert.Equal("it@example.org", mail.To.Mailboxes.Single().Address);
+        Assert.Contains("notiz.pdf", mail.TextBody ?? mail.HtmlBody);
     }
 
     [Fact]
