@@ -6,14 +6,14 @@ public static class VocabularyMatch
     /// <summary>The text after the label in its row (the default).</summary>
     public const string WhereBelow = "after";
 
-    /// <summary>The word cluster under the label.</summary>
-    public const string WhereBelowLabel = "below";
+    /// <summary>The word cluster of the label.</summary>
+    public const string WhereBelowLabel = "rectangle";
 
     /// <summary>The words below the label, when the row holds nothing after it.</summary>
     public const string WhereRightOfLabel = "right";
 
-    /// <summary>After the label, else the single value below it.</summary>
-    public const string WhereRectangle = "rectangle";
+    /// <summary>After the label, else the single value below it: what RulesBuilder's "below" rules mean (its ValueAtLabel).</summary>
+    public const string WhereRectangle = "below";
 
     public const string WhereBuyerAddress = "BuyerName";
 }

@@ -35,6 +35,84 @@ public class PdfInvoiceReaderTests
         Assert.Equal(1190m, invoice.Gross);
     }
 
+    [Fact]
+    public void TableContinuedOnPageTwoAndPreviousPaymentsAreRead()
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory("azg-recog-").FullName, "rechnung.pdf");
+        DrawLongInvoice(file, "RE-2024-0816", "16.03.2024", "Beispiel AG", 40, prepaid: true);
+        var rules = new ExtractionRules();
+        rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnr."] };
+        rules.Totals.Net = ["Nettobetrag"];
+        rules.Totals.VatLabels = ["MwSt"];
+        rules.Totals.Gross = ["Rechnungsbetrag"];
+        rules.PreviousPayments.HeaderLabels = ["Vorherige Zahlungen"];
+        rules.PreviousPayments.SumLabels = ["Summe"];
+
+        var document = new PdfAnalyzer().Analyze(file);
+        var invoice = new PdfInvoiceReader(rules).Read(document, file, true);
+
+        Assert.Equal((2, "RE-2024-0816"), (document.PageCount, invoice.InvoiceNo));
+        // 28 rows on page 1, 12 more under the repeated header on page 2
+        Assert.Equal(Enumerable.Range(1, 40).Select(i => (i.ToString(), "Leistung " + i, 2m, 20m)),
+            invoice.Lines.Select(line => (line.Pos, line.Name, line.Quantity, line.LineTotal)));
+        Assert.Equal((800m, 152m, 952m), (invoice.DisplayedNet, invoice.DisplayedVat, invoice.DisplayedGross));
+        var payment = Assert.Single(invoice.PreviousPayments);
+        Assert.Equal(("AR-2024-01", new DateTime(2024, 2, 1), 119m), (payment.InvoiceNo, payment.Date, payment.Gross));
+        Assert.Equal((119m, 119m, 833m), (invoice.DisplayedPrepaid, invoice.Prepaid, invoice.Due));
+    }
+
+    // an invoice of Muster GmbH with <items> item rows, continued on further pages under a repeated header
+    internal static void DrawLongInvoice(string file, string number, string date, string buyer, int items, bool prepaid = false)
+    {
+        if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new SansResolver();
+        var german = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+        using var document = new PdfSharp.Pdf.PdfDocument();
+        var font = new XFont("Sans", 10);
+        var gfx = XGraphics.FromPdfPage(document.AddPage());
+        void Text(string text, double x, double y) => gfx.DrawString(text, font, XBrushes.Black, x, y);
+        void Row(string[] cells, double y)
+        {
+            double[] columns = [50, 90, 300, 360, 460];
+            for (var c = 0; c < columns.Length; c++) Text(cells[c], columns[c], y);
+        }
+        Text("Muster GmbH · Lindenweg 1 · 20095 Hamburg", 50, 110);
+        Text(buyer, 50, 145);
+        Text("Hauptstraße 5", 50, 160);
+        Text("10115 Berlin", 50, 175);
+        Text("Rechnungsnr.: " + number, 340, 145);
+        Text("Rechnungsdatum: " + date, 340, 160);
+        Text("Rechnung", 50, 230);
+        string[] header = ["Pos", "Beschreibung", "Menge", "Einzelpreis", "Gesamtpreis"];
+        var y = 270d;
+        Row(header, y);
+        for (var i = 1; i <= items; i++)
+        {
+            if ((y += 18) > 780)
+            {
+                gfx.Dispose();
+                gfx = XGraphics.FromPdfPage(document.AddPage());
+                Row(header, y = 80);
+                y += 18;
+            }
+            Row([i.ToString(), "Leistung " + i, "2", "10,00", "20,00"], y);
+        }
+        var net = 20m * items;
+        (string, decimal)[] totals = [("Nettobetrag", net), ("MwSt 19 %", net * 0.19m), ("Rechnungsbetrag", net * 1.19m)];
+        foreach (var (label, amount) in totals)
+        {
+            Text(label, 340, y += 18);
+            Text(amount.ToString("N2", german), 460, y);
+        }
+        if (prepaid)
+        {
+            Text("Vorherige Zahlungen", 50, y += 30);
+            Text("AR-2024-01", 50, y += 16); Text("Abschlag vom 01.02.2024", 140, y); Text("119,00", 460, y);
+            Text("Summe", 50, y += 16); Text("119,00", 460, y);
+        }
+        gfx.Dispose();
+        document.Save(file);
+    }
+
     internal static void DrawInvoice(string file)
     {
         if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new SansResolver();

@@ -24,8 +24,8 @@ public const string TitleRegex =
 /// </summary>
 public static readonly Dictionary<string, string[]> FieldLabels = new()
 {
-    ["InvoiceNo"]    = ["Rechnungsnr.", "Rechnungs-Nr.", "Rechnungs-Nummer", "Rechnung-Nr.", "Rechnung-Nummer", "Rechnungskopfdaten", "Invoice No", "Invoice No.", "Invoice #", "Beleg-Nr.", "Beleg-Nummer", "Invoice number", "invoice-number-value", "Rechnung:", "Nr.:", "Nr", "Nu.", "Nu"],
-    ["Date"]         = ["Rechnungsdatum", "Invoice Date", "Datum:", "Invoice Date:", "Rechnungsdatum:", "Datum", "Date", "invoice-date-value", "Invoice-Date", "Date:", "Nom.:", "Nom:", "Du:", "Du.:", "Rechnungsdatum"],
+    ["InvoiceNumber"] = ["Rechnungsnr.", "Rechnungs-Nr.", "Rechnungs-Nummer", "Rechnung-Nr.", "Rechnung-Nummer", "Rechnungskopfdaten", "Invoice No", "Invoice No.", "Invoice #", "Beleg-Nr.", "Beleg-Nummer", "Invoice number", "invoice-number-value", "Rechnung:", "Nr.:", "Nr", "Nu.", "Nu"],
+    ["InvoiceDate"]  = ["Rechnungsdatum", "Invoice Date", "Datum:", "Invoice Date:", "Rechnungsdatum:", "Datum", "Date", "invoice-date-value", "Invoice-Date", "Date:", "Nom.:", "Nom:", "Du:", "Du.:", "Rechnungsdatum"],
     ["DueDate"]      = ["Fälligkeitsdatum", "Zahlbar bis", "Zahlungsziel:", "Leistungsdatum:", "Leistung/in am:", "Leistung am:", "Leistungsdatum", "Bewirkung am:", "Leistungszeit:", "Due Date:", "Zahlbar bis:", "zahlbar innerhalb", "fällig", "Abrechnungsdatum:", "Zahlungsdatum"],
     ["NetAmount"]    = ["Rechnungssumme netto", "Summe netto", "Warenwert", "Nettobetrag", "Nettoergebnis:"],
     ["VatAmount"]    = ["Umsatzsteuer", "USt.", "Ust.", "Mehrwertsteuer", "MwSt.", "MwSt", "zzgl. gesetzlicher Umsatzsteuer", "Steuer", "Steuermenge"],
@@ -46,9 +46,9 @@ public static readonly Dictionary<string, string[]> FieldLabels = new()
 /// </summary>
 public static readonly Dictionary<string, string> FieldRegex = new()
 {
-    ["InvoiceNo"] = $@"(?:{IdRegex}|{InvoiceNoFallbackRegex})",
-    ["Date"] = @"\b(?:(\d{1,2})[./-](\d{1,2})[./-](\d{2},?\d{2})|(\d{4})-(\d{1,2})-(\d{1,2})|(\d{4})\s*/\s*(\d{1,2})\s*/\s*(\d{1,2}))\b",
-    ["DueDate"] = @"\b(?:(\d{1,2})[./-](\d{1,2})[./-](\d{2},?\d{2})|(\d{4})-(\d{1,2})-(\d{1,2})|(\d{4})\s*/\s*(\d{1,2})\s*/\s*(\d{1,2}))\b",
+    ["InvoiceNumber"] = $@"(?:{IdRegex}|{InvoiceNoFallbackRegex})",
+    ["InvoiceDate"] = @"\b((\d{1,2})[./-](\d{1,2})[./-](\d{2},?\d{2})|(\d{4})-(\d{1,2})-(\d{1,2})|(\d{4})\s*/\s*(\d{1,2})\s*/\s*(\d{1,2}))\b",
+    ["DueDate"] = @"\b((\d{1,2})[./-](\d{1,2})[./-](\d{2},?\d{2})|(\d{4})-(\d{1,2})-(\d{1,2})|(\d{4})\s*/\s*(\d{1,2})\s*/\s*(\d{1,2}))\b",
     ["NetAmount"] = @"(?<amount>" + Amounts.DigitGroups.DenseNumberRegex + ")",
     ["VatAmount"] = @"(?<amount>" + Amounts.DigitGroups.DenseNumberRegex + ")",
     ["GrossAmount"] = @"(?<amount>" + Amounts.DigitGroups.DenseNumberRegex + ")",
@@ -285,7 +285,7 @@ public static List<string> OtherLabels(string key, IEnumerable<string>? ownLabel
     var others = new HashSet<string>(ownLabels ?? [], StringComparer.OrdinalIgnoreCase);
     if (FieldLabels.TryGetValue(key, out var l)) others.UnionWith(l);
     if (key == "DueDate") others.UnionWith(PaymentTermsLabels);
-    if (key == "Date") others.UnionWith(PeriodLabels);
+    if (key == "InvoiceDate") others.UnionWith(PeriodLabels);
     return FieldLabels
         .Where(kv => kv.Key != key)
         .SelectMany(kv => kv.Value)

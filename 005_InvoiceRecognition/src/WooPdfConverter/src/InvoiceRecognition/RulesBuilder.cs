@@ -59,7 +59,7 @@ public sealed class RulesBuilder
 
         foreach (var (fieldKey, labels) in Vocabulary.FieldLabels)
         {
-            string? regex = Vocabulary.FieldRegex[fieldKey];
+            string? regex = Vocabulary.FieldRegex.GetValueOrDefault(fieldKey);
             bool strict = fieldKey != StringTable.Decode(-430505866) && fieldKey != StringTable.Decode(-430505849);
             List<(string Label, int Hits, int Rank, string SampleValue)> located = [];
             for (int rank = 0; rank < labels.Length; rank++)
