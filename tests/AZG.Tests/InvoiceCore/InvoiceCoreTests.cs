@@ -43,6 +43,15 @@ public class InvoiceCoreTests
             File.WriteAllText(file, "%PDF-1.7\n1 0 obj << /Type /Sig /ByteRange [0 10 20 30] >> endobj\ntrailer << /Encrypt 2 0 R >>");
             Assert.Equal((true, true), PdfFileMarkers.Read(file));
             Assert.Equal((false, false), PdfFileMarkers.Read(file + ".fehlt"));
+            // a password-protected PDF as PDFsharp writes it: the note the pipeline adds to its PDF/A output
+            using (var pdf = new PdfSharp.Pdf.PdfDocument())
+            {
+                pdf.AddPage();
+                pdf.SecuritySettings.UserPassword = "geheim";
+                pdf.Save(file);
+            }
+            Assert.Equal((false, true), PdfFileMarkers.Read(file));
+            Assert.Equal(new[] { "Ein Kennwortschutz der Eingabe bleibt in der Ausgabe nicht erhalten." }, PdfFileMarkers.NotesForEmbeddedOutput(file));
         }
         finally
         {
