@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using MailSink;
@@ -18,12 +19,18 @@ public class ProcessorStartTests
         return root;
     }
 
-    // Main points MelroLia's data folder at the data root; the other service tests keep theirs.
+    // Main points MelroLia's data folder at the data root and sets the product's culture; the other tests keep theirs.
     private static int Run(params string[] args)
     {
         string? appData = Environment.GetEnvironmentVariable("AXP2_APPDATA_OVERRIDE");
+        var (culture, uiCulture) = (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture);
         try { return StartupRunner.Main(args); }
-        finally { Environment.SetEnvironmentVariable("AXP2_APPDATA_OVERRIDE", appData); }
+        finally
+        {
+            Environment.SetEnvironmentVariable("AXP2_APPDATA_OVERRIDE", appData);
+            (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = (null, null);
+            (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture) = (culture, uiCulture);
+        }
     }
 
     [Fact]
