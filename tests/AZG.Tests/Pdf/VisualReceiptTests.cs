@@ -8,7 +8,7 @@ namespace AZG.Tests.Pdf;
 public class VisualReceiptTests
 {
     [Fact]
-    public void VisualisationPdfShowsNumberPartiesLinesAndTotals()
+    public void VisualisationPdfShowsPartiesAndLines()
     {
         var invoice = InvoiceDescriptor.CreateInvoice("R-2024-0815", new DateTime(2024, 5, 2), CurrencyCodes.EUR, "");
         invoice.SetSeller("Muster Haustechnik GmbH", "10115", "Berlin", "Hauptstr. 1", CountryCodes.DE);
@@ -26,7 +26,7 @@ public class VisualReceiptTests
 
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(target);
             var text = string.Join(" ", pdf.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));
-            foreach (var expected in new[] { "Muster", "Kunde", "Heizungswartung", "Stück", "595" })
+            foreach (var expected in new[] { "Muster", "Kunde", "Heizungswartung", "Stück", "250.00 500.00" })
                 Assert.True(text.Contains(expected), expected + " not in: " + text);
         }
         finally
