@@ -6,11 +6,11 @@ public static class VocabularyMatch
     /// <summary>The text after the label in its row (the default).</summary>
     public const string WhereBelow = "after";
 
-    /// <summary>The word cluster of the label.</summary>
-    public const string WhereBelowLabel = "rectangle";
+    /// <summary>The word cluster of the label, the value beside it: what RulesBuilder's "right" rules mean.</summary>
+    public const string WhereBelowLabel = "right";
 
-    /// <summary>The words below the label, when the row holds nothing after it.</summary>
-    public const string WhereRightOfLabel = "right";
+    /// <summary>The words below the label.</summary>
+    public const string WhereRightOfLabel = "rectangle";
 
     /// <summary>After the label, else the single value below it: what RulesBuilder's "below" rules mean (its ValueAtLabel).</summary>
     public const string WhereRectangle = "below";

@@ -38,6 +38,7 @@ public class AutoRulesTests
             Assert.Equal(numbers, read.Select(invoice => invoice.InvoiceNo));
             Assert.Equal(new DateTime?[] { new(2024, 3, 10), new(2024, 3, 11), new(2024, 3, 12) }, read.Select(invoice => invoice.InvoiceDate));
             Assert.Equal(buyers, read.Select(invoice => invoice.BuyerName));
+            Assert.All(read, invoice => Assert.Equal((new DateTime(2024, 3, 1), new DateTime(2024, 3, 31)), (invoice.PeriodStart, invoice.PeriodEnd)));
             Assert.Equal(new[] { 2, 3, 40 }, read.Select(invoice => invoice.Lines.Count));
             Assert.Equal(new decimal?[] { 47.6m, 71.4m, 952m }, read.Select(invoice => invoice.DisplayedGross));
         }

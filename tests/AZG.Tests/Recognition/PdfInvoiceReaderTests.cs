@@ -81,6 +81,7 @@ public class PdfInvoiceReaderTests
         Text("10115 Berlin", 50, 175);
         Text("Rechnungsnr.: " + number, 340, 145);
         Text("Rechnungsdatum: " + date, 340, 160);
+        Text("Leistungszeitraum: 01.03.2024 - 31.03.2024", 300, 190);
         Text("Rechnung", 50, 230);
         string[] header = ["Pos", "Beschreibung", "Menge", "Einzelpreis", "Gesamtpreis"];
         var y = 270d;
