@@ -19,6 +19,10 @@ public class ExtractionRulesTests
             var loaded = ExtractionRules.Load(ExtractionRules.PathIn(folder));
 
             Assert.Equal(new[] { "Rechnungsnummer:", "Invoice no." }, loaded.LabelsOf("number"));
+            // a rule file without rules is named by its path
+            File.WriteAllText(ExtractionRules.PathIn(folder), "null");
+            var empty = Assert.Throws<InvalidDataException>(() => ExtractionRules.Load(ExtractionRules.PathIn(folder)));
+            Assert.Equal(ExtractionRules.PathIn(folder) + " enthält keine Extraktionsregeln.", empty.Message);
         }
         finally
         {
@@ -27,12 +31,9 @@ public class ExtractionRulesTests
     }
 
     [Fact]
-    public void BadFieldAndEmptyFileAreRefusedWithTheirMessages()
+    public void BadFieldIsRefusedWithItsMessage()
     {
         var field = Assert.Throws<ArgumentException>(() => new ExtractionRules().SetLabels("colour", new[] { "Farbe" }));
         Assert.StartsWith("Das Feld colour hat keine Belegtext-Regel", field.Message);
-
-        var empty = Assert.Throws<InvalidDataException>(() => ExtractionRules.FromJson("null", "regeln.json"));
-        Assert.Equal("regeln.json enthält keine Extraktionsregeln.", empty.Message);
     }
 }

@@ -1,3 +1,4 @@
+using InvoiceCore;
 using InvoiceRecognition;
 using PdfParserLibrary.DocumentModel;
 using PdfSharp.Drawing;
@@ -59,6 +60,9 @@ public class PdfInvoiceReaderTests
         var payment = Assert.Single(invoice.PreviousPayments);
         Assert.Equal(("AR-2024-01", new DateTime(2024, 2, 1), 119m), (payment.InvoiceNo, payment.Date, payment.Gross));
         Assert.Equal((119m, 119m, 833m), (invoice.DisplayedPrepaid, invoice.Prepaid, invoice.Due));
+        // the XML settles the previous payment and refers to its invoice
+        var descriptor = ZugferdMapper.Build(invoice, new SellerConfig { Name = "Muster GmbH" }, false, null, null);
+        Assert.Equal((119m, "AR-2024-01"), (descriptor.TotalPrepaidAmount, descriptor.GetInvoiceReferencedDocuments().Single().ID));
     }
 
     // an invoice of Muster GmbH with <items> item rows, continued on further pages under a repeated header
