@@ -56,6 +56,10 @@ public static class MailSender
         {
             message.Bcc.Add(MailboxAddress.Parse(address));
         }
+        if (settings.SendCopyToSender)
+        {
+            message.Bcc.Add(Sender(settings));
+        }
 
         message.Subject = subject ?? String.Empty;
         BodyBuilder builder = new BodyBuilder { TextBody = body ?? String.Empty };

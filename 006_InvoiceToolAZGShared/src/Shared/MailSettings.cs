@@ -31,6 +31,9 @@ public sealed class MailSettings
 
     public MailAccountType AccountType { get; set; }
 
+    /// <summary>Every mail also goes to the sender (Bcc); set on the Options' e-mail page.</summary>
+    public Boolean SendCopyToSender { get; set; }
+
     /// <summary>
     /// Never null; assigning null yields default settings.
     /// </summary>
