@@ -85,7 +85,7 @@ public partial class OptionsWindow : Avalonia.Controls.Window
         _vm.Apply();
         _applied = true;
         if (languageChanged)
-            await MessageDialog.ShowInfoAsync(this, UIStrings.Get("options.langHint"), UIStrings.Get("options.title"));
+            await MessageDialog.ShowInfoAsync(this, UIStrings.Get("options.title"), UIStrings.Get("options.langHint"));
         return true;
     }
 

@@ -29,7 +29,7 @@ public partial class MainWindow : Window
         {
             Title = UIStrings.Get("ui.backup.restore.pick.title").TrimEnd('…'),
             AllowMultiple = false,
-            FileTypeFilter = new[] { ZipType }
+            FileTypeFilter = new[] { new Avalonia.Platform.Storage.FilePickerFileType(ZipType.Name) { Patterns = new[] { "*.azgbackup", "*.zip" } } }
         });
         var zipPath = files.Count > 0 ? files[0].TryGetLocalPath() : null;
         if (string.IsNullOrEmpty(zipPath)) return;

@@ -21,7 +21,7 @@ public partial class OPT_AllgemeinPage : UserControl
         var lang = string.IsNullOrEmpty(vm.Options.Language)
             ? PrisaRel.AppOptions.GetSystemLanguage()
             : vm.Options.Language;
-        LanguageCombo.SelectedIndex = lang == "de-DE" ? 1 : 0;
+        LanguageCombo.SelectedIndex = lang.StartsWith(PrisaRel.LanguageCodes.German) ? 1 : 0;
         ThemeCombo.SelectedIndex    = (int)vm.Options.Theme;
         _loading = false;
     }
@@ -29,7 +29,7 @@ public partial class OPT_AllgemeinPage : UserControl
     private void OnLanguageChanged(object? sender, SelectionChangedEventArgs e)
     {
         if (_loading) return;
-        _vm.Options.Language = LanguageCombo.SelectedIndex == 1 ? "de-DE" : "en-US";
+        _vm.Options.Language = LanguageCombo.SelectedIndex == 1 ? PrisaRel.LanguageCodes.German : PrisaRel.LanguageCodes.English;
     }
 
     private void OnThemeChanged(object? sender, SelectionChangedEventArgs e)

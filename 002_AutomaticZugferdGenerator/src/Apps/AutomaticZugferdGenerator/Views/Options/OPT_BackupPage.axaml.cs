@@ -69,7 +69,7 @@ public partial class OPT_BackupPage : UserControl
             FileTypeFilter = new[]
             {
                 new FilePickerFileType(Localization.UIStrings.Get("Backups.ZipFilter"))
-                    { Patterns = new[] { "*.zip" } },
+                    { Patterns = new[] { "*.azgbackup", "*.zip" } },
             },
         });
         var zipPath = files.Count > 0 ? files[0].TryGetLocalPath() : null;
