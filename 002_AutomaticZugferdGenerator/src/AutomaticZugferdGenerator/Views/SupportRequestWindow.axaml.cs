@@ -147,7 +147,7 @@ public partial class SupportRequestWindow : Window
         {
             Title = UIStrings.Get("Hilfe_Rechnungen_Wahl_Titel"),
             AllowMultiple = true,
-            FileTypeFilter = new[] { new FilePickerFileType("Hilfe_Rechnungen_Wahl_Typ") { Patterns = new[] { "*.pdf" } } }
+            FileTypeFilter = new[] { new FilePickerFileType(UIStrings.Get("Hilfe_Rechnungen_Wahl_Typ")) { Patterns = new[] { "*.pdf" } } }
         });
         foreach (var f in files)
         {
@@ -193,7 +193,7 @@ public partial class SupportRequestWindow : Window
             Title = UIStrings.Get("Hilfe_Paket_Wahl_Titel"),
             SuggestedFileName = SupportPackage.BaseName + request.CaseId + SupportPackage.Extension,
             DefaultExtension = SupportPackage.Extension,
-            FileTypeChoices = new[] { new FilePickerFileType("Hilfe_Paket_Wahl_Typ") { Patterns = [$"*{SupportPackage.Extension}"] } }
+            FileTypeChoices = new[] { new FilePickerFileType(UIStrings.Get("Hilfe_Paket_Wahl_Typ")) { Patterns = [$"*{SupportPackage.Extension}"] } }
         });
         var path = file?.TryGetLocalPath();
         if (string.IsNullOrEmpty(path)) return;

@@ -94,7 +94,7 @@ public partial class PS_BeispieldateienPage : UserControl
     {
       Title          = UIStrings.Get("PS_FilePick"),
       AllowMultiple  = true,
-      FileTypeFilter = new[] { new FilePickerFileType("PS_FilePick_Filter") { Patterns = new[] { "*.pdf" } } }
+      FileTypeFilter = new[] { new FilePickerFileType(UIStrings.Get("PS_FilePick_Filter")) { Patterns = new[] { "*.pdf" } } }
     });
     if (picked.Count == 0) return;
 
