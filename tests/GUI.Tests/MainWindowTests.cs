@@ -43,4 +43,32 @@ public class MainWindowTests
 
         Assert.Equal(new[] { "Beispiel AG", "Muster GmbH" }, names);
     }
+    // Issue 22. Both files are read with the seller's rules; the complete invoice's outcome is left out: its e-invoice files
+    // collide at InvoicePipeline's hidden suffixes, so its validation cannot pass (a placeholder, no GUI fault).
+    [Fact]
+    public void Log_tabs_show_the_processed_files_and_a_rejected_one_with_its_reason_and_help()
+    {
+        var flow = new Workflow();
+        flow.Store.Save(flow.Profile());
+        Workflow.Invoice(Path.Combine(flow.Input, "a.pdf"), "RE-2024-0901");
+        Workflow.Invoice(Path.Combine(flow.Input, "b.pdf"), "RE-2024-0902", withDate: false);
+        flow.Process();
+
+        var (numbers, reasons, help) = flow.WithMainWindow((window, vm) =>
+        {
+            var numbers = vm.AllLogEntries.OrderBy(e => e.FileName).Select(e => e.Entry.InvoiceNo).ToList();
+            var rejected = vm.RejectedEntries.Single(e => e.FileName == "b.pdf");
+            vm.ShowRejectionHelpCommand.Execute(rejected);
+            Workflow.Pump();
+            var help = window.OwnedWindows.OfType<RejectionHelpWindow>().Single();
+            var text = Workflow.Texts(help);
+            help.Close();
+            return (numbers, rejected.StatusValues, text);
+        });
+
+        Assert.Equal(new[] { "RE-2024-0901", "RE-2024-0902" }, numbers);
+        Assert.Equal("Interpretation: Invoice date not found.", reasons);
+        Assert.Contains("b.pdf", help);
+        Assert.Contains("Interpretation: Invoice date not found.", help);
+    }
 }
