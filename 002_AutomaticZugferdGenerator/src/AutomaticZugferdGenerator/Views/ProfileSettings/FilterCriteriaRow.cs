@@ -28,6 +28,13 @@ public sealed class FilterCriteriaRow
     // The underlying model, or null when there is none.
     public FilterCriteria? Source { get; set; }
 
+    // The grid's columns (FilterCriteriaListView.axaml): criterion, its property group, deactivated mark, and/or cell.
+    public string Description => Source is null ? $"{Property} {Operator} {ValueDisplay}" : FilterCriteriaDisplayHelper.DescribeShort(Source);
+    public string Category => Source is null ? string.Empty : FilterCriteriaDisplayHelper.GetGroupHeader(FilterCriteriaDisplayHelper.PropertyGroups.Where(g => g.Properties.Contains(Source.Property))
+        .Select(g => g.Group).DefaultIfEmpty(FilterCriteriaDisplayHelper.Group.InvoiceData).First());
+    public string Status => Active ? string.Empty : UIStrings.Get("ProfileSettings.FilterPlainText.Deactivated");
+    public bool ShowConnector => !IsFirstRow;
+
     // "Aktiv" checkbox
     public bool Active
     {
