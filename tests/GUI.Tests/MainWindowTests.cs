@@ -29,8 +29,7 @@ public class MainWindowTests
         store.Save(new ProcessingProfile { Name = "Muster GmbH", InputFolder = Path.Combine(root, "in") });
         store.Save(new ProcessingProfile { Name = "Beispiel AG", Enabled = false });
 
-        using var session = HeadlessUnitTestSession.StartNew(typeof(MainWindowTests));
-        var names = session.Dispatch(() =>
+        var names = Workflow.Session.Dispatch(() =>
         {
             AppData.Initialize(root);
             var window = new MainWindow { DataContext = new MainWindowViewModel() };

@@ -14,6 +14,9 @@ using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using PrisaRel;
 
+// one headless Avalonia session at a time: the platform is process-wide
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace GUI.Tests;
 
 /// <summary>A data root with the seller's profile and rules, invoices drawn like the recognition tests draw them, and the
@@ -77,11 +80,13 @@ internal sealed class Workflow
         File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(-1)); // settled for the processor
     }
 
+    /// <summary>One headless session for all the tests: sessions started and disposed one after another fail now and then.</summary>
+    public static readonly HeadlessUnitTestSession Session = HeadlessUnitTestSession.StartNew(typeof(MainWindowTests));
+
     /// <summary>Runs <paramref name="job"/> on the UI thread with the main window open on this data root.</summary>
     public T WithMainWindow<T>(Func<MainWindow, MainWindowViewModel, T> job)
     {
-        using var session = HeadlessUnitTestSession.StartNew(typeof(MainWindowTests));
-        return session.Dispatch(() =>
+        return Session.Dispatch(() =>
         {
             AppData.Initialize(Root);
             var vm = new MainWindowViewModel();
