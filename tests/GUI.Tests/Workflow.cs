@@ -70,6 +70,7 @@ internal sealed class Workflow
             Text("10115 Berlin", 50, 175);
             Text("Rechnungsnummer: " + number, 340, 145);
             if (withDate) Text("Rechnungsdatum: 15.03.2024", 340, 160);
+            Text("Bestellnummer: PO-4711", 340, 190); // no rule reads it
             Text("Pos", 50, 270); Text("Beschreibung", 90, 270); Text("Menge", 300, 270); Text("Einzelpreis", 360, 270); Text("Gesamtpreis", 460, 270);
             Text("1", 50, 288); Text("Beratung", 90, 288); Text("10", 300, 288); Text("100,00", 360, 288); Text("1.000,00", 460, 288);
             Text("Nettobetrag", 340, 350); Text("1.000,00", 460, 350);

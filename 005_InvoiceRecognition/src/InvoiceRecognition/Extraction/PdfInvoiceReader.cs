@@ -107,7 +107,8 @@ public sealed partial class PdfInvoiceReader
 	{
 		var page = ResolvePage(region);
 		return pageText.RowsOnPage(page).Where(row => (region.X <= 0 || row.Box.X >= region.X)
-			&& (region.X <= 0 || region.Width <= 0 || row.Box.X <= region.X + region.Width));
+			&& (region.X <= 0 || region.Width <= 0 || row.Box.X <= region.X + region.Width)
+			&& (region.Height <= 0 || (row.CenterY >= region.Y && row.CenterY <= region.Y + region.Height)));
 	}
 
 	// a region's value: the text of its rows without the field's label, cut to the
