@@ -11,7 +11,6 @@ using AutomaticZugferdGenerator.Views;
 using PrisaRel;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)] // AppData and UIStrings are static
 
 namespace GUI.Tests;
 
