@@ -55,14 +55,16 @@ public class ProfileSettingsTests
         flow.WithMainWindow((window, vm) =>
         {
             var dialog = Workflow.OpenSettings(window, vm, isNew: false);
-            Settings(dialog).AddTaskCommand.Execute(TaskType.Copy);
+            Settings(dialog).AddTaskCommand.Execute(TaskType.Move);
             Settings(dialog).SelectedTaskItem!.Task.FixedPath = Path.Combine(flow.Root, "Archiv");
+            // "if the file already exists": the second item is the second choice of the task's option
+            dialog.GetLogicalDescendants().OfType<ComboBox>().Single(c => c.Name == "ExistsCombo").SelectedIndex = 1;
             Workflow.Click(dialog, UIStrings.Get("Ok"));
             return 0;
         });
 
         var task = flow.Store.Load().Single().Tasks.Single();
-        Assert.Equal((TaskType.Copy, Path.Combine(flow.Root, "Archiv")), (task.Type, task.FixedPath));
+        Assert.Equal((TaskType.Move, Path.Combine(flow.Root, "Archiv"), FileExistsOption.Overwrite), (task.Type, task.FixedPath, task.ExistsOption));
     }
 
     [Fact]

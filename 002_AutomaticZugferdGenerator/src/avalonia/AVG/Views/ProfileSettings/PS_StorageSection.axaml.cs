@@ -62,7 +62,7 @@ public partial class PS_StorageSection : UserControl {
 
     private void SyncFromModel() {
         if (Model is null) return;
-        var value = Model.ExistsOption.ToString();
+        var value = "Option" + ((int)Model.ExistsOption + 1); // the items are tagged Option1..5 in the enum's order
         foreach (var item in ExistsCombo.Items) {
             if (item is ComboBoxItem ci && ci.Tag?.ToString() == value) { ExistsCombo.SelectedItem = ci; return; }
         }
@@ -70,6 +70,6 @@ public partial class PS_StorageSection : UserControl {
 
     private void OnExistsChanged(object? sender, SelectionChangedEventArgs e) {
         if (Model is null || ExistsCombo.SelectedItem is not ComboBoxItem ci) return;
-        if (Enum.TryParse<FileExistsOption>(ci.Tag?.ToString(), out var opt)) Model.ExistsOption = opt;
+        if (int.TryParse(ci.Tag?.ToString()?.Replace("Option", ""), out int n)) Model.ExistsOption = (FileExistsOption)(n - 1);
     }
 }
