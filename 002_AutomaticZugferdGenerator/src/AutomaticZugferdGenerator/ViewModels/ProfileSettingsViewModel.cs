@@ -155,7 +155,7 @@ public partial class ProfileSettingsViewModel : ViewModelBase
 			done == total
 				? UIStrings.Get("ProfileSettings.Tip.SellerOk")
 				: UIStrings.Format("ProfileSettings.Tip.SellerMissing", done, total));
-		SetLabel(6, WithStatus(6, Profile.OutputFormat == OutputFormat.XRechnung ? "über PDF/A-3" : "kein PDF/A"),
+		SetLabel(6, WithStatus(6, UIStrings.Get(Profile.OutputFormat == OutputFormat.XRechnung ? "ProfileSettings.Status.ViaPdfA3" : "ProfileSettings.Status.NoPdfA")),
 			UIStrings.Get("ProfileSettings.Tip.Output"));
 		RefreshFileStatusAsync();
 	}
