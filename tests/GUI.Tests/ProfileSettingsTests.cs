@@ -114,4 +114,34 @@ public class ProfileSettingsTests
         Assert.Contains("RE-2024-0815", text);
         Assert.Contains("1190", text);
     }
+
+    [Fact]
+    public void Regression_check_compares_the_samples_with_their_confirmed_xml_and_locks_the_profile_on_a_deviation()
+    {
+        var flow = new Workflow();
+        flow.Store.Save(flow.Profile());
+        // the confirmed reference of the sample is another invoice (RE-2025-0815)
+        Directory.CreateDirectory(Path.Combine(flow.Samples, "Confirmed"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../AZG.Tests/Tasks/invoice.xml"), RegressionCheck.ConfirmedPathFor("muster.pdf", flow.Samples));
+        var (rows, summary, reason) = flow.WithMainWindow((window, vm) =>
+        {
+            var dialog = Workflow.OpenSettings(window, vm, isNew: false);
+            Settings(dialog).SelectCategory(ProfileSettingsViewModel.RegressionCategoryIndex);
+            Workflow.Pump();
+            var page = (Control)Settings(dialog).ActivePageContent!;
+            var grid = page.GetLogicalDescendants().OfType<DataGrid>().Single();
+            Workflow.Click(dialog, UIStrings.Get("PM_Regression_Run"));
+            Workflow.Pump(() => grid.ItemsSource != null);
+            var rows = grid.ItemsSource!.Cast<PS_RegressionPage.Row>().ToList();
+            var summary = page.GetLogicalDescendants().OfType<TextBlock>().Single(t => t.Name == "SummaryText").Text;
+            Workflow.Click(dialog, UIStrings.Get("Ok"));
+            return (rows, summary, flow.Store.Load().Single().LockReason);
+        });
+
+        var row = rows.Single();
+        Assert.Equal("muster.pdf", row.File);
+        Assert.Contains("Referenz RE-2025-0815, Lauf RE-2024-0815", row.Result);
+        Assert.Equal("1/1 Beispiele mit Referenz weichen ab", summary);
+        Assert.StartsWith(UIStrings.Get("PM_Regression_Lock") + "muster.pdf: ", reason);
+    }
 }

@@ -77,7 +77,7 @@ public partial class PS_RegressionPage : UserControl
             SummaryText.Text = result.Summary;
             profile.Locked = !result.Passed && result.WithExpected > 0;
             profile.LockReason = profile.Locked
-                ? "PM_Regression_Lock" + string.Join("PM_Error_PrefixSeparator", result.Deviations.Take(3))
+                ? Localization.UIStrings.Get("PM_Regression_Lock") + string.Join(Localization.UIStrings.Get("PM_Error_PrefixSeparator"), result.Deviations.Take(3))
                 : string.Empty;
         }
         catch (Exception ex)
