@@ -19,8 +19,7 @@ public class OptionsTests
 {
     internal static T OnUi<T>(string root, Func<T> job)
     {
-        using var session = HeadlessUnitTestSession.StartNew(typeof(MainWindowTests));
-        return session.Dispatch(() =>
+        return Workflow.Session.Dispatch(() =>
         {
             AppData.Initialize(root);
             // no processor is started, as with --nocache
