@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AZG.Tests.AZGProcessor;
 
-/// <summary>Issue 20: a profile's monitored folder through ProcessorService.RunOnce on a data root of its own. (The e-invoice
+/// <summary>Issues 20 and 21: a profile's monitored folder through ProcessorService.RunOnce and its loop on a data root of its own. (The e-invoice
 /// files and their validation stop at hidden-text placeholders: InvoicePipeline's file suffixes, ValidationEngine's literals.)</summary>
 [Collection("Service")]
 public class FolderJobTests
@@ -66,6 +66,46 @@ public class FolderJobTests
     }
 
     [Fact]
+    public void ASampleThatDeviatesFromItsReferenceLocksTheProfileAndTheErrorIsMailedOnce()
+    {
+        ProfileStore store = NewProfile(out string root, out string input);
+        ProcessingProfile profile = store.Load().Single();
+        string sample = Path.Combine(profile.SampleFolder, "rechnung.pdf");
+        Recognition.PdfInvoiceReaderTests.DrawInvoice(sample);
+        var run = InvoicePipeline.Process(sample, profile.LoadExtractionRules(), new ConversionOptions { OutputDirectory = Path.Combine(root, "Probe") });
+        string reference = RegressionCheck.ConfirmExpected(run, profile.SampleFolder);
+        File.WriteAllText(reference, File.ReadAllText(reference).Replace("RE-2024-0815", "RE-2024-0999"));
+        string pdf = Path.Combine(input, "rechnung.pdf");
+        File.Copy(sample, pdf);
+        File.SetLastWriteTimeUtc(pdf, DateTime.UtcNow.AddMinutes(-1));
+
+        using var sink = new SmtpSink(Path.Combine(root, "sink"));
+        var options = new AppOptions { NotifyOnErrors = true, RecipientsOnErrors = "it@example.org" };
+        options.Mail = new MailSettings { Host = "127.0.0.1", Port = sink.Port, Encryption = MailEncryption.None, SenderEmailAddress = "azg@example.org" };
+        options.Save(root);
+        var service = new ProcessorService(store, new ProcessingLog(root), Path.Combine(root, "Work"));
+        var messages = new List<string>();
+        service.Message += messages.Add;
+        service.RunOnce();
+        service.RunOnce();
+
+        // the profile is locked with the deviation as its reason, the invoice stays in the input folder
+        ProcessingProfile locked = store.Load().Single();
+        Assert.True(locked.Locked);
+        Assert.Contains("rechnung.pdf", locked.LockReason);
+        Assert.Contains("Referenz RE-2024-0999, Lauf RE-2024-0815", locked.LockReason);
+        Assert.Contains("Muster: gesperrt – " + locked.LockReason, messages);
+        Assert.True(File.Exists(pdf));
+
+        // the same error within the repeat interval is mailed once; once the interval has passed, again
+        MimeMessage mail = MimeMessage.Load(Directory.GetFiles(Path.Combine(root, "sink")).Single());
+        Assert.Contains(locked.LockReason, mail.TextBody);
+        service.Notifier.RepeatInterval = TimeSpan.Zero;
+        service.RunOnce();
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(root, "sink")).Length);
+    }
+
+    [Fact]
     public void TheLoopWaitsForALicenceAndProcessesWithinTheDemo()
     {
         ProfileStore store = NewProfile(out string root, out string input);
@@ -89,10 +129,14 @@ public class FolderJobTests
             return reached;
         }
 
-        // the demo ran out 31 days ago: the service waits for a licence and leaves the invoice where it is
+        // the demo ran out 31 days ago: the service waits for a licence and leaves the invoice where it is;
+        // the log is pruned all the same to the retention of 90 days (month files)
+        string[] months = [.. new[] { -5, -1 }.Select(n => Path.Combine(root, "Logs", DateTime.Today.AddMonths(n).ToString("yyyy-MM") + ".jsonl"))];
+        foreach (string month in months) File.WriteAllText(month, "{}");
         File.WriteAllText(Path.Combine(root, "FirstUse.dat"), "Automatic ZUGFeRD Generator 1=" + DateTime.Now.AddDays(-31).ToString("yyyy-MM-dd"));
         Assert.True(RunLoop(() => ProcessorService.IsWaitingForLicense(root)));
         Assert.True(File.Exists(pdf));
+        Assert.Equal([false, true], months.Select(File.Exists));
 
         // within the demo the next pass takes it
         File.Delete(Path.Combine(root, "FirstUse.dat"));
