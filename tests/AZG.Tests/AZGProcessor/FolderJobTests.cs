@@ -106,6 +106,33 @@ public class FolderJobTests
     }
 
     [Fact]
+    public void AStandstillIsMailedToTheMalfunctionRecipientsRepeatedAndItsEndNoticed()
+    {
+        string root = Directory.CreateTempSubdirectory("azg-malfunction-").FullName;
+        using var sink = new SmtpSink(Path.Combine(root, "sink"));
+        var options = new AppOptions { ReportMalfunction = true, MalfunctionRecipients = "alarm@example.org; leitung@example.org" };
+        options.Mail = new MailSettings { Host = "127.0.0.1", Port = sink.Port, Encryption = MailEncryption.None, SenderEmailAddress = "azg@example.org" };
+
+        // as the loop's CheckMalfunction joins them: the loop ticks on, the last pass was at minute 1, the alarm time is 5 minutes
+        var tracker = new MalfunctionAlarmTracker();
+        DateTime started = new(2026, 3, 2, 8, 0, 0, DateTimeKind.Utc), lastRun = started.AddMinutes(1);
+        MalfunctionAlarmTracker.Transition At(int minute)
+        {
+            DateTime now = started.AddMinutes(minute);
+            return tracker.Update(MalfunctionDetector.Evaluate(now, now, lastRun, 5, started).AnyStillstand, now, 5);
+        }
+        Assert.Equal([MalfunctionAlarmTracker.Transition.None, MalfunctionAlarmTracker.Transition.Notify, MalfunctionAlarmTracker.Transition.None, MalfunctionAlarmTracker.Transition.Notify],
+            new[] { 5, 6, 10, 11 }.Select(At));
+        Assert.True(MalfunctionNotifier.Report(root, options, MalfunctionNotifier.Message(lastRun.ToLocalTime()), out _));
+        MimeMessage mail = MimeMessage.Load(Directory.GetFiles(Path.Combine(root, "sink")).Single());
+        Assert.Equal(["alarm@example.org", "leitung@example.org"], mail.To.Mailboxes.Select(m => m.Address));
+        Assert.Contains(root, mail.TextBody);
+
+        lastRun = started.AddMinutes(12);
+        Assert.Equal(MalfunctionAlarmTracker.Transition.Recovered, At(12));
+    }
+
+    [Fact]
     public void TheLoopWaitsForALicenceAndProcessesWithinTheDemo()
     {
         ProfileStore store = NewProfile(out string root, out string input);
