@@ -10,7 +10,6 @@ namespace MelroLia
         public static ProcessorServiceInfo Find(string processorExePath)
         {
             if (string.IsNullOrWhiteSpace(processorExePath)) return null;
-            if (!OperatingSystem.IsWindows()) return null;
 
             try
             {
@@ -29,7 +28,6 @@ namespace MelroLia
         public static ProcessorServiceInfo FindIncludingMisconfigured(string processorExePath)
         {
             if (string.IsNullOrWhiteSpace(processorExePath)) return null;
-            if (!OperatingSystem.IsWindows()) return null;
 
             try
             {
@@ -52,7 +50,6 @@ namespace MelroLia
         public static System.Collections.Generic.List<ProcessorServiceInfo> FindAllForInstallation(string processorExePath)
         {
             if (string.IsNullOrWhiteSpace(processorExePath)) return new System.Collections.Generic.List<ProcessorServiceInfo>();
-            if (!OperatingSystem.IsWindows()) return new System.Collections.Generic.List<ProcessorServiceInfo>();
 
             try
             {
@@ -110,6 +107,7 @@ namespace MelroLia
             bool delayedAutoStart = false;
             try
             {
+                if (!OperatingSystem.IsWindows()) (account, delayedAutoStart) = ServiceManager.ServiceControlManager.Get(info.ServiceName) is { } r ? (r.Account, r.DelayedAutoStart) : (null, false); else
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760301258) + info.ServiceName))
                 {
                     account = key?.GetValue(dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760302533)) as string;
@@ -288,6 +286,8 @@ namespace MelroLia
         // that can be read and has an ImagePath.
         private static System.Collections.Generic.IEnumerable<(string ServiceName, string ImagePath, int StartType)> EnumerateServiceRegistryEntries()
         {
+            // Off Windows the service manager's stand-in holds the services.
+            if (!OperatingSystem.IsWindows()) { foreach (var service in ServiceManager.ServiceControlManager.Services()) yield return service; yield break; }
             using var root = Registry.LocalMachine.OpenSubKey(dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760302460));
             if (root == null) yield break;
 

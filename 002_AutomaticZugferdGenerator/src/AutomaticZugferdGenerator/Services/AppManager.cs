@@ -56,13 +56,15 @@ public sealed class AppManager
     public static string GetProcessorExePath()
     {
         var baseDir = AppContext.BaseDirectory;
+        // off Windows the program file has no ".exe"
+        var exeName = OperatingSystem.IsWindows() ? ProcessorLaunch.ProcessorExeName : Path.GetFileNameWithoutExtension(ProcessorLaunch.ProcessorExeName);
 
-        var direct = Path.Combine(baseDir, ProcessorLaunch.ProcessorExeName);
+        var direct = Path.Combine(baseDir, exeName);
         if (File.Exists(direct)) return direct;
 
         foreach (var cfg in new[] { "Debug", "Release" })
         {
-            var devTree = DevTreePath(cfg, ProcessorLaunch.ProcessorExeName);
+            var devTree = DevTreePath(cfg, exeName);
             if (File.Exists(devTree)) return devTree;
         }
 

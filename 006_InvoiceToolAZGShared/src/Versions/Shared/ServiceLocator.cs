@@ -18,7 +18,7 @@ public sealed class ServiceInfo
 /// <summary>
 /// The product's view of <see cref="ProcessorServiceLocator"/> (the services registry lookup in MelroLia),
 /// plus the run state from the service manager and the account comparisons the setup needs.
-/// Without a Windows service manager nothing is found and nothing runs.
+/// Without a Windows service manager its stand-in (stubs/ServiceManager) answers.
 /// </summary>
 public static class ServiceLocator
 {
@@ -29,7 +29,8 @@ public static class ServiceLocator
 
     public static bool IsRunning(string serviceName)
     {
-        if (!OperatingSystem.IsWindows() || string.IsNullOrEmpty(serviceName)) return false;
+        if (string.IsNullOrEmpty(serviceName)) return false;
+        if (!OperatingSystem.IsWindows()) return ServiceManager.ServiceControlManager.IsRunning(serviceName);
         try
         {
             using var controller = new ServiceController(serviceName);

@@ -5,8 +5,7 @@ namespace PrisaRel;
 /// <summary>
 /// Sets up and controls the processor's Windows service through the service manager (sc.exe). The GUI runs
 /// the changes in an elevated copy of itself (<see cref="IsWorkerInvocation"/>, <see cref="RunWorker"/>).
-/// Where there is no Windows service manager, every change answers <see cref="ServiceSetupOutcome.SystemUnsupported"/>
-/// and the processor runs as a console program instead.
+/// Where there is no Windows service manager, the changes go to its stand-in (stubs/ServiceManager).
 /// </summary>
 public static class ServiceSetupHelper
 {
@@ -75,22 +74,26 @@ public static class ServiceSetupHelper
         return ServiceSetupOutcome.Failed;
     }
 
-    /// <summary>Runs sc.exe; its exit code tells the outcome (1326/1385: logon refused, 1060: no such service, 1072: marked for delete).</summary>
+    /// <summary>Runs sc.exe (off Windows: the service manager's stand-in); its exit code tells the outcome (1326/1385: logon refused, 1060: no such service, 1072: marked for delete).</summary>
     private static ServiceSetupOutcome Sc(out string error, params string[] args)
     {
-        error = string.Empty;
+        int exitCode;
         if (!OperatingSystem.IsWindows())
         {
-            error = "Kein Windows-Dienstmanager auf diesem System.";
-            return ServiceSetupOutcome.SystemUnsupported;
+            // Off Windows the service manager's stand-in takes sc.exe's command line.
+            exitCode = ServiceManager.ServiceControlManager.Sc(args, out error);
         }
-        var psi = new ProcessStartInfo("sc.exe") { UseShellExecute = false, CreateNoWindow = true, RedirectStandardOutput = true };
-        foreach (var a in args) psi.ArgumentList.Add(a);
-        using var p = Process.Start(psi)!;
-        string output = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        error = output.Trim();
-        return p.ExitCode switch
+        else
+        {
+            var psi = new ProcessStartInfo("sc.exe") { UseShellExecute = false, CreateNoWindow = true, RedirectStandardOutput = true };
+            foreach (var a in args) psi.ArgumentList.Add(a);
+            using var p = Process.Start(psi)!;
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            error = output.Trim();
+            exitCode = p.ExitCode;
+        }
+        return exitCode switch
         {
             0 => ServiceSetupOutcome.Success,
             1326 or 1385 or 1057 => ServiceSetupOutcome.InvalidCredentials,
