@@ -119,6 +119,31 @@ public class OptionsTests
         Assert.True(AppOptions.Load(root).ExternalProcessor);
     }
 
+    // The service page's jobs off Windows, through the service manager's stand-in: set up (and started), found
+    // with its account and start mode, running, stopped, removed.
+    [Fact]
+    public void Service_page_service_is_set_up_running_stopped_and_removed()
+    {
+        var root = NewRoot();
+        var exe = Path.Combine(root, "AZGProcessor");
+        File.WriteAllText(exe, "#!/bin/sh\nexec sleep 60\n");
+        File.SetUnixFileMode(exe, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        const string name = "AZGTestService";
+        OnUi(root, () =>
+        {
+            Assert.Equal(ServiceSetupOutcome.Success, ServiceSetupHelper.SetUpService(name, @".\azg", "pw", exe, root, out _));
+            var service = ServiceLocator.Find(exe)!;
+            Assert.Equal((name, ServiceConfigState.Ok, ServiceStartMode.Automatic, true, @".\azg"),
+                (service.ServiceName, service.ConfigState, service.StartMode, service.DelayedAutoStart, service.Account));
+            Assert.True(ServiceLocator.IsRunning(name));
+            Assert.Equal(ServiceSetupOutcome.Success, ServiceSetupHelper.StopService(name, out _));
+            Assert.False(ServiceLocator.IsRunning(name));
+            Assert.Equal(ServiceSetupOutcome.Success, ServiceSetupHelper.RemoveService(name, out _));
+            Assert.Null(ServiceLocator.Find(exe));
+            return 0;
+        });
+    }
+
     [Fact]
     public void Backup_page_backs_up_keeps_the_newest_and_the_backup_brings_a_deleted_profile_back()
     {
