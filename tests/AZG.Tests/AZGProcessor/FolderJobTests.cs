@@ -66,6 +66,40 @@ public class FolderJobTests
     }
 
     [Fact]
+    public void ALetterWithoutTotalsIsRejectedWithTheReadersReasonsAndAFileHeldOpenWaitsForTheNextPass()
+    {
+        ProfileStore store = NewProfile(out string root, out string input);
+        string held = Path.Combine(input, "rechnung.pdf");
+        Recognition.PdfInvoiceReaderTests.DrawInvoice(held);
+        string letter = Path.Combine(input, "anschreiben.pdf");
+        var document = new PdfSharp.Pdf.PdfDocument();
+        var gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(document.AddPage());
+        gfx.DrawString("Sehr geehrte Damen und Herren, anbei unser Angebot.", new PdfSharp.Drawing.XFont("Sans", 10), PdfSharp.Drawing.XBrushes.Black, 50, 300);
+        gfx.Dispose();
+        document.Save(letter);
+        foreach (string file in Directory.GetFiles(input)) File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(-1));
+
+        var log = new ProcessingLog(root);
+        var entries = new List<LogEntry>();
+        log.EntryAdded += entries.Add;
+        var service = new ProcessorService(store, log, Path.Combine(root, "Work"));
+        using (new FileStream(held, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            Assert.Equal(1, service.RunOnce());
+
+        // the letter goes to the error folder with the reader's findings; the invoice another program holds stays
+        LogEntry rejected = entries.Single();
+        Assert.Equal(("anschreiben.pdf", FileOutcome.Rejected), (rejected.File, rejected.Outcome));
+        Assert.Contains("Interpretation: Displayed net not found in the source invoice.", rejected.Reasons);
+        Assert.Contains("Displayed gross not found", File.ReadAllText(Path.Combine(input, "Errors", "anschreiben_Abgelehnt.txt")));
+        Assert.Equal([held], Directory.GetFiles(input));
+
+        // released, it is taken on the next pass
+        Assert.Equal(1, service.RunOnce());
+        Assert.Equal(("rechnung.pdf", "RE-2024-0815"), (entries.Last().File, entries.Last().InvoiceNo));
+        Assert.Empty(Directory.GetFiles(input));
+    }
+
+    [Fact]
     public void ASampleThatDeviatesFromItsReferenceLocksTheProfileAndTheErrorIsMailedOnce()
     {
         ProfileStore store = NewProfile(out string root, out string input);
