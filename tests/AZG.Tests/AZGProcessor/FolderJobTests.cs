@@ -18,13 +18,7 @@ public class FolderJobTests
         string samples = Directory.CreateDirectory(Path.Combine(root, "Muster")).FullName;
         input = Directory.CreateDirectory(Path.Combine(root, "Eingang")).FullName;
         string output = Path.Combine(root, "Ausgang");
-        var rules = new ExtractionRules { Seller = new SellerConfig { Name = "Muster GmbH", Street = "Lindenweg 1", Postcode = "20095", City = "Hamburg", VatId = "DE123456789", Iban = "DE02120300000000202051" } };
-        rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnummer"] };
-        rules.Fields["InvoiceDate"] = new LabelRule { Labels = ["Rechnungsdatum"] };
-        rules.Totals.Net = ["Nettobetrag"];
-        rules.Totals.VatLabels = ["MwSt"];
-        rules.Totals.Gross = ["Rechnungsbetrag"];
-        rules.Buyer.SectionLabels = ["Rechnungsempfänger"];
+        var rules = Recognition.PdfInvoiceReaderTests.GermanRules(new ExtractionRules { Seller = new SellerConfig { Name = "Muster GmbH", Street = "Lindenweg 1", Postcode = "20095", City = "Hamburg", VatId = "DE123456789", Iban = "DE02120300000000202051" } });
         rules.Save(ExtractionRules.PathIn(samples));
         var store = new ProfileStore(root);
         store.Save(new ProcessingProfile { Name = "Muster", SampleFolder = samples, InputFolder = input, OutputFolder = output, TrainingCount = 0 });

@@ -16,15 +16,7 @@ public class PdfInvoiceReaderTests
         var file = Path.Combine(Directory.CreateTempSubdirectory("azg-recog-").FullName, "rechnung.pdf");
         DrawInvoice(file);
 
-        var rules = new ExtractionRules();
-        rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnummer"] };
-        rules.Fields["InvoiceDate"] = new LabelRule { Labels = ["Rechnungsdatum"] };
-        rules.Totals.Net = ["Nettobetrag"];
-        rules.Totals.VatLabels = ["MwSt"];
-        rules.Totals.Gross = ["Rechnungsbetrag"];
-        rules.Buyer.SectionLabels = ["Rechnungsempfänger"];
-
-        var invoice = new PdfInvoiceReader(rules).Read(new PdfDocument(ReadWords(file)), file, true);
+        var invoice = new PdfInvoiceReader(GermanRules(new ExtractionRules())).Read(new PdfDocument(ReadWords(file)), file, true);
 
         Assert.Equal("RE-2024-0815", invoice.InvoiceNo);
         Assert.Equal(new DateTime(2024, 3, 15), invoice.InvoiceDate);
@@ -116,6 +108,18 @@ public class PdfInvoiceReaderTests
         }
         gfx.Dispose();
         document.Save(file);
+    }
+
+    // the seller's label rules for the invoice DrawInvoice draws
+    internal static ExtractionRules GermanRules(ExtractionRules rules)
+    {
+        rules.Fields["InvoiceNumber"] = new LabelRule { Labels = ["Rechnungsnummer"] };
+        rules.Fields["InvoiceDate"] = new LabelRule { Labels = ["Rechnungsdatum"] };
+        rules.Totals.Net = ["Nettobetrag"];
+        rules.Totals.VatLabels = ["MwSt"];
+        rules.Totals.Gross = ["Rechnungsbetrag"];
+        rules.Buyer.SectionLabels = ["Rechnungsempfänger"];
+        return rules;
     }
 
     internal static void DrawInvoice(string file)
