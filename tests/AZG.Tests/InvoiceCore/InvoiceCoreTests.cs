@@ -35,6 +35,19 @@ public class InvoiceCoreTests
     }
 
     [Fact]
+    public void TextCheckFindsASlashDateUnderTheGermanCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+        try
+        {
+            var model = new InvoiceModel { InvoiceNo = "RE-2026-7", InvoiceDate = new DateTime(2026, 12, 8) };
+            Assert.DoesNotContain(TextCheck.Check(model, TextCheck.Normalize("Invoice RE-2026-7 Date 08/12/2026")), issue => issue.StartsWith("Rechnungsdatum"));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void SignedAndProtectedPdfsAreRecognised()
     {
         var file = Path.GetTempFileName();

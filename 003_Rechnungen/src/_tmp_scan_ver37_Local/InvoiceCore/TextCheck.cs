@@ -28,7 +28,7 @@ public static class TextCheck
     {
         d.ToString("yyyy-MM-dd"),
         d.ToString("dd.MM.yyyy"),
-        d.ToString("dd/MM/yyyy"),
+        d.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
         d.ToString("dd.MM.yy", De_CH),
         d.ToString("d. MMM yyyy", De_CH),
         d.ToString("d. MMMM yyyy", De),
