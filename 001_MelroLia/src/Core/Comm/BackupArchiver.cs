@@ -150,7 +150,7 @@ public static class BackupArchiver
 				var entryName = Path.Combine(entryPrefix, relativePath).Replace('\\', '/');
 				try
 				{
-					if (excludeSensitive && SupportBackupBundledFiles.Any(bundledFileName => string.Equals(bundledFileName, fileName, StringComparison.OrdinalIgnoreCase)))
+					if (excludeSensitive && fileName.EndsWith(".json", StringComparison.OrdinalIgnoreCase) && SupportBackupBundledFiles.Any(bundledFileName => string.Equals(bundledFileName, fileName, StringComparison.OrdinalIgnoreCase)))
 					{
 						CreateStringEntry(archive, entryName, GetJsonWithPasswordsBlanked(File.ReadAllText(filePath)));
 					}
