@@ -62,7 +62,7 @@ namespace MelroLia
             if (pmtInf != null && pmtInf.Elements(Ns + "CdtTrfTxInf").Any(tx =>
                     (string)tx.Element(Ns + "CdtrAcct")?.Element(Ns + "Id")?.Element(Ns + "IBAN") == payment.CreditorIban
                     && (string)tx.Element(Ns + "Amt")?.Element(Ns + "InstdAmt") == amount
-                    && (string)tx.Element(Ns + "RmtInf")?.Element(Ns + "Ustrd") == payment.RemittanceInformation))
+                    && (string)tx.Element(Ns + "RmtInf")?.Element(Ns + "Ustrd") == (payment.RemittanceInformation ?? string.Empty)))
             {
                 return AddResult.AlreadyInFile;
             }
