@@ -106,9 +106,9 @@ namespace MelroLia
             }
 
             var cleaned = CollapseWhitespace(builder.ToString());
-            while (cleaned.Contains("--", StringComparison.Ordinal))
+            while (cleaned.Contains("--", StringComparison.Ordinal) || cleaned.Contains("//", StringComparison.Ordinal))
             {
-                cleaned = cleaned.Replace("--", "/", StringComparison.Ordinal);
+                cleaned = cleaned.Replace("--", "-", StringComparison.Ordinal).Replace("//", "/", StringComparison.Ordinal);
             }
 
             cleaned = cleaned.Trim('/', ' ');
@@ -160,6 +160,12 @@ namespace MelroLia
             if (MapCharacter(c) is { } directMapping)
             {
                 builder.Append(directMapping);
+                return;
+            }
+
+            if (char.IsSurrogate(c))
+            {
+                builder.Append(' ');
                 return;
             }
 
