@@ -26,16 +26,18 @@ public static class PropertyPlaceHolderHelper
         foreach (var pattern in patterns)
         {
             bool changed;
+            int startAt = 0;
             do
             {
                 changed = false;
                 Regex regularExpression = new Regex(pattern.Pattern);
-                Match match = regularExpression.Match(resultString);
+                Match match = regularExpression.Match(resultString, startAt);
                 if (match.Success)
                 {
                     string fullString = match.Groups[0].Value;
                     string value = reader.GetPropertyValue(pattern.Property, match.Groups);
-                    resultString = resultString.Replace(fullString, value);
+                    resultString = resultString.Remove(match.Index, match.Length).Insert(match.Index, value ?? string.Empty);
+                    startAt = match.Index + (value ?? string.Empty).Length;
                     changed = true;
                 }
             }
@@ -62,11 +64,12 @@ public static class PropertyPlaceHolderHelper
         foreach (var pattern in patterns)
         {
             bool changed;
+            int startAt = 0;
             do
             {
                 changed = false;
                 Regex regularExpression = new Regex(pattern.Pattern);
-                Match match = regularExpression.Match(resultString);
+                Match match = regularExpression.Match(resultString, startAt);
                 if (match.Success)
                 {
                     string fullString = match.Groups[0].Value;
@@ -75,7 +78,8 @@ public static class PropertyPlaceHolderHelper
                     {
                         invoicePropertiesWithoutResult.Add(pattern.Property);
                     }
-                    resultString = resultString.Replace(fullString, value);
+                    resultString = resultString.Remove(match.Index, match.Length).Insert(match.Index, value ?? string.Empty);
+                    startAt = match.Index + (value ?? string.Empty).Length;
                     changed = true;
                 }
             }
