@@ -502,7 +502,7 @@ namespace MelroLia
 
 			List<string> parts = new List<string>();
 
-			parts.Add(envelope.PdfALabel.Length > 0 ? envelope.PdfALabel : string.Format(Translate("Modified embedded file version check not performed: {0}"), ValueOrMissing(envelope.PdfVersion)));
+			parts.Add(envelope.PdfALabel.Length > 0 ? envelope.PdfALabel : string.Format(Translate("PDF {0}"), ValueOrMissing(envelope.PdfVersion)));
 
 			if (envelope.HasFxValues)
 			{
