@@ -239,7 +239,7 @@ namespace MelroLia
             {
                 AddFinding(findings, PdfEnvelopeRuleIds.Missing, ValidationSeverity.Error, Join(new[] { xmp.Part, xmp.Conformance, facts.PdfVersionText, info.HasXmp ? "XMP metadata" : string.Empty }), "XMP metadata", "Missing hybrid invoice metadata");
             }
-            else if (pdfA3 && xmp.Conformance != "A" && xmp.Conformance != "B" && xmp.Conformance != "EF")
+            else if (pdfA3 && xmp.Conformance != "A" && xmp.Conformance != "B" && xmp.Conformance != "U")
             {
                 AddFinding(findings, PdfEnvelopeRuleIds.Missing, ValidationSeverity.Warning, Join(new[] { xmp.Part, xmp.Conformance, facts.PdfVersionText, "XMP metadata" }), "XMP metadata", "Missing hybrid invoice metadata");
             }
@@ -267,7 +267,7 @@ namespace MelroLia
                 }
                 else
                 {
-                    if (!string.Equals(xmp.SchemaUri, PdfAExtensionNamespaceUri, StringComparison.Ordinal))
+                    if (!string.Equals(xmp.SchemaUri, FxNamespaceUri, StringComparison.Ordinal))
                     {
                         AddFinding(findings, PdfEnvelopeRuleIds.ExtensionSchemaUri, ValidationSeverity.Warning, xmp.SchemaUri, "XMP metadata", "Missing hybrid invoice metadata");
                     }
@@ -411,7 +411,7 @@ namespace MelroLia
             string profile = profileKey ?? string.Empty;
             if (profile == ValidationEngine.ProfileMinimum || profile == ValidationEngine.ProfileBasicWl)
             {
-                return new[] { ValidationEngine.FxRelationshipAlternative };
+                return new[] { ValidationEngine.FxRelationshipData };
             }
 
             if (profile == ValidationEngine.ProfileXRechnung)
@@ -638,9 +638,9 @@ namespace MelroLia
 
         private static void ParseSchemaDescriptions(XmlDocument document, XmpData data)
         {
-            foreach (XmlElement description in document.GetElementsByTagName("Description").OfType<XmlElement>().Where(e => e.LocalName == "Description").ToList())
+            foreach (XmlElement description in document.GetElementsByTagName("*").OfType<XmlElement>().Where(e => e.LocalName == "Description" || e.LocalName == "li").ToList())
             {
-                string schema = DescriptionValue(description, PdfASchemaNamespaceUri, "schema");
+                string schema = DescriptionValue(description, PdfASchemaNamespaceUri, "namespaceURI");
                 if (schema == null)
                 {
                     continue;
