@@ -210,7 +210,7 @@ public class FilePropertyReader
         {
             // since we get the start and the end position is to the end of the string  
             start = startLength.Item1;
-            length = fileName.Length - start; // calculate the end of the string
+            length = Math.Max(0, fileName.Length - start); // calculate the end of the string
         }
         if (start < 0) { start = 0; }
         if (start > fileName.Length) { start = fileName.Length; }
