@@ -91,7 +91,7 @@ namespace MelroLia
 		{
 			foreach (var valueName in sourceKey.GetValueNames())
 			{
-				var value = sourceKey.GetValue(valueName);
+				var value = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
 				var valueKind = sourceKey.GetValueKind(valueName);
 				destinationKey.SetValue(valueName, value, valueKind);
 			}
