@@ -382,11 +382,11 @@ namespace MelroLia
             var result = SelectSingleNode(node, path, nsmgr);
             if (result != null)
             {
-                if (result.InnerText.Trim().StartsWith("<true", StringComparison.CurrentCultureIgnoreCase))
+                if (result.InnerText.Trim().StartsWith("true", StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
                 }
-                else if (result.InnerText.Trim().StartsWith("<false", StringComparison.CurrentCultureIgnoreCase))
+                else if (result.InnerText.Trim().StartsWith("false", StringComparison.CurrentCultureIgnoreCase))
                 {
                     return false;
                 }
