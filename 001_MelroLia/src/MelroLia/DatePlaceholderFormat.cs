@@ -23,18 +23,18 @@ public static class DatePlaceholderFormat
         [Family.InvoiceDate] = new(StringComparer.Ordinal)
         {
             ["dd"] = "{Invoice_Date}",
-            ["yyyy"] = "{Invoice_Date_MM}",
-            ["yy"] = "{Invoice_Date_YYYY}",
+            ["MM"] = "{Invoice_Date_MM}",
+            ["yyyy"] = "{Invoice_Date_YYYY}",
         },
         [Family.DueDate] = new(StringComparer.Ordinal)
         {
             ["dd"] = "{DD_DUE_DATE}",
-            ["yyyy"] = "{MM_DUE_DATE}",
-            ["yy"] = "{YYYY_DUE_DATE}",
+            ["MM"] = "{MM_DUE_DATE}",
+            ["yyyy"] = "{YYYY_DUE_DATE}",
         },
-        [Family.FileCreated] = BuildPlaceholders("{FileCreationDate}"),
-        [Family.FileModified] = BuildPlaceholders("{FileModificationDate}"),
-        [Family.Today] = BuildPlaceholders("{TODAY_{0}}"),
+        [Family.FileCreated] = BuildPlaceholders("FileCreationDate"),
+        [Family.FileModified] = BuildPlaceholders("FileModificationDate"),
+        [Family.Today] = BuildPlaceholders("TODAY"),
     };
 
     public static bool IsValid(string format)
@@ -92,7 +92,7 @@ public static class DatePlaceholderFormat
                 i += 1;
                 continue;
             }
-            sb.Append(value.ToString(token == "h" ? "HH" : token, culture));
+            sb.Append(value.ToString(token == "h" ? "HH" : (token.Length == 1 ? "%" + token : token), culture));
             i += token.Length;
         }
         return sb.ToString();
