@@ -226,7 +226,7 @@ namespace MelroLia
                             // \b works with letters, digits, underscore
                             string pattern = @"\b" + Regex.Escape(condition) + @"\b";
 
-                            if (!Regex.Match(propertyValue, pattern).Success)
+                            if (!Regex.Match(propertyValue, pattern, RegexOptions.IgnoreCase).Success)
                             {
                                 continue;
                             }
@@ -277,7 +277,7 @@ namespace MelroLia
                         // \b works with letters, digits, underscore
                         string pattern = @"\b" + Regex.Escape(condition) + @"\b";
 
-                        if (!Regex.Match(propertyValue, pattern).Success)
+                        if (!Regex.Match(propertyValue, pattern, RegexOptions.IgnoreCase).Success)
                         {
                             continue;
                         }
@@ -291,8 +291,8 @@ namespace MelroLia
 
         private static string GetFilterTextWithProperAndOr(string filterText)
         {
-            filterText = filterText.Replace("and", "&&").Replace("And", "&&").Replace("AND", "&&").Replace("&", "&&").Replace("&&&&", "&&");
-            filterText = filterText.Replace("or", "||").Replace("Or", "||").Replace("OR", "||").Replace("|", "||").Replace("||||", "||");
+            filterText = Regex.Replace(filterText, @"\b(and|And|AND)\b", "&&").Replace("&", "&&").Replace("&&&&", "&&");
+            filterText = Regex.Replace(filterText, @"\b(or|Or|OR)\b", "||").Replace("|", "||").Replace("||||", "||");
             return filterText;
         }
 
