@@ -69,13 +69,15 @@ namespace MelroLia
             if (activeCriteria.Count == 0)
                 return true;
 
+            List<List<FilterCriteria>> orGroups;
             if (filterSet.Logic == FilterSet.LogicMode.Or)
             {
-                for (int i = 1; i < activeCriteria.Count; i++)
-                    activeCriteria[i].Connector = FilterLogicConnector.Or;
+                orGroups = activeCriteria
+                    .Select(c => new List<FilterCriteria> { c })
+                    .ToList();
             }
-
-            List<List<FilterCriteria>> orGroups = SplitIntoAndGroups(activeCriteria);
+            else
+                orGroups = SplitIntoAndGroups(activeCriteria);
             bool anyGroupMatched = false;
 
             foreach (List<FilterCriteria> orGroup in orGroups)
