@@ -190,7 +190,7 @@ namespace MelroLia
             // Shrink if needed
             if (settings.ShrinkOversizedImages)
             {
-                float ratio = Math.Max(printWidth / paperWidth, printHeight / paperHeight);
+                float ratio = Math.Max(printWidth / availableWidth, printHeight / availableHeight);
 
                 if (scaleMode == PagePrintSettings.PrintSizeModeOptions.CustomScale)
                 {
@@ -200,11 +200,16 @@ namespace MelroLia
                 availableWidth = printWidth / ratio;
                 availableHeight = printHeight / ratio;
             }
+            else
+            {
+                availableWidth = printWidth;
+                availableHeight = printHeight;
+            }
 
                 e.Graphics.DrawImage(image,
                     new RectangleF(marginX, marginY,
-                        availableWidth - marginX * 4,
-                        availableHeight - marginY * 4));
+                        availableWidth,
+                        availableHeight));
             }
 
             e.HasMorePages = false;
