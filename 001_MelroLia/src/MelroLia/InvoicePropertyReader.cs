@@ -1295,7 +1295,7 @@ namespace MelroLia
                 var noteContents = lineItem.AssociatedDocument.Notes.Where(x => !string.IsNullOrWhiteSpace(x.Content)).Select(x => x.Content).ToList();
                 lineItemNotes.Add(new LineItemNote
                 {
-                  LineId = lineItem.GlobalID.ID,
+                  LineId = lineItem.AssociatedDocument.LineID,
                   Note = string.Join(DataAccess.stringSeparatorInvoiceHeaderNotes, noteContents)
                 });
               }
