@@ -595,10 +595,13 @@ namespace MelroLia
             catch (Exception exc)
             {
                 errorLog = new ErrorLog();
-                errorLog.Add(new ErrorLogItem(exc, string.Empty)
+                var loadErrorItem = new ErrorLogItem(exc, string.Empty)
                 {
                     ApplicationName = applicationName
-                });
+                };
+                loadErrorItem.ExceptionMessage = LogRedactor.Redact(loadErrorItem.ExceptionMessage);
+                loadErrorItem.StackTrace = LogRedactor.Redact(loadErrorItem.StackTrace);
+                errorLog.Items.Add(loadErrorItem);
             }
 
             return errorLog ?? new ErrorLog();
