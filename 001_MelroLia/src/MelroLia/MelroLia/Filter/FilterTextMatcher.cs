@@ -365,7 +365,7 @@ namespace MelroLia
                         continue;
                     }
 
-                    pattern += Regex.Escape(item);
+                    pattern += Regex.Escape(item).Replace("%", ".*");
                 }
 
                 var matched = UserRegex.Match(value, pattern, RegexOptions.IgnoreCase);
@@ -403,7 +403,7 @@ namespace MelroLia
             var cleanedSearch = pattern.Replace("%", string.Empty).Replace("{{", string.Empty);
             try
             {
-                return UserRegex.IsMatch(value, cleanedSearch, RegexOptions.None);
+                return UserRegex.IsMatch(value, Regex.Escape(cleanedSearch), RegexOptions.IgnoreCase);
             }
             catch
             {
