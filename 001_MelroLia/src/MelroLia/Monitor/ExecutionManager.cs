@@ -50,7 +50,7 @@ namespace MelroLia
                                                        .Replace(cPlaceholderParentDirectory, parentDirectory)
                                                        .Replace(cPlaceholderFilename, filename);
                 if (!quotesAlreadyArePresent)
-                    finalCommandLine = finalCommandLine.Replace("\"", string.Empty);     // remove all not wanted quotes - if any
+                    finalCommandLine = finalCommandLine.Replace("\"\"", string.Empty);   // remove not wanted adjacent quote pairs - if any
 
 
                 ProcessStartInfo startInfo = new ProcessStartInfo { UseShellExecute = false, CreateNoWindow = RunHidden, 
