@@ -251,7 +251,9 @@ namespace MelroLia
                             if (annot.ContainsKey("AA"))
                                 e.HasJavaScript = true;
                             PdfTypeDictionary aa = GetDictionary(annot, "AA");
-                            if (aa != null) ScanActionForMarkers(aa, e, 0);
+                            if (aa != null)
+                                foreach (string trigger in aa.Keys)
+                                    ScanActionForMarkers(GetDictionary(aa, trigger), e, 0);
                             WalkAppearance(GetDictionary(annot, "AP"), visitedFonts, visitedForms, ref annotFontCount, ref annotEmbCount);
                             if (GetAsName(annot, "Subtype") == "FileAttachment")
                                 ProcessFilespecRef(annot, idx + 1, knownAttachmentRefs, e);
