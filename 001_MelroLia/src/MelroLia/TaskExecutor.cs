@@ -1709,9 +1709,9 @@ namespace MelroLia
             if (s == null) { s = string.Empty; }
 
             // Add multiline using surrounding double quotes in case the value contains e.g. a dynamic CSV-delimiter, double quotes or new-line characters
-            if (s.Contains(delimiter) || s.Contains(Environment.NewLine) || s.Contains(SharedGlobalStrings.dje__2CRLF6_) || s.Contains(SharedGlobalStrings.dje__F14_))
+            if (s.Contains(delimiter) || s.Contains("\"") || s.Contains(Environment.NewLine) || s.Contains(SharedGlobalStrings.dje__2CRLF6_) || s.Contains(SharedGlobalStrings.dje__F14_))
             {
-                return Environment.NewLine + s.Replace(Environment.NewLine, SharedGlobalStrings.dje__2CRLF5_) + Environment.NewLine;
+                return "\"" + s.Replace("\"", "\"\"").Replace(Environment.NewLine, SharedGlobalStrings.dje__2CRLF5_) + "\"";
             }
 
             return s;
