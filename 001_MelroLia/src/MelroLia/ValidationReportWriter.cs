@@ -412,7 +412,7 @@ public static class ValidationReportWriter
         };
 
         var sb = new StringBuilder();
-        using (XmlWriter writer = XmlWriter.Create(new StringWriter(sb), settings))
+        using (XmlWriter writer = XmlWriter.Create(new Utf8StringWriter(sb), settings))
         {
             writer.WriteStartDocument();
 
@@ -510,6 +510,14 @@ public static class ValidationReportWriter
         }
 
         return sb.ToString();
+    }
+
+    /// <summary>String writer that reports UTF-8 so the XML declaration matches the saved file.</summary>
+    private sealed class Utf8StringWriter : StringWriter
+    {
+        public Utf8StringWriter(StringBuilder sb) : base(sb, CultureInfo.InvariantCulture) { }
+
+        public override Encoding Encoding => new UTF8Encoding(false);
     }
 
     /// <summary>Appends the <c>pdf</c> envelope element; skipped entirely when no PDF was checked.</summary>
