@@ -78,7 +78,7 @@ namespace MelroLia
         if (one == null || one.IsLegacyInvoice) continue;
         List<ProcessedItem> range = one.ProcessedItems == null
           ? null
-          : one.ProcessedItems.Where(p => TimeHelper.ToLocal(p.TimeStamp) >= from && TimeHelper.ToLocal(p.TimeStamp) <= to).ToList();
+          : one.ProcessedItems.Where(p => TimeHelper.ToLocal(p.TimeStamp) >= from && TimeHelper.ToLocal(p.TimeStamp).Date <= to.Date).ToList();
         if (range == null) range = new List<ProcessedItem>();
         if (range.Count > 0)
         {
