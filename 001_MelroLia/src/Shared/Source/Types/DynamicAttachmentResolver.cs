@@ -204,7 +204,8 @@ namespace MelroLia
                         }
                         else if (!string.IsNullOrWhiteSpace(match.Attachment.DestinationFolder))
                         {
-                            string dir = Environment.ExpandEnvironmentVariables(match.Attachment.DestinationFolder.Trim());
+                            string dir = DriveMappingResolver.Instance.Resolve(
+                                Environment.ExpandEnvironmentVariables(match.Attachment.DestinationFolder.Trim()));
                             Directory.CreateDirectory(dir);
                             File.Move(filepath, Path.Combine(dir, Path.GetFileName(filepath)));
                         }
