@@ -189,7 +189,7 @@ namespace MelroLia
             String reference = SepaText.CleanText(discount, 140, simplify);
             if (reference.Length == 0) return SepaText.CleanText(freeText, 140, simplify);
 
-            String head = SepaText.CleanText(freeText, Math.Max(0, 140 - reference.Length - 1), simplify);
+            String head = SepaText.CleanText(freeText, Math.Max(0, 140 - reference.Length - 2), simplify);
             return head.Length > 0 ? head + ", " + reference : reference;
             }
 
