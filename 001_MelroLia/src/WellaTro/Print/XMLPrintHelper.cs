@@ -808,7 +808,7 @@ namespace MelroLia
                     THeaderAndFooterKind.Default,
                     THeaderAndFooterPos.FooterLeft,
                     imageBytes,
-                    TXlsImgType.Jpeg,
+                    TXlsImgType.Png,
                     imgProperties
                 );
 
@@ -818,7 +818,7 @@ namespace MelroLia
                         THeaderAndFooterKind.FirstPage,
                         THeaderAndFooterPos.FooterLeft,
                         imageBytes,
-                        TXlsImgType.Jpeg,
+                        TXlsImgType.Png,
                         imgProperties
                     );
                 }
@@ -1394,7 +1394,7 @@ namespace MelroLia
         private static string CreateReferenceDocumentNote(PrintableDeliveryNote item)
         {
             var noteText = string.Empty;
-            if (item.IssueDateTime != null)
+            if (item.IssueDateTime != null || !string.IsNullOrEmpty(item.ID))
             {
                 noteText = SharedGlobalStrings.dje_z8CUJZQMPLXLGL2QNYTWCLWYLT97A_ejd();
                 if (!string.IsNullOrEmpty(item.ID))
