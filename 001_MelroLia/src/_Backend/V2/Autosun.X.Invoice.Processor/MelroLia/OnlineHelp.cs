@@ -136,6 +136,11 @@ namespace MelroLia
                 : EnglishMap;
         }
 
+        private static string GetBaseUrl(UrlMap map)
+        {
+            return ReferenceEquals(map, GermanMap) ? map.Germany : map.International18;
+        }
+
         /// <summary>Pure URL-Resolution nach Sprache (zweibuchstabig, culture-agnostisch).</summary>
         public static string ResolveHelpUrl(string twoLetterLanguage)
         {
@@ -151,8 +156,8 @@ namespace MelroLia
                 ? GermanMap : EnglishMap;
 
             return string.IsNullOrEmpty(slug)
-                ? $"{map.Germany}/{map.International18}"
-                : $"{map.Germany}/{map.InternationalEn}/{slug}/";
+                ? ResolveHelpUrl(twoLetterLanguage)
+                : $"{GetBaseUrl(map)}/{map.HelpBase}/{slug}/";
         }
 
         public static void Open(string slug = null)
@@ -181,7 +186,7 @@ namespace MelroLia
         {
             var map = GetCurrentMap();
             var slug = ReferenceEquals(map, GermanMap) ? slugDe : slugEn;
-            return $"{map.Germany}/{map.HelpBase}{slug}.aspx";
+            return $"{GetBaseUrl(map)}/{map.HelpBase}{slug}.aspx";
         }
 
         /// <summary>Mappt einen PageType auf einen Slug. Liefert null, wenn unbekannt (→ aufrufender Caller benutzt Fallback-Slug für Programmoptionen / Profilkonfiguration).</summary>
