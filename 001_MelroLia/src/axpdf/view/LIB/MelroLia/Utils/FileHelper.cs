@@ -579,7 +579,7 @@ namespace MelroLia
                         case DateManager.DateTypes.InvoiceDate:
                             string invoiceDateInvariant = InvoicePropertyReader.Instance
                                 .GetPropertyValue(InvoiceProperties.InvoiceDateComplete);
-                            File.SetCreationTime(fileName, DateTime.Parse(invoiceDateInvariant));
+                            File.SetCreationTime(fileName, DateTime.ParseExact(invoiceDateInvariant, DataAccess.dateFormat, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                     }
                 }
@@ -601,7 +601,7 @@ namespace MelroLia
                         case DateManager.DateTypes.InvoiceDate:
                             string invoiceDateInvariant = InvoicePropertyReader.Instance
                                 .GetPropertyValue(InvoiceProperties.InvoiceDateComplete);
-                            File.SetLastWriteTime(fileName, DateTime.Parse(invoiceDateInvariant));
+                            File.SetLastWriteTime(fileName, DateTime.ParseExact(invoiceDateInvariant, DataAccess.dateFormat, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                     }
                 }
