@@ -428,7 +428,7 @@ namespace MelroLia
         value = 0m;
         return false;
       }
-      return decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out value)
+      return decimal.TryParse(s, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value)
         || decimal.TryParse(s, NumberStyles.Number, CultureInfo.CurrentCulture, out value);
     }
 
