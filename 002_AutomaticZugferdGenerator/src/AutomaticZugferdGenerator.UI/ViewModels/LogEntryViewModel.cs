@@ -126,5 +126,5 @@ public sealed class LogEntryViewModel
     public string SearchText => string.Join('\n', [Entry.Profile, Entry.File, Entry.InvoiceNo, OutcomeText, Entry.OutputPath ?? string.Empty, Entry.MovedTo ?? string.Empty, string.Join('\n', Entry.Reasons), string.Join('\n', Entry.Tasks)]);
 
     // Copy menu.
-    public string ToClipboardText() => $"{Entry.Time:yyyy-MM-dd hh:mm:ss}\t{Entry.Profile}\t{Entry.File}\t{OutcomeText}\t{Entry.InvoiceNo}\t{(Entry.Gross is not null ? Entry.Gross.Value.ToString("0.00", CultureInfo.CurrentCulture) : string.Empty)}\t{Entry.OutputPath ?? string.Empty}\t{Entry.MovedTo ?? string.Empty}\t{string.Join(" ", StatusHead.Concat(Entry.Tasks))}";
+    public string ToClipboardText() => $"{Entry.Time:yyyy-MM-dd HH:mm:ss}\t{Entry.Profile}\t{Entry.File}\t{OutcomeText}\t{Entry.InvoiceNo}\t{(Entry.Gross is not null ? Entry.Gross.Value.ToString("0.00", CultureInfo.CurrentCulture) : string.Empty)}\t{Entry.OutputPath ?? string.Empty}\t{Entry.MovedTo ?? string.Empty}\t{string.Join(" ", StatusHead.Concat(Entry.Tasks))}";
 }
