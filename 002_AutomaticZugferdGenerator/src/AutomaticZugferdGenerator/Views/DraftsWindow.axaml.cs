@@ -172,7 +172,7 @@ public partial class DraftsWindow : Window
     /// <summary>Der Text im Nachrichtenfeld wird beim Verlassen des Feldes in die MIME-Nachricht übernommen.</summary>
     private void OnBodyLostFocus(object sender, RoutedEventArgs e)
     {
-        if (_message is null || (_message.TextBody ?? string.Empty) == (BodyBox.Text ?? string.Empty))
+        if (_message is null || (_message.TextBody ?? _message.HtmlBody ?? string.Empty) == (BodyBox.Text ?? string.Empty))
             return;
 
         RebuildBody();
