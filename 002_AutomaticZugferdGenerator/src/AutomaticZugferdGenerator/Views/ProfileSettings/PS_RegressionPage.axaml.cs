@@ -66,7 +66,7 @@ public partial class PS_RegressionPage : UserControl
             {
                 var name = Path.GetFileName(pdf);
                 var confirmed = File.Exists(RegressionCheck.ConfirmedPathFor(pdf, profile.SampleFolder))
-                    || expected.Length != 0;
+                    && expected.Length != 0;
                 rows.Add(new Row(name,
                     deviations.TryGetValue(name, out var d)
                         ? d[(name.Length + 1)..].Trim()
