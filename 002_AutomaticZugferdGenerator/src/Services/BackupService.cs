@@ -123,6 +123,8 @@ public sealed class BackupService
     {
         // ab hier darf keine automatische Sicherung mehr die Datenbank lesen
         IsRestoring = true;
+        while (Interlocked.CompareExchange(ref _busy, 0, 0) != 0)
+            System.Threading.Thread.Sleep(100);
 
         // Läuft der Processor in diesem Prozess, wird er vor dem Restore gestoppt
         // und danach bei Misserfolg wieder gestartet.
