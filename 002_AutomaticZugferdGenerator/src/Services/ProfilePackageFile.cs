@@ -83,6 +83,7 @@ public sealed class ProfilePackageFile
         using (var zip = ZipFile.OpenRead(_zipPath))
         {
             var root = Path.GetFullPath(o.SampleFolder);
+            if (!Path.EndsInDirectorySeparator(root)) root += Path.DirectorySeparatorChar;
             foreach (var entry in zip.Entries.Where(e => e.FullName.StartsWith(SamplesPrefix) && e.Name.Length > 0))
             {
                 var target = Path.GetFullPath(Path.Combine(root, entry.FullName[SamplesPrefix.Length..]));
