@@ -158,7 +158,7 @@ public partial class MainWindow
         {
             var dialog = new ProfileSettingsWindow(new ProfileSettingsViewModel(profile, isNew), p =>
             {
-                p.CreationTime = DateTime.Now;
+                if (isNew) p.CreationTime = DateTime.Now;
                 AppData.Store.Save(p);
             });
             await dialog.ShowDialog(this);
