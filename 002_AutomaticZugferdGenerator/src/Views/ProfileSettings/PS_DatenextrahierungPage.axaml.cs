@@ -377,7 +377,7 @@ public partial class PS_DatenextrahierungPage : UserControl
         FieldKeys.InvoiceDate
             => ["VC.P5"],
         FieldKeys.TotalTaxAmount
-            => ["VC.S12        _1.P1"],
+            => ["VC.S12_1.P1"],
         FieldKeys.SellerName
             => ["VC.I4.P1", "VC.I6.P1", "VC.I7.P1"],
         FieldKeys.CurrencyCode
