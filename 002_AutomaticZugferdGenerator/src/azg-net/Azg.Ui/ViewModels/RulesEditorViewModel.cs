@@ -328,7 +328,16 @@ public partial class RulesEditorViewModel : ObservableObject
     {
         if (Folder == null || Rules == null) return;
         Busy = true;
-        await DeriveAsync(Files.Select(f => f.Path).ToList(), Rules);
+        try
+        {
+            await DeriveAsync(Files.Select(f => f.Path).ToList(), Rules);
+        }
+        catch (Exception ex)
+        {
+            Status = UIStrings.Format(dje_zLLAJE49MRS9T59YNTQT7TGK3NX3Y4H423A_ejd.dje_zB3AFXAQL_ejd(308839779), ex.Message);
+            Busy = false;
+            return;
+        }
         _rulesNote = UIStrings.Get(dje_zLLAJE49MRS9T59YNTQT7TGK3NX3Y4H423A_ejd.dje_zB3AFXAQL_ejd(308839849));
         RulesDirty = true; // derived rules only count as a profile once saved
         await ReprocessAsync();
