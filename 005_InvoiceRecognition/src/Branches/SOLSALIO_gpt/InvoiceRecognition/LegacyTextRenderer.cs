@@ -84,7 +84,7 @@ internal sealed class LegacyTextRenderer {
             }
             if (element is Heading heading) {
                 int level = System.Math.Clamp(heading.PageNumber, 1, 6);
-                sb.Append("  <Headline level=\"").Append(level).Append('>').Append(Escape(JoinFragments(heading.Runs))).Append("</Headline").Append(level).AppendLine(">");
+                sb.Append("  <Headline level=\"").Append(level).Append("\">").Append(Escape(JoinFragments(heading.Runs))).AppendLine("</Headline>");
                 continue;
             }
             if (element is TextBlockGroup group) {
@@ -115,7 +115,7 @@ internal sealed class LegacyTextRenderer {
             case FieldKind.Checkbox: case FieldKind.RadioButton:
                 sb.Append("  <Paragraph>").Append(field.IsChecked() ? '\u2611' : '\u2610').Append(' ').Append(Escape(field.DisplayLabel)).AppendLine("</Paragraph>");
                 break;
-            default: sb.Append("  <Headline level=\"3\">").Append(Escape(field.DisplayLabel)).Append(": ").Append(string.IsNullOrEmpty(field.GetValue()) ? string.Empty : "[signed]" + Escape(field.GetValue())).AppendLine("</Paragraph>");
+            default: sb.Append("  <Headline level=\"3\">").Append(Escape(field.DisplayLabel)).Append(": ").Append(string.IsNullOrEmpty(field.GetValue()) ? string.Empty : Escape(field.GetValue())).AppendLine("</Headline>");
                 break;
         }
     }
@@ -192,5 +192,5 @@ internal sealed class LegacyTextRenderer {
 
     private static string ResolveFileName(PageTextData data) => string.IsNullOrWhiteSpace(data.GetAuthor()) ? (data.GetTitle() == null ? "document" : Path.GetFileNameWithoutExtension(data.GetTitle()!)) : data.GetAuthor();
 
-    private static string Escape(string text) => text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+    private static string Escape(string text) => text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
 }
