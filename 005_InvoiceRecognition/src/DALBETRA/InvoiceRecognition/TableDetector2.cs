@@ -325,7 +325,7 @@ internal static partial class TableLayoutAnalyzer
 
     private static bool IsValueToken(string text)
     {
-        if (text.Length < 2 && char.IsDigit(text[0]))
+        if (text.Length == 0 || (text.Length < 2 && char.IsDigit(text[0])))
         {
             return false;
         }
