@@ -52,7 +52,7 @@ sealed class ChapterExporter {
             }
 
             var entry = documents[i].Clone();
-            entry.SetFirst(candidateFileName + fallbackPrefix);
+            entry.SetFirst(fallbackPrefix + candidateFileName);
             renamed.Add(entry);
         }
 
@@ -74,7 +74,7 @@ sealed class ChapterExporter {
         var invoiceLabel = textData.GetAuthor() ?? "Unsortiert";
 
         if (options.GetLayout() == OutputFormat.CrossIndustryInvoice) {
-            var caiXml = new System.Text.StringBuilder("<Invoices>");
+            var caiXml = new System.Text.StringBuilder("<InvoiceType>");
             caiXml.Append(EscapeXml(invoiceLabel)).AppendLine("</InvoiceType>");
             caiXml.AppendLine("<Pdfs>");
             foreach (var document in documents) {
@@ -220,12 +220,12 @@ sealed class ChapterExporter {
     private static string FinishContent(System.Text.StringBuilder content, string title,
         OutputFormat format) {
         return format != OutputFormat.CrossIndustryInvoice
-            ? content.ToString().TrimEnd() + "</maps:Key></maps:MapEntry></maps:MapForTokenization></rsm:SupplyChainTradeTransaction></rsm:CrossIndustryDocument>"
+            ? content.ToString().TrimEnd()
             : LegacyTextRenderer.WrapDocument(title, content.ToString());
     }
 
     private static string EscapeXml(string value) {
-        return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+        return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
     }
 
     /// <summary>
