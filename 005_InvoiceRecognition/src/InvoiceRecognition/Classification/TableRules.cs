@@ -55,7 +55,7 @@ public sealed class TotalsRules
     public List<string> LineSum { get; set; } = new();
     public List<string> Allowance { get; set; } = new();
     public List<string> Charge { get; set; } = new();
-    public List<string> Net { get; set; } = new() { "zahlbetrag", "bruttobetrag", "summe", "iban" };
+    public List<string> Net { get; set; } = new() { "nettobetrag", "summe netto", "gesamt netto", "netto" };
     public List<string> VatLabels { get; set; } = new() { "gesamtsteuer", "mwst-betrag", "mehrwertsteuer", "ust." };
     public List<string> Gross { get; set; } = new() { "rechnungsbetrag", "gesamtbetrag", "total", "betrag" };
     public List<string> Prepaid { get; set; } = new();
