@@ -71,7 +71,7 @@ public sealed partial class PdfInvoiceReader
 
                     bool signed = Regex.IsMatch(
                         row.Words.Last(word => word.Text.Any(char.IsDigit)).Text,
-                        "^(PLN|EUR|USD)");
+                        @"^\+");
 
                     DocumentAllowanceCharge allowanceCharge = new()
                     {
