@@ -103,7 +103,7 @@ public sealed partial class PdfInvoiceReader
         var maxX = pageText.PageSizes.TryGetValue(page, out var size) ? size.Item1 * readingBox.MaxXFraction : double.MaxValue;
         maxX = Math.Max(maxX, left + 1);
         // the label row's own text after the label is the first line
-        var inline = hit.Row.Words.Skip(hit.End + 1).Where(w => w.Box.X < maxX + left).ToList();
+        var inline = hit.Row.Words.Skip(hit.End + 1).Where(w => w.Box.X < maxX).ToList();
         VisualRow last = hit.Row;
         if (inline.Count > 0 && ParseBuyerLine(hit.Row.TextOf(inline)) is { } first) { invoice.BuyerLines.Add(first); used.AddRange(inline); }
         foreach (var row in pageText.RowsOnPage(page).Where(r => r.Index > hit.Row.Index))
