@@ -108,9 +108,10 @@ internal sealed partial class TableDetector
         {
             return block.GetIsHeader() || (block.GetColumnSpan() == 1 && block.IsEmpty());
         }
+        private static System.Func<TextBlock, bool> NonEmptyCellCountTest;
         internal bool CountLeavesAtLeastTwo(PageContent content)
         {
-            return System.Linq.Enumerable.Count<TextBlock>(content.Items, CountedLeafTest ?? (CountedLeafTest = new System.Func<TextBlock, bool>(Instance.IsNotTextualCell))) >= 2;
+            return System.Linq.Enumerable.Count<TextBlock>(content.Items, NonEmptyCellCountTest ?? (NonEmptyCellCountTest = new System.Func<TextBlock, bool>(Instance.IsNotTextualCell))) >= 2;
         }
         internal bool IsNotTextualCell(TextBlock block)
         {
