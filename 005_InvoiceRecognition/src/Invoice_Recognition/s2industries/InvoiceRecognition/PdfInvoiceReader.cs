@@ -103,7 +103,7 @@ public sealed partial class PdfInvoiceReader
         var m = Regex.Match(paymentTermsText, @"zahlbar\s+ohne\s+Abzug\s+innerhalb\s+(\d+)\s+Tage|due within\s+(\d+)\s+days", RegexOptions.IgnoreCase);
         if (m.Success && invoice.InvoiceDate is not null)
         {
-            invoice.PaymentDays = int.Parse(m.Groups[1].Value);
+            invoice.PaymentDays = int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value);
             invoice.DueDate = invoice.InvoiceDate.Value.AddDays(invoice.PaymentDays.Value);
             return;
         }
@@ -121,7 +121,7 @@ public sealed partial class PdfInvoiceReader
         // Tax treatment notes, built from every printed notes.
         var notes = new List<(string Cue, string Category, string? Code, string? Reason)>();
         if (!string.IsNullOrWhiteSpace(rules.ZeroRateExemptionReason))
-            notes.Add((Regex.Replace(Regex.Escape(rules.ZeroRateExemptionReason!.Trim()), @"\s+", "\\s+"), rules.ZeroRateCategory!, null, rules.ZeroRateExemptionReason!.Trim()));
+            notes.Add((string.Join("\\s+", rules.ZeroRateExemptionReason!.Trim().Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries).Select(Regex.Escape)), rules.ZeroRateCategory!, null, rules.ZeroRateExemptionReason!.Trim()));
         notes.AddRange(Vocabulary.TaxNotes);
 
         var hits = new List<(string Category, string? Code, string Reason, VisualRow Row)>();
