@@ -477,8 +477,8 @@ public sealed class PageText
     public static decimal? ParseAmount(string text)
     {
         if (string.IsNullOrWhiteSpace(text)) return null;
-        var s = text.Replace("\u2019", "").Replace("'", "").Replace("\u00a0", "").Replace(" ", "").Trim();
         var en = NumberFormat == "en-US";
+        var s = Regex.Replace(text, @"(?<=\d)[\u2019'\u00a0 ](?=\d{3}(?:[\u2019'\u00a0 ]\d{3})*[.,]\d)", en ? "," : ".").Replace("\u2019", "").Replace("'", "").Replace("\u00a0", "").Replace(" ", "").Trim();
         var m = (en ? ReAmountValueEn : ReAmountValue).Match(s);
         if (!m.Success) return null;
         if (!decimal.TryParse(m.Groups["num"].Value, System.Globalization.NumberStyles.Number, en ? EN : G, out var v)) return null;
@@ -522,7 +522,7 @@ public sealed class PageText
             return usdate;
 
         m = ReStdDot.Match(text);
-        if (m.Success && DateTime.TryParseExact($"{m.Groups[1].Value}. {m.Groups[2].Value} {m.Groups[3].Value}", "d. MMM. yyyy", G, System.Globalization.DateTimeStyles.None, out var ex))
+        if (m.Success && DateTime.TryParseExact($"{m.Groups[1].Value}. {m.Groups[2].Value} {m.Groups[3].Value}", ["d. MMMM yyyy", "d. MMM. yyyy"], G, System.Globalization.DateTimeStyles.None, out var ex))
             return ex;
 
         m = ReDmon.Match(text);
