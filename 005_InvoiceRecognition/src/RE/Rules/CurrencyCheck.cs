@@ -13,7 +13,7 @@ public static class CurrencyCheck
 {
     // A foreign currency code.
     private static readonly Regex CurrencyRegex = new(
-        @"\b(USD|US-\$|US\$|CHF|GBP|JPY|CAD|AUD|PLN|CZK|SEK|NOK|DKK)\b", RegexOptions.Compiled);
+        @"\b(USD|US-\$|US\$|CHF|GBP|JPY|CAD|AUD|PLN|CZK|SEK|NOK|DKK)(?:\b|(?<=\$))", RegexOptions.Compiled);
 
     // A euro mark.
     private static readonly Regex EuroRegex = new(@"(EUR|\u20AC)", RegexOptions.Compiled);
