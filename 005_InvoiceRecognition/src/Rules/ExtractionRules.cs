@@ -191,7 +191,7 @@ public sealed class ExtractionRules
     /// </summary>
     public void SetLabels(string key, IEnumerable<string> labels)
     {
-        if (!HasLabels(key))
+        if (key.StartsWith("totals:", StringComparison.Ordinal) ? TotalsList(key) is null : !HasLabels(key))
         {
             throw new ArgumentException(
                 "Das Feld " + key + " hat keine Belegtext-Regel - es wird im Extraktionsfenster" +
@@ -248,7 +248,7 @@ public sealed class ExtractionRules
     }
 
     // The label list of a totals key.
-    private List<string> TotalsList(string key) => key.Split(':')[0] switch
+    private List<string> TotalsList(string key) => key.Split(':')[1] switch
     {
         "lineSum" => Totals.LineSum,
         "net" => Totals.Net,
@@ -293,7 +293,7 @@ public sealed class ExtractionRules
         }
         if (key.StartsWith("totals:", StringComparison.Ordinal))
         {
-            var list = key.Split(':')[0] switch
+            var list = key.Split(':')[1] switch
             {
                 "lineSum" => Totals.LineSum,
                 "net" => Totals.Net,
