@@ -76,7 +76,7 @@ public sealed partial class DeliveredRegistry
 
     /// <summary>Normalisierte Rechnungsnummer (Großbuchstaben) für den Vergleich.</summary>
     public static string NormInvoiceNo(string s) =>
-        Regex.Replace(s ?? string.Empty, @"[^0-9]", string.Empty).ToUpperInvariant();
+        Regex.Replace(s ?? string.Empty, @"[^\p{L}\p{Nd}]", string.Empty).ToUpperInvariant();
 
     /// <summary>
     /// Befüllt das Register beim erstmaligen Anlegen eines Profils aus der
