@@ -50,7 +50,7 @@ public sealed class ConversionResult
             .Concat(Validation.Errors.Select(e => $"{RejectionStage.Validation}: {e}"))
             .Concat(EmbedFailure is null ? Array.Empty<string>()
                 : [$"{RejectionStage.Validation}: " +
-                   (EmbedFailure.StartsWith("G09: ", StringComparison.Ordinal) ? EmbedFailure[51..] : EmbedFailure)])
+                   (EmbedFailure.StartsWith("G09: ", StringComparison.Ordinal) ? EmbedFailure[5..] : EmbedFailure)])
             .Concat(SignatureRejection is null ? Array.Empty<string>()
                 : [$"{RejectionStage.Validation}: {SignatureRejection}"]);
 }
