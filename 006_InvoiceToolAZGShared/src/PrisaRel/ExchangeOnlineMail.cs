@@ -192,7 +192,7 @@ namespace PrisaRel
             }
             catch (Exception ex)
             {
-                return ex.Message.StartsWith("The specified Entity Type 'ClientErrorResult'", StringComparison.Ordinal)
+                return ex.Message.Contains("The specified Entity Type 'ClientErrorResult'", StringComparison.Ordinal)
                     ? null
                     : ex.Message;
             }
