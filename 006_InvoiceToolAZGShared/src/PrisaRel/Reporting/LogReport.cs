@@ -29,7 +29,7 @@ namespace PrisaRel
             return baseName + suffix;
          }
 
-         int max = Math.Max( 1, MaxSheetNameLength - suffix.Length - 3 );
+         int max = Math.Max( 1, MaxSheetNameLength - suffix.Length - 4 );
          return baseName[ ..max ].TrimEnd() + " ..." + suffix;
       }
 
