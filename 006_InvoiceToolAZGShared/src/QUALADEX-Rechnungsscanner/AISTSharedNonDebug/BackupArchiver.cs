@@ -188,7 +188,8 @@ namespace PrisaRel
 						string entry = DataPrefix + relative.Replace('\\', '/');
 						try
 						{
-							if (support && string.Equals(relative, "clserversettings.xml", StringComparison.OrdinalIgnoreCase))
+							if (support && (IsCoreFile(relative)
+								|| (relative.EndsWith(".bak", StringComparison.OrdinalIgnoreCase) && IsCoreFile(Path.ChangeExtension(relative, ".xml")))))
 							{
 								WriteTextEntry(zip, entry, BlankPasswords(File.ReadAllText(file)));
 							}
