@@ -153,6 +153,7 @@ namespace PrisaRel
         public List<LogEntry> Read(int maxEntries = 5000)
         {
             var entries = new List<LogEntry>();
+            lock (sync)
             foreach (var file in MonthFiles())
                 foreach (var line in File.ReadLines(file))
                 {
