@@ -16,8 +16,12 @@ public static class RegressionCheck
     {
         error = null;
         string pdfKey = Norm(Path.GetFileNameWithoutExtension(pdf));
-        string? xml = expectedXmlFiles.FirstOrDefault(f => pdfKey.Contains(
-            Norm(Regex.Replace(Path.GetFileNameWithoutExtension(f), @"_[SG]\d", string.Empty)), StringComparison.Ordinal));
+        string? xml = expectedXmlFiles
+            .Select(f => (File: f, Key: Norm(Regex.Replace(Path.GetFileNameWithoutExtension(f), @"_[SG]\d", string.Empty))))
+            .Where(c => pdfKey.Contains(c.Key, StringComparison.Ordinal))
+            .OrderByDescending(c => c.Key.Length)
+            .Select(c => c.File)
+            .FirstOrDefault();
 
         if (xml != null)
         {
