@@ -101,6 +101,7 @@ public static class BackupManager
     public static bool Restore(string root, BackupOptions o, string zipPath, out string error)
     {
         error = string.Empty;
+        string? copy = null;
         try
         {
             var manifest = BackupArchiver.ReadManifest(zipPath);
@@ -120,6 +121,14 @@ public static class BackupManager
                 return false;
             }
             var safetyZip = PreRestoreZipPath(root, o);
+            // Restoring the safety copy itself: read it from a copy, since the
+            // new safety copy is written to the same path.
+            if (string.Equals(Path.GetFullPath(zipPath), Path.GetFullPath(safetyZip), StringComparison.OrdinalIgnoreCase))
+            {
+                copy = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                File.Copy(zipPath, copy);
+                zipPath = copy;
+            }
             BackupManifest safety;
             try
             {
@@ -169,6 +178,10 @@ public static class BackupManager
             ErrorLog.Write(Texts.RestoreFailedSafetyRestore, ex);
             error = (ex.InnerException ?? ex).Message;
             return false;
+        }
+        finally
+        {
+            if (copy != null) try { File.Delete(copy); } catch { }
         }
     }
 }
