@@ -122,6 +122,7 @@ namespace MelroLia
 		public static bool Restore(string zipPath, out string error)
 		{
 			error = string.Empty;
+			string copy = null;
 
 			try
 			{
@@ -135,6 +136,13 @@ namespace MelroLia
 
 				// Safety net: snapshot the current configuration before overwriting it.
 				string preRestoreZipPath = GetPreRestoreZipPath(Options.Instance.Backup);
+				// Restoring the snapshot itself: read it from a copy, since the new snapshot is written to the same path.
+				if (string.Equals(Path.GetFullPath(zipPath), Path.GetFullPath(preRestoreZipPath), StringComparison.OrdinalIgnoreCase))
+				{
+					copy = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+					File.Copy(zipPath, copy);
+					zipPath = copy;
+				}
 				try
 				{
 					System.Collections.Generic.List<string> skippedFiles = new System.Collections.Generic.List<string>();
@@ -198,6 +206,10 @@ namespace MelroLia
 				ErrorLog.Instance.Add(new ErrorLogItem(ex, string.Empty));
 				error = ex.InnerException?.Message ?? ex.Message;
 				return false;
+			}
+			finally
+			{
+				if (copy != null) try { File.Delete(copy); } catch { }
 			}
 		}
 
