@@ -93,7 +93,7 @@ namespace MelroLia
             catch (Exception ex)
             {
                 jsonObject = default;
-                if (throwOnError)
+                if (throwOnError && typeof(T) != typeof(ErrorLog))
                     ErrorLog.Instance.Add(new ErrorLogItem(ex, string.Empty));
             }
             return (jsonObject is not null);
