@@ -121,7 +121,6 @@ public partial class MainWindow : Window
         var dialog = new Views.ProfileSettingsWindow(new ProfileSettingsViewModel(current, false),
             p =>
             {
-                p.CreationTime = DateTime.Now;
                 AppData.Store.Save(p);
             });
         dialog.Opened += (_, _) => dialog.SelectCategory(page);
