@@ -144,4 +144,31 @@ public class ProfileSettingsTests
         Assert.Equal("1/1 Beispiele mit Referenz weichen ab", summary);
         Assert.StartsWith(UIStrings.Get("PM_Regression_Lock") + "muster.pdf: ", reason);
     }
+
+    [Fact]
+    public void A_sample_without_its_own_confirmed_xml_is_not_passed_and_saving_keeps_the_creation_time()
+    {
+        var flow = new Workflow();
+        var profile = flow.Profile();
+        profile.CreationTime = new DateTime(2020, 1, 2, 3, 4, 5);
+        flow.Store.Save(profile);
+        Workflow.Invoice(Path.Combine(flow.Samples, "zweite.pdf"), "RE-2024-0816");
+        Directory.CreateDirectory(Path.Combine(flow.Samples, "Confirmed"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../AZG.Tests/Tasks/invoice.xml"), RegressionCheck.ConfirmedPathFor("muster.pdf", flow.Samples));
+        var rows = flow.WithMainWindow((window, vm) =>
+        {
+            var dialog = Workflow.OpenSettings(window, vm, isNew: false);
+            Settings(dialog).SelectCategory(ProfileSettingsViewModel.RegressionCategoryIndex);
+            Workflow.Pump();
+            var grid = ((Control)Settings(dialog).ActivePageContent!).GetLogicalDescendants().OfType<DataGrid>().Single();
+            Workflow.Click(dialog, UIStrings.Get("PM_Regression_Run"));
+            Workflow.Pump(() => grid.ItemsSource != null);
+            var rows = grid.ItemsSource!.Cast<PS_RegressionPage.Row>().ToList();
+            Workflow.Click(dialog, UIStrings.Get("Ok"));
+            return rows;
+        });
+
+        Assert.Equal(UIStrings.Get("PM_Regression_NoConfirmed"), rows.Single(r => r.File == "zweite.pdf").Result);
+        Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), flow.Store.Load().Single().CreationTime);
+    }
 }

@@ -198,4 +198,20 @@ public class FolderJobTests
         Assert.True(RunLoop(() => !File.Exists(pdf)));
         Assert.False(service.WaitingForLicense);
     }
+
+    [Fact]
+    public void ASampleIsComparedWithItsOwnConfirmedXml()
+    {
+        RegressionCheck.LoadExpected("rechnung2.pdf", new[] { "Confirmed/rechnung.xml", "Confirmed/rechnung2.xml" }, out string? source, out _);
+        Assert.Equal("Confirmed/rechnung2.xml", source);
+    }
+
+    [Fact]
+    public void InvoiceNumbersDifferingInTheirLettersAreNoDuplicates()
+    {
+        var registry = new DeliveredRegistry(Directory.CreateTempSubdirectory("azg-reg-").FullName);
+        registry.Add("p", new DeliveredInvoice { InvoiceNo = "GS-1001" });
+        Assert.Null(registry.Find("p", "RE-1001", null, null, string.Empty));
+        Assert.NotNull(registry.Find("p", "gs1001", null, null, string.Empty));
+    }
 }

@@ -33,4 +33,15 @@ public class SepaCreditTransferFileTests
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public void Texts_AreCleaned_AndThePurposeKeepsTo140Characters()
+    {
+        Assert.Equal("Muster GmbH", SepaText.CleanText("Muster \U0001F600 GmbH", 70, false));
+        Assert.Equal("RE-1/2", SepaText.CleanReference("RE##1//2"));
+        var invoice = new SepaInvoiceData { Currency = "EUR", InvoiceId = "RE-1", InvoiceDate = DateTime.Today, GrandTotalAmount = 100m, PayeeIban = "DE89370400440532013000", SellerName = "Lieferant",
+            PaymentReference = new string('x', 200), CashDiscounts = new List<SepaCashDiscount> { new SepaCashDiscount { Days = 30, Percent = 2m } } };
+        var settings = new SepaPlanSettings { Debtor = new SepaDebtor { Name = "Muster", Iban = "AT611904300234573201" }, UseCashDiscount = true, BusinessDaysBeforeDueDate = 0 };
+        Assert.Equal(140, SepaPaymentPlanner.Plan(invoice, settings, DateTime.Today).Payment.RemittanceInformation.Length);
+    }
 }

@@ -41,6 +41,8 @@ public class PdfEmbedderTests
             Assert.Equal(1, facts.OutputIntentCount);
             var file = Assert.Single(facts.EmbeddedFiles);
             Assert.Equal(("xrechnung.xml", "Source"), (file.FileName, file.Relationship));
+            var xmp = PdfEnvelopeCheck.ParseXmp(facts.Xmp);
+            Assert.Equal((true, PdfEnvelopeCheck.FxNamespaceUri), (xmp.SchemaDeclared, xmp.SchemaUri));
         }
         finally
         {

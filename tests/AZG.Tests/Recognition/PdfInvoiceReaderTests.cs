@@ -26,6 +26,12 @@ public class PdfInvoiceReaderTests
             invoice.Lines.Select(line => (line.Name, line.Quantity, line.UnitPrice, line.LineTotal)));
         Assert.Equal((1000m, 190m, 1190m), (invoice.DisplayedNet, invoice.DisplayedVat, invoice.DisplayedGross));
         Assert.Equal(1190m, invoice.Gross);
+
+        // the buyer named on the label row ends at the buyer box, a date may name its month
+        DrawInvoice(file, inlineBuyer: true);
+        invoice = new PdfInvoiceReader(GermanRules(new ExtractionRules())).Read(new PdfAnalyzer().Analyze(file), file, true);
+        Assert.Equal("Beispiel AG", invoice.BuyerName);
+        Assert.Equal(new DateTime(2024, 3, 15), PageText.ParseDate("15. März 2024"));
     }
 
     [Fact]
@@ -122,7 +128,7 @@ public class PdfInvoiceReaderTests
         return rules;
     }
 
-    internal static void DrawInvoice(string file)
+    internal static void DrawInvoice(string file, bool inlineBuyer = false)
     {
         if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new SansResolver();
         using var document = new PdfSharp.Pdf.PdfDocument();
@@ -131,8 +137,8 @@ public class PdfInvoiceReaderTests
         var font = new XFont("Sans", 10);
         void Text(string text, double x, double y) => gfx.DrawString(text, font, XBrushes.Black, x, y);
         Text("Muster GmbH · Lindenweg 1 · 20095 Hamburg", 50, 110);
-        Text("Rechnungsempfänger", 50, 130);
-        Text("Beispiel AG", 50, 145);
+        Text(inlineBuyer ? "Rechnungsempfänger: Beispiel AG" : "Rechnungsempfänger", 50, 130);
+        Text(inlineBuyer ? "Kundennr. 4711" : "Beispiel AG", inlineBuyer ? 340 : 50, inlineBuyer ? 130 : 145);
         Text("Hauptstraße 5", 50, 160);
         Text("10115 Berlin", 50, 175);
         Text("Rechnungsnummer: RE-2024-0815", 340, 145);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using MailSink;
@@ -53,6 +54,12 @@ public class TaskTests
         profile.Filter.Criteria[0].TextValue = "Muster Büro";
         Assert.Equal(Processor.ProcessOutcome.Processed, processor.ProcessFileGuarded(profile, input, 60, forceReprocess: true).Outcome);
         Assert.True(File.Exists(Path.Combine(root, "Kopie", "RE-2025-0815.xml")));
+        // % is a wildcard inside the term too
+        profile.Filter.Criteria[0].TextValue = "Muster%GmbH";
+        Assert.Equal(Processor.ProcessOutcome.Processed, processor.ProcessFileGuarded(profile, input, 60, forceReprocess: true).Outcome);
+        // the attachment name filter joins terms with a whole "or"/"and" only
+        Assert.False(Filter.IsValidProperty("Brand", "Bremen.pdf", Filter.ComparisonOperators.Contains, false));
+        Assert.True(Filter.IsValidProperty("Rechnung or Gutschrift", "Gutschrift_1.pdf", Filter.ComparisonOperators.Contains, false));
     }
 
     [Fact]
@@ -66,6 +73,24 @@ public class TaskTests
         Succeeded(item);
         Assert.False(File.Exists(item.ResultText));
         Assert.Contains(Directory.GetFiles(Path.Combine(Trash, "files")), f => File.ReadAllBytes(f).SequenceEqual(File.ReadAllBytes(InvoiceXml())));
+    }
+
+    [Fact]
+    public void Copy_DatesTheFileWithTheInvoiceDate_UnderAnyCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+        try
+        {
+            string input = NewInput(out string root);
+            var copy = new TaskSettingsCopy { DateManager = new DateManager() };
+            copy.StorageManager.FixedPath = Path.Combine(root, "Kopie");
+            copy.DateManager.ModificationDate.UpdateDate = true;
+            copy.DateManager.ModificationDate.DateType = DateManager.DateTypes.InvoiceDate;
+            Succeeded(Run(input, ProcessingMode.Xml, copy).Single());
+            Assert.Equal(new DateTime(2025, 3, 14), File.GetLastWriteTime(Path.Combine(root, "Kopie", "RE-2025-0815.xml")).Date);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -99,13 +124,21 @@ public class TaskTests
         string[] lines = File.ReadAllLines(Path.Combine(root, "Auszug", "RE-2025-0815.csv"));
         Assert.Equal(2, lines.Length);
         Assert.StartsWith("RE-2025-0815;Muster Büro GmbH;1", lines[1]);
+
+        // a value holding the delimiter is quoted
+        input = NewInput(out root);
+        task.StorageManager.FixedPath = Path.Combine(root, "Auszug");
+        task.ExtractManager.CSVDelimiter = "-";
+        task.ExtractManager.CSVColumnHeader = false;
+        Succeeded(Run(input, ProcessingMode.Xml, task).Single());
+        Assert.StartsWith("\"RE-2025-0815\"-Muster Büro GmbH-1", File.ReadAllLines(Path.Combine(root, "Auszug", "RE-2025-0815.csv")).Single());
     }
 
     [Fact]
     public void SaveValidationReport_WritesTheReport()
     {
         string input = NewInput(out string root);
-        var task = new TaskSettingsSaveValidationReport();
+        var task = new TaskSettingsSaveValidationReport { Format = TaskSettingsSaveValidationReport.ReportFormats.HtmlAndXml };
         task.StorageManager.FixedPath = Path.Combine(root, "Berichte");
 
         ProcessedItem item = Run(input, ProcessingMode.Xml, task).Single();
@@ -113,6 +146,7 @@ public class TaskTests
         Succeeded(item);
         string html = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(root, "Berichte"), "*.html")));
         Assert.Contains("RE-2025-0815", html);
+        XDocument.Load(Assert.Single(Directory.GetFiles(Path.Combine(root, "Berichte"), "*.xml"))); // its declaration says the encoding it is saved in
     }
 
     [Fact]
