@@ -42,7 +42,7 @@ public class MainWindowTests
 
         Assert.Equal(new[] { "Beispiel AG", "Muster GmbH" }, names);
     }
-    // Issue 22. Both files are read with the seller's rules; the complete invoice's outcome is left out: its e-invoice files
+    // Both files are read with the seller's rules; the complete invoice's outcome is left out: its e-invoice files
     // collide at InvoicePipeline's hidden suffixes, so its validation cannot pass (a placeholder, no GUI fault).
     [Fact]
     public void Log_tabs_show_the_processed_files_and_a_rejected_one_with_its_reason_and_help()

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace GUI.Tests;
 
-/// <summary>Issue 23: the profile settings as the main window opens them, one test per page group.</summary>
+/// <summary>The profile settings as the main window opens them, one test per page group.</summary>
 public class ProfileSettingsTests
 {
     private static ProfileSettingsViewModel Settings(Window dialog) => (ProfileSettingsViewModel)dialog.DataContext!;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GUI.Tests;
 
-/// <summary>Issue 25. The rules editor stops at a hidden-text placeholder: RulesEditorViewModel's constructor parses a hidden
+/// <summary>The rules editor stops at a hidden-text placeholder: RulesEditorViewModel's constructor parses a hidden
 /// colour (and its folder load asks for a hidden file pattern). What computes: a region as the editor stores it (page points,
 /// top down, RulesEditorViewModel.OnOverlayEditedAsync) in the seller's rules fills the field on the processor's next read.</summary>
 public class RulesEditorTests

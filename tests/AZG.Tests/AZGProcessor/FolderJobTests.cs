@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AZG.Tests.AZGProcessor;
 
-/// <summary>Issues 20 and 21: a profile's monitored folder through ProcessorService.RunOnce and its loop on a data root of its own. (The e-invoice
+/// <summary>A profile's monitored folder through ProcessorService.RunOnce and its loop on a data root of its own. (The e-invoice
 /// files and their validation stop at hidden-text placeholders: InvoicePipeline's file suffixes, ValidationEngine's literals.)</summary>
 [Collection("Service")]
 public class FolderJobTests

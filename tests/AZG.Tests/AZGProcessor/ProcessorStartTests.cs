@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AZG.Tests.AZGProcessor;
 
-/// <summary>Issues 15 and 21: AZGProcessor from its entry point (StartupRunner.Main) on a data root of its own.</summary>
+/// <summary>AZGProcessor from its entry point (StartupRunner.Main) on a data root of its own.</summary>
 [Collection("Service")]
 public class ProcessorStartTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AZG.Tests.InvoiceCore;
 
-/// <summary>Issues 11 and 29: the CII mapping and the invoice comparison of InvoiceCore.</summary>
+/// <summary>The CII mapping and the invoice comparison of InvoiceCore.</summary>
 public class InvoiceCoreTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AZG.Tests.InvoiceCore;
 
-/// <summary>Issue 29: the invoice XML goes into a PDF/A-3b and its seller is read back (also from a bare XML).</summary>
+/// <summary>The invoice XML goes into a PDF/A-3b and its seller is read back (also from a bare XML).</summary>
 public class PdfEmbedderTests
 {
     [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AZG.Tests.Mail;
 
-/// <summary>Issue 8: a profile's send-e-mail task (PrisaRel.TaskRunner) through the local SMTP server.</summary>
+/// <summary>A profile's send-e-mail task (PrisaRel.TaskRunner) through the local SMTP server.</summary>
 public class TaskMailTests
 {
     private static string InvoiceXml([CallerFilePath] string source = "") => Path.Combine(Path.GetDirectoryName(source)!, "..", "Tasks", "invoice.xml");

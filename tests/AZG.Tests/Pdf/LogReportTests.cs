@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AZG.Tests.Pdf;
 
-/// <summary>Issue 6: the log report is written as an xlsx workbook with one row per log entry.</summary>
+/// <summary>The log report is written as an xlsx workbook with one row per log entry.</summary>
 public class LogReportTests
 {
     [Fact]

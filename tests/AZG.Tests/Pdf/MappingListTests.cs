@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AZG.Tests.Pdf;
 
-/// <summary>Issue 6: a managed list kept as an Excel file is read through FlexCel by the CSV mapping.</summary>
+/// <summary>A managed list kept as an Excel file is read through FlexCel by the CSV mapping.</summary>
 public class MappingListTests
 {
     [Fact]

@@ -7,7 +7,7 @@ using PgDocument = Patagames.Pdf.Net.PdfDocument;
 
 namespace AZG.Tests.Pdf;
 
-/// <summary>Issue 5: an ordinary PDF goes through InvoiceCore's PDF/A-3b conversion and embedding.</summary>
+/// <summary>An ordinary PDF goes through InvoiceCore's PDF/A-3b conversion and embedding.</summary>
 public class PdfEmbedderTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AZG.Tests.Pdf;
 
-/// <summary>Issue 5: pages are rendered (PDFium) to compare a converted PDF with its source.</summary>
+/// <summary>Pages are rendered (PDFium) to compare a converted PDF with its source.</summary>
 public class PdfPageImagesTests
 {
     private static byte[] PageWithBox(double x)

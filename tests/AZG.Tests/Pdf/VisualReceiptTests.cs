@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AZG.Tests.Pdf;
 
-/// <summary>Issue 6: the invoice visualisation lays the XML out on a sheet and exports it to PDF.</summary>
+/// <summary>The invoice visualisation lays the XML out on a sheet and exports it to PDF.</summary>
 public class VisualReceiptTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AZG.Tests.Pdf;
 
-/// <summary>Issue 6: the visualisation wraps texts to its column widths by autofitting a sheet.</summary>
+/// <summary>The visualisation wraps texts to its column widths by autofitting a sheet.</summary>
 public class XMLPrintColumnWidthHelperTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AZG.Tests.Recognition;
 
-/// <summary>Issue 29: the learning phase (AutoRules, as the rules editor derives them) learns a seller's rules from its sample PDFs.</summary>
+/// <summary>The learning phase (AutoRules, as the rules editor derives them) learns a seller's rules from its sample PDFs.</summary>
 public class AutoRulesTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AZG.Tests.Recognition;
 
-/// <summary>Issue 29: a seller's rule file is written, found in its sample folder and read back; a bad field is refused.</summary>
+/// <summary>A seller's rule file is written, found in its sample folder and read back; a bad field is refused.</summary>
 public class ExtractionRulesTests
 {
     [Fact]

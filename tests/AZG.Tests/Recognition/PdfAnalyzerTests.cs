@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AZG.Tests.Recognition;
 
-/// <summary>Issue 12: PdfAnalyzer reads a drawn invoice page into its text lines, words with boxes, and tables.</summary>
+/// <summary>PdfAnalyzer reads a drawn invoice page into its text lines, words with boxes, and tables.</summary>
 public class PdfAnalyzerTests
 {
     [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AZG.Tests.Recognition;
 
-/// <summary>Issue 13: the reader takes number, date, buyer, item lines and totals from a German invoice page.</summary>
+/// <summary>The reader takes number, date, buyer, item lines and totals from a German invoice page.</summary>
 public class PdfInvoiceReaderTests
 {
     [Fact]
