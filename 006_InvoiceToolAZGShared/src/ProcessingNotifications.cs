@@ -6,7 +6,7 @@ namespace PrisaRel;
 /// </summary>
 public static class ProcessingNotifications
 {
-    /// <summary>Maximum number of items listed per notification section (step 7).</summary>
+    /// <summary>Maximum number of items listed per notification section.</summary>
     public const int MaxItemsPerSection = 25;
 
     /// <summary>Order and grouping of the sections in subject and body.</summary>
@@ -23,7 +23,7 @@ public static class ProcessingNotifications
     /// <summary>Culture for date stamps and amounts (31-03-2026).</summary>
     private static readonly System.Globalization.CultureInfo Inv = System.Globalization.CultureInfo.GetCultureInfo("nl-NL");
 
-    /// <summary>The e-mail setting that belongs to an event type and its recipients (step 7).</summary>
+    /// <summary>The e-mail setting that belongs to an event type and its recipients.</summary>
     public static (bool Enabled, string Recipients) Setting(AppOptions o, NotificationKind k) => k switch
     {
         NotificationKind.Rejected => (o.NotifyOnRejected, o.RecipientsOnRejected),
@@ -73,7 +73,7 @@ public static class ProcessingNotifications
         return list;
     }
 
-    /// <summary>Inactivity detection (step 7): the moment since which nothing was registered, once that lasts N days or longer.</summary>
+    /// <summary>Inactivity detection: the moment since which nothing was registered, once that lasts N days or longer.</summary>
     public static DateTime? InactiveSince(DateTime created, DateTime? lastEntry, DateTime now, int days)
     {
         var since = lastEntry is { } l && l > created ? l : created;
