@@ -31,9 +31,9 @@ namespace MelroLia
             this.Logic = FilterSet.LogicMode.And;
         }
 
-        public int GetActiveFilterCount() => this.Criteria.Count<FilterCriteria>((Func<FilterCriteria, bool>)(c => c.Active));
+        public int GetActiveFilterCount() => this.Criteria.Count<FilterCriteria>(c => c.Active);
 
-        public bool HasActiveFilters() => this.Criteria.Any<FilterCriteria>((Func<FilterCriteria, bool>)(c => c.Active));
+        public bool HasActiveFilters() => this.Criteria.Any<FilterCriteria>(c => c.Active);
 
         public override string ToString() => $"{MelroLia.Strings.FilterSet_ToString_FILTER_} ({this.GetActiveFilterCount()} {MelroLia.Strings.FilterSet_ToString_criteria})";
 

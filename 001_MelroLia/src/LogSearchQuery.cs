@@ -35,7 +35,7 @@ namespace MelroLia
         public static LogSearchQuery Parse(string text, bool useRegex)
         {
             if (string.IsNullOrWhiteSpace(text))
-                return new LogSearchQuery((Node)null);
+                return new LogSearchQuery(null);
 
             if (useRegex)
             {

@@ -65,7 +65,7 @@ namespace MelroLia
 
         private static void ScanCatalog(PdfDocument doc, PdfEnvelopeFacts e)
         {
-            PdfTypeDictionary root = doc.Root as PdfTypeDictionary;
+            PdfTypeDictionary root = doc.Root;
             if (root == null) return;
 
             PdfTypeArray af = GetArray(root, "AF");
@@ -102,7 +102,7 @@ namespace MelroLia
             var catalogAfPredicates = new List<string>();
             try
             {
-                PdfTypeArray af = GetArray(doc.Root as PdfTypeDictionary, "AF");
+                PdfTypeArray af = GetArray(doc.Root, "AF");
                 if (af != null)
                 {
                     for (int i = 0; i < af.Count; i++)

@@ -56,7 +56,7 @@ namespace MelroLia
           _ => PdfPrintScaleMode.Fit,
         };
         if (ps.PrintSizeModeOption == PagePrintSettings.PrintSizeModeOptions.CustomScale)
-          pdfPrinterSettings.Scale = (float)ps.ScalingInPercent;
+          pdfPrinterSettings.Scale = ps.ScalingInPercent;
         if (ps.AutoRotateOption == PagePrintSettings.AutoRotateOptions.OnPage)
         {
           pdfProcessor.QueryPageSettings += (_, e) =>

@@ -185,7 +185,7 @@ internal sealed partial class ColumnAssigner
         }
 
         double minInkRatio = supplement ? options.GetRatio31() : options.GetRatio26();
-        if (inkPixels < (long)((double)bitmap.GetIndex() * (double)bitmap.GetCount() * minInkRatio))
+        if (inkPixels < (long)((double)bitmap.GetIndex() * bitmap.GetCount() * minInkRatio))
             return null;
 
         IReadOnlyList<SensorReading> readings = options.GetOptions().Recognize(bitmap);

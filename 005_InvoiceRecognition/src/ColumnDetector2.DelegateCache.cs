@@ -48,7 +48,7 @@ internal sealed partial class ColumnDetector2
         filter.Padding = padding;
         filter.FirstRect = firstRect;
         filter.SecondRect = secondRect;
-        return ((IEnumerable<Rect>)context.Bounds).Any(new Func<Rect, bool>(filter.IsBlockedHorizontally));
+        return context.Bounds.Any(new Func<Rect, bool>(filter.IsBlockedHorizontally));
     }
 
     private bool IsItemVisible(SearchHit hit)
@@ -62,7 +62,7 @@ internal sealed partial class ColumnDetector2
 
         internal PageContent ApplyColumns(PageContent page)
         {
-            return AssignColumns(group, ((IEnumerable<TextBlock>)page.Items)
+            return AssignColumns(group, page.Items
                 .SelectMany(DelegateCache.LineSegmentBlocksB ??= new Func<TextBlock, IEnumerable<TextLine>>(DelegateCache.Instance.GetBlockLineItems))
                 .ToList());
         }

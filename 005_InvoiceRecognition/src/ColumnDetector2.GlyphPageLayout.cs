@@ -326,15 +326,15 @@ internal sealed partial class ColumnDetector2
     	{
     		RuntimeHelpers.EnsureSufficientExecutionStack();
     		builder.Append(StringTable.Decode(-430486225));
-    		builder.Append((object)this.GetSettings());
+    		builder.Append(this.GetSettings());
     		builder.Append(StringTable.Decode(-430486211));
-    		builder.Append((object)this.GetLines());
+    		builder.Append(this.GetLines());
     		builder.Append(StringTable.Decode(-430486196));
-    		builder.Append((object)this.GetExtraLines());
+    		builder.Append(this.GetExtraLines());
     		builder.Append(StringTable.Decode(-430486169));
-    		builder.Append((object)this.GetRuns());
+    		builder.Append(this.GetRuns());
     		builder.Append(StringTable.Decode(-430486154));
-    		builder.Append((object)this.GetGraphics());
+    		builder.Append(this.GetGraphics());
     		return true;
     	}
 

@@ -139,12 +139,12 @@ internal static partial class TableLayoutAnalyzer
                           select m).FirstOrDefault();
         if (enumerable != null)
         {
-            item = Math.Max(item, (double)enumerable.Count() / (double)num);
+            item = Math.Max(item, (double)enumerable.Count() / num);
         }
 
         List<string> list4 = (from mx in lines
                               select mx.Items[mx.Items.Count - 1].Label).ToList();
-        double item2 = (double)list4.Count(IsValueToken) / (double)num;
+        double item2 = (double)list4.Count(IsValueToken) / num;
         var enumerable2 = (from move in list4
                            group move by ToDigitPattern(move) into i1
                            where i1.Key.Contains('d')
@@ -153,14 +153,14 @@ internal static partial class TableLayoutAnalyzer
 
         if (enumerable2 != null)
         {
-            item2 = Math.Max(item2, (double)enumerable2.Count() / (double)num);
+            item2 = Math.Max(item2, (double)enumerable2.Count() / num);
         }
 
         double maxRight = lines.Max(rg => rg.Bounds.Right);
-        double item3 = (double)lines.Take(num - 1).Count((TextLine b) => maxRight - b.Bounds.Right > 2.5 * tolerance) / (double)(num - 1);
+        double item3 = (double)lines.Take(num - 1).Count((TextLine b) => maxRight - b.Bounds.Right > 2.5 * tolerance) / (num - 1);
         double item4 = Math.Min(1.0, CountColumns(lines, tolerance) / 2.0);
-        double item5 = (double)lines.Count((TextLine b) => HasInternalGap(b, tolerance)) / (double)num;
-        double item6 = (double)lines.Count((TextLine b) => b.Items.Any((SearchHit br) => br.Label.Length >= 2 && br.Label.EndsWith(':'))) / (double)num;
+        double item5 = (double)lines.Count((TextLine b) => HasInternalGap(b, tolerance)) / num;
+        double item6 = (double)lines.Count((TextLine b) => b.Items.Any((SearchHit br) => br.Label.Length >= 2 && br.Label.EndsWith(':'))) / num;
         double num2 = Math.Min(1.0, 0.2 * item + 0.2 * item2 + 0.15 * item3 + 0.3 * item4 + 0.15 * item5 + 0.15 * item6);
         string format = StringTable.Decode(-430485611);
         return (num2, "Val="

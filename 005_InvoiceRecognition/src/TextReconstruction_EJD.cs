@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 
 internal static class Dehyphenator {
-    private static readonly System.Collections.Generic.HashSet<string> ExcludedWords = new System.Collections.Generic.HashSet<string>((System.Collections.Generic.IEqualityComparer<string>)System.StringComparer.OrdinalIgnoreCase) {
+    private static readonly System.Collections.Generic.HashSet<string> ExcludedWords = new System.Collections.Generic.HashSet<string>(System.StringComparer.OrdinalIgnoreCase) {
         StringTable.Decode(-430483322),
         StringTable.Decode(-430483312),
         StringTable.Decode(-430483299),

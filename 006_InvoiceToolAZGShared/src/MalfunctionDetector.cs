@@ -12,12 +12,12 @@ public static class MalfunctionDetector
         {
             return default(Result);
         }
-        if (watchdogStartedUtc != DateTime.MinValue && (nowUtc - watchdogStartedUtc).TotalMinutes < (double)silentMinutes)
+        if (watchdogStartedUtc != DateTime.MinValue && (nowUtc - watchdogStartedUtc).TotalMinutes < silentMinutes)
         {
             return default(Result);
         }
-        hard = (nowUtc - lastHeartbeatUtc).TotalMinutes >= (double)silentMinutes;
-        soft = lastRunUtc != DateTime.MinValue && (nowUtc - lastRunUtc).TotalMinutes >= (double)silentMinutes;
+        hard = (nowUtc - lastHeartbeatUtc).TotalMinutes >= silentMinutes;
+        soft = lastRunUtc != DateTime.MinValue && (nowUtc - lastRunUtc).TotalMinutes >= silentMinutes;
         since = lastHeartbeatUtc;
         if (soft && (!hard || lastRunUtc < lastHeartbeatUtc))
         {

@@ -64,7 +64,7 @@ public static class Placeholders
             case "invoiceno": return inv?.InvoiceNo ?? string.Empty;
             case "invoicedate": { DateTime? d = inv?.InvoiceDate; return Date(d); }
             case "duedate":
-                return Date(inv?.GetTradePaymentTerms().Select(t => (DateTime?)t.DueDate).FirstOrDefault(d => d != null));
+                return Date(inv?.GetTradePaymentTerms().Select(t => t.DueDate).FirstOrDefault(d => d != null));
             case "processeddate": return Date(ctx.ProcessedDate);
             case "grossamount": { decimal? a = inv?.GrandTotalAmount; return Amount(a); }
             case "netamount": { decimal? a = inv?.TaxBasisAmount; return Amount(a); }
