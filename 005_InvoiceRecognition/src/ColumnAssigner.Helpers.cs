@@ -81,26 +81,26 @@ internal sealed partial class ColumnAssigner
 		int j;
 		if (quarterTurns == 2)
 		{
-			i = bitmap.GetIndex();
-			j = bitmap.GetCount();
+			i = bitmap.GetWidth();
+			j = bitmap.GetHeight();
 		}
 		else
 		{
-			i = bitmap.GetCount();
-			j = bitmap.GetIndex();
+			i = bitmap.GetHeight();
+			j = bitmap.GetWidth();
 		}
 		int num = i * 4;
 		byte[] pixels = new byte[num * j];
-		for (int k = 0; k < bitmap.GetCount(); k++)
+		for (int k = 0; k < bitmap.GetHeight(); k++)
 		{
-			int num2 = k * bitmap.GetOffset();
-			for (int l = 0; l < bitmap.GetIndex(); l++)
+			int num2 = k * bitmap.GetStride();
+			for (int l = 0; l < bitmap.GetWidth(); l++)
 			{
 				(int, int) target = quarterTurns switch
 				{
-					1 => (bitmap.GetCount() - 1 - k, l), 
-					2 => (bitmap.GetIndex() - 1 - l, bitmap.GetCount() - 1 - k), 
-					_ => (k, bitmap.GetIndex() - 1 - l), 
+					1 => (bitmap.GetHeight() - 1 - k, l), 
+					2 => (bitmap.GetWidth() - 1 - l, bitmap.GetHeight() - 1 - k), 
+					_ => (k, bitmap.GetWidth() - 1 - l), 
 				};
 				(int, int) tuple = target;
 				int item = tuple.Item1;
@@ -200,8 +200,8 @@ internal sealed partial class ColumnAssigner
 	{
 		int num = Math.Max(0, (int)((area.X - 2.0) * scale));
 		int num2 = Math.Max(0, (int)((area.Y - 2.0) * scale));
-		int val = Math.Min(bitmap.GetIndex(), (int)Math.Ceiling((area.Right + 2.0) * scale));
-		int val2 = Math.Min(bitmap.GetCount(), (int)Math.Ceiling((area.Bottom + 2.0) * scale));
+		int val = Math.Min(bitmap.GetWidth(), (int)Math.Ceiling((area.Right + 2.0) * scale));
+		int val2 = Math.Min(bitmap.GetHeight(), (int)Math.Ceiling((area.Bottom + 2.0) * scale));
 		int num3 = val - num;
 		int num4 = val2 - num2;
 		if (num3 < 4 || num4 < 4)
@@ -212,7 +212,7 @@ internal sealed partial class ColumnAssigner
 		byte[] array = new byte[num5 * num4];
 		for (int i = 0; i < num4; i++)
 		{
-			Array.Copy(bitmap.GetData(), (num2 + i) * bitmap.GetOffset() + num * 4, array, i * num5, num5);
+			Array.Copy(bitmap.GetData(), (num2 + i) * bitmap.GetStride() + num * 4, array, i * num5, num5);
 		}
 		return new PageBitmap(num3, num4, num5, array);
 	}

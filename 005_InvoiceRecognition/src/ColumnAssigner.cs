@@ -173,10 +173,10 @@ internal sealed partial class ColumnAssigner
         double scale = options.GetRatio25();
         var bitmap = page.RenderBitmap(scale);
         long inkPixels = 0L;
-        for (int row = 0; row < bitmap.GetCount(); row++)
+        for (int row = 0; row < bitmap.GetHeight(); row++)
         {
-            int rowOffset = row * bitmap.GetOffset();
-            for (int column = 0; column < bitmap.GetIndex(); column++)
+            int rowOffset = row * bitmap.GetStride();
+            for (int column = 0; column < bitmap.GetWidth(); column++)
             {
                 int index = rowOffset + column * 4;
                 if (bitmap.GetData()[index] < 250 || bitmap.GetData()[index + 1] < 250 || bitmap.GetData()[index + 2] < 250)
@@ -185,7 +185,7 @@ internal sealed partial class ColumnAssigner
         }
 
         double minInkRatio = supplement ? options.GetRatio31() : options.GetRatio26();
-        if (inkPixels < (long)((double)bitmap.GetIndex() * bitmap.GetCount() * minInkRatio))
+        if (inkPixels < (long)((double)bitmap.GetWidth() * bitmap.GetHeight() * minInkRatio))
             return null;
 
         IReadOnlyList<SensorReading> readings = options.GetOptions().Recognize(bitmap);

@@ -87,7 +87,7 @@ internal sealed class DocumentLoader
 
         using IInvoicePage page = document.GetPage(pageNumberZeroBased);
         PageBitmap bitmap = page.RenderBitmap(scale);
-        Segment segment = new Segment(bitmap.GetIndex(), bitmap.GetCount(), bitmap.GetOffset(), bitmap.GetData());
+        Segment segment = new Segment(bitmap.GetWidth(), bitmap.GetHeight(), bitmap.GetStride(), bitmap.GetData());
 
         return new AnnotationRenderer().RenderToBytes(segment, pageTextData.Annotations[pageNumberZeroBased], scale);
     }
@@ -141,7 +141,7 @@ internal sealed class DocumentLoader
                     return null;
                 }
 
-                return new Segment(bitmap.GetIndex(), bitmap.GetCount(), bitmap.GetOffset(), bitmap.GetData());
+                return new Segment(bitmap.GetWidth(), bitmap.GetHeight(), bitmap.GetStride(), bitmap.GetData());
             }
         }
     }

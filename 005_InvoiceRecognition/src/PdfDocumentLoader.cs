@@ -220,15 +220,15 @@ internal sealed class PdfDocumentLoader : PdfLoaderBase
         public PageBitmap RenderRegion(Quad region, double scale)
         {
             PageBitmap page = RenderBitmap(scale);
-            int left = Math.Clamp((int)(region.X * scale), 0, page.GetIndex());
-            int top = Math.Clamp((int)(region.Y * scale), 0, page.GetCount());
-            int width = Math.Clamp((int)Math.Ceiling(region.Right * scale), left, page.GetIndex()) - left;
-            int height = Math.Clamp((int)Math.Ceiling(region.Bottom * scale), top, page.GetCount()) - top;
+            int left = Math.Clamp((int)(region.X * scale), 0, page.GetWidth());
+            int top = Math.Clamp((int)(region.Y * scale), 0, page.GetHeight());
+            int width = Math.Clamp((int)Math.Ceiling(region.Right * scale), left, page.GetWidth()) - left;
+            int height = Math.Clamp((int)Math.Ceiling(region.Bottom * scale), top, page.GetHeight()) - top;
             if (width == 0 || height == 0)
                 return null;
             byte[] pixels = new byte[width * 4 * height];
             for (int row = 0; row < height; row++)
-                Array.Copy(page.GetData(), (top + row) * page.GetOffset() + left * 4, pixels, row * width * 4, width * 4);
+                Array.Copy(page.GetData(), (top + row) * page.GetStride() + left * 4, pixels, row * width * 4, width * 4);
             return new PageBitmap(width, height, width * 4, pixels);
         }
 

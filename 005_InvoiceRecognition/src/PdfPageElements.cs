@@ -48,11 +48,11 @@ internal sealed class Chunk(Quad bounds, bool filled, bool stroked, double lineW
 /// <summary>32-bit pixels (B, G, R, A), rows of <c>stride</c> bytes.</summary>
 internal sealed class PageBitmap(int width, int height, int stride, byte[] pixels)
 {
-    public int GetIndex() => width;
+    public int GetWidth() => width;
 
-    public int GetCount() => height;
+    public int GetHeight() => height;
 
-    public int GetOffset() => stride;
+    public int GetStride() => stride;
 
     public byte[] GetData() => pixels;
 }
