@@ -43,9 +43,9 @@ internal sealed partial class ColumnAssigner
                     pageRuns.Add(runs);
                     foreach (TextRun run in runs)
                     {
-                        if (run.GetIsLeading() && run.GetText().Length != 0)
+                        if (run.IsRecodedFont() && run.GetText().Length != 0)
                         {
-                            string key = CaesarDecoder.AppendFlagText(run.GetTag(), run.GetIsLeading());
+                            string key = CaesarDecoder.AppendFlagText(run.GetFontName(), run.IsRecodedFont());
                             if (!fontTexts.TryGetValue(key, out StringBuilder text))
                                 fontTexts[key] = text = new StringBuilder();
                             text.Append(run.GetText()).Append(' ');

@@ -152,19 +152,19 @@ internal sealed partial class ColumnDetector2
 
         internal Quad CreateRun(TextRun run)
         {
-            return RotateBox(run.GetKind(), ColumnIndex, Region);
+            return RotateBox(run.GetBounds(), ColumnIndex, Region);
         }
 
         internal bool MatchesColumn(TextRun run)
         {
             if (ColumnIndex != 0)
-                return run.GetPosition() != ColumnIndex;
-            return run.GetIsTrailing();
+                return run.GetRotation() != ColumnIndex;
+            return run.IsTurned();
         }
 
         internal int CompareRunOrder(TextRun run)
         {
-            return Layout.Context.Register(run.GetTag(), run.GetIsLeading());
+            return Layout.Context.Register(run.GetFontName(), run.IsRecodedFont());
         }
     }
 

@@ -27,7 +27,7 @@ internal sealed partial class ColumnDetector2
             for (var runIndex = 0; runIndex < runs.Count; runIndex++)
             {
                 if (fontLookup.TryGetValue(
-                        CaesarDecoder.AppendFlagText(runs[runIndex].GetTag(), runs[runIndex].GetIsLeading()),
+                        CaesarDecoder.AppendFlagText(runs[runIndex].GetFontName(), runs[runIndex].IsRecodedFont()),
                         out var shift))
                 {
                     fontByColumn[runOrders[runIndex]] = shift;

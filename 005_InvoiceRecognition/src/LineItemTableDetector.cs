@@ -75,7 +75,7 @@ internal sealed partial class ColumnDetector2 {
         {
             int count = run.GetText().Count(ch => !char.IsWhiteSpace(ch));
             total += count;
-            byPosition[run.GetPosition() is >= 0 and <= 3 ? run.GetPosition() : 0] += count;
+            byPosition[run.GetRotation() is >= 0 and <= 3 ? run.GetRotation() : 0] += count;
         }
         if (total < 40) return 0;
         for (int position = 1; position <= 3; position += 2)

@@ -9,19 +9,19 @@ internal sealed class TextRun(string text, Quad bounds, int rotation, string fon
     public string GetText() => text;
 
     /// <summary>Bounds of the run.</summary>
-    public Quad GetKind() => bounds;
+    public Quad GetBounds() => bounds;
 
     /// <summary>Direction of the text in quarter turns (0 upright, 1 = 90°, 2 = 180°, 3 = 270°).</summary>
-    public int GetPosition() => rotation;
+    public int GetRotation() => rotation;
 
     /// <summary>Font name.</summary>
-    public string GetTag() => fontName;
+    public string GetFontName() => fontName;
 
     /// <summary>The font is an embedded subset whose codes may be shifted against the text.</summary>
-    public bool GetIsLeading() => recodedFont;
+    public bool IsRecodedFont() => recodedFont;
 
     /// <summary>The run does not run left to right.</summary>
-    public bool GetIsTrailing() => turned;
+    public bool IsTurned() => turned;
 }
 
 /// <summary>A vector path of the page (lines, frames, filled areas).</summary>
