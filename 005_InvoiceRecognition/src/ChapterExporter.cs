@@ -45,7 +45,7 @@ sealed class ChapterExporter {
         var renamed = new List<StringTriple>();
         for (var i = 0; i < documents.Count; i++) {
             var baseName = (i + 1).ToString().PadLeft(indexDigitCount, '0') + "_" +
-                           MakeSafeFileName(documents[i].GetSecond(), options.GetTimeoutSeconds());
+                           MakeSafeFileName(documents[i].GetSecond(), options.GetMaxFileNameLength());
             var candidateFileName = baseName;
             for (var suffix = 2; !usedFileNames.Add(candidateFileName); suffix++) {
                 candidateFileName = $"{baseName}_{suffix}";
@@ -185,7 +185,7 @@ sealed class ChapterExporter {
         foreach (var page in textData.Annotations) {
             foreach (var item2 in page.GetElements()) {
                 if (item2 is Heading heading &&
-                    heading.PageNumber <= options.GetMode()) {
+                    heading.Level <= options.GetMode()) {
                     if (stringBuilder.Length > 0 | flag) {
                         pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, item,
                             FinishContent(stringBuilder, item, options.GetLayout())));

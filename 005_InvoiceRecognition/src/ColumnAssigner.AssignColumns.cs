@@ -54,7 +54,7 @@ internal sealed partial class ColumnAssigner {
                     continue;
                 }
                 int newLevel = levels[(state.RankByValue[block.FontSize], block.GetVisible())];
-                if (newLevel == block.PageNumber) {
+                if (newLevel == block.Level) {
                     continue;
                 }
                 List<ElementBase> children = node.GetChildren();
@@ -66,7 +66,7 @@ internal sealed partial class ColumnAssigner {
                 replacement.Runs = block.Runs;
                 replacement.Spans = block.Spans;
                 replacement.FontSize = block.FontSize;
-                replacement.PageNumber = newLevel;
+                replacement.Level = newLevel;
                 replacement.SetVisible(block.GetVisible());
                 children[position] = replacement;
             }

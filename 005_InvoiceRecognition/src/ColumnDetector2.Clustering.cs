@@ -218,7 +218,7 @@ internal sealed partial class ColumnDetector2
         layoutData.Text = pdfTextData.JoinedText();
         layoutData.FontName = pdfTextData.FontName;
         layoutData.FontHeight = pdfTextData.FontSize;
-        layoutData.PageNumber = 1;
+        layoutData.Level = 1;
 
         node.GetItems().Add(layoutData);
       }
@@ -236,7 +236,7 @@ internal sealed partial class ColumnDetector2
         layoutData.Text = pdfTextData.JoinedText();
         layoutData.FontName = pdfTextData.FontName;
         layoutData.FontHeight = pdfTextData.FontSize;
-        layoutData.PageNumber = 1;
+        layoutData.Level = 1;
         layoutData.SetVisible(true);
         node.GetItems().Add(layoutData);
 

@@ -63,13 +63,13 @@ internal sealed class ElementGroup : Paragraph
 {
 }
 
-/// <summary>A paragraph set apart by its type: level (PageNumber), emphasis (visible flag) and font.</summary>
+/// <summary>A paragraph set apart by its type: level, emphasis (visible flag) and font.</summary>
 internal class VisualElement : Paragraph
 {
     private bool _visible;
 
     /// <summary>Heading level, 1 the highest.</summary>
-    public int PageNumber { get; set; }
+    public int Level { get; set; }
 
     public List<SearchHit> Spans { get; set; } = new();
 

@@ -87,7 +87,7 @@ internal sealed class MarkdownExporter
                     needBlankLine |= RenderField(sb, field);
                     break;
                 case Heading heading:
-                    sb.Append(new string('#', heading.PageNumber)).Append(' ').AppendLine(FormatText(heading));
+                    sb.Append(new string('#', heading.Level)).Append(' ').AppendLine(FormatText(heading));
                     sb.AppendLine();
                     break;
                 case TextBlockGroup table:

@@ -34,7 +34,7 @@ internal sealed partial class ColumnDetector2
                 rows.Add(matchedRow);
             }
 
-            matchedRow.Add2(glyph);
+            matchedRow.Add(glyph);
         }
 
         state.Blocks = new List<TextLine>();

@@ -83,7 +83,7 @@ internal sealed class LegacyTextRenderer {
                 continue;
             }
             if (element is Heading heading) {
-                int level = System.Math.Clamp(heading.PageNumber, 1, 6);
+                int level = System.Math.Clamp(heading.Level, 1, 6);
                 sb.Append("  <Headline level=\"").Append(level).Append("\">").Append(Escape(JoinFragments(heading.Runs))).AppendLine("</Headline>");
                 continue;
             }

@@ -18,7 +18,7 @@ internal sealed partial class ColumnDetector2
 
         public Glyph GetTallestGlyph() => _tallest;
 
-        public void Add2(Glyph glyph)
+        public void Add(Glyph glyph)
         {
             Glyphs.Add(glyph);
             _bounds = Rect.Union(_bounds, glyph.GetBounds());

@@ -4,7 +4,7 @@ internal sealed class ProcessingOptions
     private int mode = 1;
     private bool enabled = true;
     private int retryCount = 3;
-    private int timeoutSeconds = 60;
+    private int maxFileNameLength = 60;
 
     public ProcessingOptions()
     {
@@ -50,13 +50,13 @@ internal sealed class ProcessingOptions
         retryCount = value;
     }
 
-    public int GetTimeoutSeconds()
+    public int GetMaxFileNameLength()
     {
-        return timeoutSeconds;
+        return maxFileNameLength;
     }
 
-    public void SetTimeoutSeconds(int value)
+    public void SetMaxFileNameLength(int value)
     {
-        timeoutSeconds = value;
+        maxFileNameLength = value;
     }
 }

@@ -185,7 +185,7 @@ internal sealed partial class TableDetector
             return null;
 
         var matchingRows = context.Characters.Count(context.HasMatchingCharacter);
-        var multiCellRows = context.Characters.Count(DelegateCache.Instance.CountLeavesAtLeastTwo);
+        var multiCellRows = context.Characters.Count(DelegateCache.Instance.HasAtLeastTwoNonEmptyCells);
         var nonTextualCells = context.Characters.Sum(DelegateCache.Instance.CountNonTextualCells);
         var rejected = matchingRows * 2 > context.Characters.Count && multiCellRows == 0;
 

@@ -109,7 +109,7 @@ internal sealed partial class TableDetector
             return block.GetIsHeader() || (block.GetColumnSpan() == 1 && block.IsEmpty());
         }
         private static System.Func<TextBlock, bool> NonEmptyCellCountTest;
-        internal bool CountLeavesAtLeastTwo(PageContent content)
+        internal bool HasAtLeastTwoNonEmptyCells(PageContent content)
         {
             return System.Linq.Enumerable.Count<TextBlock>(content.Items, NonEmptyCellCountTest ?? (NonEmptyCellCountTest = new System.Func<TextBlock, bool>(Instance.IsNotTextualCell))) >= 2;
         }

@@ -49,7 +49,7 @@ internal sealed partial class ColumnAssigner
             {
                 if (Block.GetElements()[i] is Heading Component &&
                     Representatives.TryGetValue(Component, out var HierarchyLevel) &&
-                    HierarchyLevel != Component.PageNumber)
+                    HierarchyLevel != Component.Level)
                 {
                     var Elements = Block.GetElements();
                     var Copy = new Heading { Bounds2 = Component.Bounds2 };
@@ -59,7 +59,7 @@ internal sealed partial class ColumnAssigner
                     Copy.Runs = Component.Runs;
                     Copy.Spans = Component.Spans;
                     Copy.FontSize = Component.FontSize;
-                    Copy.PageNumber = HierarchyLevel;
+                    Copy.Level = HierarchyLevel;
                     Copy.SetVisible(Component.GetVisible());
                     Elements[i] = Copy;
                 }
