@@ -19,7 +19,7 @@ internal sealed partial class ColumnDetector2
             {
                 double tolerance = Math.Max(Math.Max(glyph.GetScale(), row.GetTallestGlyph().GetScale()), 1);
 
-                if (Math.Abs(glyph.GetBounds().Bottom - row.GetTallestGlyph().GetBounds().Bottom) <= tolerance * options.GetRatio37()
+                if (Math.Abs(glyph.GetBounds().Bottom - row.GetTallestGlyph().GetBounds().Bottom) <= tolerance * options.GetBaselineToleranceRatio()
                     || (glyph.GetBounds().VerticalOverlap(row.GetBounds()) / Math.Max(Math.Min(glyph.GetBounds().Height, row.GetBounds().Height), 0.1) >= options.GetRatio38()
                     && Math.Max(glyph.GetBounds().Height, row.GetBounds().Height) <= Math.Max(glyph.GetBounds().Height <= row.GetBounds().Height ? glyph.GetScale() : row.GetTallestGlyph().GetScale(), 1) * options.GetRatio39()))
                 {

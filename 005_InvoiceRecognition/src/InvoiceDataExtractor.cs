@@ -112,7 +112,7 @@ internal sealed partial class ColumnDetector2 {
 
                 bool isOnSameBaseline =
                     Math.Abs(sourceWord.Bounds.Bottom - amountWord.Area.Bottom) <=
-                    maxLineHeight * options.GetRatio37();
+                    maxLineHeight * options.GetBaselineToleranceRatio();
 
                 bool isCloseToLeftSide =
                     horizontalDistance >= 0d &&

@@ -35,7 +35,7 @@ internal sealed partial class ColumnDetector2
 
         List<TextBlockGroup> tableGroups;
         List<TextLine> linesAfterTables;
-        if (!options.GetFlag07())
+        if (!options.GetDetectTables())
         {
             tableGroups = new List<TextBlockGroup>();
             linesAfterTables = remainingLines;
@@ -50,7 +50,7 @@ internal sealed partial class ColumnDetector2
 
         List<TextBlockGroup> columnGroups;
         List<TextLine> freeLines;
-        if (!options.GetFlag07())
+        if (!options.GetDetectTables())
         {
             columnGroups = new List<TextBlockGroup>();
             freeLines = linesAfterTables;
@@ -66,7 +66,7 @@ internal sealed partial class ColumnDetector2
         var groups = MergeAdjacentPairs(tableGroups.Concat(columnGroups).ToList());
 
         var formFields = new List<FormField>();
-        if (options.GetFlag03() && !simplified)
+        if (options.GetExtractCheckboxes() && !simplified)
         {
             var mergeResult = new MergeResult();
             var groupElements = groups.Cast<ElementBase>().ToList();

@@ -54,7 +54,7 @@ internal sealed partial class ColumnDetector2 {
         MergeHeaderFragments(lines);
         List<TextLine> clusters = ClusterRects(glyphGroups);
         IReadOnlyList<Chunk> chunks;
-        if (options.GetFlag07() && lines.Count > 0)
+        if (options.GetDetectTables() && lines.Count > 0)
             chunks = page.GetPaths().Select(mapper.MapChunk).ToList();
         else
             chunks = Array.Empty<Chunk>();

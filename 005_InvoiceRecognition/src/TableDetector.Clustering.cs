@@ -35,7 +35,7 @@ internal sealed partial class TableDetector
             var check = new BottomAlignmentCheck
             {
                 Anchor = hit,
-                Tolerance = Math.Max(hit.Score, 1) * _settings.GetRatio37()
+                Tolerance = Math.Max(hit.Score, 1) * _settings.GetBaselineToleranceRatio()
             };
 
             var line = lines.FirstOrDefault(check.IsBottomAligned);

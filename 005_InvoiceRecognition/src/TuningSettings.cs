@@ -23,7 +23,7 @@ internal sealed class TuningSettings
     private int _count04 = 3;
     private bool _flag01 = true;
     private bool _flag02 = true;
-    private bool _flag03 = true;
+    private bool _extractCheckboxes = true;
     private double _ratio17 = 5.0;
     private double _ratio18 = 16.0;
     private double _ratio19 = 16.0;
@@ -55,7 +55,7 @@ internal sealed class TuningSettings
     private double _ratio34 = 2.5;
     private double _ratio35 = 1.8;
     private double _ratio36 = 1.0;
-    private double _ratio37 = 0.35;
+    private double _baselineToleranceRatio = 0.35;
     private double _ratio38 = 0.60;
     private double _ratio39 = 4.0;
     private double _ratio40 = 4.0;
@@ -72,7 +72,7 @@ internal sealed class TuningSettings
     private int _count15 = 3;
     private int _count16 = 5;
     private double _ratio49 = 8.0;
-    private bool _flag07 = true;
+    private bool _detectTables = true;
     private double _ratio50 = 0.90;
     private double _ratio51 = 0.80;
     private double _ratio52 = 3.0;
@@ -145,8 +145,8 @@ internal sealed class TuningSettings
     public void SetFlag01(bool value) { _flag01 = value; }
     public bool GetFlag02() { return _flag02; }
     public void SetFlag02(bool value) { _flag02 = value; }
-    public bool GetFlag03() { return _flag03; }
-    public void SetFlag03(bool value) { _flag03 = value; }
+    public bool GetExtractCheckboxes() { return _extractCheckboxes; }
+    public void SetExtractCheckboxes(bool value) { _extractCheckboxes = value; }
     public double GetRatio17() { return _ratio17; }
     public void SetRatio17(double value) { _ratio17 = value; }
     public double GetRatio18() { return _ratio18; }
@@ -212,8 +212,8 @@ internal sealed class TuningSettings
     public void SetRatio35(double value) { _ratio35 = value; }
     public double GetRatio36() { return _ratio36; }
     public void SetRatio36(double value) { _ratio36 = value; }
-    public double GetRatio37() { return _ratio37; }
-    public void SetRatio37(double value) { _ratio37 = value; }
+    public double GetBaselineToleranceRatio() { return _baselineToleranceRatio; }
+    public void SetBaselineToleranceRatio(double value) { _baselineToleranceRatio = value; }
     public double GetRatio38() { return _ratio38; }
     public void SetRatio38(double value) { _ratio38 = value; }
     public double GetRatio39() { return _ratio39; }
@@ -246,8 +246,8 @@ internal sealed class TuningSettings
     public void SetCount16(int value) { _count16 = value; }
     public double GetRatio49() { return _ratio49; }
     public void SetRatio49(double value) { _ratio49 = value; }
-    public bool GetFlag07() { return _flag07; }
-    public void SetFlag07(bool value) { _flag07 = value; }
+    public bool GetDetectTables() { return _detectTables; }
+    public void SetDetectTables(bool value) { _detectTables = value; }
     public double GetRatio50() { return _ratio50; }
     public void SetRatio50(double value) { _ratio50 = value; }
     public double GetRatio51() { return _ratio51; }
