@@ -97,8 +97,8 @@ public class PageRange
 
 	public string EnsureRange(Match match, int pageCount)
 	{
-		int num = System.Math.Min(int.Parse(match.Value), pageCount);
-		int num2 = pageCount - num + 1;
+		int pageFromEnd = System.Math.Min(int.Parse(match.Value), pageCount);
+		int num2 = pageCount - pageFromEnd + 1;
 		return num2.ToString();
 	}
 }

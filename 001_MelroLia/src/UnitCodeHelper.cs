@@ -11,19 +11,19 @@ public class UnitCodeHelper
 			return string.Empty;
 		}
 
-		string text = quantityCode.ToString()!;
-		string text2 = SharedGlobalStrings.GetStaticInstance().GetString(text);
+		string codeName = quantityCode.ToString()!;
+		string localized = SharedGlobalStrings.GetStaticInstance().GetString(codeName);
 
-		if (!string.IsNullOrEmpty(text2))
+		if (!string.IsNullOrEmpty(localized))
 		{
-			return text2;
+			return localized;
 		}
 
-		if (text.Length == 3 && text.StartsWith("Item"))
+		if (codeName.Length == 3 && codeName.StartsWith("Item"))
 		{
-			return text.Substring(text.Length - 2).ToLower();
+			return codeName.Substring(codeName.Length - 2).ToLower();
 		}
 
-		return text.ToLower();
+		return codeName.ToLower();
 	}
 }

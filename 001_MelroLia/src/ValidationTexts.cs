@@ -601,24 +601,24 @@ namespace MelroLia
 				AddRow("Embedded fonts", s, list);
 			}
 
-			List<string> list2 = new List<string>();
+			List<string> forbiddenContent = new List<string>();
 			if (e.HasJavaScript)
 			{
-				list2.Add(Translate("JavaScript"));
+				forbiddenContent.Add(Translate("JavaScript"));
 			}
 
 			if (e.HasLaunchAction)
 			{
-				list2.Add(Translate("Launch action"));
+				forbiddenContent.Add(Translate("Launch action"));
 			}
 
 			if (e.HasXfa)
 			{
-				list2.Add("XFA");
+				forbiddenContent.Add("XFA");
 			}
 
 			// Forbidden content
-			AddRow("Forbidden content", list2.Count == 0 ? Translate("none found") : string.Join(", ", list2), list);
+			AddRow("Forbidden content", forbiddenContent.Count == 0 ? Translate("none found") : string.Join(", ", forbiddenContent), list);
 
 			AddRow("Output intent", Translate(e.HasOutputIntent ? "found" : "not found"), list);
 

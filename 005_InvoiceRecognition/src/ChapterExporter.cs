@@ -124,16 +124,16 @@ sealed class ChapterExporter {
         }
 
         for (var i = 0; i < mergedRecognizedInvoices.Count; i++) {
-            var num = mergedRecognizedInvoices[i].EndIndex.Value;
-            var num2 = i + 1 < mergedRecognizedInvoices.Count
+            var startPage = mergedRecognizedInvoices[i].EndIndex.Value;
+            var endPage = i + 1 < mergedRecognizedInvoices.Count
                 ? mergedRecognizedInvoices[i + 1].EndIndex.Value - 1
                 : textData.Annotations.Count - 1;
-            if (num2 >= num) {
+            if (endPage >= startPage) {
                 list.Add(CreateEntry(textData,
                     !string.IsNullOrWhiteSpace(mergedRecognizedInvoices[i].Label)
                         ? mergedRecognizedInvoices[i].Label!
-                        : $"{StringTable.Decode(-430484955)}{(i + 1)}", num,
-                    num2, options));
+                        : $"{StringTable.Decode(-430484955)}{(i + 1)}", startPage,
+                    endPage, options));
             }
         }
 
@@ -147,20 +147,20 @@ sealed class ChapterExporter {
             .Select(x => (Key: x.Key, ItemCount: x.DistinctBy(z => (z.Label, z.EndIndex)).Count()))
             .ToList();
 
-        var num = 0;
-        var num2 = 0;
-        foreach (var (key, num3) in list) {
-            if (num3 >= options.GetRetryCount()) {
+        var bestKey = 0;
+        var bestCount = 0;
+        foreach (var (key, itemCount) in list) {
+            if (itemCount >= options.GetRetryCount()) {
                 return key;
             }
 
-            if (num3 > num2) {
-                num2 = num3;
-                num = key;
+            if (itemCount > bestCount) {
+                bestCount = itemCount;
+                bestKey = key;
             }
         }
 
-        return num;
+        return bestKey;
     }
 
     private StringTriple CreateEntry(PageTextData textData,
@@ -180,29 +180,29 @@ sealed class ChapterExporter {
         ProcessingOptions options) {
         var pagesOfCurrentInvoice = new List<StringTriple>();
         var stringBuilder = new System.Text.StringBuilder();
-        var item = textData.GetAuthor() ?? "Anlage";
-        var flag = false;
+        var title = textData.GetAuthor() ?? "Anlage";
+        var headingSeen = false;
         foreach (var page in textData.Annotations) {
-            foreach (var item2 in page.GetElements()) {
-                if (item2 is Heading heading &&
+            foreach (var element in page.GetElements()) {
+                if (element is Heading heading &&
                     heading.Level <= options.GetMode()) {
-                    if (stringBuilder.Length > 0 | flag) {
-                        pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, item,
-                            FinishContent(stringBuilder, item, options.GetLayout())));
+                    if (stringBuilder.Length > 0 | headingSeen) {
+                        pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, title,
+                            FinishContent(stringBuilder, title, options.GetLayout())));
                     }
 
                     stringBuilder = new System.Text.StringBuilder();
-                    item = heading.GetText().Replace('\n', ' ');
-                    flag = true;
+                    title = heading.GetText().Replace('\n', ' ');
+                    headingSeen = true;
                 }
 
-                RenderElements(stringBuilder, [item2], options.GetLayout());
+                RenderElements(stringBuilder, [element], options.GetLayout());
             }
         }
 
         if (stringBuilder.Length > 0) {
-            pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, item,
-                FinishContent(stringBuilder, item, options.GetLayout())));
+            pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, title,
+                FinishContent(stringBuilder, title, options.GetLayout())));
         }
 
         return pagesOfCurrentInvoice;

@@ -11,38 +11,38 @@ internal sealed partial class ColumnAssigner
 		}
 		foreach (ElementBase element in node.Spans())
 		{
-			int num = 0;
-			int num2 = 0;
-			double num3 = 0.0;
+			int hitCount = 0;
+			int coveredCount = 0;
+			double weightSum = 0.0;
 			foreach (TextLine line in EnumerateLines(element))
 			{
 				foreach (SearchHit item in line.Items)
 				{
-					num++;
+					hitCount++;
 					Rect boundingBox = item.Area;
 					double x = boundingBox.X;
 					boundingBox = item.Area;
-					double num4 = x + boundingBox.Width / 2.0;
+					double centerX = x + boundingBox.Width / 2.0;
 					double y = boundingBox.Y;
 					boundingBox = item.Area;
-					double num5 = y + boundingBox.Height / 2.0;
+					double centerY = y + boundingBox.Height / 2.0;
 					foreach (var region in regions)
 					{
 						Rect item2 = region.Box;
 						double item3 = region.Height;
-						if (num4 >= item2.X && num4 <= item2.Right && num5 >= item2.Y && num5 <= item2.Bottom)
+						if (centerX >= item2.X && centerX <= item2.Right && centerY >= item2.Y && centerY <= item2.Bottom)
 						{
-							num2++;
-							num3 += item3;
+							coveredCount++;
+							weightSum += item3;
 							break;
 						}
 					}
 				}
 			}
-			if (num != 0 && num2 * 2 >= num)
+			if (hitCount != 0 && coveredCount * 2 >= hitCount)
 			{
 				element.SetStyle(ElementStyle.Footer);
-				element.SetOpacity(Math.Min(element.GetOpacity(), num3 / num2));
+				element.SetOpacity(Math.Min(element.GetOpacity(), weightSum / coveredCount));
 			}
 		}
 	}

@@ -171,9 +171,9 @@ public sealed partial class PdfInvoiceReader
                     invoice.TableHeaderCells.Clear();
                     for (int m = 0; m < state.OrderedLabels.Count; m++)
                     {
-                        var text2 = state.OrderedLabels[m];
-                        if (text2 != null && text2.Trim().Length > 0)
-                            invoice.TableHeaderCells.Add(new TableHeaderCell(text2.Trim(), excludedColumns.Contains(m) ? StringTable.Decode(-430503813) : dictionary.GetValueOrDefault(m, string.Empty), NormalizeLabel(text2), rules.Table.RoleOf(text2) != null));
+                        var label = state.OrderedLabels[m];
+                        if (label != null && label.Trim().Length > 0)
+                            invoice.TableHeaderCells.Add(new TableHeaderCell(label.Trim(), excludedColumns.Contains(m) ? StringTable.Decode(-430503813) : dictionary.GetValueOrDefault(m, string.Empty), NormalizeLabel(label), rules.Table.RoleOf(label) != null));
                     }
 
                     invoice.TableHeaderFound = true;
