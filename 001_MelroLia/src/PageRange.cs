@@ -98,7 +98,6 @@ public class PageRange
 	public string EnsureRange(Match match, int pageCount)
 	{
 		int pageFromEnd = System.Math.Min(int.Parse(match.Value), pageCount);
-		int num2 = pageCount - pageFromEnd + 1;
-		return num2.ToString();
+		return (pageCount - pageFromEnd + 1).ToString();
 	}
 }

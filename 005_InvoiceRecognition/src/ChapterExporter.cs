@@ -27,12 +27,10 @@ sealed class ChapterExporter {
         markdownExporter.Prepare(textData);
         crossIndustryInvoiceExporter.BuildIndex(textData);
 
-        var results = options.GetEnabled() &&
+        var documents = options.GetEnabled() &&
                       textData.Candidates.Any(x => x.EndIndex.HasValue)
             ? SplitByCandidates(textData, options)
             : SplitByHeadings(textData, options);
-
-        var documents = results;
 
         var fallbackPrefix = options.GetLayout() == OutputFormat.CrossIndustryInvoice
             ? "zugferd-invoice-"

@@ -19,21 +19,14 @@ internal sealed partial class ColumnAssigner
 				foreach (SearchHit item in line.Items)
 				{
 					hitCount++;
-					Rect boundingBox = item.Area;
-					double x = boundingBox.X;
-					boundingBox = item.Area;
-					double centerX = x + boundingBox.Width / 2.0;
-					double y = boundingBox.Y;
-					boundingBox = item.Area;
-					double centerY = y + boundingBox.Height / 2.0;
+					double centerX = item.Area.X + item.Area.Width / 2.0;
+					double centerY = item.Area.Y + item.Area.Height / 2.0;
 					foreach (var region in regions)
 					{
-						Rect item2 = region.Box;
-						double item3 = region.Height;
-						if (centerX >= item2.X && centerX <= item2.Right && centerY >= item2.Y && centerY <= item2.Bottom)
+						if (centerX >= region.Box.X && centerX <= region.Box.Right && centerY >= region.Box.Y && centerY <= region.Box.Bottom)
 						{
 							coveredCount++;
-							weightSum += item3;
+							weightSum += region.Height;
 							break;
 						}
 					}
@@ -102,9 +95,8 @@ internal sealed partial class ColumnAssigner
 					2 => (bitmap.GetWidth() - 1 - l, bitmap.GetHeight() - 1 - k), 
 					_ => (k, bitmap.GetWidth() - 1 - l), 
 				};
-				(int, int) tuple = target;
-				int item = tuple.Item1;
-				int item2 = tuple.Item2;
+				int item = target.Item1;
+				int item2 = target.Item2;
 				Array.Copy(bitmap.GetData(), num2 + l * 4, pixels, item2 * num + item * 4, 4);
 			}
 		}

@@ -93,9 +93,8 @@ internal sealed class AnnotationRenderer
             }
         }
 
-        var result_canvas = canvas;
-        result_canvas.SetData(clone);
-        return result_canvas;
+        canvas.SetData(clone);
+        return canvas;
     }
 
     public byte[] RenderToBytes(

@@ -58,13 +58,12 @@ internal sealed partial class ColumnDetector2 {
             chunks = page.GetPaths().Select(mapper.MapChunk).ToList();
         else
             chunks = Array.Empty<Chunk>();
-        IReadOnlyList<Chunk> paths = chunks;
         IReadOnlyList<Placement> images;
         if (!forceRotation)
             images = page.GetImages().Where(mapper.IsAboveThreshold).Select(mapper.MoveToCell).ToList();
         else
             images = Array.Empty<Placement>();
-        return new PageLayout(layout, lines, clusters, paths, images);
+        return new PageLayout(layout, lines, clusters, chunks, images);
     }
 
     private int DetectRotation(IReadOnlyList<TextRun> textRuns)
