@@ -233,7 +233,7 @@ namespace MelroLia
                     Items.Add(logItem);
 
                     // Remove the old items
-                    Items.RemoveAll(l => (now - l.OccurrenceTime).TotalDays > 7);
+                    Items.RemoveAll(l => (now - l.OccurrenceTime).TotalDays > cRetentionDays);
 
                     shouldSave = true;
                 }
@@ -454,7 +454,7 @@ namespace MelroLia
                     }
 
                     var before = log.Items.Count;
-                    log.Items.RemoveAll(l => (nowUtc - TimeHelper.ToUtc(l.OccurrenceTime)).TotalDays > 7);
+                    log.Items.RemoveAll(l => (nowUtc - TimeHelper.ToUtc(l.OccurrenceTime)).TotalDays > cRetentionDays);
 
                     if (log.Items.Count < before)
                     {
@@ -589,7 +589,7 @@ namespace MelroLia
 
                 if (serializer.Load<ErrorLog>(out errorLog))
                 {
-                    errorLog.Items.RemoveAll(l => (DateTime.UtcNow - l.OccurrenceTime).TotalDays > 7);
+                    errorLog.Items.RemoveAll(l => (DateTime.UtcNow - l.OccurrenceTime).TotalDays > cRetentionDays);
                 }
             }
             catch (Exception exc)

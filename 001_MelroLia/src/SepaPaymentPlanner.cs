@@ -70,7 +70,7 @@ namespace MelroLia
             if (String.Equals(SepaAccount.NormalizeIban(settings.Debtor?.Iban), iban, StringComparison.Ordinal)) return SepaPlan.PostponePay(String.Format("Zahlung an das eigene Bankkonto (IBAN {0}, Bankgebühren, Kreditkartenabbuchung ...) ist technisch unmöglich und muss manuell gezahlt werden.", SepaAccount.FormatIban(iban)));
 
             // 5. Name des Gläubigers
-            String creditorName = SepaText.CleanText(PreferFirst(invoice.PayeeAccountName, invoice.PayeeName, invoice.SellerName), 70, simplify);
+            String creditorName = SepaText.CleanText(PreferFirst(invoice.PayeeAccountName, invoice.PayeeName, invoice.SellerName), SepaText.MaxNameLength, simplify);
             if (creditorName.Length == 0) return SepaPlan.PostponePay("Kein Name des Gläubigers auf der Rechnung angegeben – die Zahlung kann nicht ausgeführt werden.");
 
             // 6. Außerhalb des EWR ansässige Gläubiger → BIC und Anschrift erforderlich, sonst wird nicht gezahlt
@@ -158,7 +158,7 @@ namespace MelroLia
                 CreditorTown = creditorTown,
                 CreditorCountry = creditorCountryName,
                 Amount = payment,
-                EndToEndId = SepaText.CleanReference(invoice.InvoiceId, 35),
+                EndToEndId = SepaText.CleanReference(invoice.InvoiceId, SepaText.MaxReferenceLength),
                 RemittanceInformation = BuildReference(remittance, reference, simplify),
                 };
 
@@ -186,10 +186,10 @@ namespace MelroLia
         /// Der Skontovermerk bleibt immer erhalten; der freie Text wird bei Bedarf gekürzt.</summary>
         private static String BuildReference(String freeText, String discount, Boolean simplify)
             {
-            String reference = SepaText.CleanText(discount, 140, simplify);
-            if (reference.Length == 0) return SepaText.CleanText(freeText, 140, simplify);
+            String reference = SepaText.CleanText(discount, SepaText.MaxRemittanceLength, simplify);
+            if (reference.Length == 0) return SepaText.CleanText(freeText, SepaText.MaxRemittanceLength, simplify);
 
-            String head = SepaText.CleanText(freeText, Math.Max(0, 140 - reference.Length - 2), simplify);
+            String head = SepaText.CleanText(freeText, Math.Max(0, SepaText.MaxRemittanceLength - reference.Length - 2), simplify);
             return head.Length > 0 ? head + ", " + reference : reference;
             }
 

@@ -83,8 +83,8 @@ public static class PdfPageImages
     {
         using var page = document.Pages[index];
         var scale = Math.Min(1d, 2000d / Math.Max(1d, Math.Max(page.Width, page.Height)));
-        var width = Math.Max(8, (int)Math.Round(page.Width * scale));
-        var height = Math.Max(8, (int)Math.Round(page.Height * scale));
+        var width = Math.Max(Grid, (int)Math.Round(page.Width * scale));
+        var height = Math.Max(Grid, (int)Math.Round(page.Height * scale));
         using var bitmap = new PdfBitmap(width, height, true);
         bitmap.FillRect(0, 0, width, height, Patagames.Pdf.FS_COLOR.White);
         page.RenderEx(

@@ -144,8 +144,8 @@ public partial class ProfileSettingsViewModel : ViewModelBase
 				: "ProfileSettings.Tip.GeneralOff"));
 		var criteria = Profile.Filter?.Criteria?.Count ?? 0;
 		SetLabel(
-			3,
-			criteria > 0 ? WithStatus(3, criteria.ToString()) : Base(3),
+			FilterCategoryIndex,
+			criteria > 0 ? WithStatus(FilterCategoryIndex, criteria.ToString()) : Base(FilterCategoryIndex),
 			criteria > 0
 				? UIStrings.Format("ProfileSettings.Tip.Filter", criteria)
 				: UIStrings.Get("ProfileSettings.Tip.FilterEmpty"));
@@ -263,7 +263,7 @@ public partial class ProfileSettingsViewModel : ViewModelBase
 							? UIStrings.Format("ProfileSettings.Tip.TrainingMissing", fs.TrainingDone, p.TrainingCount)
 							: UIStrings.Get("ProfileSettings.Tip.TrainingOk"));
 			var regression = p.Locked ? UIStrings.Get("ProfileSettings.Status.Check") : RegressionStatus(fs);
-			SetLabel(8, WithStatus(8, regression),
+			SetLabel(RegressionCategoryIndex, WithStatus(RegressionCategoryIndex, regression),
 				StatusTip(regression, "ProfileSettings.Tip.RegressionOk", "ProfileSettings.Tip.RegressionRatio"));
 
 			RefreshNextStep(fs);
@@ -422,7 +422,7 @@ public partial class ProfileSettingsViewModel : ViewModelBase
 		SetLabel(5, WithStatus(5, $"{result.Value.valid}/{pdfs.Count}"), string.Empty);
 		if (!Profile.Locked)
 		{
-			SetLabel(8, WithStatus(8, $"{result.Value.unchanged}/{result.Value.withSoll}"), string.Empty);
+			SetLabel(RegressionCategoryIndex, WithStatus(RegressionCategoryIndex, $"{result.Value.unchanged}/{result.Value.withSoll}"), string.Empty);
 		}
 	}
 
