@@ -95,14 +95,14 @@ internal sealed partial class TableDetector
         public static Func<TextBlock, bool> PageHasColumns;
         public static Func<TextBlock, bool> CountedLeafTest;
         public static Func<PageContent, bool> FragmentIsText;
-        public static Func<TextBlock, bool> NonTextualTest;
+        public static Func<TextBlock, bool> NonEmptyCellTest;
         public static Func<PageContent, int> FragmentIndex;
         public static Func<TextBlock, string> CellPreviewSelector;
         public static Func<PageContent, string> FragmentText;
         public static Func<TextBlock, bool> BlockSelectionTest;
         public static Func<TextBlock, double> PageWidth;
         public static Func<TextBlock, double> PageHeight;
-        public static Func<TextBlock, bool> PageIsScanned;
+        public static Func<TextBlock, bool> NonEmptyRegionCellTest;
         public static Func<SearchHit, double> BlockLeft;
         public static Func<SearchHit, double> BlockTop;
         public static Func<SearchHit, Rect> BlockBounds;

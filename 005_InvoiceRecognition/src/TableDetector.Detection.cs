@@ -186,18 +186,18 @@ internal sealed partial class TableDetector
 
         var matchingRows = context.Characters.Count(context.HasMatchingCharacter);
         var multiCellRows = context.Characters.Count(DelegateCache.Instance.HasAtLeastTwoNonEmptyCells);
-        var nonTextualCells = context.Characters.Sum(DelegateCache.Instance.CountNonTextualCells);
+        var nonEmptyCells = context.Characters.Sum(DelegateCache.Instance.CountNonEmptyCells);
         var rejected = matchingRows * 2 > context.Characters.Count && multiCellRows == 0;
 
         TableDetector2.Log?.Invoke(
-            $"{TableDetector2.LogPrefix}{StringTable.Decode(-430487021)}{context.Characters.Count}{StringTable.Decode(-430500192)}{context.PageNumber}{StringTable.Decode(-430487008)}{matchingRows}{StringTable.Decode(-430497087)}{StringTable.Decode(-430486986)}{multiCellRows}{StringTable.Decode(-430486962)}{nonTextualCells}{StringTable.Decode(-430486943)}{(rejected ? StringTable.Decode(-430486903) : nonTextualCells <= 2 ? StringTable.Decode(-430486918) : StringTable.Decode(-430486932))}{StringTable.Decode(-430500446)}"
+            $"{TableDetector2.LogPrefix}{StringTable.Decode(-430487021)}{context.Characters.Count}{StringTable.Decode(-430500192)}{context.PageNumber}{StringTable.Decode(-430487008)}{matchingRows}{StringTable.Decode(-430497087)}{StringTable.Decode(-430486986)}{multiCellRows}{StringTable.Decode(-430486962)}{nonEmptyCells}{StringTable.Decode(-430486943)}{(rejected ? StringTable.Decode(-430486903) : nonEmptyCells <= 2 ? StringTable.Decode(-430486918) : StringTable.Decode(-430486932))}{StringTable.Decode(-430500446)}"
             + string.Join(StringTable.Decode(-430486891),
                 context.Characters.Take(4).Select(DelegateCache.Instance.JoinCellPreviews)));
 
         if (rejected)
             return null;
 
-        if (nonTextualCells <= 2)
+        if (nonEmptyCells <= 2)
             return null;
 
         foreach (var line in candidateLines)
@@ -228,7 +228,7 @@ internal sealed partial class TableDetector
         {
             var cells = context.Characters
                 .Select(cursor.GetItem)
-                .Where(DelegateCache.Instance.IsNotTextualCellThird)
+                .Where(DelegateCache.Instance.IsNonEmptyCellForExtent)
                 .ToList();
 
             extents[cursor.Index] = cells.Count > 0

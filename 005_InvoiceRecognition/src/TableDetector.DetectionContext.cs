@@ -101,7 +101,7 @@ internal sealed partial class TableDetector
                 List<TextBlock> cells = Characters
                     .Skip(skip)
                     .Select(state.GetItem)
-                    .Where(DelegateCache.PageIsScanned ?? (DelegateCache.PageIsScanned = DelegateCache.Instance.IsNotFlaggedCell))
+                    .Where(DelegateCache.NonEmptyRegionCellTest ?? (DelegateCache.NonEmptyRegionCellTest = DelegateCache.Instance.IsNonEmptyCellForAlignment))
                     .ToList();
                 result.Add(new ValuePair(
                     TableDetector2.ClassifyAlignment(cells, Scale * Owner._settings.GetUnitScale(), Breaks[state.Index], Breaks[state.Index + 1]),

@@ -111,17 +111,17 @@ internal sealed partial class TableDetector
         private static System.Func<TextBlock, bool> NonEmptyCellCountTest;
         internal bool HasAtLeastTwoNonEmptyCells(PageContent content)
         {
-            return System.Linq.Enumerable.Count<TextBlock>(content.Items, NonEmptyCellCountTest ?? (NonEmptyCellCountTest = new System.Func<TextBlock, bool>(Instance.IsNotTextualCell))) >= 2;
+            return System.Linq.Enumerable.Count<TextBlock>(content.Items, NonEmptyCellCountTest ?? (NonEmptyCellCountTest = new System.Func<TextBlock, bool>(Instance.IsNonEmptyCell))) >= 2;
         }
-        internal bool IsNotTextualCell(TextBlock block)
+        internal bool IsNonEmptyCell(TextBlock block)
         {
             return !block.IsEmpty();
         }
-        internal int CountNonTextualCells(PageContent content)
+        internal int CountNonEmptyCells(PageContent content)
         {
-            return System.Linq.Enumerable.Count<TextBlock>(content.Items, NonTextualTest ?? (NonTextualTest = new System.Func<TextBlock, bool>(Instance.IsNotTextualCellAlt)));
+            return System.Linq.Enumerable.Count<TextBlock>(content.Items, NonEmptyCellTest ?? (NonEmptyCellTest = new System.Func<TextBlock, bool>(Instance.IsNonEmptyCellToCount)));
         }
-        internal bool IsNotTextualCellAlt(TextBlock block)
+        internal bool IsNonEmptyCellToCount(TextBlock block)
         {
             return !block.IsEmpty();
         }
@@ -141,7 +141,7 @@ internal sealed partial class TableDetector
             }
             return StringTable.Decode(-430500176);
         }
-        internal bool IsNotTextualCellThird(TextBlock block)
+        internal bool IsNonEmptyCellForExtent(TextBlock block)
         {
             return !block.IsEmpty();
         }
@@ -153,7 +153,7 @@ internal sealed partial class TableDetector
         {
             return block.Bounds.Right;
         }
-        internal bool IsNotFlaggedCell(TextBlock block)
+        internal bool IsNonEmptyCellForAlignment(TextBlock block)
         {
             return !block.IsEmpty();
         }
