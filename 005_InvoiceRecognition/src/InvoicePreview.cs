@@ -36,10 +36,10 @@ internal sealed class AnnotationRenderer
             int right = (int)Math.Round(bx.Right * scale);
             int bottom = (int)Math.Round(bx.Bottom * scale);
 
-            left = Math.Clamp(left, 0, canvas.GetOffset() - 1);
-            top = Math.Clamp(top, 0, canvas.GetLength() - 1);
-            right = Math.Clamp(right, 0, canvas.GetOffset() - 1);
-            bottom = Math.Clamp(bottom, 0, canvas.GetLength() - 1);
+            left = Math.Clamp(left, 0, canvas.GetWidth() - 1);
+            top = Math.Clamp(top, 0, canvas.GetHeight() - 1);
+            right = Math.Clamp(right, 0, canvas.GetWidth() - 1);
+            bottom = Math.Clamp(bottom, 0, canvas.GetHeight() - 1);
 
             // =========================
             // 1. Semi-transparent fill
@@ -52,7 +52,7 @@ internal sealed class AnnotationRenderer
                     {
                         BlendPixel(
                             clone,
-                            canvas.GetFlags(),
+                            canvas.GetStride(),
                             x, y,
                             r, g, b,
                             GetOpacity());
@@ -68,12 +68,12 @@ internal sealed class AnnotationRenderer
                 for (int x = left; x <= right; x++)
                 {
                     SetPixel(clone,
-                        canvas.GetFlags(),
+                        canvas.GetStride(),
                         x, Math.Min(top + t, bottom),
                         r, g, b);
 
                     SetPixel(clone,
-                        canvas.GetFlags(),
+                        canvas.GetStride(),
                         x, Math.Max(bottom - t, top),
                         r, g, b);
                 }
@@ -81,12 +81,12 @@ internal sealed class AnnotationRenderer
                 for (int y = top; y <= bottom; y++)
                 {
                     SetPixel(clone,
-                        canvas.GetFlags(),
+                        canvas.GetStride(),
                         Math.Min(left + t, right), y,
                         r, g, b);
 
                     SetPixel(clone,
-                        canvas.GetFlags(),
+                        canvas.GetStride(),
                         Math.Max(right - t, left), y,
                         r, g, b);
                 }

@@ -12,7 +12,7 @@ static internal class PngChunks
     /// </summary>
     public static byte[] Encode(Segment bitmap)
     {
-        int width = bitmap.GetOffset(), height = bitmap.GetLength(), stride = bitmap.GetFlags();
+        int width = bitmap.GetWidth(), height = bitmap.GetHeight(), stride = bitmap.GetStride();
         byte[] pixels = bitmap.GetData();
         var raw = new byte[height * (1 + width * 4)];
         for (int y = 0, target = 0; y < height; y++)

@@ -4,47 +4,47 @@ using System.Text;
 
 internal struct Segment : IEquatable<Segment>
 {
-   private int _offset;
-   private int _length;
-   private int _flags;
+   private int _width;
+   private int _height;
+   private int _stride;
    private byte[] _data;
 
-   public Segment(int offset, int length, int flags, byte[] data)
+   public Segment(int width, int height, int stride, byte[] data)
    {
-      _offset = offset;
-      _length = length;
-      _flags = flags;
+      _width = width;
+      _height = height;
+      _stride = stride;
       _data = data;
    }
 
-   public int GetOffset()
+   public int GetWidth()
    {
-      return _offset;
+      return _width;
    }
 
-   public void SetOffset(int value)
+   public void SetWidth(int value)
    {
-      _offset = value;
+      _width = value;
    }
 
-   public int GetLength()
+   public int GetHeight()
    {
-      return _length;
+      return _height;
    }
 
-   public void SetLength(int value)
+   public void SetHeight(int value)
    {
-      _length = value;
+      _height = value;
    }
 
-   public int GetFlags()
+   public int GetStride()
    {
-      return _flags;
+      return _stride;
    }
 
-   public void SetFlags(int value)
+   public void SetStride(int value)
    {
-      _flags = value;
+      _stride = value;
    }
 
    public byte[] GetData()
@@ -74,11 +74,11 @@ internal struct Segment : IEquatable<Segment>
    private bool PrintMembers(StringBuilder builder)
    {
       builder.Append(" NominatorPixelsPointPerSecond = ");
-      builder.Append(GetOffset().ToString());
+      builder.Append(GetWidth().ToString());
       builder.Append(" DenominatorPointsPerSecond = ");
-      builder.Append(GetLength().ToString());
+      builder.Append(GetHeight().ToString());
       builder.Append(" Exponent = ");
-      builder.Append(GetFlags().ToString());
+      builder.Append(GetStride().ToString());
       builder.Append(" Digits = ");
       builder.Append(GetData());
       return true;
@@ -96,9 +96,9 @@ internal struct Segment : IEquatable<Segment>
 
    public override int GetHashCode()
    {
-      return ((((EqualityComparer<int>.Default.GetHashCode(_offset) * -1521134295)
-         + EqualityComparer<int>.Default.GetHashCode(_length)) * -1521134295
-         + EqualityComparer<int>.Default.GetHashCode(_flags)) * -1521134295
+      return ((((EqualityComparer<int>.Default.GetHashCode(_width) * -1521134295)
+         + EqualityComparer<int>.Default.GetHashCode(_height)) * -1521134295
+         + EqualityComparer<int>.Default.GetHashCode(_stride)) * -1521134295
          + EqualityComparer<byte[]>.Default.GetHashCode(_data));
    }
 
@@ -109,17 +109,17 @@ internal struct Segment : IEquatable<Segment>
 
    public bool Equals(Segment other)
    {
-      return EqualityComparer<int>.Default.Equals(_offset, other._offset)
-              && EqualityComparer<int>.Default.Equals(_length, other._length)
-              && EqualityComparer<int>.Default.Equals(_flags, other._flags)
+      return EqualityComparer<int>.Default.Equals(_width, other._width)
+              && EqualityComparer<int>.Default.Equals(_height, other._height)
+              && EqualityComparer<int>.Default.Equals(_stride, other._stride)
               && EqualityComparer<byte[]>.Default.Equals(_data, other._data);
    }
 
-   public void Deconstruct(out int offset, out int length, out int flags, out byte[] data)
+   public void Deconstruct(out int width, out int height, out int stride, out byte[] data)
    {
-      offset = GetOffset();
-      length = GetLength();
-      flags = GetFlags();
+      width = GetWidth();
+      height = GetHeight();
+      stride = GetStride();
       data = GetData();
    }
 }

@@ -11,8 +11,8 @@ sealed class ThumbnailFileCache {
       return file;
 
     string? result = null;
-    if(_descriptor.ValueResolver(invoiceDocIdx, state.Bounds2) is Segment segment && segment.GetOffset() > 0 && segment.GetLength() > 0) {
-      var hash = $"{segment.GetOffset()}{StringTable.Decode(-430500192)}{segment.GetLength()}{StringTable.Decode(-430486652)}"
+    if(_descriptor.ValueResolver(invoiceDocIdx, state.Bounds2) is Segment segment && segment.GetWidth() > 0 && segment.GetHeight() > 0) {
+      var hash = $"{segment.GetWidth()}{StringTable.Decode(-430500192)}{segment.GetHeight()}{StringTable.Decode(-430486652)}"
         + Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(segment.GetData()));
       if(!_filesByHash.TryGetValue(hash, out var fileRelativePath)) {
         Directory.CreateDirectory(_descriptor.Label);
