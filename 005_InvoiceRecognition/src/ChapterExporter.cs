@@ -27,7 +27,7 @@ sealed class ChapterExporter {
         markdownExporter.Prepare(textData);
         crossIndustryInvoiceExporter.BuildIndex(textData);
 
-        var documents = options.GetEnabled() &&
+        var documents = options.GetSplitAtBookmarks() &&
                       textData.Candidates.Any(x => x.EndIndex.HasValue)
             ? SplitByCandidates(textData, options)
             : SplitByHeadings(textData, options);
@@ -110,7 +110,7 @@ sealed class ChapterExporter {
 
         var mergedRecognizedInvoices = textData.Candidates
             .Where(x => x.EndIndex.HasValue && x.PageIndex >= rangeStart &&
-                        x.PageIndex < rangeStart + options.GetMode())
+                        x.PageIndex < rangeStart + options.GetSplitDepth())
             .DistinctBy(x => (x.Label, x.PageIndex, x.EndIndex))
             .OrderBy(x => x.EndIndex ?? 0)
             .ToList();
@@ -148,7 +148,7 @@ sealed class ChapterExporter {
         var bestKey = 0;
         var bestCount = 0;
         foreach (var (key, itemCount) in list) {
-            if (itemCount >= options.GetRetryCount()) {
+            if (itemCount >= options.GetMinBookmarksPerLevel()) {
                 return key;
             }
 
@@ -183,7 +183,7 @@ sealed class ChapterExporter {
         foreach (var page in textData.Annotations) {
             foreach (var element in page.GetElements()) {
                 if (element is Heading heading &&
-                    heading.Level <= options.GetMode()) {
+                    heading.Level <= options.GetSplitDepth()) {
                     if (stringBuilder.Length > 0 | headingSeen) {
                         pagesOfCurrentInvoice.Add(new StringTriple(string.Empty, title,
                             FinishContent(stringBuilder, title, options.GetLayout())));

@@ -1,33 +1,33 @@
 internal sealed class ProcessingOptions
 {
     private OutputFormat layout;
-    private int mode = 1;
-    private bool enabled = true;
-    private int retryCount = 3;
+    private int splitDepth = 1;
+    private bool splitAtBookmarks = true;
+    private int minBookmarksPerLevel = 3;
     private int maxFileNameLength = 60;
 
     public ProcessingOptions()
     {
     }
 
-    public int GetMode()
+    public int GetSplitDepth()
     {
-        return mode;
+        return splitDepth;
     }
 
-    public void SetMode(int value)
+    public void SetSplitDepth(int value)
     {
-        mode = value;
+        splitDepth = value;
     }
 
-    public bool GetEnabled()
+    public bool GetSplitAtBookmarks()
     {
-        return enabled;
+        return splitAtBookmarks;
     }
 
-    public void SetEnabled(bool value)
+    public void SetSplitAtBookmarks(bool value)
     {
-        enabled = value;
+        splitAtBookmarks = value;
     }
 
     public OutputFormat GetLayout()
@@ -40,14 +40,14 @@ internal sealed class ProcessingOptions
         layout = value;
     }
 
-    public int GetRetryCount()
+    public int GetMinBookmarksPerLevel()
     {
-        return retryCount;
+        return minBookmarksPerLevel;
     }
 
-    public void SetRetryCount(int value)
+    public void SetMinBookmarksPerLevel(int value)
     {
-        retryCount = value;
+        minBookmarksPerLevel = value;
     }
 
     public int GetMaxFileNameLength()
