@@ -25,7 +25,7 @@ internal sealed partial class ColumnAssigner
 
         foreach (NamedIndex bookmark in document.Bookmarks())
         {
-            result.Candidates.Add(new Candidate(bookmark.GetName(), bookmark.GetIndex(), bookmark.GetLimit()));
+            result.Candidates.Add(new Candidate(bookmark.GetName(), bookmark.GetLevel(), bookmark.GetPageIndex()));
         }
 
         var profiles = new Dictionary<string, CaesarDecoder.FontShift>();

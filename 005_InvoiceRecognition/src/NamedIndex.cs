@@ -1,23 +1,23 @@
 internal sealed class NamedIndex : System.IEquatable<NamedIndex>
 {
-    public NamedIndex(string name, int index, int? limit)
+    public NamedIndex(string name, int level, int? pageIndex)
     {
         _name = name;
-        _index = index;
-        _limit = limit;
+        _level = level;
+        _pageIndex = pageIndex;
     }
 
     private string _name;
 
-    private int _index;
+    private int _level;
 
-    private int? _limit;
+    private int? _pageIndex;
 
     private NamedIndex(NamedIndex original)
     {
         _name = original._name;
-        _index = original._index;
-        _limit = original._limit;
+        _level = original._level;
+        _pageIndex = original._pageIndex;
     }
 
     private System.Type EqualityContract()
@@ -29,17 +29,17 @@ internal sealed class NamedIndex : System.IEquatable<NamedIndex>
     public void SetName(string value)
         => this._name = value;
 
-    public int GetIndex()
-        => _index;
+    public int GetLevel()
+        => _level;
 
-    public void SetIndex(int value)
-        => this._index = value;
+    public void SetLevel(int value)
+        => this._level = value;
 
-    public int? GetLimit()
-        => _limit;
+    public int? GetPageIndex()
+        => _pageIndex;
 
-    public void SetLimit(int? value)
-        => this._limit = value;
+    public void SetPageIndex(int? value)
+        => this._pageIndex = value;
 
     public override string ToString()
     {
@@ -62,10 +62,10 @@ internal sealed class NamedIndex : System.IEquatable<NamedIndex>
         builder.Append(GetName());
 
         builder.Append(StringTable.Decode(-430485103));
-        builder.Append(GetIndex().ToString());
+        builder.Append(GetLevel().ToString());
 
         builder.Append(StringTable.Decode(-430485088));
-        builder.Append(GetLimit().ToString());
+        builder.Append(GetPageIndex().ToString());
 
         return true;
     }
@@ -80,8 +80,8 @@ internal sealed class NamedIndex : System.IEquatable<NamedIndex>
     {
         int hash = EqualityContract().GetHashCode();
         hash = unchecked(hash * (-1521134295) + global::System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_name));
-        hash = unchecked(hash * (-1521134295) + global::System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_index));
-        hash = unchecked(hash * (-1521134295) + global::System.Collections.Generic.EqualityComparer<int?>.Default.GetHashCode(_limit));
+        hash = unchecked(hash * (-1521134295) + global::System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_level));
+        hash = unchecked(hash * (-1521134295) + global::System.Collections.Generic.EqualityComparer<int?>.Default.GetHashCode(_pageIndex));
 
         return hash;
     }
@@ -92,16 +92,16 @@ internal sealed class NamedIndex : System.IEquatable<NamedIndex>
         => other is not null &&
             EqualityContract() == other.EqualityContract() &&
             global::System.Collections.Generic.EqualityComparer<string>.Default.Equals(_name, other._name) &&
-            global::System.Collections.Generic.EqualityComparer<int>.Default.Equals(_index, other._index) &&
-            global::System.Collections.Generic.EqualityComparer<int?>.Default.Equals(_limit, other._limit);
+            global::System.Collections.Generic.EqualityComparer<int>.Default.Equals(_level, other._level) &&
+            global::System.Collections.Generic.EqualityComparer<int?>.Default.Equals(_pageIndex, other._pageIndex);
 
     public NamedIndex Clone()
         => new NamedIndex(this);
 
-    public void Deconstruct(out string name, out int index, out int? limit)
+    public void Deconstruct(out string name, out int level, out int? pageIndex)
     {
         name = GetName();
-        index = GetIndex();
-        limit = GetLimit();
+        level = GetLevel();
+        pageIndex = GetPageIndex();
     }
 }
