@@ -18,7 +18,7 @@ internal sealed partial class ColumnAssigner {
         double previous = double.MaxValue;
         int rank = -1;
         foreach (double value in blocks.Select(DelegateCache.Instance.GetSampleValue).Distinct().OrderByDescending(DelegateCache.Instance.GetSortValue)) {
-            if (value < previous * (1d - options.GetRatio46())) {
+            if (value < previous * (1d - options.GetHeadingSizeTolerance())) {
                 rank++;
                 previous = value;
             }

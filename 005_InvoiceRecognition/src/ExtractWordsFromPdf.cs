@@ -20,8 +20,8 @@ internal sealed partial class ColumnDetector2
                 double tolerance = Math.Max(Math.Max(glyph.GetScale(), row.GetTallestGlyph().GetScale()), 1);
 
                 if (Math.Abs(glyph.GetBounds().Bottom - row.GetTallestGlyph().GetBounds().Bottom) <= tolerance * options.GetBaselineToleranceRatio()
-                    || (glyph.GetBounds().VerticalOverlap(row.GetBounds()) / Math.Max(Math.Min(glyph.GetBounds().Height, row.GetBounds().Height), 0.1) >= options.GetRatio38()
-                    && Math.Max(glyph.GetBounds().Height, row.GetBounds().Height) <= Math.Max(glyph.GetBounds().Height <= row.GetBounds().Height ? glyph.GetScale() : row.GetTallestGlyph().GetScale(), 1) * options.GetRatio39()))
+                    || (glyph.GetBounds().VerticalOverlap(row.GetBounds()) / Math.Max(Math.Min(glyph.GetBounds().Height, row.GetBounds().Height), 0.1) >= options.GetMinRowOverlapRatio()
+                    && Math.Max(glyph.GetBounds().Height, row.GetBounds().Height) <= Math.Max(glyph.GetBounds().Height <= row.GetBounds().Height ? glyph.GetScale() : row.GetTallestGlyph().GetScale(), 1) * options.GetMaxRowHeightRatio()))
                 {
                     matchedRow = row;
                     break;
@@ -66,11 +66,11 @@ internal sealed partial class ColumnDetector2
                     double scale = Math.Max(previousGlyph is null ? glyph.GetScale() : previousGlyph.GetScale(), 1);
                     double gap = glyph.GetBounds().X - previousRight;
 
-                    if (gap > scale * options.GetRatio04())
+                    if (gap > scale * options.GetBlockGapRatio())
                     {
                         EmitBlocks(ref state, ref buffer);
                     }
-                    else if (sawWhitespace || gap > scale * options.GetRatio01())
+                    else if (sawWhitespace || gap > scale * options.GetWordGapRatio())
                     {
                         FlushBuffer(ref state, ref buffer);
                     }
@@ -102,7 +102,7 @@ internal sealed partial class ColumnDetector2
 
                         if (char.IsDigit(previousOperatorToken.Label[previousOperatorToken.Label.Length - 1]) && IsGroupedNumberToken(tokens[index + 1].Label))
                         {
-                            double sameCharacterHeight = Math.Max(previousOperatorToken.Score, 1) * options.GetRatio03();
+                            double sameCharacterHeight = Math.Max(previousOperatorToken.Score, 1) * options.GetNumberJoinGapRatio();
 
                             if (tokens[index].Area.X - previousOperatorToken.Area.Right <= sameCharacterHeight
                                 && tokens[index + 1].Area.X - tokens[index].Area.Right <= sameCharacterHeight)
@@ -135,7 +135,7 @@ internal sealed partial class ColumnDetector2
                         case ',':
                         case '.':
                             if (char.IsDigit(previousToken.Label[previousToken.Label.Length - 2])
-                                && tokens[index].Area.X - previousToken.Area.Right <= Math.Max(previousToken.Score, 1) * options.GetRatio03())
+                                && tokens[index].Area.X - previousToken.Area.Right <= Math.Max(previousToken.Score, 1) * options.GetNumberJoinGapRatio())
                             {
                                 mergedTokens[mergedTokens.Count - 1] = new SearchHit
                                 {
@@ -158,7 +158,7 @@ internal sealed partial class ColumnDetector2
                 && (tokens[index].Label[0] == ',' || tokens[index].Label[0] == '.')
                 && IsGroupedNumberToken(tokens[index].Label.Substring(1))
                 && char.IsDigit(mergedTokens[mergedTokens.Count - 1].Label[mergedTokens[mergedTokens.Count - 1].Label.Length - 1])
-                && tokens[index].Area.X - mergedTokens[mergedTokens.Count - 1].Area.Right <= Math.Max(mergedTokens[mergedTokens.Count - 1].Score, 1) * options.GetRatio03())
+                && tokens[index].Area.X - mergedTokens[mergedTokens.Count - 1].Area.Right <= Math.Max(mergedTokens[mergedTokens.Count - 1].Score, 1) * options.GetNumberJoinGapRatio())
             {
                 SearchHit previousToken = mergedTokens[mergedTokens.Count - 1];
 
@@ -179,7 +179,7 @@ internal sealed partial class ColumnDetector2
 
                 if (previousToken.Label.Length >= 3 && char.IsDigit(previousToken.Label[previousToken.Label.Length - 1]) && previousToken.Label[previousToken.Label.Length - 2] == ':')
                 {
-                    if (tokens[index].Area.X - previousToken.Area.Right <= Math.Max(previousToken.Score, 1) * options.GetRatio03())
+                    if (tokens[index].Area.X - previousToken.Area.Right <= Math.Max(previousToken.Score, 1) * options.GetNumberJoinGapRatio())
                     {
                         mergedTokens[mergedTokens.Count - 1] = new SearchHit
                         {
@@ -198,7 +198,7 @@ internal sealed partial class ColumnDetector2
             {
                 SearchHit previousToken = mergedTokens[mergedTokens.Count - 1];
 
-                if (tokens[index].Area.X - previousToken.Area.Right <= Math.Max(previousToken.Score, 1) * options.GetRatio02())
+                if (tokens[index].Area.X - previousToken.Area.Right <= Math.Max(previousToken.Score, 1) * options.GetSuffixGapRatio())
                 {
                     mergedTokens[mergedTokens.Count - 1] = new SearchHit
                     {
@@ -228,7 +228,7 @@ internal sealed partial class ColumnDetector2
 
             if (token.Label.Length > 0 && token.Label.All(character => IsGroupedNumberCharacter(character)))
             {
-                double maximumSameWordGap = Math.Max(token.Score, 1) * options.GetRatio41();
+                double maximumSameWordGap = Math.Max(token.Score, 1) * options.GetDigitGroupGapRatio();
                 double leftGap = mergedTokens.Count > 0 ? token.Area.X - mergedTokens[mergedTokens.Count - 1].Area.Right : double.MaxValue;
                 double rightGap = index + 1 < tokens.Count ? tokens[index + 1].Area.X - token.Area.Right : double.MaxValue;
 

@@ -16,9 +16,9 @@ internal static class TextLineGrouper
             double maxFontSize = Math.Max(block.Items.Max(hit => hit.Score), 1.0);
             Region? region = regions.FirstOrDefault(candidate =>
                 Math.Abs(block.Bounds.Bottom - candidate.GetBounds().Bottom) <= Math.Max(maxFontSize, candidate.GetRank()) * settings.GetBaselineToleranceRatio()
-                || (block.Bounds.VerticalOverlap(candidate.GetBounds()) / Math.Max(Math.Min(block.Bounds.Height, candidate.GetBounds().Height), 0.1) >= settings.GetRatio38()
+                || (block.Bounds.VerticalOverlap(candidate.GetBounds()) / Math.Max(Math.Min(block.Bounds.Height, candidate.GetBounds().Height), 0.1) >= settings.GetMinRowOverlapRatio()
                 && Math.Max(block.Bounds.Height, candidate.GetBounds().Height) <=
-                Math.Max(block.Bounds.Height <= candidate.GetBounds().Height ? maxFontSize : candidate.GetRank(), 1.0) * settings.GetRatio39()));
+                Math.Max(block.Bounds.Height <= candidate.GetBounds().Height ? maxFontSize : candidate.GetRank(), 1.0) * settings.GetMaxRowHeightRatio()));
 
             if (region is null)
             {

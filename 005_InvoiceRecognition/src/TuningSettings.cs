@@ -1,10 +1,10 @@
 internal sealed class TuningSettings
 {
     private RecognitionOptions _options;
-    private double _ratio01 = 0.45;
-    private double _ratio02 = 0.30;
-    private double _ratio03 = 0.90;
-    private double _ratio04 = 2.0;
+    private double _wordGapRatio = 0.45;
+    private double _suffixGapRatio = 0.30;
+    private double _numberJoinGapRatio = 0.90;
+    private double _blockGapRatio = 2.0;
     private double _ratio05 = 0.60;
     private double _ratio06 = 0.70;
     private double _ratio07 = 0.35;
@@ -56,15 +56,15 @@ internal sealed class TuningSettings
     private double _ratio35 = 1.8;
     private double _ratio36 = 1.0;
     private double _baselineToleranceRatio = 0.35;
-    private double _ratio38 = 0.60;
-    private double _ratio39 = 4.0;
+    private double _minRowOverlapRatio = 0.60;
+    private double _maxRowHeightRatio = 4.0;
     private double _ratio40 = 4.0;
-    private double _ratio41 = 0.15;
+    private double _digitGroupGapRatio = 0.15;
     private double _ratio42 = 0.85;
     private double _ratio43 = 0.30;
     private double _ratio44 = 1.7;
     private double _ratio45 = 1.25;
-    private double _ratio46 = 0.02;
+    private double _headingSizeTolerance = 0.02;
     private int _count13 = 3;
     private int _count14 = 5;
     private double _ratio47 = 0.12;
@@ -101,14 +101,14 @@ internal sealed class TuningSettings
     private double _ratio69 = 1.5;
     private int _count23 = 9999;
 
-    public double GetRatio01() { return _ratio01; }
-    public void SetRatio01(double value) { _ratio01 = value; }
-    public double GetRatio02() { return _ratio02; }
-    public void SetRatio02(double value) { _ratio02 = value; }
-    public double GetRatio03() { return _ratio03; }
-    public void SetRatio03(double value) { _ratio03 = value; }
-    public double GetRatio04() { return _ratio04; }
-    public void SetRatio04(double value) { _ratio04 = value; }
+    public double GetWordGapRatio() { return _wordGapRatio; }
+    public void SetWordGapRatio(double value) { _wordGapRatio = value; }
+    public double GetSuffixGapRatio() { return _suffixGapRatio; }
+    public void SetSuffixGapRatio(double value) { _suffixGapRatio = value; }
+    public double GetNumberJoinGapRatio() { return _numberJoinGapRatio; }
+    public void SetNumberJoinGapRatio(double value) { _numberJoinGapRatio = value; }
+    public double GetBlockGapRatio() { return _blockGapRatio; }
+    public void SetBlockGapRatio(double value) { _blockGapRatio = value; }
     public double GetRatio05() { return _ratio05; }
     public void SetRatio05(double value) { _ratio05 = value; }
     public double GetRatio06() { return _ratio06; }
@@ -214,14 +214,14 @@ internal sealed class TuningSettings
     public void SetRatio36(double value) { _ratio36 = value; }
     public double GetBaselineToleranceRatio() { return _baselineToleranceRatio; }
     public void SetBaselineToleranceRatio(double value) { _baselineToleranceRatio = value; }
-    public double GetRatio38() { return _ratio38; }
-    public void SetRatio38(double value) { _ratio38 = value; }
-    public double GetRatio39() { return _ratio39; }
-    public void SetRatio39(double value) { _ratio39 = value; }
+    public double GetMinRowOverlapRatio() { return _minRowOverlapRatio; }
+    public void SetMinRowOverlapRatio(double value) { _minRowOverlapRatio = value; }
+    public double GetMaxRowHeightRatio() { return _maxRowHeightRatio; }
+    public void SetMaxRowHeightRatio(double value) { _maxRowHeightRatio = value; }
     public double GetRatio40() { return _ratio40; }
     public void SetRatio40(double value) { _ratio40 = value; }
-    public double GetRatio41() { return _ratio41; }
-    public void SetRatio41(double value) { _ratio41 = value; }
+    public double GetDigitGroupGapRatio() { return _digitGroupGapRatio; }
+    public void SetDigitGroupGapRatio(double value) { _digitGroupGapRatio = value; }
     public double GetRatio42() { return _ratio42; }
     public void SetRatio42(double value) { _ratio42 = value; }
     public double GetRatio43() { return _ratio43; }
@@ -230,8 +230,8 @@ internal sealed class TuningSettings
     public void SetRatio44(double value) { _ratio44 = value; }
     public double GetRatio45() { return _ratio45; }
     public void SetRatio45(double value) { _ratio45 = value; }
-    public double GetRatio46() { return _ratio46; }
-    public void SetRatio46(double value) { _ratio46 = value; }
+    public double GetHeadingSizeTolerance() { return _headingSizeTolerance; }
+    public void SetHeadingSizeTolerance(double value) { _headingSizeTolerance = value; }
     public int GetCount13() { return _count13; }
     public void SetCount13(int value) { _count13 = value; }
     public int GetCount14() { return _count14; }
