@@ -31,7 +31,7 @@ internal sealed partial class ColumnAssigner
         var profiles = new Dictionary<string, CaesarDecoder.FontShift>();
         var pageRuns = new List<IReadOnlyList<TextRun>>();
 
-        if (options.GetFlag01())
+        if (options.GetDecodeRecodedFonts())
         {
             var fontTexts = new Dictionary<string, StringBuilder>();
             for (int pageIndex = 0; pageIndex < document.PageCount(); pageIndex++)
@@ -100,7 +100,7 @@ internal sealed partial class ColumnAssigner
             }
         }
 
-        IReadOnlyList<FormField2> formFields = options.GetFlag02()
+        IReadOnlyList<FormField2> formFields = options.GetExtractFormFields()
             ? document.GetFormFields()
             : Array.Empty<FormField2>();
         HashSet<int> formPages = formFields.Select(DelegateCache.Instance.GetElementSequence).ToHashSet();
@@ -131,7 +131,7 @@ internal sealed partial class ColumnAssigner
         RemovePseudoDuplicatedLines(result);
         MergeRowFields(result);
 
-        if (options.GetFlag02())
+        if (options.GetExtractFormFields())
             AddFieldsToRows(result, formFields);
 
         return result;
@@ -162,15 +162,15 @@ internal sealed partial class ColumnAssigner
                 privateUseCount++;
         }
 
-        bool garbled = controlCount + letterCount >= options.GetCount10()
-            && (controlCount > (controlCount + letterCount) * options.GetRatio28()
-                || privateUseCount > letterCount * options.GetRatio28());
-        bool fullRecognition = letterCount <= options.GetCount09() | garbled;
-        bool supplement = !fullRecognition && !(letterCount > options.GetCount11());
+        bool garbled = controlCount + letterCount >= options.GetMinCharactersForGarbledCheck()
+            && (controlCount > (controlCount + letterCount) * options.GetGarbledCharacterRatio()
+                || privateUseCount > letterCount * options.GetGarbledCharacterRatio());
+        bool fullRecognition = letterCount <= options.GetMaxLettersForFullRecognition() | garbled;
+        bool supplement = !fullRecognition && !(letterCount > options.GetMaxLettersForSupplement());
         if (!fullRecognition && !supplement)
             return null;
 
-        double scale = options.GetRatio25();
+        double scale = options.GetRecognitionRenderScale();
         var bitmap = page.RenderBitmap(scale);
         long inkPixels = 0L;
         for (int row = 0; row < bitmap.GetHeight(); row++)
@@ -184,13 +184,13 @@ internal sealed partial class ColumnAssigner
             }
         }
 
-        double minInkRatio = supplement ? options.GetRatio31() : options.GetRatio26();
+        double minInkRatio = supplement ? options.GetMinSupplementInkRatio() : options.GetMinInkRatio();
         if (inkPixels < (long)((double)bitmap.GetWidth() * bitmap.GetHeight() * minInkRatio))
             return null;
 
         IReadOnlyList<SensorReading> readings = options.GetOptions().Recognize(bitmap);
         int rotation = 0;
-        if (!supplement && options.GetFlag06() && IsMostlyMatched(readings))
+        if (!supplement && options.GetDetectRotation() && IsMostlyMatched(readings))
         {
             double bestWeight = SumScaledWeights(readings);
             foreach (int candidate in new[] { 1, 2, 3 })
@@ -215,7 +215,7 @@ internal sealed partial class ColumnAssigner
         foreach (SensorReading reading in readings)
         {
             var bounds = new CellBounds();
-            if (reading.GetWeight() < options.GetRatio27() || reading.GetLabel().Length == 0)
+            if (reading.GetWeight() < options.GetMinReadingWeight() || reading.GetLabel().Length == 0)
                 continue;
 
             bounds.Left = reading.GetKind().GetX() / scale;

@@ -21,8 +21,8 @@ internal sealed class TuningSettings
     private double _ratio15 = 0.25;
     private double _ratio16 = 0.50;
     private int _count04 = 3;
-    private bool _flag01 = true;
-    private bool _flag02 = true;
+    private bool _decodeRecodedFonts = true;
+    private bool _extractFormFields = true;
     private bool _extractCheckboxes = true;
     private double _ratio17 = 5.0;
     private double _ratio18 = 16.0;
@@ -37,18 +37,18 @@ internal sealed class TuningSettings
     private double _ratio22 = 60;
     private double _ratio23 = 0.30;
     private double _ratio24 = 0.25;
-    private double _ratio25 = 3.0;
-    private int _count09 = 10;
-    private double _ratio26 = 0.001;
-    private double _ratio27 = 0.30;
-    private double _ratio28 = 0.30;
-    private int _count10 = 100;
+    private double _recognitionRenderScale = 3.0;
+    private int _maxLettersForFullRecognition = 10;
+    private double _minInkRatio = 0.001;
+    private double _minReadingWeight = 0.30;
+    private double _garbledCharacterRatio = 0.30;
+    private int _minCharactersForGarbledCheck = 100;
     private bool _flag05 = true;
     private double _ratio29 = 4.0;
     private double _ratio30 = 0.85;
-    private int _count11 = 100;
-    private double _ratio31 = 0.01;
-    private bool _flag06 = true;
+    private int _maxLettersForSupplement = 100;
+    private double _minSupplementInkRatio = 0.01;
+    private bool _detectRotation = true;
     private int _count12 = 8;
     private double _ratio32 = 2.0;
     private double _ratio33 = 0.80;
@@ -141,10 +141,10 @@ internal sealed class TuningSettings
     public void SetRatio16(double value) { _ratio16 = value; }
     public int GetCount04() { return _count04; }
     public void SetCount04(int value) { _count04 = value; }
-    public bool GetFlag01() { return _flag01; }
-    public void SetFlag01(bool value) { _flag01 = value; }
-    public bool GetFlag02() { return _flag02; }
-    public void SetFlag02(bool value) { _flag02 = value; }
+    public bool GetDecodeRecodedFonts() { return _decodeRecodedFonts; }
+    public void SetDecodeRecodedFonts(bool value) { _decodeRecodedFonts = value; }
+    public bool GetExtractFormFields() { return _extractFormFields; }
+    public void SetExtractFormFields(bool value) { _extractFormFields = value; }
     public bool GetExtractCheckboxes() { return _extractCheckboxes; }
     public void SetExtractCheckboxes(bool value) { _extractCheckboxes = value; }
     public double GetRatio17() { return _ratio17; }
@@ -176,30 +176,30 @@ internal sealed class TuningSettings
 
     public RecognitionOptions GetOptions() { return _options; }
     public void SetOptions(RecognitionOptions value) { _options = value; }
-    public double GetRatio25() { return _ratio25; }
-    public void SetRatio25(double value) { _ratio25 = value; }
-    public int GetCount09() { return _count09; }
-    public void SetCount09(int value) { _count09 = value; }
-    public double GetRatio26() { return _ratio26; }
-    public void SetRatio26(double value) { _ratio26 = value; }
-    public double GetRatio27() { return _ratio27; }
-    public void SetRatio27(double value) { _ratio27 = value; }
-    public double GetRatio28() { return _ratio28; }
-    public void SetRatio28(double value) { _ratio28 = value; }
-    public int GetCount10() { return _count10; }
-    public void SetCount10(int value) { _count10 = value; }
+    public double GetRecognitionRenderScale() { return _recognitionRenderScale; }
+    public void SetRecognitionRenderScale(double value) { _recognitionRenderScale = value; }
+    public int GetMaxLettersForFullRecognition() { return _maxLettersForFullRecognition; }
+    public void SetMaxLettersForFullRecognition(int value) { _maxLettersForFullRecognition = value; }
+    public double GetMinInkRatio() { return _minInkRatio; }
+    public void SetMinInkRatio(double value) { _minInkRatio = value; }
+    public double GetMinReadingWeight() { return _minReadingWeight; }
+    public void SetMinReadingWeight(double value) { _minReadingWeight = value; }
+    public double GetGarbledCharacterRatio() { return _garbledCharacterRatio; }
+    public void SetGarbledCharacterRatio(double value) { _garbledCharacterRatio = value; }
+    public int GetMinCharactersForGarbledCheck() { return _minCharactersForGarbledCheck; }
+    public void SetMinCharactersForGarbledCheck(int value) { _minCharactersForGarbledCheck = value; }
     public bool GetFlag05() { return _flag05; }
     public void SetFlag05(bool value) { _flag05 = value; }
     public double GetRatio29() { return _ratio29; }
     public void SetRatio29(double value) { _ratio29 = value; }
     public double GetRatio30() { return _ratio30; }
     public void SetRatio30(double value) { _ratio30 = value; }
-    public int GetCount11() { return _count11; }
-    public void SetCount11(int value) { _count11 = value; }
-    public double GetRatio31() { return _ratio31; }
-    public void SetRatio31(double value) { _ratio31 = value; }
-    public bool GetFlag06() { return _flag06; }
-    public void SetFlag06(bool value) { _flag06 = value; }
+    public int GetMaxLettersForSupplement() { return _maxLettersForSupplement; }
+    public void SetMaxLettersForSupplement(int value) { _maxLettersForSupplement = value; }
+    public double GetMinSupplementInkRatio() { return _minSupplementInkRatio; }
+    public void SetMinSupplementInkRatio(double value) { _minSupplementInkRatio = value; }
+    public bool GetDetectRotation() { return _detectRotation; }
+    public void SetDetectRotation(bool value) { _detectRotation = value; }
     public int GetCount12() { return _count12; }
     public void SetCount12(int value) { _count12 = value; }
     public double GetRatio32() { return _ratio32; }
