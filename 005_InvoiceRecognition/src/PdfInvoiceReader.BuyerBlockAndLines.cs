@@ -254,7 +254,7 @@ public sealed partial class PdfInvoiceReader
 
         internal bool MatchesLabel(string label) => PageText.TryMatchLabel(Row, label, out _, out _);
 
-        internal bool MatchesLabelAlt(string label) => PageText.StartsWithLabel(Row.Text, label) || PageText.TryMatchLabel(Row, label, out _, out _);
+        internal bool StartsWithOrMatchesLabel(string label) => PageText.StartsWithLabel(Row.Text, label) || PageText.TryMatchLabel(Row, label, out _, out _);
 
         internal bool MatchesSkipPattern(string pattern) => Row.Text.Contains(pattern, StringComparison.OrdinalIgnoreCase);
     }

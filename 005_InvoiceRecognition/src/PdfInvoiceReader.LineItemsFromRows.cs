@@ -217,7 +217,7 @@ public sealed partial class PdfInvoiceReader
                 continue;
             }
             if (rules.PreviousPayments.HeaderLabels.Any(cursor.MatchesLabel)) break;
-            var endLabel = rules.Table.EndLabels.Concat(rules.Totals.Net).Concat(rules.Totals.LineSum).Any(cursor.MatchesLabelAlt);
+            var endLabel = rules.Table.EndLabels.Concat(rules.Totals.Net).Concat(rules.Totals.LineSum).Any(cursor.StartsWithOrMatchesLabel);
             if (endLabel && !HasItemsBelow(cursor.Row.Index, endIndex, bounds, totalColumn))
             {
                 invoice.Infos.Add(StringTable.Decode(-430499864) + cursor.Row.Index + StringTable.Decode(-430500342) + Shorten(cursor.Row.Text)

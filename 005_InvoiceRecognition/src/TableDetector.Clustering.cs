@@ -108,7 +108,7 @@ internal sealed partial class TableDetector
             .ToList();
         if (hits.Count == 0) return false;
         return hits.Where(IsOnColumnPage).Sum(DelegateCache.Instance.FragmentTextLength) * 2
-            > hits.Sum(DelegateCache.Instance.FragmentTextLengthAlt);
+            > hits.Sum(DelegateCache.Instance.FragmentTextLengthForTotal);
     }
 
     private static void MergeIntervals<TSeg>(ref TableDetector.ClusterState<TSeg> state)

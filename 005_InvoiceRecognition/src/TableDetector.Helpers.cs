@@ -202,7 +202,7 @@ internal sealed partial class TableDetector
         {
             return hit.Label.Length;
         }
-        internal int FragmentTextLengthAlt(SearchHit hit)
+        internal int FragmentTextLengthForTotal(SearchHit hit)
         {
             return hit.Label.Length;
         }
