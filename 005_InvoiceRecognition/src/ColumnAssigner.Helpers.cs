@@ -139,7 +139,7 @@ internal sealed partial class ColumnAssigner
 				continue;
 			}
 			using IInvoicePage pageContext = pdf.GetPage(i);
-			double dpiX = options.GetRatio29();
+			double dpiX = options.GetRepairRenderScale();
 			PageBitmap pageBitmap = pageContext.RenderBitmap(dpiX);
 			foreach (var item3 in list)
 			{
@@ -157,7 +157,7 @@ internal sealed partial class ColumnAssigner
 					continue;
 				}
 				SensorReading item4 = results[0];
-				if (item4.GetWeight() >= options.GetRatio30() && item4.GetLabel().Length == searchHit.Label.Length && !(item4.GetLabel() == searchHit.Label) && item4.GetLabel().Any(char.IsLetter))
+				if (item4.GetWeight() >= options.GetRepairMinReadingWeight() && item4.GetLabel().Length == searchHit.Label.Length && !(item4.GetLabel() == searchHit.Label) && item4.GetLabel().Any(char.IsLetter))
 				{
 					item.Items[item2] = new SearchHit
 					{

@@ -117,7 +117,7 @@ internal sealed partial class ColumnDetector2
         }
 
         var compactChunkCount = page.GetRuns().Count(chunk => DelegateCache.Instance.IsCompactChunk(chunk));
-        if (options.GetFlag04() && !simplified && compactChunkCount < 50)
+        if (options.GetDetectBlockClusters() && !simplified && compactChunkCount < 50)
             elements.AddRange(ClusterDetector.ClusterBlocks(page.GetRuns(), lines, groups.Cast<ElementBase>().ToList(), result.Width, result.Height, options));
         AssignClusters(result, elements, columnSplits);
         FragmentOversizedItems(result, elements, dominantFragmentSize);

@@ -31,7 +31,7 @@ internal sealed class TuningSettings
     private double _ratio20 = 20.0;
     private int _count06 = 2;
     private int _count07 = 3;
-    private bool _flag04 = true;
+    private bool _detectBlockClusters = true;
     private int _count08 = 60;
     private double _ratio21 = 100;
     private double _ratio22 = 60;
@@ -43,9 +43,9 @@ internal sealed class TuningSettings
     private double _minReadingWeight = 0.30;
     private double _garbledCharacterRatio = 0.30;
     private int _minCharactersForGarbledCheck = 100;
-    private bool _flag05 = true;
-    private double _ratio29 = 4.0;
-    private double _ratio30 = 0.85;
+    private bool _repairSplitWords = true;
+    private double _repairRenderScale = 4.0;
+    private double _repairMinReadingWeight = 0.85;
     private int _maxLettersForSupplement = 100;
     private double _minSupplementInkRatio = 0.01;
     private bool _detectRotation = true;
@@ -161,8 +161,8 @@ internal sealed class TuningSettings
     public void SetCount06(int value) { _count06 = value; }
     public int GetCount07() { return _count07; }
     public void SetCount07(int value) { _count07 = value; }
-    public bool GetFlag04() { return _flag04; }
-    public void SetFlag04(bool value) { _flag04 = value; }
+    public bool GetDetectBlockClusters() { return _detectBlockClusters; }
+    public void SetDetectBlockClusters(bool value) { _detectBlockClusters = value; }
     public int GetCount08() { return _count08; }
     public void SetCount08(int value) { _count08 = value; }
     public double GetRatio21() { return _ratio21; }
@@ -188,12 +188,12 @@ internal sealed class TuningSettings
     public void SetGarbledCharacterRatio(double value) { _garbledCharacterRatio = value; }
     public int GetMinCharactersForGarbledCheck() { return _minCharactersForGarbledCheck; }
     public void SetMinCharactersForGarbledCheck(int value) { _minCharactersForGarbledCheck = value; }
-    public bool GetFlag05() { return _flag05; }
-    public void SetFlag05(bool value) { _flag05 = value; }
-    public double GetRatio29() { return _ratio29; }
-    public void SetRatio29(double value) { _ratio29 = value; }
-    public double GetRatio30() { return _ratio30; }
-    public void SetRatio30(double value) { _ratio30 = value; }
+    public bool GetRepairSplitWords() { return _repairSplitWords; }
+    public void SetRepairSplitWords(bool value) { _repairSplitWords = value; }
+    public double GetRepairRenderScale() { return _repairRenderScale; }
+    public void SetRepairRenderScale(double value) { _repairRenderScale = value; }
+    public double GetRepairMinReadingWeight() { return _repairMinReadingWeight; }
+    public void SetRepairMinReadingWeight(double value) { _repairMinReadingWeight = value; }
     public int GetMaxLettersForSupplement() { return _maxLettersForSupplement; }
     public void SetMaxLettersForSupplement(int value) { _maxLettersForSupplement = value; }
     public double GetMinSupplementInkRatio() { return _minSupplementInkRatio; }
@@ -327,7 +327,7 @@ internal sealed class TuningSettings
     public double GetMinimumWidth() { return _ratio62; }
     public double GetMaxGap() { return _ratio62; }
     public double GetMaxMedianLength() { return _ratio63; }
-    public bool GetRepairSplitWordsFlag() { return _flag05; }
+    public bool GetRepairSplitWordsFlag() { return _repairSplitWords; }
     public double GetExcludedShare() { return _ratio59; }
     public double GetMaxGapToHeightRatio() { return _ratio69; }
     public double GetMergeGapFactor() { return _ratio67; }
