@@ -70,23 +70,23 @@ internal sealed partial class ColumnAssigner
 
 	internal static PageBitmap RotateBitmap(PageBitmap bitmap, int quarterTurns)
 	{
-		int i;
-		int j;
+		int newWidth;
+		int newHeight;
 		if (quarterTurns == 2)
 		{
-			i = bitmap.GetWidth();
-			j = bitmap.GetHeight();
+			newWidth = bitmap.GetWidth();
+			newHeight = bitmap.GetHeight();
 		}
 		else
 		{
-			i = bitmap.GetHeight();
-			j = bitmap.GetWidth();
+			newWidth = bitmap.GetHeight();
+			newHeight = bitmap.GetWidth();
 		}
-		int num = i * 4;
-		byte[] pixels = new byte[num * j];
+		int newStride = newWidth * 4;
+		byte[] pixels = new byte[newStride * newHeight];
 		for (int k = 0; k < bitmap.GetHeight(); k++)
 		{
-			int num2 = k * bitmap.GetStride();
+			int rowOffset = k * bitmap.GetStride();
 			for (int l = 0; l < bitmap.GetWidth(); l++)
 			{
 				(int, int) target = quarterTurns switch
@@ -95,12 +95,12 @@ internal sealed partial class ColumnAssigner
 					2 => (bitmap.GetWidth() - 1 - l, bitmap.GetHeight() - 1 - k), 
 					_ => (k, bitmap.GetWidth() - 1 - l), 
 				};
-				int item = target.Item1;
-				int item2 = target.Item2;
-				Array.Copy(bitmap.GetData(), num2 + l * 4, pixels, item2 * num + item * 4, 4);
+				int targetX = target.Item1;
+				int targetY = target.Item2;
+				Array.Copy(bitmap.GetData(), rowOffset + l * 4, pixels, targetY * newStride + targetX * 4, 4);
 			}
 		}
-		return new PageBitmap(i, j, num, pixels);
+		return new PageBitmap(newWidth, newHeight, newStride, pixels);
 	}
 
 	private void RepairSplitWords(PageTextData document, IInvoiceDocument pdf, HashSet<int> skippedPages, Dictionary<string, CaesarDecoder.FontShift> replacements)
@@ -123,29 +123,29 @@ internal sealed partial class ColumnAssigner
 			{
 				continue;
 			}
-			List<(TextLine, int)> list = new List<(TextLine, int)>();
+			List<(TextLine, int)> candidates = new List<(TextLine, int)>();
 			foreach (TextLine line in EnumerateLines(node))
 			{
 				for (int j = 0; j < line.Items.Count; j++)
 				{
 					if (HasInnerPunctuation(line.Items[j].Label) && candidateIds.Contains(line.Items[j].PageIndex))
 					{
-						list.Add((line, j));
+						candidates.Add((line, j));
 					}
 				}
 			}
-			if (list.Count == 0)
+			if (candidates.Count == 0)
 			{
 				continue;
 			}
 			using IInvoicePage pageContext = pdf.GetPage(i);
 			double dpiX = options.GetRepairRenderScale();
 			PageBitmap pageBitmap = pageContext.RenderBitmap(dpiX);
-			foreach (var item3 in list)
+			foreach (var candidate in candidates)
 			{
-				TextLine item = item3.Item1;
-				int item2 = item3.Item2;
-				SearchHit searchHit = item.Items[item2];
+				TextLine hitLine = candidate.Item1;
+				int hitIndex = candidate.Item2;
+				SearchHit searchHit = hitLine.Items[hitIndex];
 				PageBitmap crop = CropRegion(pageBitmap, searchHit.Area, dpiX);
 				if (crop == null)
 				{
@@ -156,12 +156,12 @@ internal sealed partial class ColumnAssigner
 				{
 					continue;
 				}
-				SensorReading item4 = results[0];
-				if (item4.GetWeight() >= options.GetRepairMinReadingWeight() && item4.GetLabel().Length == searchHit.Label.Length && !(item4.GetLabel() == searchHit.Label) && item4.GetLabel().Any(char.IsLetter))
+				SensorReading reading = results[0];
+				if (reading.GetWeight() >= options.GetRepairMinReadingWeight() && reading.GetLabel().Length == searchHit.Label.Length && !(reading.GetLabel() == searchHit.Label) && reading.GetLabel().Any(char.IsLetter))
 				{
-					item.Items[item2] = new SearchHit
+					hitLine.Items[hitIndex] = new SearchHit
 					{
-						Label = item4.GetLabel(),
+						Label = reading.GetLabel(),
 						Area = searchHit.Area,
 						PageIndex = searchHit.PageIndex,
 						Score = searchHit.Score
@@ -190,22 +190,22 @@ internal sealed partial class ColumnAssigner
 
 	internal static PageBitmap CropRegion(PageBitmap bitmap, Rect area, double scale)
 	{
-		int num = Math.Max(0, (int)((area.X - 2.0) * scale));
-		int num2 = Math.Max(0, (int)((area.Y - 2.0) * scale));
-		int val = Math.Min(bitmap.GetWidth(), (int)Math.Ceiling((area.Right + 2.0) * scale));
-		int val2 = Math.Min(bitmap.GetHeight(), (int)Math.Ceiling((area.Bottom + 2.0) * scale));
-		int num3 = val - num;
-		int num4 = val2 - num2;
-		if (num3 < 4 || num4 < 4)
+		int left = Math.Max(0, (int)((area.X - 2.0) * scale));
+		int top = Math.Max(0, (int)((area.Y - 2.0) * scale));
+		int right = Math.Min(bitmap.GetWidth(), (int)Math.Ceiling((area.Right + 2.0) * scale));
+		int bottom = Math.Min(bitmap.GetHeight(), (int)Math.Ceiling((area.Bottom + 2.0) * scale));
+		int width = right - left;
+		int height = bottom - top;
+		if (width < 4 || height < 4)
 		{
 			return null;
 		}
-		int num5 = num3 * 4;
-		byte[] array = new byte[num5 * num4];
-		for (int i = 0; i < num4; i++)
+		int stride = width * 4;
+		byte[] pixels = new byte[stride * height];
+		for (int i = 0; i < height; i++)
 		{
-			Array.Copy(bitmap.GetData(), (num2 + i) * bitmap.GetStride() + num * 4, array, i * num5, num5);
+			Array.Copy(bitmap.GetData(), (top + i) * bitmap.GetStride() + left * 4, pixels, i * stride, stride);
 		}
-		return new PageBitmap(num3, num4, num5, array);
+		return new PageBitmap(width, height, stride, pixels);
 	}
 }
