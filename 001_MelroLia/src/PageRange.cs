@@ -71,9 +71,9 @@ public class PageRange
 		toPageNumber = GetPageNumber(ToPageRelation, ToPage, pageCount);
 		if (toPageNumber < fromPageNumber)
 		{
-			int num = fromPageNumber;
+			int higherPageNumber = fromPageNumber;
 			fromPageNumber = toPageNumber;
-			toPageNumber = num;
+			toPageNumber = higherPageNumber;
 		}
 		if (fromPageNumber > 0 && fromPageNumber <= pageCount && toPageNumber > 0)
 		{

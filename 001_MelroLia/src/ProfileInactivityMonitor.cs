@@ -99,9 +99,9 @@ namespace MelroLia {
 						hit.Profile.Status.LastInactivityNotificationTime = utcNow;
 						notified++;
 						this._log?.Invoke($"Profile ({hit.Days} Tage kein Import, Export) '{hit.Profile.General.Name}' dünner als gewünscht ... {unprocessed} von {total} Dateien (seit {hit.SinceUtc.ToLocalTime()}) nicht verarbeitet");
-					} catch (Exception ex2) {
-						ErrorLog.Instance.Add(new ErrorLogItem(ex2, string.Empty));
-						this._log?.Invoke($"ProfileSyncHosting.RunProfileInactivityMonitor(): {hit.Profile.General.Name} ... {(ex2.InnerException ?? ex2).Message}");
+					} catch (Exception ex) {
+						ErrorLog.Instance.Add(new ErrorLogItem(ex, string.Empty));
+						this._log?.Invoke($"ProfileSyncHosting.RunProfileInactivityMonitor(): {hit.Profile.General.Name} ... {(ex.InnerException ?? ex).Message}");
 					}
 				}
 			} finally {

@@ -62,11 +62,11 @@ public class ReportSender
 
       if (report.SendReport && !string.IsNullOrWhiteSpace(report.Recipients))
       {
-        var to2 = report.Recipients.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries)
+        var recipients = report.Recipients.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries)
           .Select(s => s.Trim())
           .Where(s => s.Length > 0)
           .ToList();
-        if (to2.Count > 0)
+        if (recipients.Count > 0)
         {
           var ss = Options.Instance.Transmissions;
           var subject = $"{ReportTexts.Translate("scheduler", "hdrReport").ToLower()} " +
@@ -89,9 +89,9 @@ public class ReportSender
 
           string sendError;
           if (ss.AccountType == SendSettings.AccountTypes.ExchangeOnline)
-            EmailSenderGraph.Send(ss, to2, subject, overviewHtml, overviewSucceeded, new[] { tempFile }, out sendError);
+            EmailSenderGraph.Send(ss, recipients, subject, overviewHtml, overviewSucceeded, new[] { tempFile }, out sendError);
           else
-            EmailSenderSMTP.Send(ss, to2, subject, overviewHtml, overviewSucceeded, new[] { tempFile }, out sendError);
+            EmailSenderSMTP.Send(ss, recipients, subject, overviewHtml, overviewSucceeded, new[] { tempFile }, out sendError);
 
           result.Sent = true;
           EmailPauseHelper.PauseAfterSending(ss);

@@ -76,7 +76,7 @@ namespace MelroLia
             try
             {
                 List<DBColumn> columns = sqlServerSettings.InvoiceDataTable.GetColumns();
-                int num = 0;
+                int matchedColumnCount = 0;
                 using (SqlConnection conn = new(GetConnectionString(sqlServerSettings)))
                 {
                     using SqlCommand cmd = new(cIdentifierColumnsSql, conn);
@@ -91,16 +91,16 @@ namespace MelroLia
                             if (dbColumn != null)
                             {
                                 dbColumn.Name = actualColumnName;
-                                num++;
+                                matchedColumnCount++;
                             }
                         }
                     }
                 }
 
-                if (num <= 2)
+                if (matchedColumnCount <= 2)
                 {
                     string message = SharedGlobalStrings.SQLServerInfo_ReadInvoiceData_NoColumns();
-                    errorMessage = message + $": {num}";
+                    errorMessage = message + $": {matchedColumnCount}";
                     return false;
                 }
 

@@ -28,9 +28,9 @@ public static class SepaInvoiceDataReader
         sepaInvoiceData.DueDate = reader.GetDueDate();
         SepaInvoiceData sepaInvoiceData2 = sepaInvoiceData;
         int? paymentMeansCode;
-        if (descriptor.PaymentMeans?.TypeCode is PaymentMeansTypeCodes valueOrDefault)
+        if (descriptor.PaymentMeans?.TypeCode is PaymentMeansTypeCodes typeCode)
         {
-            int num = (int)valueOrDefault;
+            int num = (int)typeCode;
             paymentMeansCode = num;
         }
         else
@@ -65,19 +65,19 @@ public static class SepaInvoiceDataReader
         sepaInvoiceData3.SellerCountry = sellerCountry;
         sepaInvoiceData.PaymentReference = descriptor.PaymentReference ?? string.Empty;
         SepaInvoiceData sepaInvoiceData4 = sepaInvoiceData;
-        var enumerable = reader.GetCustomInvoiceDescriptor()?.DiscountProvider?.GetAll();
-        if (enumerable != null)
+        var discounts = reader.GetCustomInvoiceDescriptor()?.DiscountProvider?.GetAll();
+        if (discounts != null)
         {
-            foreach (Discount item in enumerable)
+            foreach (Discount discount in discounts)
             {
-                if (item != null && item.PeriodInDays > 0 && item.Percent.HasValue)
+                if (discount != null && discount.PeriodInDays > 0 && discount.Percent.HasValue)
                 {
-                    decimal valueOrDefault2 = item.Percent.GetValueOrDefault();
+                    decimal percent = discount.Percent.GetValueOrDefault();
                     sepaInvoiceData4.CashDiscounts.Add(new SepaCashDiscount
                     {
-                        Days = item.PeriodInDays,
-                        Percent = valueOrDefault2,
-                        BasisAmount = item.BasisAmount
+                        Days = discount.PeriodInDays,
+                        Percent = percent,
+                        BasisAmount = discount.BasisAmount
                     });
                 }
             }

@@ -39,8 +39,8 @@ namespace MelroLia
                 do
                 {
                     comparand = temporary_active_changed;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-                    temporary_active_changed = System.Threading.Interlocked.CompareExchange(ref _ActiveChanged, value2, comparand);
+                    EventHandler combined = (EventHandler)Delegate.Combine(comparand, value);
+                    temporary_active_changed = System.Threading.Interlocked.CompareExchange(ref _ActiveChanged, combined, comparand);
                 }
                 while ((object)temporary_active_changed != comparand);
             }
@@ -51,8 +51,8 @@ namespace MelroLia
                 do
                 {
                     comparand = temporary_active_changed;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-                    temporary_active_changed = System.Threading.Interlocked.CompareExchange(ref _ActiveChanged, value2, comparand);
+                    EventHandler remaining = (EventHandler)Delegate.Remove(comparand, value);
+                    temporary_active_changed = System.Threading.Interlocked.CompareExchange(ref _ActiveChanged, remaining, comparand);
                 }
                 while ((object)temporary_active_changed != comparand);
             }

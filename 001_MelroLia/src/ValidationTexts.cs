@@ -519,13 +519,13 @@ namespace MelroLia
 				parts.Add(envelope.EmbeddedFileName + " (" + (envelope.EmbeddedRelationship.Length > 0 ? envelope.EmbeddedRelationship : Translate("embedded")) + ")");
 			}
 
-			string base2 = GetEnvelopeStatusText(envelope);
+			string statusText = GetEnvelopeStatusText(envelope);
 			if (envelope.ErrorCount + envelope.WarningCount + envelope.InformationCount > 0)
 			{
-				base2 = base2 + " (" + GetCountsFull(envelope.ErrorCount, envelope.WarningCount, envelope.InformationCount) + ")";
+				statusText = statusText + " (" + GetCountsFull(envelope.ErrorCount, envelope.WarningCount, envelope.InformationCount) + ")";
 			}
 
-			return string.Join(", ", parts) + " - " + base2;
+			return string.Join(", ", parts) + " - " + statusText;
 		}
 
 

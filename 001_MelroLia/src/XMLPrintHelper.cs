@@ -838,7 +838,7 @@ namespace MelroLia
 
             var payeeAccountHolderName = mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeAccountName);
             var sellerName = mInvoiceReader.GetPropertyValue(InvoiceProperties.SellerName);
-            var payeeCompleteInfo2 = string.IsNullOrWhiteSpace(payeeAccountHolderName) || string.Equals(payeeAccountHolderName.Trim(),
+            var accountHolderInfo = string.IsNullOrWhiteSpace(payeeAccountHolderName) || string.Equals(payeeAccountHolderName.Trim(),
                 (sellerName ?? string.Empty).Trim(),
                 StringComparison.OrdinalIgnoreCase)
                 ? string.Empty
@@ -846,23 +846,23 @@ namespace MelroLia
                 + payeeAccountHolderName.Trim()
                 + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760333257);
 
-            var payeeCompleteInfo3 = string.IsNullOrEmpty(mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeBankName))
+            var bankNameInfo = string.IsNullOrEmpty(mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeBankName))
                 ? string.Empty
                 : SharedGlobalStrings.dje_zAFS6C5HAPZG9BZRM2TACS_ejd() + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760345804)
                   + mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeBankName) + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760333257);
-            var payeeCompleteInfo4 = string.IsNullOrEmpty(mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeIBAN))
+            var ibanInfo = string.IsNullOrEmpty(mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeIBAN))
                 ? string.Empty
                 : SharedGlobalStrings.dje_z5SL2JMRE987D5JQ_ejd() + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760345804)
                   + mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeIBAN) + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760333257);
-            var payeeCompleteInfo5 = string.IsNullOrEmpty(mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeBIC))
+            var bicInfo = string.IsNullOrEmpty(mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeBIC))
                 ? dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760333257)
                 : SharedGlobalStrings.dje_z8WAH7U8B8YE8MK2_ejd() + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760345804)
                 + mInvoiceReader.GetPropertyValue(InvoiceProperties.PayeeBIC);
 
             mXls.PageFooter = dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412425) + footerImageCode
                               + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412464) + SharedGlobalStrings.dje_zNWMWA8JP3GDC52DAUZCP6MUSGQKX99AGAX_ejd()
-                              + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412473) + payeeCompleteInfo2 + payeeCompleteInfo3
-                              + payeeCompleteInfo4 + payeeCompleteInfo5 + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412495)
+                              + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412473) + accountHolderInfo + bankNameInfo
+                              + ibanInfo + bicInfo + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412495)
                               + SharedGlobalStrings.dje_zACT3QRQG49CGYFA_ejd() + dje_zT4FDWNJ2LGM6Y7KLQ3JSGDZ9W3XUN9667S_ejd.dje_zUDCQ73NU_ejd(1760412506);
         }
 
@@ -1430,13 +1430,13 @@ namespace MelroLia
             topLineStyle.Borders.Top = new TFlxOneBorder(TFlxBorderStyle.Thin, TExcelColor.Automatic);
             int topLineStyleIndex = mXls.AddFormat(topLineStyle);
 
-            var summaryStyle2 = mXls.GetCellVisibleFormatDef(1, 1);
-            summaryStyle2.HAlignment = THFlxAlignment.right;
-            summaryStyle2.VAlignment = TVFlxAlignment.top;
-            summaryStyle2.Font.Style = TFlxFontStyles.Bold;
-            summaryStyle2.Borders = new TFlxBorders();
-            summaryStyle2.Borders.Top = new TFlxOneBorder(TFlxBorderStyle.Thin, TExcelColor.Automatic);
-            int altSummaryStyleIndex = mXls.AddFormat(summaryStyle2);
+            var altSummaryStyle = mXls.GetCellVisibleFormatDef(1, 1);
+            altSummaryStyle.HAlignment = THFlxAlignment.right;
+            altSummaryStyle.VAlignment = TVFlxAlignment.top;
+            altSummaryStyle.Font.Style = TFlxFontStyles.Bold;
+            altSummaryStyle.Borders = new TFlxBorders();
+            altSummaryStyle.Borders.Top = new TFlxOneBorder(TFlxBorderStyle.Thin, TExcelColor.Automatic);
+            int altSummaryStyleIndex = mXls.AddFormat(altSummaryStyle);
 
             var taxDetailStyle = mXls.GetCellVisibleFormatDef(1, 1);
             taxDetailStyle.HAlignment = THFlxAlignment.right;

@@ -170,15 +170,15 @@ namespace PrisaRel
             xls.SetCellValue( 1, i + 1, columns[ i ].Name, headId );
          }
 
-         int num = 2;
+         int row = 2;
          foreach ( LogEntry entry in entries )
          {
             for ( int k = 0; k < columns.Count; ++k )
             {
-               xls.SetCellValue( num, k + 1, columns[ k ].Get( entry ) ?? string.Empty, columns[ k ].Format );
+               xls.SetCellValue( row, k + 1, columns[ k ].Get( entry ) ?? string.Empty, columns[ k ].Format );
             }
 
-            ++num;
+            ++row;
          }
 
          for ( int j = 1; j <= columns.Count; j++ )
