@@ -12,7 +12,7 @@ namespace PrisaRel
 			var asResult = Status switch
 			{
 				TaskOutcome.Success => Type is TaskType.SendEmail
-					? ProfileTask.DoneName( Type ) + TL2.connector4 + Text
+					? ProfileTask.DoneName( Type ) + TL2.sentMailSeparator + Text
 					: ProfileTask.DoneName( Type ) + TL2.resultSeparator + Text,
 				TaskOutcome.Draft => Text,
 				_ => ( EndsChain ? TL2.chainEnd : string.Empty ) + ProfileTask.TypeName( Type ) + TL2.resultSeparator + Text
@@ -24,9 +24,9 @@ namespace PrisaRel
 		/// <summary>∣↓ Index of the first chain-ending marker line, -1 when there is none</summary>
 		public static int FirstChainEnd( IReadOnlyList<string> taskLines )
 		{
-			for ( int lineCount = 0; lineCount < taskLines.Count; lineCount++ )
-				if ( taskLines[ lineCount ].StartsWith( TL2.chainEnd, StringComparison.Ordinal ) )
-					return lineCount;
+			for ( int lineIndex = 0; lineIndex < taskLines.Count; lineIndex++ )
+				if ( taskLines[ lineIndex ].StartsWith( TL2.chainEnd, StringComparison.Ordinal ) )
+					return lineIndex;
 
 			return -1;
 		}

@@ -40,7 +40,7 @@ internal static class Loc
 internal static class TL2
 {
     public const string chainEnd = TaskResult.ChainEndMark + " ";
-    public const string connector4 = " ";
+    public const string sentMailSeparator = " ";
     public const string resultSeparator = ": ";
     /// <summary>A draft sent later reads like a sent mail.</summary>
     public const string draftSentPrefix = "E-Mail " + LangCs.TaskSent;
