@@ -26,18 +26,16 @@ public static class SepaInvoiceDataReader
         sepaInvoiceData.DuePayableAmount = descriptor.DuePayableAmount;
         sepaInvoiceData.GrandTotalAmount = descriptor.GrandTotalAmount;
         sepaInvoiceData.DueDate = reader.GetDueDate();
-        SepaInvoiceData sepaInvoiceData2 = sepaInvoiceData;
         int? paymentMeansCode;
         if (descriptor.PaymentMeans?.TypeCode is PaymentMeansTypeCodes typeCode)
         {
-            int num = (int)typeCode;
-            paymentMeansCode = num;
+            paymentMeansCode = (int)typeCode;
         }
         else
         {
             paymentMeansCode = null;
         }
-        sepaInvoiceData2.PaymentMeansCode = paymentMeansCode;
+        sepaInvoiceData.PaymentMeansCode = paymentMeansCode;
         sepaInvoiceData.PaymentMeansDescription = reader.GetPropertyValue(InvoiceProperties.PaymentType) ?? string.Empty;
         sepaInvoiceData.PayeeIban = bankAccount?.IBAN ?? string.Empty;
         sepaInvoiceData.PayeeBic = bankAccount?.BIC ?? string.Empty;
@@ -47,7 +45,6 @@ public static class SepaInvoiceDataReader
         sepaInvoiceData.SellerStreet = seller?.Street ?? string.Empty;
         sepaInvoiceData.SellerPostCode = seller?.Postcode ?? string.Empty;
         sepaInvoiceData.SellerTown = seller?.City ?? string.Empty;
-        SepaInvoiceData sepaInvoiceData3 = sepaInvoiceData;
         string? sellerCountry;
         if (seller == null)
         {
@@ -56,15 +53,14 @@ public static class SepaInvoiceDataReader
         else
         {
             CountryCodes? country = seller.Country;
-            sellerCountry = country.HasValue ? new CountryCodes?(country.GetValueOrDefault()).ToString() : null;
+            sellerCountry = country.HasValue ? country.GetValueOrDefault().ToString() : null;
         }
         if (sellerCountry == null)
         {
             sellerCountry = string.Empty;
         }
-        sepaInvoiceData3.SellerCountry = sellerCountry;
+        sepaInvoiceData.SellerCountry = sellerCountry;
         sepaInvoiceData.PaymentReference = descriptor.PaymentReference ?? string.Empty;
-        SepaInvoiceData sepaInvoiceData4 = sepaInvoiceData;
         var discounts = reader.GetCustomInvoiceDescriptor()?.DiscountProvider?.GetAll();
         if (discounts != null)
         {
@@ -73,7 +69,7 @@ public static class SepaInvoiceDataReader
                 if (discount != null && discount.PeriodInDays > 0 && discount.Percent.HasValue)
                 {
                     decimal percent = discount.Percent.GetValueOrDefault();
-                    sepaInvoiceData4.CashDiscounts.Add(new SepaCashDiscount
+                    sepaInvoiceData.CashDiscounts.Add(new SepaCashDiscount
                     {
                         Days = discount.PeriodInDays,
                         Percent = percent,
@@ -82,6 +78,6 @@ public static class SepaInvoiceDataReader
                 }
             }
         }
-        return sepaInvoiceData4;
+        return sepaInvoiceData;
     }
 }
