@@ -71,11 +71,11 @@ namespace MelroLia
         {
             try
             {
-                var json1 = JsonConvert.SerializeObject(obj, Formatting.Indented, Serializer.JsonSettings);
-                var deserialized = JsonConvert.DeserializeObject<T>(json1, Serializer.JsonSettings);
-                var json2 = JsonConvert.SerializeObject(deserialized, Formatting.Indented, Serializer.JsonSettings);
+                var json = JsonConvert.SerializeObject(obj, Formatting.Indented, Serializer.JsonSettings);
+                var deserialized = JsonConvert.DeserializeObject<T>(json, Serializer.JsonSettings);
+                var reserialized = JsonConvert.SerializeObject(deserialized, Formatting.Indented, Serializer.JsonSettings);
 
-                bool ok = json1 == json2;
+                bool ok = json == reserialized;
                 log($"  {(ok ? "OK" : "FAILED")}: {name}");
                 return ok ? 0 : 1;
             }

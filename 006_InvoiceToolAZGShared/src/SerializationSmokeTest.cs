@@ -375,8 +375,8 @@ public static class SerializationSmokeTest
         {
             string json = JsonSerializer.Serialize(value, writeOptions);
             T? parsed = JsonSerializer.Deserialize<T>(json, writeOptions);
-            string json2 = JsonSerializer.Serialize(parsed, writeOptions);
-            bool ok = json == json2 && parsed != null;
+            string reserialized = JsonSerializer.Serialize(parsed, writeOptions);
+            bool ok = json == reserialized && parsed != null;
             string problems = string.Join(", ", expectedKeys.Where(key => !json.Contains(key, StringComparison.Ordinal)));
             if (problems.Length > 0)
             {
