@@ -67,16 +67,16 @@ namespace MelroLia
             set { mValue = value; }
         }
 
-        public int GetFileSizeInBytes()
+        public long GetFileSizeInBytes()
         {
             switch (Unit)
             {
                 case Units.B:
                     return Value;
                 case Units.KB:
-                    return Value * 1024;
+                    return Value * 1024L;
                 case Units.MB:
-                    return Value * 1024 * 1024;
+                    return Value * 1024L * 1024;
                 default:    // No Unit So B
                     return this.Value;
             }

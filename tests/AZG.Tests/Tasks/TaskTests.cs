@@ -57,6 +57,9 @@ public class TaskTests
         // % is a wildcard inside the term too
         profile.Filter.Criteria[0].TextValue = "Muster%GmbH";
         Assert.Equal(Processor.ProcessOutcome.Processed, processor.ProcessFileGuarded(profile, input, 60, forceReprocess: true).Outcome);
+        // a size limit of 2048 MB is more than an int's bytes
+        profile.Filter.Criteria[0] = new FilterCriteria { Property = FilterProperty.FileSize, Operator = FilterOperator.LessThan, SizeSettings = new FileSizeFilter { Operator = FileSizeFilter.ComparisonOperators.LowerThan, Value1 = new FileSizeValue { Value = 2048, Unit = FileSizeValue.Units.MB } } };
+        Assert.Equal(Processor.ProcessOutcome.Processed, processor.ProcessFileGuarded(profile, input, 60, forceReprocess: true).Outcome);
         // the attachment name filter joins terms with a whole "or"/"and" only
         Assert.False(Filter.IsValidProperty("Brand", "Bremen.pdf", Filter.ComparisonOperators.Contains, false));
         Assert.True(Filter.IsValidProperty("Rechnung or Gutschrift", "Gutschrift_1.pdf", Filter.ComparisonOperators.Contains, false));
